@@ -1,0 +1,47 @@
+using System.Reflection;
+using IxbeLix.Common.ExtensionMethods;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Repository.Infos.Builders;
+using IxbeLix.Runtime.Engine.State;
+using IxbeLix.Runtime.Engine.Dependencies;
+
+namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Aggregate
+{
+	/// <summary>
+	/// Returns the last member of the collection, or null when it is empty.
+	/// </summary>
+	internal class GetLastFunction : AggregateFunctionBase
+	{
+		#region Fields
+
+		private static readonly MethodInfo[] _candidateMethodInfos = new[] { new EvaluateAggregateFunctionResultDelegate<StateContainer>(Execute).Method };
+
+		public static System.Guid FunctionId = GetLastFunctionBuilder.FunctionId;
+
+		#endregion
+		#region Properties
+
+		protected override MethodInfo[] CandidateMethods
+		{
+			get { return _candidateMethodInfos; }
+		}
+
+		public override System.Guid Id
+		{
+			get { return FunctionId; }
+		}
+
+		#endregion
+		#region Methods
+
+		public static StateContainer Execute(StateContainer container, IEngineCollection<StateContainer> collection, DependencyScope scope, long frameId, IValueStack stack)
+		{
+			// A null wrapper means an empty collection; the result is then null rather than an
+			// exception.
+			CollectionMemberContainer<StateContainer> memberContainer = collection.GetLastMemberOrDefault();
+			return memberContainer != null ? memberContainer.MemberValue : null;
+		}
+
+		#endregion
+	}
+}

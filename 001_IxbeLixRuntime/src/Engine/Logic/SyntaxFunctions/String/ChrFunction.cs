@@ -1,0 +1,23 @@
+using System;
+using System.Linq.Expressions;
+using IxbeLix.Repository.Infos.Builders;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Runtime.Engine.Compiler;
+
+namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String
+{
+	/// <summary>
+	/// Chr of the first argument; any further arguments are ignored.
+	/// </summary>
+	internal sealed class ChrFunction : StringFunctionBase
+	{
+		public static readonly Guid FunctionId = ChrFunctionBuilder.FunctionId;
+		public override Guid Id { get { return FunctionId; } }
+
+		protected override Expression EvaluateFromResolvedArguments(IInfo info, FunctionCompileContext compileContext, Expression[] args)
+		{
+			// Assumes at least one resolved argument.
+			return Expressions.Chr(args[0]);
+		}
+	}
+}

@@ -1,0 +1,47 @@
+namespace IxbeLix.Runtime.Scripting
+{
+	using System.Diagnostics.CodeAnalysis;
+	using System.Linq.Expressions;
+	using IxbeLix.Runtime.Engine.Compiler;
+	using Microsoft.Scripting;
+
+	internal class TypeOfExpressionNode : ExpressionNode
+	{
+		private ExpressionNode _operand;
+
+		public ExpressionNode Operand
+		{
+			get { return _operand; }
+		}
+
+		public TypeOfExpressionNode(ExpressionNode operand)
+		{
+			_operand = operand;
+		}
+
+		public override void Validate(SourceSpan span)
+		{
+			base.Validate(span);
+			if (_operand == null)
+			{
+				throw new ScriptParserException(RuntimeErrorMessageFactory.ExpressionOperandIsInvalid(), span);
+			}
+		}
+
+		protected override Expression _GetExpression(ScriptCompiler compiler)
+		{
+			// The result is the runtime GetType of the operand's value, resolved dynamically
+			// through the compiler's member invocation, and not a static type lookup.
+			return compiler.InvokeMember("GetType", _operand.GetExpression(compiler));
+		}
+
+		public override void _ToTScript(Buffer buffer, TScriptWriterContext context)
+		{
+			if (context.ParentIsExpression) buffer.Append("( ");
+			// Written with a trailing space so the operand text does not run into the keyword.
+			buffer.Append("typeof ");
+			this._operand.ToTScript(buffer, context);
+			if (context.ParentIsExpression) buffer.Append(" )");
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace IxbeLix.Repository.Attributes
+{
+	using System.Reflection;
+
+	/// <summary>
+	/// The enum is marked with [Flags], so values are meant to combine bitwise. Any new member
+	/// needs its own unused power of two.
+	/// </summary>
+	[Obfuscation]
+	[System.Flags()]
+	internal enum MemberDiscriminator
+	{
+		/// <summary>
+		/// This is the lowest bit. A test such as (value &amp; DisallowedForUdfs) != 0 stays
+		/// correct when more flags are added.
+		/// </summary>
+		DisallowedForUdfs = 0x0001
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Xml.Serialization;
+using System.ComponentModel;
+using IxbeLix.Repository;
+using IxbeLix.Repository.Serialization;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Repository.Utility;
+using System.Windows;
+using IxbeLix.Repository.Infos.Builders;
+using IxbeLix.Repository.ReferenceFinders;
+using System.Diagnostics.CodeAnalysis;
+
+namespace IxbeLix.Repository.Designer
+{
+	/// <summary>
+	/// Serialized under a fixed XML namespace; renaming members changes the persisted XML text.
+	/// </summary>
+	[Serializable]
+	[XmlType(Namespace="http://www.rules-schema.example/XmlSchema/Schema")]
+	public enum AnchorSymbol
+	{
+		None,
+		Arrow
+	}
+}

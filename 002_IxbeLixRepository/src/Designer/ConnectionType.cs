@@ -1,0 +1,29 @@
+using System;
+using System.Xml.Serialization;
+using System.ComponentModel;
+using IxbeLix.Repository;
+using IxbeLix.Repository.Serialization;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Repository.Utility;
+using System.Windows;
+using IxbeLix.Repository.Infos.Builders;
+using IxbeLix.Repository.ReferenceFinders;
+using System.Diagnostics.CodeAnalysis;
+
+namespace IxbeLix.Repository.Designer
+{
+	/// <summary>
+	/// Serialized by name under a fixed XML namespace, so renaming members breaks stored documents.
+	/// </summary>
+	[Serializable]
+	[XmlType(Namespace="http://www.rules-schema.example/XmlSchema/Schema")]
+	public enum ConnectionType
+	{
+		/// <summary>
+		/// Connection type yet to be determined or determined later.
+		/// </summary>
+		Unspecified,
+		Implicit,
+		Explicit
+	}
+}

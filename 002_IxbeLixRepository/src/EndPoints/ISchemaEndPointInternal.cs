@@ -1,0 +1,16 @@
+using IxbeLix.Repository;
+using IxbeLix.Repository.Schema;
+using System.Reflection;
+
+namespace IxbeLix.Repository.EndPoints
+{
+    /// <summary>
+    /// Internal schema endpoint operations for rename handling and building a schema cache.
+    /// </summary>
+    [Obfuscation]
+    internal interface ISchemaEndPointInternal : ISchemaEndPoint
+    {
+        void OnDefRenaming(RuleRepositoryDefRenameEventArgs e);
+        ISchemaCache BuildSchemaCache(ISchemaEndPointInternal endPointOverride);
+    }
+}

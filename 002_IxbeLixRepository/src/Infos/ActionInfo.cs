@@ -1,0 +1,68 @@
+namespace IxbeLix.Repository.Infos
+{
+	#region Using Directives
+
+	using System.Security;
+	using IxbeLix.Common.Utilities.Extensions;
+	using IxbeLix.Common.Mathematics;
+	using IxbeLix.Repository;
+	using IxbeLix.Repository.DecisionSupportServices;
+	using IxbeLix.Repository.Infos;
+	using IxbeLix.Repository.Infos.Builders;
+	using IxbeLix.Repository.Infos.Parsers;
+	using IxbeLix.Repository.Vocabulary;
+	using IxbeLix.Repository.EnterpriseControl;
+		using IxbeLix.Repository.RuleElements;
+	using VersionControl;
+	using IInfoResolver = IxbeLix.Runtime.Tracing.IInfoResolver;
+
+	using IxbeLix.Runtime.Tracing.Events;
+	using IxbeLix.Runtime.Tracing.Frames;
+	
+	#endregion
+
+	#region Info Class
+	/// <summary>
+	/// Base for action logic; every action reports IsAction and, unless overridden, no child logic.
+	/// </summary>
+	internal abstract class ActionInfo : LogicInfo, IActionInfo
+	{
+		#region Explicit IInfoMethods
+		protected override void Initialize()
+		{
+			base.Initialize();
+		}
+
+		public override void AppendInfoUsages(InfoUsageTable infoUsageTable)
+		{
+			base.AppendInfoUsages(infoUsageTable);
+		}
+		#endregion
+		
+		#region Render Methods
+
+		/// <summary>
+		/// Shown in detail stats exactly when shown in the execution log.
+		/// </summary>
+		public override bool ShowAsElementInDetailStats
+		{
+			get { return ShowInExecutionLog; }
+		}
+		#endregion
+
+		#region IActionInfo Compliance
+		public virtual bool ContainsChildLogic
+		{
+			get { return false; }
+		}
+		#endregion
+
+		#region Value Info Augments
+		public override bool IsAction
+		{
+			get { return true; }
+		}
+		#endregion
+	}
+	#endregion
+}

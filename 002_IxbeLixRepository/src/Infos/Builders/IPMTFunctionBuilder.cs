@@ -1,0 +1,34 @@
+using System;
+using IxbeLix.Repository;
+using IxbeLix.Repository.Platforms;
+
+namespace IxbeLix.Repository.Infos.Builders
+{
+	/// <summary>
+	/// Builds IPMT from exactly four arguments. They are added in source order, since the evaluator
+	/// reads them by position.
+	/// </summary>
+	internal sealed class IPMTFunctionBuilder : IFunctionBuilder
+	{
+		public static readonly Guid FunctionId = new Guid("15d5eb03-a8e4-4eda-8771-d4b9143a8dec");
+
+		public TargetPlatform TargetPlatforms => TargetPlatform.AllPlatforms;
+
+		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, Repository.Expressions.ExpressionNode sourceNode)
+		{
+			var functionNode = sourceNode.Assert_FunctionNode(engine, this, 4, 4);
+
+			var evalInfo = engine.NewInfo<FunctionEvalInfo>();
+			evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));
+			evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[1]));
+			evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[2]));
+			evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[3]));
+			evalInfo.FunctionId = FunctionId;
+			evalInfo.FunctionSyntax = functionNode.Name;
+			// Always Decimal, whatever the argument types.
+			evalInfo.ResultDataType = engine.DataTypes.Decimal;
+
+			return evalInfo;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using IxbeLix.Repository.Expressions;
+using IxbeLix.Repository.Platforms;
+
+namespace IxbeLix.Repository.Infos.Builders
+{
+	/// <summary>
+	/// Builds a single-argument call with a Boolean result on all platforms. The weekend builder,
+	/// by contrast, is limited to the IxbeLix platform.
+	/// </summary>
+	internal sealed class IsWeekdayFunctionBuilder : IFunctionBuilder
+	{
+		public static readonly Guid FunctionId = new Guid("16c23ed3-8573-4fad-8aa8-0b8a330c0e4f");
+		
+		public TargetPlatform TargetPlatforms => TargetPlatform.AllPlatforms;
+
+		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
+		{
+			// Exactly one argument is required, so reading position 0 directly is in range.
+			FunctionNode function = sourceNode.Assert_FunctionNode(engine, this, minArgs: 1, maxArgs: 1);
+			FunctionEvalInfo info = engine.NewInfo<FunctionEvalInfo>();
+			info.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, function.Arguments[0]));
+			info.FunctionId = FunctionId;
+			info.FunctionSyntax = function.Name;
+			info.ResultDataType = engine.DataTypes.Boolean;
+			return info;
+		}
+	}
+}

@@ -1,0 +1,52 @@
+namespace IxbeLix.Repository.Infos.Builders
+{
+	using System;
+	using IxbeLix.Repository.EIF;
+	using IxbeLix.Repository.Expressions;
+	using IxbeLix.Repository.Infos;
+	using IxbeLix.Repository.Infos.DataTypes;
+	using IxbeLix.Repository.Platforms;
+	using IxbeLix.Schema.Authoring;
+
+	//--------------------------------------------------------------------------------------------------------------
+
+	//EvalType: <Value..,  Boolean> 
+
+	internal sealed class NoneAreFalseFunctionBuilder : IFunctionBuilder
+	{
+        /// <summary>
+        /// Fixed identity of this function in built eval nodes; keep it stable.
+        /// </summary>
+        public static readonly Guid FunctionId = new Guid("27b97eb6-99ff-43f7-910e-244e7b92ec43");
+
+		public TargetPlatform TargetPlatforms => TargetPlatform.AllPlatforms;
+
+        public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
+        {
+            // Zero arguments are allowed, giving an empty argument list.
+            FunctionNode sourceFunction = sourceNode.Assert_FunctionNode(engine, this, 0);
+
+            var result = engine.NewInfo<FunctionEvalInfo>();
+
+            int argCount = sourceFunction.Arguments.Count;
+            for (int index = 0; index < argCount; index++)
+            {
+                // Each argument is checked for conversion to Boolean as soon as it is built, so
+                // the first bad one stops the build.
+                result.Arguments.Add(FunctionBuilderArgUtility.VerifyCanCastToBool(engine, engine.BuildEvalInfo(taskFrame, schemaContext, sourceFunction.Arguments[index])));
+            }
+
+            result.FunctionId = NoneAreFalseFunctionBuilder.FunctionId;
+            result.FunctionSyntax = sourceFunction.Name;
+            // The result is Boolean, even with no arguments.
+            result.ResultDataType = engine.DataTypes.Boolean;
+
+            return result;
+        }
+
+        //----------------------------------------------------------------------------------
+
+    }
+
+    //--------------------------------------------------------------------------------------------------------------
+}

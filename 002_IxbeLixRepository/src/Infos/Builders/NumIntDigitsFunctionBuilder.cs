@@ -1,0 +1,47 @@
+namespace IxbeLix.Repository.Infos.Builders
+{
+	using System;
+	using IxbeLix.Repository.Expressions;
+	using IxbeLix.Repository.Infos;
+	using IxbeLix.Repository.Infos.DataTypes;
+	using IxbeLix.Repository.Platforms;
+	using IxbeLix.Schema.Authoring;
+
+	//--------------------------------------------------------------------------------------------------------------
+
+	//EvalType: <Number,  Integer> 
+
+	internal sealed class NumIntDigitsFunctionBuilder : IFunctionBuilder
+	{
+        /// <summary>
+        /// Fixed identity of this function in built eval nodes; keep it stable.
+        /// </summary>
+        public static readonly Guid FunctionId = new Guid("4324c9a1-dff9-4cf9-ab79-3d0508ce34b8");
+
+		/// <summary>
+		/// Offered only on the IxbeLix platform.
+		/// </summary>
+		public TargetPlatform TargetPlatforms => TargetPlatform.IxbeLix;
+
+        public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
+        {
+            // Exactly one argument; its numeric type is not checked by this builder.
+            FunctionNode sourceFunction = sourceNode.Assert_FunctionNode(engine, this, 1, 1);
+
+            var result = engine.NewInfo<FunctionEvalInfo>();
+            result.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, sourceFunction.Arguments[0]));
+
+            result.FunctionId = NumIntDigitsFunctionBuilder.FunctionId;
+            result.FunctionSyntax = sourceFunction.Name;
+            // The result is Integer whatever the argument type is.
+            result.ResultDataType = engine.DataTypes.Integer;
+
+            return result;
+        }
+
+        //----------------------------------------------------------------------------------
+
+    }
+
+    //--------------------------------------------------------------------------------------------------------------
+}

@@ -1,0 +1,20 @@
+using IxbeLix.Repository;
+using IxbeLix.Common;
+using IxbeLix.Common.Utilities;
+using System.Data.OleDb;
+using IxbeLix.Repository.EndPoints;
+using IxbeLix.Repository.Exceptions;
+using IxbeLix.Repository.Data;
+using IxbeLix.Repository.DataSql;
+using IxbeLix.Common.Validation;
+
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// SQL query bound to a database connection.
+    /// </summary>
+    internal interface IDatabaseSqlQueryInfo : ISqlQueryInfo, IDataInfo, IInfo
+    {
+        IDatabaseConnectionInfo Connection { get; }
+    }
+}

@@ -1,0 +1,21 @@
+using IxbeLix.Repository;
+using IxbeLix.Common;
+using IxbeLix.Common.Utilities;
+using IxbeLix.Repository.Schema;
+using IxbeLix.Repository.DecisionTables;
+using System.Reflection.Emit;
+using IxbeLix.Repository.Utility;
+
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Compiled comparison for a condition cell.
+    /// </summary>
+    internal interface IDecisionTableConditionEvaluationInfo : IInfo
+    {
+        ConditionTypes ComparisonType { get; }
+        IParameterReferenceEvalInfo ParameterReference { get; }
+        IEvalInfo ConditionEval { get; }
+        bool IsFieldComparisonEvaluation { get; }
+    }
+}

@@ -1,0 +1,28 @@
+using IxbeLix.Runtime.Expressions;
+using IxbeLix.Runtime.Expressions.Elements;
+using System.Collections.Generic;
+
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Optimized conditional rule. The condition is kept both as source text and as an eval, with
+    /// separate then and else logic.
+    /// </summary>
+    internal interface IOptimizedRuleInfo : ILogicInfo, IValueInfo, IInfo, Info, IExecutableInfo, ITraceEventInfo
+    {
+        string SourceConditionExpression { get; }
+
+        IEvalInfo ConditionEval { get; }
+
+        IOptimizedExclusiveRuleValueInfo UnderExclusiveRule { get; }
+
+        IEnumerable<ILogicInfo> ThenLogic { get; }
+
+        IEnumerable<ILogicInfo> ElseLogic { get; }
+
+        /// <summary>
+        /// Mirrors the ILogicalContainerInfo setting of the same name.
+        /// </summary>
+        bool ChildrenCanOwnDependencies { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    internal interface IRestOperationInputInfo : IInfo, Info
+    {
+        string Name { get; }
+
+        IDataTypeInfo DataType { get; }
+    }
+}

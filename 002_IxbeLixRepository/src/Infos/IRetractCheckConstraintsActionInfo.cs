@@ -1,0 +1,25 @@
+using IxbeLix.Repository.ExpressionEngine;
+using IxbeLix.Repository.EndPoints;
+using IxbeLix.Repository.Rules;
+using IxbeLix.Repository.Vocabulary;
+using IxbeLix.Repository.DecisionTables;
+using IxbeLix.Repository.ScoreTables;
+
+#pragma warning disable 1591  // Generated code
+
+namespace IxbeLix.Repository.Infos
+{
+    internal partial interface IRetractCheckConstraintsActionInfo : IActionInfo
+    {
+      /// <summary>
+      /// Links back to the check-constraints action whose result this retraction undoes, so
+      /// retraction targets the same field and invalid flag.
+      /// </summary>
+      ICheckConstraintsActionInfo SourceCheckConstraintsActionInfo { get; }
+      IEvalInfo ElementReferenceToRetractEvalInfo { get; }
+      IEvalInfo TargetFieldEvalInfo { get; }
+      IEvalInfo TargetIsInvalidFieldEvalInfo { get; }
+
+    }
+}
+#pragma warning restore 1591

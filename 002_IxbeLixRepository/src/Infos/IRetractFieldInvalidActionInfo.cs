@@ -1,0 +1,25 @@
+using IxbeLix.Repository.ExpressionEngine;
+using IxbeLix.Repository.EndPoints;
+using IxbeLix.Repository.Rules;
+using IxbeLix.Repository.Vocabulary;
+using IxbeLix.Repository.DecisionTables;
+using IxbeLix.Repository.ScoreTables;
+
+#pragma warning disable 1591  // Generated code
+
+namespace IxbeLix.Repository.Infos
+{
+    internal partial interface IRetractFieldInvalidActionInfo : IActionInfo
+    {
+      /// <summary>
+      /// Links back to the set-invalid action whose mark this retraction removes; the target and
+      /// is-invalid evaluations mirror that action.
+      /// </summary>
+      ISetFieldInvalidActionInfo SourceMarkInvalidActionInfo { get; }
+      IEvalInfo ElementReferenceToRetractEvalInfo { get; }
+      IEvalInfo TargetFieldEvalInfo { get; }
+      IEvalInfo TargetIsInvalidFieldEvalInfo { get; }
+
+    }
+}
+#pragma warning restore 1591

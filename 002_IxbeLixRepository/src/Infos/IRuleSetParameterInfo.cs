@@ -1,0 +1,19 @@
+using IxbeLix.Repository.ExpressionEngine;
+using IxbeLix.Repository.Rules;
+using IxbeLix.Repository.EndPoints;
+
+#pragma warning disable 1591  // Generated code
+
+namespace IxbeLix.Repository.Infos
+{
+    internal partial interface IRuleSetParameterInfo : ILogicInfo
+    {
+      bool AutoCreate { get; }
+      /// <summary>
+      /// Evaluated when the parameter value is null, to decide whether AutoCreate should build one.
+      /// </summary>
+      IEvalInfo AutoCreateWhenNullEvalInfo { get; }
+
+    }
+}
+#pragma warning restore 1591

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using IxbeLix.Repository.ExpressionEngine;
+using IxbeLix.Repository.Rules;
+using IxbeLix.Repository.EndPoints;
+using IxbeLix.Repository.AuthoringEngine;
+using IxbeLix;
+using IxbeLix.Repository.Runtime;
+using IxbeLix.Repository.Builders;
+
+#pragma warning disable 1591  // Generated code
+
+namespace IxbeLix.Repository.Infos
+{
+    internal partial interface ISimpleRuleInfo : ILogicInfo
+    {
+      /// <summary>
+      /// Condition text as authored; ConditionEval is its compiled form.
+      /// </summary>
+      string SourceConditionExpression { get; }
+      IEvalInfo ConditionEval { get; }
+      IEnumerable<ILogicInfo> ChildLogic { get; }
+      /// <summary>
+      /// Tells whether child logic may register its own dependencies instead of the rule owning
+      /// them.
+      /// </summary>
+      bool ChildrenCanOwnDependencies { get; }
+
+    }
+}
+#pragma warning restore 1591

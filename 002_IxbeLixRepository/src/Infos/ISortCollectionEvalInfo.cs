@@ -1,0 +1,22 @@
+using IxbeLix.Repository.ExpressionEngine;
+using IxbeLix.Repository.EndPoints;
+using IxbeLix.Repository.Rules;
+using IxbeLix.Repository.Runtime;
+
+#pragma warning disable 1591  // Generated code
+
+namespace IxbeLix.Repository.Infos
+{
+    internal partial interface ISortCollectionEvalInfo : IEvalInfo
+    {
+      /// <summary>
+      /// Members of the target collection are ordered by SortValues; the first sort value decides
+      /// first.
+      /// </summary>
+      IEvalInfo TargetCollectionEval { get; }
+      ISortCollectionEvalInfoSortValuesCollection SortValues { get; }
+      bool SortValues_HasMembers { get; }
+
+    }
+}
+#pragma warning restore 1591

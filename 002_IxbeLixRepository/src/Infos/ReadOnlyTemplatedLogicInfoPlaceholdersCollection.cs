@@ -1,0 +1,40 @@
+namespace IxbeLix.Repository.Infos
+{
+	#region Using Directives
+
+	using System.Collections.Generic;
+	using System.ComponentModel;
+	using System.Security;
+	using IxbeLix.Common.Utilities.Extensions;
+	using IxbeLix.Common.Mathematics;
+	using IxbeLix.Repository;
+	using IxbeLix.Repository.DecisionSupportServices;
+	using IxbeLix.Repository.Infos;
+	using IxbeLix.Repository.Infos.Builders;
+	using IxbeLix.Repository.Infos.Parsers;
+	using IxbeLix.Repository.Vocabulary;
+	using IxbeLix.Repository.EnterpriseControl;
+		using IxbeLix.Repository.RuleElements;
+	using VersionControl;
+	using IInfoResolver = IxbeLix.Runtime.Tracing.IInfoResolver;
+
+	using IxbeLix.Runtime.Tracing.Events;
+	using IxbeLix.Runtime.Tracing.Frames;
+	
+	#endregion
+
+	#region ReadOnly Collection
+	/// <summary>
+	/// Read-only placeholder view handed out through ITemplatedLogicInfo.
+	/// </summary>
+	internal class ReadOnlyTemplatedLogicInfoPlaceholdersCollection : ReadOnlyInfoCollection<ITemplatedLogicPlaceholderInfo>, ITemplatedLogicInfoPlaceholdersCollection
+	{
+		internal ReadOnlyTemplatedLogicInfoPlaceholdersCollection(List<ITemplatedLogicPlaceholderInfo> inner)
+			: base(inner)
+		{
+
+		}
+
+	}
+	#endregion
+}

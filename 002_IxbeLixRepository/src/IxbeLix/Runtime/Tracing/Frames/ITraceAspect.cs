@@ -1,0 +1,9 @@
+namespace IxbeLix.Runtime.Tracing.Frames
+{
+    public interface ITraceAspect
+    {
+        string Name { get; }
+        string Value { get; }
+        TraceDataType DataType { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxbeLix.Repository.Licensing
+{
+	internal interface IPlatform
+	{
+		ICoreCountDetails GetCoreCount();
+	}
+}

@@ -1,0 +1,29 @@
+using System.Xml.Serialization;
+using System.ServiceModel;
+
+using IxbeLix.Repository.Service.Responses;
+
+namespace IxbeLix.Repository.Service.Data.Responses
+{
+	#region DeleteRuleAppResponse
+
+	/// <summary>
+	/// Rule App deletion response object.
+	/// </summary>
+	[XmlType(Namespace="http://schemas.example/XmlSchema/Schema")]
+	[MessageContract(WrapperNamespace="http://schemas.example/XmlSchema/Schema")]
+	public class DeleteRuleAppResponse : RepositoryWebResponse
+	{
+		#region Response Members
+
+		/// <summary>
+		/// Rule app XML.
+		/// </summary>
+		[MessageBodyMember]
+		public DefXml RuleAppXml = DefXml.None;
+
+		#endregion
+	}
+
+	#endregion DeleteRuleAppResponse
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using System.ServiceModel;
+
+using IxbeLix.Repository.Service.Responses;
+
+namespace IxbeLix.Repository.Service.Data.Responses
+{
+	#region GetDefsForSchemaResponse
+
+	/// <summary>
+	/// Rule app response object.
+	/// </summary>
+	[XmlType(Namespace="http://schemas.example/XmlSchema/Schema")]
+	[MessageContract(WrapperNamespace="http://schemas.example/XmlSchema/Schema")]
+    public class GetDefsForSchemaResponse : RepositoryWebResponse
+	{
+		#region Response Members
+
+		/// <summary>
+		/// List of defs contained ixbelix app.
+		/// </summary>
+		[MessageBodyMember]
+		public List<DefXml> Defs;
+
+		#endregion
+	}
+
+	#endregion GetDefsForSchemaResponse
+}

@@ -1,0 +1,21 @@
+using System.Xml.Serialization;
+using System.ServiceModel;
+
+using IxbeLix.Repository.Service.Responses;
+
+namespace IxbeLix.Repository.Service.Data.Responses
+{
+	/// <summary>
+	/// Represents a Web Service response from a Overwrite Rule App request.
+	/// </summary>
+	[XmlType(Namespace="http://schemas.example/XmlSchema/Schema")]
+	[MessageContract(WrapperNamespace="http://schemas.example/XmlSchema/Schema")]
+	public class OverwriteRuleAppResponse : RepositoryWebResponse
+	{
+		/// <summary>
+		/// Rule app XML.
+		/// </summary>
+		[MessageBodyMember]
+		public DefXml AppXml = DefXml.None;
+	}
+}

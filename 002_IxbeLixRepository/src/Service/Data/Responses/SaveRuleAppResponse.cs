@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using System.ServiceModel;
+
+using IxbeLix.Repository.Service.Responses;
+
+namespace IxbeLix.Repository.Service.Data.Responses
+{
+	#region SaveRuleAppResponse
+
+	/// <summary>
+	/// Represents a Web Service response from a Save Rule App request.
+	/// </summary>
+	[XmlType(Namespace="http://schemas.example/XmlSchema/Schema")]
+	[MessageContract(WrapperNamespace="http://schemas.example/XmlSchema/Schema")]
+	public class SaveRuleAppResponse : RepositoryWebResponse
+	{
+		/// <summary>
+		/// Rule app XML.
+		/// </summary>
+		[MessageBodyMember]
+		public DefXml RuleAppXml = DefXml.None;
+
+		/// <summary>
+		/// Collection of session guids mapped to bound def guids. This only includes defs who's guids changed on save.
+		/// </summary>
+		[MessageBodyMember]
+		public IDictionary<Guid, Guid> DefsWithNewGuids = new Dictionary<Guid, Guid>();
+	}
+
+	#endregion SaveRuleAppResponse
+}
