@@ -376,7 +376,7 @@ namespace IxbeLix.Repository.RuleElements
 				return;
 
 			itemAction(rule);
-			foreach (var nextCollection ixbelix.GetAllChildCollections())
+			foreach (var nextCollection in rule.GetAllChildCollections())
 			{
 				// Only rule element collections are descended; other child collections are
 				// skipped.

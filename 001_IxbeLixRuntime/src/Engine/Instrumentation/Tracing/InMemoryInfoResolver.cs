@@ -165,7 +165,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 			// from the general def cache.
 			foreach (var rule in languageRules.Where(rule => rule.Versions.Count > 0))
 			{
-				foreach (var elementDef ixbelix.Versions.Where(version => version.RuleElement != null).Select(version => version.RuleElement))
+				foreach (var elementDef in rule.Versions.Where(version => version.RuleElement != null).Select(version => version.RuleElement))
 					CacheVersionedRuleElements(elementDef, result, rule);
 			}
 
