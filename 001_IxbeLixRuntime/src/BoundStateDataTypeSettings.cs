@@ -123,7 +123,7 @@ namespace IxbeLix.Runtime
 			// The name match is ordinal and case-sensitive. SingleOrDefault throws if the data
 			// type declares more than one value with this name. An unknown name raises the state
 			// exception.
-			var valueInfo = this._dataTypeInfo.Values.SingleOrDefault(val => val.Name != null && val.Name.Equals(name, StringComparison.Ordinal));
+			var valueInfo = ((IContainerInfo)this._dataTypeInfo).Values.SingleOrDefault(val => val.Name != null && val.Name.Equals(name, StringComparison.Ordinal));
 			if (valueInfo == null)
 			{
 				throw IntegrationExceptionFactory.StateUnableToResolveValueOnBoundObject(name);
@@ -138,7 +138,7 @@ namespace IxbeLix.Runtime
 
 		public void SetValue(string name, object value, DelegateStateValue stateValue, Runtime.Engine.RuleEngine engine)
 		{
-			var valueInfo = this._dataTypeInfo.Values.SingleOrDefault(val => val.Name != null && val.Name.Equals(name, StringComparison.Ordinal));
+			var valueInfo = ((IContainerInfo)this._dataTypeInfo).Values.SingleOrDefault(val => val.Name != null && val.Name.Equals(name, StringComparison.Ordinal));
 			if (valueInfo == null)
 			{
 				throw IntegrationExceptionFactory.StateUnableToResolveValueOnBoundObject(name);

@@ -6,12 +6,9 @@ using IxbeLix.Common;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine;
 using IxbeLix.Runtime.Engine.Compiler;
-using IxbeLix.Runtime.Engine.Compiler.Model;
-using IxbeLix.Runtime.Engine.Compiler.Statements;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Providers.Collections;
 using IxbeLix.Runtime.Engine.State.Providers;
-using IxbeLix.Runtime.Repository.Infos;
 using IxbeLix.Common.Utilities;
 
 namespace IxbeLix.Runtime
@@ -224,12 +221,12 @@ namespace IxbeLix.Runtime
         private IEnumerable<IDataTypeInfo> GetChildComplexes(IDataTypeInfo info)
         {
             var childComplexTypes = new List<IDataTypeInfo>();
-            if (info.ValueClass == ValueClass.MappedCollection)
+            if (info.ValueClass == ValueClass.Collection)
             {
                 childComplexTypes.Add(info);
                 childComplexTypes.AddRange(GetChildComplexes(((ICollectionInfo) info).MemberDataType));
             }
-            else if (info.ValueClass == ValueClass.Entity || info.ValueClass == ValueClass.Complex)
+            else if (info.ValueClass == ValueClass.EntityContainer || info.ValueClass == ValueClass.ComplexFieldContainer)
             {
                 childComplexTypes.Add(info);
                 foreach (var value in ((IContainerInfo) info).Values)

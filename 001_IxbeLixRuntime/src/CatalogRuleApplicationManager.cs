@@ -79,7 +79,7 @@ namespace IxbeLix.Runtime
 		{
 			if(!catalogRuleApp.Credentials.UseSSOAuthentication)
 			{
-				return new RuleCatalogConnection(catalogRuleApp.CatalogUri, connectionTimeout, catalogRuleApp.Credentials.Username, catalogRuleApp.Credentials.Password, RuleCatalogAuthenticationType.Default, backgroundCompileEnabled, backgroundCompileConfigured, ruleSessionId);
+				return new RuleCatalogConnection(catalogRuleApp.CatalogUri, connectionTimeout, catalogRuleApp.Credentials.Username, catalogRuleApp.Credentials.Password, RuleCatalogAuthenticationType.BuiltIn, backgroundCompileEnabled, backgroundCompileConfigured, ruleSessionId);
 			}
 			return new RuleCatalogConnection(catalogRuleApp.CatalogUri, connectionTimeout, null, backgroundCompileEnabled, backgroundCompileConfigured, ruleSessionId);
 		}

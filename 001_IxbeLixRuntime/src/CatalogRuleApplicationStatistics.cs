@@ -104,24 +104,24 @@ namespace IxbeLix.Runtime
 		{
 			// The child elements are written in a fixed order under one root in the runtime
 			// namespace. Anything that reads this XML by position depends on that order.
-			writer.WriteStartElement("CatalogRuleApplicationStatistics", IRXmlNamespace._NAMESPACE);
+			writer.WriteStartElement("CatalogRuleApplicationStatistics", NamespaceUris.Schema);
 
-			writer.WriteStartElement("CatalogTotalClientCallTime", IRXmlNamespace._NAMESPACE);
+			writer.WriteStartElement("CatalogTotalClientCallTime", NamespaceUris.Schema);
 			// Each statistic writes its own content inside the wrapper element opened just above.
 			// Every start element here therefore needs a matching end element right after the
 			// statistic's output.
 			CatalogTotalClientCallTime.WriteXml(writer);
 			writer.WriteEndElement();
 
-			writer.WriteStartElement("CatalogTotalServerCallTime", IRXmlNamespace._NAMESPACE);
+			writer.WriteStartElement("CatalogTotalServerCallTime", NamespaceUris.Schema);
 			CatalogTotalServerCallTime.WriteXml(writer);
 			writer.WriteEndElement();
 
-			writer.WriteStartElement("CatalogRuleApplicationVersionCheckTime", IRXmlNamespace._NAMESPACE);
+			writer.WriteStartElement("CatalogRuleApplicationVersionCheckTime", NamespaceUris.Schema);
 			CatalogRuleApplicationVersionCheckTime.WriteXml(writer);
 			writer.WriteEndElement();
 
-			writer.WriteStartElement("CatalogRuleApplicationDownloadTime", IRXmlNamespace._NAMESPACE);
+			writer.WriteStartElement("CatalogRuleApplicationDownloadTime", NamespaceUris.Schema);
 			CatalogRuleApplicationDownloadTime.WriteXml(writer);
 			writer.WriteEndElement();
 

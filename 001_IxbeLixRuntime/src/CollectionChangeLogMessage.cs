@@ -20,9 +20,9 @@ namespace IxbeLix.Runtime
         {
             // Every formatter takes the same three arguments and ignores the ones its message does
             // not use, so BuildDescription can call any entry without a switch.
-            Descriptions[(int) CollectionChangeType.MemberAdded] = (collectionId, memberIndex, count) =>
+            Descriptions[(int) CollectionChangeType.Added] = (collectionId, memberIndex, count) =>
                 string.Format(CommonMessages.SDKLogMessageMemberAddedToCollection, memberIndex, collectionId);
-            Descriptions[(int) CollectionChangeType.MemberRemoved] = (collectionId, memberIndex, count) =>
+            Descriptions[(int) CollectionChangeType.Removed] = (collectionId, memberIndex, count) =>
                 string.Format(CommonMessages.SDKLogMessageMemberRemovedFromCollection, memberIndex, collectionId);
             Descriptions[(int) CollectionChangeType.Cleared] = (collectionId, memberIndex, count) =>
                 string.Format(CommonMessages.SDKLogMessageCollectionCleared, collectionId);
@@ -137,7 +137,7 @@ namespace IxbeLix.Runtime
                 ChangeType =
                     Enum.TryParse(reader.GetAttribute("changeType"), out CollectionChangeType changeType)
                         ? changeType
-                        : CollectionChangeType.MemberAdded,
+                        : CollectionChangeType.Added,
                 MemberIndex = string.IsNullOrEmpty(reader.GetAttribute("memberIndex"))
                                         ? new int?()
                                         : new int?(int.TryParse(reader.GetAttribute("memberIndex"), out int num) ? num : 0),

@@ -263,7 +263,7 @@ namespace IxbeLix.Runtime
                         ruleAppDef = reference.GetRuleApplicationDef(stats);
                     }
                     var infoProvider = reference.GetInfoProvider(ruleAppDef);
-                    var ruleAppInfo = BuildEngine.BuildRuleApplicationInfo(infoProvider, ruleAppDef, PlatformValidation.Enabled,
+                    var ruleAppInfo = BuildEngine.BuildRuleApplicationInfo(infoProvider, ruleAppDef, PlatformValidation.IxbeLix,
                         calculateHashCode: true);
 
                     // Need to clear the rules caches if we have successfully built a new _ruleAppInfo.

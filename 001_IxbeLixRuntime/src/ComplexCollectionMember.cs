@@ -21,17 +21,17 @@ namespace IxbeLix.Runtime
         internal override IStateElement ContextElement => MemberContainer.GetRootElement();
 
         /// <summary>
-        /// Returns an <see cref="System.Collections.ObjectModel.Collection&lt;T&gt;">System.Collections.ObjectModel.Collection&lt;T&gt;</see> representing the <see cref="SchemaElement">SchemaElement</see>s associated with this complex member.
+        /// Returns an <see cref="Collection{T}">Collection&lt;T&gt;</see> representing the <see cref="SchemaElement">SchemaElement</see>s associated with this complex member.
         /// </summary>
-        public override System.Collections.ObjectModel.Collection<SchemaChildElement> GetSchemaElements()
+        public override Collection<SchemaChildElement> GetSchemaElements()
         {
             return GetElements<SchemaChildElement>(MemberContainer.ContainerInfo.AuthoredChildElements, info => MemberContainer.GetElement(info));
         }
 
         /// <summary>
-        /// Returns an <see cref="System.Collections.ObjectModel.Collection&lt;T&gt;">System.Collections.ObjectModel.Collection&lt;T&gt;</see> representing the <see cref="Field">Field</see>s associated with this complex member.
+        /// Returns an <see cref="Collection{T}">Collection&lt;T&gt;</see> representing the <see cref="Field">Field</see>s associated with this complex member.
         /// </summary>
-        public override System.Collections.ObjectModel.Collection<Field> Fields
+        public override Collection<Field> Fields
         {
             get
             {
@@ -40,9 +40,9 @@ namespace IxbeLix.Runtime
         }
 
         /// <summary>
-        /// Returns an <see cref="System.Collections.ObjectModel.Collection&lt;T&gt;">System.Collections.ObjectModel.Collection&lt;T&gt;</see> representing the <see cref="Collection">Collection</see>s associated with this complex member.
+        /// Returns an <see cref="Collection{T}">Collection&lt;T&gt;</see> representing the <see cref="Collection">Collection</see>s associated with this complex member.
         /// </summary>
-        public override System.Collections.ObjectModel.Collection<Collection> Collections
+        public override Collection<Collection> Collections
         {
             get
             {

@@ -4,7 +4,6 @@ using System.Timers;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.State.Providers;
-using IxbeLix.Runtime.Expressions;
 
 namespace IxbeLix.Runtime
 {

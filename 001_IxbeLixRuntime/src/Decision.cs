@@ -8,7 +8,6 @@ using IxbeLix.Repository.Decisions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Enums;
 
 namespace IxbeLix.Runtime
 {
@@ -44,7 +43,7 @@ namespace IxbeLix.Runtime
             return childElements.FirstOrDefault(field => field.Name.Equals(name, StringComparison.Ordinal));
         }
         
-        internal System.Collections.ObjectModel.Collection<SchemaChildElement> GetSchemaElements(bool includeInputs)
+        internal Collection<SchemaChildElement> GetSchemaElements(bool includeInputs)
         {
             if (!IsConnectedToSession)
             {
@@ -61,7 +60,7 @@ namespace IxbeLix.Runtime
             return GetElements<SchemaChildElement>(childElements, info => StateElement.Container.GetElement(info));
         }
 
-        internal System.Collections.ObjectModel.Collection<RuleSet> RuleSets
+        internal Collection<RuleSet> RuleSets
         {
             get
             {

@@ -1,7 +1,6 @@
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Parsing;
 
 namespace IxbeLix.Runtime
 {

@@ -35,12 +35,6 @@ namespace IxbeLix.Runtime
 		public static uint operator %(ElementValue lhs, uint rhs) => lhs.ToInternal<uint>() % rhs;
 		public static uint operator %(uint lhs, ElementValue rhs) => lhs % rhs.ToInternal<uint>();
 
-		/// <summary>
-		/// A null on either side gives null, and a zero divisor that is not null throws. Unsigned
-		/// division truncates, so 7 / 2 gives 3.
-		/// </summary>
-		public static uint? operator /(uint? lhs, ElementValue rhs) => lhs / rhs.ToInternal<uint?>();
-
 		public static bool operator >(ElementValue lhs, uint? rhs) => lhs.ToInternal<uint?>() > rhs;
 		public static bool operator >(uint? lhs, ElementValue rhs) => lhs > rhs.ToInternal<uint?>();
 		public static bool operator >(ElementValue lhs, uint rhs) => lhs.ToInternal<uint>() > rhs;
@@ -55,14 +49,6 @@ namespace IxbeLix.Runtime
 		public static int operator %(ElementValue lhs, ushort rhs) => lhs.ToInternal<ushort>() % rhs;
 		public static int operator %(ushort lhs, ElementValue rhs) => lhs % rhs.ToInternal<ushort>();
 
-		/// <summary>
-		/// The quotient is an int that truncates toward zero, so 65535 / 256 gives 255.
-		/// </summary>
-		public static int? operator /(ElementValue lhs, ushort? rhs) => lhs.ToInternal<ushort?>() / rhs;
-		public static int? operator /(ushort? lhs, ElementValue rhs) => lhs / rhs.ToInternal<ushort?>();
-		public static int operator /(ElementValue lhs, ushort rhs) => lhs.ToInternal<ushort>() / rhs;
-		public static int operator /(ushort lhs, ElementValue rhs) => lhs / rhs.ToInternal<ushort>();
-
 		public static bool operator >(ElementValue lhs, ushort? rhs) => lhs.ToInternal<ushort?>() > rhs;
 		public static bool operator >(ushort? lhs, ElementValue rhs) => lhs > rhs.ToInternal<ushort?>();
 		public static bool operator >(ElementValue lhs, ushort rhs) => lhs.ToInternal<ushort>() > rhs;
@@ -75,14 +61,6 @@ namespace IxbeLix.Runtime
 		public static int? operator %(byte? lhs, ElementValue rhs) => lhs % rhs.ToInternal<byte?>();
 		public static int operator %(ElementValue lhs, byte rhs) => lhs.ToInternal<byte>() % rhs;
 		public static int operator %(byte lhs, ElementValue rhs) => lhs % rhs.ToInternal<byte>();
-
-		/// <summary>
-		/// Integer division truncates, so 200 / 7 gives 28 as an int rather than a byte.
-		/// </summary>
-		public static int? operator /(ElementValue lhs, byte? rhs) => lhs.ToInternal<byte?>() / rhs;
-		public static int? operator /(byte? lhs, ElementValue rhs) => lhs / rhs.ToInternal<byte?>();
-		public static int operator /(ElementValue lhs, byte rhs) => lhs.ToInternal<byte>() / rhs;
-		public static int operator /(byte lhs, ElementValue rhs) => lhs / rhs.ToInternal<byte>();
 
 		public static bool operator >(ElementValue lhs, byte? rhs) => lhs.ToInternal<byte?>() > rhs;
 		public static bool operator >(byte? lhs, ElementValue rhs) => lhs > rhs.ToInternal<byte?>();
@@ -97,14 +75,6 @@ namespace IxbeLix.Runtime
 		public static int? operator %(char? lhs, ElementValue rhs) => lhs % rhs.ToInternal<char?>();
 		public static int operator %(ElementValue lhs, char rhs) => lhs.ToInternal<char>() % rhs;
 		public static int operator %(char lhs, ElementValue rhs) => lhs % rhs.ToInternal<char>();
-
-		/// <summary>
-		/// The quotient is the code unit divided as an int, so 'd' / 10 gives 100 / 10 = 10.
-		/// </summary>
-		public static int? operator /(ElementValue lhs, char? rhs) => lhs.ToInternal<char?>() / rhs;
-		public static int? operator /(char? lhs, ElementValue rhs) => lhs / rhs.ToInternal<char?>();
-		public static int operator /(ElementValue lhs, char rhs) => lhs.ToInternal<char>() / rhs;
-		public static int operator /(char lhs, ElementValue rhs) => lhs / rhs.ToInternal<char>();
 
 		/// <summary>
 		/// Chars compare by code unit, so 'Z' &gt; 'a' is false because 90 is less than 97.

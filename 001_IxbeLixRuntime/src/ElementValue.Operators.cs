@@ -277,6 +277,9 @@ namespace IxbeLix.Runtime
 			return lhs.ToInternal<ushort>() * rhs;
 		}
 
+		/// <summary>
+		/// The quotient is an int that truncates toward zero, so 65535 / 256 gives 255.
+		/// </summary>
 		public static int operator /(ElementValue lhs, ushort rhs)
 		{
 			return lhs.ToInternal<ushort>() / rhs;
@@ -319,6 +322,9 @@ namespace IxbeLix.Runtime
 			return lhs.ToInternal<byte>() * rhs;
 		}
 
+		/// <summary>
+		/// Integer division truncates, so 200 / 7 gives 28 as an int rather than a byte.
+		/// </summary>
 		public static int operator /(ElementValue lhs, byte rhs)
 		{
 			return lhs.ToInternal<byte>() / rhs;
@@ -365,6 +371,9 @@ namespace IxbeLix.Runtime
 			return lhs.ToInternal<char>() * rhs;
 		}
 
+		/// <summary>
+		/// The quotient is the code unit divided as an int, so 'd' / 10 gives 100 / 10 = 10.
+		/// </summary>
 		public static int operator /(ElementValue lhs, char rhs)
 		{
 			return lhs.ToInternal<char>() / rhs;
@@ -715,6 +724,10 @@ namespace IxbeLix.Runtime
 			return leftValue.Value * rightValue.Value;
 		}
 
+		/// <summary>
+		/// A null on either side gives null, and a zero divisor that is not null throws. Unsigned
+		/// division truncates, so 7 / 2 gives 3.
+		/// </summary>
 		public static uint? operator /(uint? lhs, ElementValue rhs)
 		{
 			var leftValue = lhs;

@@ -24,7 +24,7 @@ namespace IxbeLix.Runtime
 
         internal override IStateElement ContextElement
         {
-            get { return this.ContextContainer.GetRootElement(); }
+            get { return this.MemberContainer.GetRootElement(); }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.State.Providers;
-using IxbeLix.Runtime.Expressions;
 using Newtonsoft.Json.Linq;
 
 namespace IxbeLix.Runtime

@@ -76,7 +76,7 @@ namespace IxbeLix.Runtime
 			}
 			// A context object is not returned itself; its cached child's id is parsed and
 			// resolved instead.
-			if (container.ContainerInfo.ValueClass == ValueClass.ContextObject)
+			if (container.ContainerInfo.ValueClass == ValueClass.ContextContainer)
 			{
 				var contextElement = ((IContextContainerInfo)container.ContainerInfo).ContextChildContainerFieldInfo;
 				var element = (ContainerElement)container.GetElement(contextElement);
@@ -97,7 +97,7 @@ namespace IxbeLix.Runtime
 				return new Decision(container.ContainerId, container.ContainerInfo, context);
 			}
 			else if ((container.ContainerInfo.ValueClass == ValueClass.Collection) ||
-				(container.ContainerInfo.ValueClass == ValueClass.CollectionMember))
+				(container.ContainerInfo.ValueClass == ValueClass.ComplexCollectionMemberContainer))
 			{
 				// Collections and members are resolved again through their own full element id
 				// path.

@@ -4,9 +4,7 @@ using IxbeLix.Repository;
 using IxbeLix.Repository.Data;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine;
-using IxbeLix.Runtime.Engine.Caching;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.ServiceProvider.InformationProviders;
 using IxbeLix.Runtime.Engine.State.Elements;
 
 namespace IxbeLix.Runtime
@@ -113,7 +111,7 @@ namespace IxbeLix.Runtime
 		/// lowercases only the info's name, so a name argument is found only if it is already
 		/// lowercase.
 		/// </summary>
-		public Collection<Classification> Classifications => GetElements(
+		public Collection<Classification> Classifications => GetElements<IClassificationInfo, Classification>(
 					StateElement.Container.ContainerInfo.Classifications.Where((info => info.ClassificationOwnerInfoId == StateElement.InfoId)),
 					(info, name) => info.ClassificationName.ToLowerInvariant() == name, 
 					info => StateElement.Container.GetElement(info));

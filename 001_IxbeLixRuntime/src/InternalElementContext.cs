@@ -86,13 +86,13 @@ namespace IxbeLix.Runtime
 			// to the container directly, even if it is a string.
 			bool useBoundInstance = _scope.Value.Engine.BoundStateSettings.GetUseOnlyCustomDelegatesFlag(entityInfo);
 			// A non-null bound value means state came from outside, so defaults are filled in
-			// afterwards instead of transients being validated at creation.
+			// afterwards instead of at creation.
 			bool applyDefaults = boundValue != null;
 			if( useBoundInstance )
 			{
 				container = SessionState.CreateContainer( entityInfo, _scope.Value, _frameId, origin, boundValue, 
 					null, false, 
-					validateTransients: !applyDefaults, _scope.Value.ScopeId );
+					applyDefaults: !applyDefaults, _scope.Value.ScopeId );
 			}
 			else if (boundValue is String)
 			{
@@ -123,7 +123,7 @@ namespace IxbeLix.Runtime
 			else
 			{
 				container = SessionState.CreateContainer(entityInfo, _scope.Value, _frameId, origin, boundValue, null, false, 
-					validateTransients: !applyDefaults, _scope.Value.ScopeId);
+					applyDefaults: !applyDefaults, _scope.Value.ScopeId);
 			}
 			// Runs after loading so defaults only fill values the loaded state did not set.
 			if (applyDefaults)
@@ -139,9 +139,9 @@ namespace IxbeLix.Runtime
 			var decisionInfo = RuleAppInfo.GetDecision(decisionName);
 			if (decisionInfo == null)
 				throw IntegrationExceptionFactory.DecisionNameNotFound(decisionName);
-			// Decisions are always created as SDK root containers with transient validation on.
+			// Decisions are always created as SDK root containers with defaults applied at creation.
 			var container = SessionState.CreateContainer(decisionInfo, _scope.Value, _frameId, EntityOrigin.RootSDK, 
-				null, null, false, validateTransients: true, _scope.Value.ScopeId );
+				null, null, false, applyDefaults: true, _scope.Value.ScopeId );
 			return new Decision(container.ContainerId, decisionInfo, this);
 		}
 

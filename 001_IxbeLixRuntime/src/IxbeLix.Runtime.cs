@@ -8,30 +8,12 @@ namespace IxbeLix.Runtime
 	using System.Resources;
 	using System.Xml.Serialization;
 	using global::IxbeLix.Common;
-	using global::IxbeLix.Common.Compatibility;
-	using global::IxbeLix.Common.Configuration;
-	using global::IxbeLix.Common.FileSecurity;
-	using global::IxbeLix.Common.Serialization;
 	using global::IxbeLix.Common.Utilities;
 	using global::IxbeLix.Repository;
-	using global::IxbeLix.Repository.Actions;
-	using global::IxbeLix.Repository.Applications;
-	using global::IxbeLix.Repository.ApplicationSettings;
-	using global::IxbeLix.Repository.DataSources;
-	using global::IxbeLix.Repository.DataTypes;
-	using global::IxbeLix.Repository.Decisioning;
 	using global::IxbeLix.Repository.DecisionTables;
-	using global::IxbeLix.Repository.Enumerations;
 	using global::IxbeLix.Repository.Expressions;
-	using global::IxbeLix.Repository.FieldMappings;
-	using global::IxbeLix.Repository.FieldMappings.Outputs;
-	using global::IxbeLix.Repository.References;
 	using global::IxbeLix.Repository.RuleElements;
-	using global::IxbeLix.Repository.RuleModeling;
-	using global::IxbeLix.Repository.Rules;
 	using global::IxbeLix.Repository.Serialization;
-	using global::IxbeLix.Repository.Shared;
-	using global::IxbeLix.Repository.Shared.Elements;
 	using global::IxbeLix.Repository.Vocabulary;
 
 	/// <summary>

@@ -24,7 +24,7 @@ namespace IxbeLix.Runtime
 				var dt = (PrimitiveDataTypeInfo)((IValueInfo)Info).DataType;
 				if (dt.IsString) return DataType.String;
 				if (dt.IsInteger) return DataType.Integer;
-				if (dt.IsDecimal) return DataType.Decimal;
+				if (dt.IsDecimal) return DataType.Number;
 				if (dt.IsBoolean) return DataType.Boolean;
 				if (dt.IsDateTime) return DataType.DateTime;
 				if (dt.IsDate) return DataType.Date;

@@ -5,7 +5,6 @@ using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Common.Threading;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Administration;
 using IxbeLix.Runtime.Configuration;
 
 namespace IxbeLix.Runtime

@@ -6,6 +6,7 @@ using IxbeLix.Common.Instrumentation;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
+using IxbeLix.Runtime.Configuration;
 
 namespace IxbeLix.Runtime
 {

@@ -60,7 +60,7 @@ namespace IxbeLix.Runtime
 						var value = StateElement.Container.GetElement( (IValueInfo)this.Info ).GetValue(
 							Context.Scope, Context.FrameId, Context.ValueStack);
 						if (value is Date)
-							value = ((Date)value).ToDateTime(formatProvider: null);
+							value = ((Date)value).ToDateTime(provider: null);
 						return value;
 					});
 			}

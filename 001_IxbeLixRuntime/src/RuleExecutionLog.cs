@@ -338,7 +338,7 @@ namespace IxbeLix.Runtime
 			if (TraceConsumer != null)
 				return TraceConsumer.GetExecutionTrace();
 
-			return NullTraceWriter.Instance;
+			return (IExecutionTrace)NullTraceWriter.Instance;
 		}
 
 		/// <summary>
@@ -552,7 +552,7 @@ namespace IxbeLix.Runtime
 				executionReport = new TextFeedbackLogMessage(string.Format(CommonMessages.SDKLogMessageRuleExecutionCompleteWithTotalSeconds, timeString));
 			}
 
-			var msgs = TextFeedbackMessages.Concat(CollectionChanges).Concat(NotificationChanges).Concat(ValidationChanges)
+			var msgs = TextFeedbackMessages.Cast<LogMessage>().Concat(CollectionChanges).Concat(NotificationChanges).Concat(ValidationChanges)
 				.Concat(ActivationChanges).Concat(RuleValueChanges).Concat(StateValueChanges).Concat(ErrorMessages).OrderBy(msg => msg.MessageId);
 
 			// Final order: idle block, begin message, all messages sorted by MessageId, then the

@@ -24,8 +24,6 @@ using IxbeLix.Runtime.Engine.Instrumentation;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using IxbeLix.Runtime.Engine.State.Serialization.Xml;
-using IxbeLix.Runtime.Engine.SysServices;
-using IxbeLix.Runtime.Services;
 using IxbeLix.Runtime.Tracing;
 using IxbeLix.Runtime.Tracing.Frames;
 
@@ -673,7 +671,7 @@ namespace IxbeLix.Runtime
             AssertSessionNotDisposedAndIdle(true);
             // Each call builds new Entity wrappers over a snapshot array of the current
             // containers. Containers added later are not reflected in the returned collection.
-            return new Collection<Entity>(_state.GetContainers().Where(container => container.ContainerInfo.ValueClass == ValueClass.Entity).Select(container => new Entity(container.ContainerId, container.ContainerInfo, _elementContext)).ToArray());
+            return new Collection<Entity>(_state.GetContainers().Where(container => container.ContainerInfo.ValueClass == ValueClass.EntityContainer).Select(container => new Entity(container.ContainerId, container.ContainerInfo, _elementContext)).ToArray());
         }
 
         /// <summary>
@@ -1104,7 +1102,7 @@ namespace IxbeLix.Runtime
 
         static void CheckLicense()
         {
-            LicenseValidator.Instance.ValidateLicense(LicenseKeyType.Server);
+            LicenseValidator.Instance.ValidateLicense(LicenseKeyType.irServer);
         }
 
         private RuleExecutionLog ExecuteRules(DateTime startTime, CancellationToken cancelToken)
@@ -1207,7 +1205,7 @@ namespace IxbeLix.Runtime
 
                         // EndExecution runs in finally, so the state always returns to idle and
                         // publishes the last execution log, even after an error.
-                        _state.EndExecution(engine.Id, engine.TraceConsumer, engine.LogConsumer);
+                        _state.EndExecution(engine.Id, engine.TraceConsumer, (ExecutionLogConsumer)engine.LogConsumer);
                     }
                 }
 
@@ -1257,7 +1255,7 @@ namespace IxbeLix.Runtime
                     ruleSet.InitializeRuleSetParameters(arguments, elementId => GetSdkEntity(elementId, true), _idleScope.Value, -1, _idleValueStack);
                     // The ruleset is queued on the agenda before execution, so the engine runs it
                     // in the first round.
-                    _state.AddToAgenda(ruleSet.StateElement);
+                    _state.AddToAgenda((IExecutableElement)ruleSet.StateElement);
                     log = ExecuteRules(startTime, cancelToken);
                     // Statistics are tagged with the ruleset's element ID, so the info report
                     // names the ruleset.
@@ -2028,7 +2026,7 @@ namespace IxbeLix.Runtime
                 return;
 
             // The metrics license is checked only when a metric logger is configured.
-            LicenseValidator.Instance.ValidateLicense(LicenseKeyType.ServerMetrics);
+            LicenseValidator.Instance.ValidateLicense(LicenseKeyType.Metrics);
 
             var metrics = GetMetrics();
             await Settings.MetricLogger.LogMetricsAsync(Settings.MetricServiceName, RuleApplicationInfo.Name, Id, metrics);
@@ -2043,7 +2041,7 @@ namespace IxbeLix.Runtime
             if (Settings.MetricLogger == null)
                 return;
 
-            LicenseValidator.Instance.ValidateLicense(LicenseKeyType.ServerMetrics);
+            LicenseValidator.Instance.ValidateLicense(LicenseKeyType.Metrics);
 
             var metrics = GetMetrics();
             Settings.MetricLogger.LogMetrics(Settings.MetricServiceName, RuleApplicationInfo.Name, Id, metrics);

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
-using IxbeLix.Runtime.Expressions;
 
 namespace IxbeLix.Runtime {
   public sealed partial class RuleSessionStatistics {

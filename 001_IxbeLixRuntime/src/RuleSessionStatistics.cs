@@ -5,7 +5,6 @@ using System.Text;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Runtime.Expressions;
 using System.Xml;
 using System.Xml.Serialization;
 

@@ -32,7 +32,7 @@ namespace IxbeLix.Runtime
         /// A null template, a format failure or too few tokens gives the fallback "Code(a,b)" built
         /// from the code name and tokens.
         /// </summary>
-        public static RuntimeErrorMessage Create(RuntimeErrorCode errorCode, string messageTemplateString, string[] ordinalTokens)
+        public static RuntimeErrorMessage Create(RuntimeErrorCode errorCode, string messageTemplateString, params string[] ordinalTokens)
         {
             string message = null;
             if (messageTemplateString != null)

@@ -8,10 +8,11 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Numerics;
 using System.Reflection;
+using FieldInfo = System.Reflection.FieldInfo;
+using ParameterInfo = System.Reflection.ParameterInfo;
 
 using IxbeLix.Repository;
 using IxbeLix.Repository.Configuration;
-using IxbeLix.Repository.Diagnostics;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Utilities;
@@ -21,36 +22,22 @@ using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Data;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Evaluation.Instructions;
-using IxbeLix.Runtime.Tasks.Invoke;
 using IxbeLix.Runtime.Utils;
-using IxbeLix.Repository.Decision;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using IxbeLix.Common;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Enums;
-using IxbeLix.Repository.Repository;
 using IxbeLix.Repository.Utilities;
 using IxbeLix.Runtime.Engine;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.RuleExecution;
-using IxbeLix.Runtime.Service;
-using IxbeLix.Runtime.SessionData;
 using IxbeLix.Runtime.Utils;
-using IxbeLix.Runtime.XmlMapping;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Enums;
-using IxbeLix.Repository.Repository;
-using IxbeLix.Runtime.Data;
 using IxbeLix.Runtime.Engine;
-using IxbeLix.Runtime.Engine.CustomFunctions;
-using IxbeLix.Runtime.RuleExecution;
 using IxbeLix.Runtime.Utils;
 
 #endregion
@@ -148,7 +135,7 @@ namespace IxbeLix.Runtime
 			// Activator picks a matching constructor when args are passed.
 			if (TryCheckTypeCanBeCreatedByEngine(type, args == null || args.Length == 0, out ex))
 			{
-				return args.IsNullOrEmpty() ? Activator.CreateInstance(type) : Activator.CreateInstance(type, args);
+				return args == null || args.Length == 0 ? Activator.CreateInstance(type) : Activator.CreateInstance(type, args);
 			}
 			// The exception built by the check is thrown here, so its stack trace starts at this
 			// line.
@@ -305,7 +292,7 @@ namespace IxbeLix.Runtime
 		{
 			try
 			{
-				var loadedAssembly = AssemblyLoaderUtility.LoadAssembly(assemblyName);
+				var loadedAssembly = AssemblyLoaderUtility.LoadAssembly(assemblyName, null);
 				return loadedAssembly;
 			}
 			catch (Exception ex)

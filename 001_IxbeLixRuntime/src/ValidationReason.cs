@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Repository.ValueTemplates;
 using IxbeLix.Runtime.Engine.State.Elements;
 
 namespace IxbeLix.Runtime

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Values;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 
@@ -52,7 +51,7 @@ namespace IxbeLix.Runtime
             _changeType = changeType;
             // Only string versus non-string is kept; it decides whether the description quotes the
             // value.
-            _dataType = (!info.DataType.IsString) ? DataType.Object : DataType.String;
+            _dataType = (!info.DataType.IsString) ? DataType.None : DataType.String;
         }
 
         /// <inheritdoc/>
@@ -146,8 +145,8 @@ namespace IxbeLix.Runtime
             var message = new ValueChangeLogMessage
             {
                 _elementId = reader.GetAttribute("elementId"),
-                _changeType = Enum.TryParse(reader.GetAttribute("changeType"), out ValueChangeType changeType) ? changeType : ValueChangeType.State,
-                _dataType = Enum.TryParse(reader.GetAttribute("dataType"), out DataType dataType) ? dataType : DataType.Object,
+                _changeType = Enum.TryParse(reader.GetAttribute("changeType"), out ValueChangeType changeType) ? changeType : ValueChangeType.Field,
+                _dataType = Enum.TryParse(reader.GetAttribute("dataType"), out DataType dataType) ? dataType : DataType.None,
                 InfoId = int.TryParse(reader.GetAttribute("infoId"), out int infoId) ? infoId : 0,
                 ContainerId = Guid.TryParse(reader.GetAttribute("containerId"), out Guid containerId) ? containerId : Guid.Empty,
             };

@@ -17,7 +17,7 @@ namespace IxbeLix.Repository
 	/// <summary>
 	/// Represents a workflow in a rule application. A workflow defines a specific rule execution detail.
 	/// </summary>
-	[Serializable, XmlType(Namespace = XmlNamespace.IxbeLix)]
+	[Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 	[XmlInclude(typeof(WorkflowDef.CompiledWorkflowSourceDef))]
 	[XmlInclude(typeof(WorkflowDef.FileBasedXomlWorkflowSourceDef))]
 	[XmlInclude(typeof(WorkflowDef.InlineXomlWorkflowSourceDef))]
@@ -450,7 +450,7 @@ namespace IxbeLix.Repository
 		/// <summary>
 		/// Represents different places that a workflow definition can come from such as a .NET assembly or a XOML file.
 		/// </summary>
-		[Serializable, XmlType(Namespace = XmlNamespace.IxbeLix)]
+		[Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 		public abstract class WorkflowSourceDef : RuleRepositoryDefBase
 		{
 			/// <summary>
@@ -488,7 +488,7 @@ namespace IxbeLix.Repository
 		/// <summary>
 		/// Represents a "compiled" workflow source coming from a .NET assembly.
 		/// </summary>
-		[Serializable, XmlType(Namespace = XmlNamespace.IxbeLix)]
+		[Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 		public sealed class CompiledWorkflowSourceDef : WorkflowSourceDef
 		{
 			/// <summary>
@@ -614,7 +614,7 @@ namespace IxbeLix.Repository
 		/// <summary>
 		/// Represents an workflow defined by a XOML file on disk.
 		/// </summary>
-		[Serializable, XmlType(Namespace = XmlNamespace.IxbeLix)]
+		[Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 		public sealed class FileBasedXomlWorkflowSourceDef : WorkflowSourceDef
 		{
 			/// <summary>
@@ -694,7 +694,7 @@ namespace IxbeLix.Repository
 		/// <summary>
 		/// Represents a workflow defined by raw XOML inlined in the def.
 		/// </summary>
-		[Serializable, XmlType(Namespace = XmlNamespace.IxbeLix)]
+		[Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 		public sealed class InlineXomlWorkflowSourceDef : WorkflowSourceDef
 		{
 			/// <summary>

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using FieldInfo = System.Reflection.FieldInfo;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -13,17 +14,14 @@ using IxbeLix.Internal;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Runtime.Admin;
 using IxbeLix.Runtime.Engine.Agenda;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Data;
 using IxbeLix.Runtime.Engine.Dependencies;
-using IxbeLix.Runtime.Engine.Enums;
 using IxbeLix.Runtime.Engine.Instrumentation;
 using IxbeLix.Runtime.Engine.Logic;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Entities;
 using IxbeLix.Runtime.Engine.State.Serialization.Xml;
 
 namespace IxbeLix.Runtime.Engine

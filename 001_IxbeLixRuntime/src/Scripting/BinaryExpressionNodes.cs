@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Linq.Expressions;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Util.Core.Errors;
 using IxbeLix.Runtime.Scripting.IntelliSense.Parser;
 using Microsoft.Scripting;
 using System.Diagnostics.CodeAnalysis;

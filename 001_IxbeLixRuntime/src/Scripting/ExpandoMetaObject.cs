@@ -7,7 +7,6 @@ using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Exceptions;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Scripting;
 using IxbeLix.Shared;
 
 namespace IxbeLix.Runtime.Scripting;

@@ -6,7 +6,6 @@ namespace IxbeLix.Runtime.Scripting
 	using System.Linq;
 	using System.Linq.Expressions;
 	using System.Reflection;
-	using IxbeLix.Repository.Parameters;
 	using IxbeLix.Runtime.Engine.Compiler;
 	using IxbeLix.Runtime.Engine.ImplicitCasting;
 	using IxbeLix.Shared;
@@ -188,7 +187,7 @@ namespace IxbeLix.Runtime.Scripting
 			// covers the value's type, so a later call with another value type rebinds.
 			if (target.LimitType.HasSetIndexer(indexes[0].LimitType, value.LimitType))
 			{
-				var mi = TypeUtils.SelectBestMethodMatch(new[] { indexes[0].LimitType, value.LimitType }, target.LimitType.GetMethods().Where(m => m.IsPublic && m.Name == ReflectedNames.SetIndexer).ToArray());
+				var mi = IxbeLix.Runtime.TypeUtils.SelectBestMethodMatch(new[] { indexes[0].LimitType, value.LimitType }, target.LimitType.GetMethods().Where(m => m.IsPublic && m.Name == ReflectedNames.SetIndexer).ToArray());
 				var setIndexerExpression = ExpressionFactory.Call(BindingUtils.GetLimitExpression(target), mi,
 					indexes[0].Expression.EnsureCastTo(mi.GetParameters()[0].ParameterType),
 					value.Expression.EnsureCastTo(mi.GetParameters()[1].ParameterType));
@@ -202,7 +201,7 @@ namespace IxbeLix.Runtime.Scripting
 			// therefore left out of the restriction so one rule serves all value types.
 			if (target.LimitType.HasSetIndexer(indexes[0].LimitType, typeof(object)))
 			{
-				var method = TypeUtils.SelectBestMethodMatch(new[] { indexes[0].LimitType, typeof(object) },
+				var method = IxbeLix.Runtime.TypeUtils.SelectBestMethodMatch(new[] { indexes[0].LimitType, typeof(object) },
 					target.LimitType.GetMethods().Where(m => m.IsPublic && m.Name == ReflectedNames.SetIndexer).ToArray());
 				var setIndexerExpression = ExpressionFactory.Call(
 					BindingUtils.GetLimitExpression(target),

@@ -4,7 +4,6 @@ using System.Reflection;
 using IxbeLix.Runtime.Engine;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Scripting.IntelliSense.Reflection;
-using IxbeLix.Runtime.Scripting.Utilities;
 
 namespace IxbeLix.Runtime.Scripting
 {

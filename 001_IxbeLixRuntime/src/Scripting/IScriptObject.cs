@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using IxbeLix.Runtime.Scripting.BCL;
 
 namespace IxbeLix.Runtime.Scripting
 {

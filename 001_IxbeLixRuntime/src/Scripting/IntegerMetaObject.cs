@@ -3,6 +3,7 @@ using System.Dynamic;
 using System.Linq.Expressions;
 using System.Reflection;
 using IxbeLix.Runtime.Engine;
+using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using Expression = System.Linq.Expressions.Expression;
 
@@ -98,7 +99,7 @@ namespace IxbeLix.Runtime.Scripting
                     // Equality goes through the shared BindBinary path rather than MakeBinary's
                     // widening table.
                     case ExpressionType.Equal:
-                        return BindBinary(binder, this, arg);
+                        return MetaObjectBase.BindBinary(binder, this, arg);
 
                     default:
                         return base.BindBinaryOperation(binder, arg);
@@ -141,7 +142,7 @@ namespace IxbeLix.Runtime.Scripting
                 var concatExpression = ExpressionFactory.Call(concatMethod, thisToString, rhs.Expression);
                 return new DynamicMetaObject(
                     concatExpression,
-                    Restrictions.Merge(rhs.GetTypeRestriction()));
+                    Restrictions.Merge(BindingUtils.GetTypeRestriction(rhs)));
             }
 
             return MakeBinary(this, rhs, Expression.Add);
@@ -416,7 +417,7 @@ namespace IxbeLix.Runtime.Scripting
             var restrictions = Restrictions.Merge(rhs.Restrictions);
             if (!rhs.IsNullValue())
             {
-                restrictions = restrictions.Merge(rhs.GetTypeRestriction());
+                restrictions = restrictions.Merge(BindingUtils.GetTypeRestriction(rhs));
             }
 
             return new DynamicMetaObject(expr, restrictions);

@@ -1,5 +1,4 @@
 using IxbeLix.Runtime.Engine.Compiler;
-using IxbeLix.Runtime.Engine.Util.Core.Errors;
 using System;
 using System.Linq;
 using System.Linq.Expressions;

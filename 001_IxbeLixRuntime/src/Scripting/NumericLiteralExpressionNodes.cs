@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using IxbeLix.Runtime.Engine.Compiler;
-using IxbeLix.Runtime.Engine.Util.Core.Errors;
 using IxbeLix.Runtime.Scripting.IntelliSense.Parser;
 using Microsoft.Scripting;
 

@@ -1,4 +1,3 @@
-using IxbeLix.Runtime.Engine.Util.Core.Errors;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,8 @@
 namespace IxbeLix.Runtime.Scripting
 {
     using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Dynamic;
     using System.Linq;
     using System.Linq.Expressions;
@@ -239,6 +241,178 @@ namespace IxbeLix.Runtime.Scripting
             }
 
             return new DynamicMetaObject(expression, restrictions);
+        }
+    }
+
+    /// <summary>
+    /// Script object made by object literals: keyed members, a Class name and a prototype chain
+    /// that member reads fall back to. Operators on it call the script's own op_* members.
+    /// </summary>
+    internal class ScriptObject : IScriptObject, IDynamicMetaObjectProvider, INotifyPropertyChanged
+    {
+        private readonly Dictionary<string, object> _members = new Dictionary<string, object>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Class { get; set; }
+
+        public ScriptObject Prototype { get; set; }
+
+        IScriptObject IScriptObject.Prototype
+        {
+            get { return Prototype; }
+        }
+
+        public object this[string key]
+        {
+            get { return Get(key); }
+            set { Set(key, value); }
+        }
+
+        public IEnumerable<string> Members
+        {
+            get { return _members.Keys.ToList(); }
+        }
+
+        public IEnumerable<string> Properties
+        {
+            get { return _members.Where(m => !IsMethod(m.Value)).Select(m => m.Key).ToList(); }
+        }
+
+        public IEnumerable<string> Methods
+        {
+            get { return _members.Where(m => IsMethod(m.Value)).Select(m => m.Key).ToList(); }
+        }
+
+        private static bool IsMethod(object value)
+        {
+            return value is ScriptFunction || value is Delegate;
+        }
+
+        /// <summary>
+        /// Reads a member of this object or, failing that, of its prototype chain; a name found
+        /// nowhere throws MissingMemberException.
+        /// </summary>
+        public object Get(string name)
+        {
+            for (var so = this; so != null; so = so.Prototype)
+            {
+                object value;
+                if (so._members.TryGetValue(name, out value))
+                    return value;
+            }
+            throw new MissingMemberException(RuntimeErrorMessageFactory.ValueMemberNotFoundOnScriptObject(name).ErrorMessage);
+        }
+
+        /// <summary>
+        /// Sets a member on this object only (never on the prototype) and returns the value.
+        /// </summary>
+        public object Set(string name, object value)
+        {
+            object oldValue;
+            var exists = _members.TryGetValue(name, out oldValue);
+            _members[name] = value;
+            OnPropertyChanged(exists
+                ? ExtendedPropertyChangedEventArgs.MakeModified(name, oldValue, value)
+                : ExtendedPropertyChangedEventArgs.MakeAdded(name, value));
+            return value;
+        }
+
+        public bool HasMember(string name)
+        {
+            for (var so = this; so != null; so = so.Prototype)
+            {
+                if (so._members.ContainsKey(name))
+                    return true;
+            }
+            return false;
+        }
+
+        public bool RemoveMember(string name)
+        {
+            object oldValue;
+            if (!_members.TryGetValue(name, out oldValue))
+                return false;
+            _members.Remove(name);
+            OnPropertyChanged(ExtendedPropertyChangedEventArgs.MakeRemoved(name, oldValue));
+            return true;
+        }
+
+        /// <summary>
+        /// A new object with the same Class, Prototype and own members (values are not copied).
+        /// </summary>
+        public ScriptObject Copy()
+        {
+            var copy = new ScriptObject { Class = Class, Prototype = Prototype };
+            foreach (var member in _members)
+                copy._members.Add(member.Key, member.Value);
+            return copy;
+        }
+
+        IScriptObject IScriptObject.Copy()
+        {
+            return Copy();
+        }
+
+        /// <summary>
+        /// Calls a method member with this object as its "this".
+        /// </summary>
+        public object Invoke(string method, params dynamic[] args)
+        {
+            var member = Get(method);
+            var function = member as ScriptFunction;
+            if (function != null)
+                return function.Invoke(new object[] { this }.Concat(args).ToArray());
+            var @delegate = member as Delegate;
+            if (@delegate == null)
+                throw EngineExceptionFactory.MemberIsNotAcallableMethod(method);
+            return @delegate.DynamicInvoke(args);
+        }
+
+        public override string ToString()
+        {
+            return Class;
+        }
+
+        private void OnPropertyChanged(PropertyChangedEventArgs args)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, args);
+        }
+
+        public DynamicMetaObject GetMetaObject(Expression parameter)
+        {
+            return new ScriptObjectMetaObject(this, parameter);
+        }
+
+        #region Operators
+
+        // Operators are found by name by ScriptObjectMetaObject and run the script member of the
+        // same name with this object first.
+        public object op_And(object arg) { return Invoke("op_And", arg); }
+        public object op_Or(object arg) { return Invoke("op_Or", arg); }
+        public object op_Not() { return Invoke("op_Not"); }
+        public object op_Negate() { return Invoke("op_Negate"); }
+        public object op_Equal(object arg) { return Invoke("op_Equal", arg); }
+        public object op_Greater(object arg) { return Invoke("op_Greater", arg); }
+        public object op_GreaterOrEqual(object arg) { return Invoke("op_GreaterOrEqual", arg); }
+        public object op_Less(object arg) { return Invoke("op_Less", arg); }
+        public object op_LessOrEqual(object arg) { return Invoke("op_LessOrEqual", arg); }
+        public object op_Add(object arg) { return Invoke("op_Add", arg); }
+        public object op_Subtract(object arg) { return Invoke("op_Subtract", arg); }
+        public object op_Multiply(object arg) { return Invoke("op_Multiply", arg); }
+        public object op_Divide(object arg) { return Invoke("op_Divide", arg); }
+        public object op_Mod(object arg) { return Invoke("op_Mod", arg); }
+
+        #endregion
+
+        public static class Expressions
+        {
+            public static Expression Get(Expression scriptObject, string name)
+            {
+                return Expression.Call(Expression.Convert(scriptObject, typeof(ScriptObject)), typeof(ScriptObject).GetMethod("Get"), Expression.Constant(name));
+            }
         }
     }
 }

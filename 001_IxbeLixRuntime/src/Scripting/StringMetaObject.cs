@@ -3,6 +3,7 @@ namespace IxbeLix.Runtime.Scripting
     using Engine.ImplicitCasting;
     using System;
     using System.Dynamic;
+    using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection;
 

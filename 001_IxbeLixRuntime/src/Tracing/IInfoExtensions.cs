@@ -33,8 +33,8 @@ namespace IxbeLix.Runtime.Tracing
 
 		public static bool IsCollectionMemberContainerInfo(this IInfo info)
 		{
-			// Both Member and Dynamic value classes count as collection members.
-			return ((info is IContainerInfo) && (((IContainerInfo)info).ValueClass == ValueClass.Member || ((IContainerInfo)info).ValueClass == ValueClass.Dynamic));
+			// Both complex collection members and data collection members count as collection members.
+			return ((info is IContainerInfo) && (((IContainerInfo)info).ValueClass == ValueClass.ComplexCollectionMemberContainer || ((IContainerInfo)info).ValueClass == ValueClass.DataCollectionMember));
 		}
 
 		public static ISourceDefInfo GetCollectionContainerSourceDefInfo(this IInfo info)

@@ -6,10 +6,8 @@ namespace IxbeLix.Repository.Client
 	using System.Runtime.InteropServices;
 	using System.Security;
 	using System.Xml.Serialization;
-	using IxbeLix.Repository.Security;
 	using IxbeLix.Repository.SchemaOperations;
 	using IxbeLix.Security;
-	using Resources;
 	using Service;
 	using Service.Data;
 

@@ -2,8 +2,6 @@ namespace IxbeLix.Repository.Client
 {
 	using System;
 	using System.Collections.Generic;
-	using IxbeLix.Repository.RdfProviders;
-	using IxbeLix.Repository.Security;
 	using IxbeLix.Repository.SchemaOperations;
 	using IxbeLix.Security;
 	using Service;

@@ -1341,7 +1341,7 @@ namespace IxbeLix.Repository.Client {
 			                      	// subclasses, because IsSubclassOf is false for the exact base
 			                      	// type.
 			                      	if(def is RuleSetDef || def is CategoryDef || def is UdfLibraryDef || def.GetType().IsSubclassOf(typeof(DataElementDef)) || def.GetType().IsSubclassOf(typeof(EndPointDef))) {
-			                      		if(def.CatalogState == CatalogState.Added || def.CatalogState == CatalogState.Unknown) {
+			                      		if(def.CatalogState == CatalogState.Added || def.CatalogState == CatalogState.None) {
 			                      			if(!toIgnore.Contains(def.Guid)) {
 			                      				if(afterUndo.LookupItemReturnNull(def.Guid) == null) {
 			                      					defsToAdd.Add(def);

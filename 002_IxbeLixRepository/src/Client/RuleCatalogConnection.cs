@@ -49,7 +49,7 @@ namespace IxbeLix.Repository.Client {
 			// the second of which is a WindowsIdentity.
 
 			foreach(MethodInfo m in typeof(WcfCatalogProxy).GetMethods(BindingFlags.Static | BindingFlags.NonPublic)) {
-				ParameterInfo[] paramInfo;
+				System.Reflection.ParameterInfo[] paramInfo;
 				paramInfo = m.GetParameters();
 				if(paramInfo.Length == 2 && paramInfo[1].ParameterType == typeof(WindowsIdentity)) {
 					method = m;

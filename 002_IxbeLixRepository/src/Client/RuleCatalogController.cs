@@ -1084,7 +1084,7 @@ namespace IxbeLix.Repository.Client
                 foreach (var def in RuleCatalogConnection.GetSchemaDependencies(ruleAppDef))
                 {
                     _connection.SetShareableFlagForDef(def.Guid, isShareable);
-                    def.CatalogSharingState = isShareable ? CatalogSharingState.SharedWithSchema : CatalogSharingState.None;
+                    def.CatalogSharingState = isShareable ? CatalogSharingState.SharedAsSchema : CatalogSharingState.None;
                 }
                 _connection.SetShareableFlagForDef(ruleAppDef.SchemaGuid, isShareable);
                 ruleAppDef.SchemaCatalogSharingState = isShareable ? CatalogSharingState.Shared : CatalogSharingState.None;

@@ -13,8 +13,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.DecisionTables;
-using IxbeLix.Repository.Entity;
-using IxbeLix.Repository.EFx;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.SchemaOperations;
 using IxbeLix.Repository.Service;
@@ -25,7 +23,6 @@ using IxbeLix.Repository.Service.Headers;
 using IxbeLix.Repository.Service.Requests;
 using IxbeLix.Repository.Service.Responses;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.VSTypeMembers;
 using IxbeLix.Repository.Configuration;
 using IxbeLix.Security;
 

@@ -2,11 +2,8 @@ using IxbeLix.Common;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.RuleElements.Legacy;
 using IxbeLix.Repository.Serialization;
-using IxbeLix.Repository.Paths;
 using IxbeLix.Repository.Constraints;
-using IxbeLix.Repository.ReferenceFinders;
 
 namespace IxbeLix.Repository.Constraints
 {

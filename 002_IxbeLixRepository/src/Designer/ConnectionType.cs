@@ -4,10 +4,8 @@ using System.ComponentModel;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Repository.Utility;
 using System.Windows;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.ReferenceFinders;
 using System.Diagnostics.CodeAnalysis;
 
 namespace IxbeLix.Repository.Designer

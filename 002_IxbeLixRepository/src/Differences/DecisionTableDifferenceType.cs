@@ -1,6 +1,5 @@
 using System;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Utility;
 using IxbeLix.Repository.DecisionTables;
 
 namespace IxbeLix.Repository.Differences

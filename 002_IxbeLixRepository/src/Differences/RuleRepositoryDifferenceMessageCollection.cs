@@ -30,7 +30,7 @@ namespace IxbeLix.Repository.Differences
 		}
 
 		/// <summary>
-		/// Matches only Changed messages for language rules; inserted or deleted entries with that
+		/// Matches only Modified messages for language rules; inserted or deleted entries with that
 		/// GUID return false.
 		/// </summary>
 		public bool HasLanguageRuleMessage(Guid languageRuleGuid)
@@ -39,7 +39,7 @@ namespace IxbeLix.Repository.Differences
 			{
 				var message = this[i];
 
-				if (message.DifferenceType == RuleRepositoryDifferenceType.Changed &&
+				if (message.DifferenceType == RuleRepositoryDifferenceType.Modified &&
 					message.RuleElementType == RuleElementType.LanguageRule && (message.Guid == languageRuleGuid))
 				{
 					return true;

@@ -1,5 +1,4 @@
 using IxbeLix.Repository;
-using IxbeLix.Repository.Schema;
 using System.Reflection;
 
 namespace IxbeLix.Repository.EndPoints

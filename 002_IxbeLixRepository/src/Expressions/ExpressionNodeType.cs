@@ -5,9 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using IxbeLix.Repository.Exceptions;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.DecisionTables;
-using IxbeLix.Repository.ReferenceFinders;
-using IxbeLix.Repository.Schema;
-using IxbeLix.Repository.Paths;
 
 namespace IxbeLix.Repository.Expressions
 {

@@ -1,7 +1,6 @@
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Util.Text;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Rules;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

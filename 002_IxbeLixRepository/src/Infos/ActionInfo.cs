@@ -3,18 +3,11 @@ namespace IxbeLix.Repository.Infos
 	#region Using Directives
 
 	using System.Security;
-	using IxbeLix.Common.Utilities.Extensions;
-	using IxbeLix.Common.Mathematics;
 	using IxbeLix.Repository;
-	using IxbeLix.Repository.DecisionSupportServices;
 	using IxbeLix.Repository.Infos;
 	using IxbeLix.Repository.Infos.Builders;
-	using IxbeLix.Repository.Infos.Parsers;
 	using IxbeLix.Repository.Vocabulary;
-	using IxbeLix.Repository.EnterpriseControl;
 		using IxbeLix.Repository.RuleElements;
-	using VersionControl;
-	using IInfoResolver = IxbeLix.Runtime.Tracing.IInfoResolver;
 
 	using IxbeLix.Runtime.Tracing.Events;
 	using IxbeLix.Runtime.Tracing.Frames;

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using IxbeLix.Repository.ErrorHandling;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
-using IxbeLix.Repository.Infos.Rules.Interfaces;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime.Tracing.Events;
-using IxbeLix.Runtime.Tracing.Events.Evaluations;
 using IxbeLix.Runtime.Tracing.Frames;
 
 namespace IxbeLix.Repository.Infos

@@ -1,16 +1,6 @@
 using System;
 using System.Text;
 using System.IO;
-using IxbeLix.Repository.Definitions;
-using IxbeLix.Repository.XPath;
-using IxbeLix.Repository.Services;
-using IxbeLix.Repository.ExpressionModel;
-using IxbeLix.Repository.WebServices;
-using IxbeLix.Repository.Actions;
-using IxbeLix.Repository.FieldAttributes;
-using IxbeLix.Repository.RuleAttributes;
-using IxbeLix.Repository.UniversalModel;
-using IxbeLix.Repository.SalesforceSchema;
 using IxbeLix.Repository.Infos.Errors;
 
 

@@ -1,3 +1,4 @@
+using IxbeLix.Annotations;
 using IxbeLix.Repository.Expressions;
 using System.Linq;
 

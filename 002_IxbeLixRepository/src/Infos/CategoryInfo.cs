@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using IxbeLix.Common.ExceptionModel;
-using IxbeLix.Common.Models.Models;
 
 namespace IxbeLix.Repository.Infos
 {

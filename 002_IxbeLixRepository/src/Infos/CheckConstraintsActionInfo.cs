@@ -5,15 +5,10 @@ using System.Linq;
 using System.Text;
 using IxbeLix.Repository.Constraints;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ErrorHandling;
-using IxbeLix.Repository.Infos.Actions.Interfaces;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
-using IxbeLix.Repository.Infos.Rules.Interfaces;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Runtime.ActionResultCommands;
 using IxbeLix.Runtime.Tracing.Events;
-using IxbeLix.Runtime.Tracing.Events.Evaluations;
 using IxbeLix.Runtime.Tracing.Frames;
 
 namespace IxbeLix.Repository.Infos

@@ -1,4 +1,3 @@
-using IxbeLix.Common.ExceptionModel;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,6 +1,4 @@
-using IxbeLix.Repository.Entity;
 using IxbeLix.Repository.Infos.Loaders;
-using IxbeLix.Repository.RuleElements.Interfaces;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,6 +1,5 @@
 using System;
 
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos.Builders;
 
 namespace IxbeLix.Repository.Infos

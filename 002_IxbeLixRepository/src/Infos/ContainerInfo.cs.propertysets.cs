@@ -8,12 +8,9 @@ using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 using IxbeLix.Repository.Configuration;
-using IxbeLix.Repository.Packaging;
 using IxbeLix.Runtime.Execution;
 using IxbeLix.Runtime;
-using IxbeLix.Repository.Vdom;
 
-using IxbeLix.Repository.Infos.BuildTasks;
 using System.Diagnostics;
 namespace IxbeLix.Repository.Infos
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using IxbeLix.Common.ExceptionModel;
 
 namespace IxbeLix.Repository.Infos
 {

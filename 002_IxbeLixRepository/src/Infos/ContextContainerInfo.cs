@@ -1,26 +1,16 @@
 using System;
 using System.Collections.Generic;
-using IxbeLix.Repository.Endpoints;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Common.Coding;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Vocabulary.Elements;
-using IxbeLix.Repository.Vocabulary.Execution;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Cloning;
-using IxbeLix.Repository.ElementFactory;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Repository.Exceptions;
-using IxbeLix.Common.Serialization;
 using System.Collections;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.Data;
-using IxbeLix.Repository.WcfEndpointExtensions;
-using IxbeLix.Repository.Security;
 namespace IxbeLix.Repository.Infos
 {
 	/// <summary>

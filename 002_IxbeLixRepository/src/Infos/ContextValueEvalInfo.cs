@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using IxbeLix.Repository.EndpointMetadata;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
-using IxbeLix.Repository.Dependencies;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Common.Utilities.Strings;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,3 +1,4 @@
+using IxbeLix.Annotations;
 using IxbeLix.Repository.Infos.Builders;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 
-using IxbeLix.Repository.EndpointMetadata;
 
 namespace IxbeLix.Repository.Infos
 {

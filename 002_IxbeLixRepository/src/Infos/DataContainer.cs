@@ -3,9 +3,6 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel;
 
-using IxbeLix.Common.Errors;
-using IxbeLix.Repository.Dependencies;
-using IxbeLix.Repository.EndpointMetadata;
 using IxbeLix.Repository.Infos.Builders;
 
 using IxbeLix.Runtime.Tracing.Events;
@@ -154,7 +151,7 @@ namespace IxbeLix.Repository.Infos
             {
                 // The latest effective version needs no date expression, so both date evals keep
                 // their current values.
-                case VersionSelectionMode.LatestEffective:
+                case VersionSelectionMode.None:
                     break;
                 case VersionSelectionMode.UseEffectiveDates:
                     this.EffectiveDateEval = engine.BuildEvalInfo(taskFrame, schemaContext, formulas.EffectiveDateExpression);

@@ -1,6 +1,5 @@
 using System;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Applications;
 
 namespace IxbeLix.Repository.Infos
 {

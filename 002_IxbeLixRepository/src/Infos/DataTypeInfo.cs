@@ -1,6 +1,5 @@
 using System;
 using IxbeLix.Common.Xml.Schema;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Utilities.ProtocolBuffers;
 

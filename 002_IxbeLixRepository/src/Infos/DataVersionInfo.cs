@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using IxbeLix.Repository.Applications;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,5 +1,4 @@
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.Infos.Loaders.Qa;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,5 +1,4 @@
 using IxbeLix.Common.Xml.Schema;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Utilities.ProtocolBuffers;
 

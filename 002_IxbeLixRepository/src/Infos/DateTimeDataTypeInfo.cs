@@ -1,7 +1,6 @@
 using System;
 
 using IxbeLix.Common.Xml.Schema;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Utilities.ProtocolBuffers;
 

@@ -1,5 +1,4 @@
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Diff;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.Decisions;

@@ -12,7 +12,6 @@ using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
-using IxbeLix.Repository.RuleEngine;
 
 namespace IxbeLix.Repository.Infos
 {

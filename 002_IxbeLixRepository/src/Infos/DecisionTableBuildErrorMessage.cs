@@ -1,3 +1,4 @@
+using IxbeLix.Annotations;
 using System.Linq;
 
 #nullable enable

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleEngine;
 using IxbeLix.Runtime;
 
 namespace IxbeLix.Repository.Infos

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 
-using IxbeLix.Repository.EndpointMetadata;
 using IxbeLix.Repository.Infos.Builders;
 
 namespace IxbeLix.Repository.Infos

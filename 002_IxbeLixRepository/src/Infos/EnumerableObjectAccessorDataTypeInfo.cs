@@ -1,5 +1,4 @@
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.DataTypes;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IxbeLix.Repository.EvaluationModel;
 
 namespace IxbeLix.Repository.Infos
 {

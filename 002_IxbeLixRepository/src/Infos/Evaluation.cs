@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using IxbeLix.Repository.EndUser;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Vocabulary.Elements;
-using IxbeLix.Repository.Web.RuleEditor.Model;
 using IxbeLix.Runtime.Tracing.Events;
-using IxbeLix.Runtime.Tracing.Events.Persistence;
 using IxbeLix.Runtime.Tracing.Frames;
 
 namespace IxbeLix.Repository.Infos {

@@ -5,7 +5,6 @@ namespace IxbeLix.Repository.Infos {
 	using System.Collections.Generic;
 	using System.Linq;
 	using IxbeLix.Repository;
-	using IxbeLix.Repository.Events;
 	using IxbeLix.Repository.Infos.Builders;
 	using Data=System.Data;
 	using DataTypes=IxbeLix.Repository.DataTypes;

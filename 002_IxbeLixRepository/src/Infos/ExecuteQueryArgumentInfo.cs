@@ -3,7 +3,6 @@
 namespace IxbeLix.Repository.Infos {
 	using System;
 	using IxbeLix.Repository;
-	using IxbeLix.Repository.Events;
 	using IxbeLix.Repository.Expressions;
 	using IxbeLix.Repository.Infos.Builders;
 	using IxbeLix.Repository.Infos.Loaders;

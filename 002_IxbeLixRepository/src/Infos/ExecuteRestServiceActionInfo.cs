@@ -4,7 +4,6 @@ using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.Validation;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;

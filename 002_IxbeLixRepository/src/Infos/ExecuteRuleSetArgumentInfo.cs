@@ -1,5 +1,4 @@
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.Validation;
 using IxbeLix.Runtime;
 
 namespace IxbeLix.Repository.Infos

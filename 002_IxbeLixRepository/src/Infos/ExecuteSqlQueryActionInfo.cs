@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.Validation;
 using IxbeLix.Runtime;
-using IxbeLix.Runtime.Mapping;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using IxbeLix.Repository.Extensions;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Utilities;
 using IxbeLix.Runtime.Tracing.Events;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using IxbeLix.Repository.Invocation;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.Validation;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using IxbeLix.Repository.DataAccess;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1168,9 +1168,9 @@ namespace IxbeLix.Repository.Infos
                 selfEvent.ActivityType = TraceActivityType.ProcessField;
                 selfEvent.Result = null;
             }
-            else if (IsClassificationField)
+            else if (IsClassification)
             {
-                // This cast assumes that IsClassificationField is true only on ClassificationInfo
+                // This cast assumes that IsClassification is true only on ClassificationInfo
                 // instances. The classification's display name replaces the field's own.
                 var cInfo = (ClassificationInfo)this;
                 selfEvent.DisplayName = cInfo.DisplayName;

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using IxbeLix.Common.Interop;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;

@@ -5,8 +5,6 @@ using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 using System.ComponentModel;
-using IxbeLix.Repository.EndpointBindings;
-using IxbeLix.Repository.Client.Shapes;
 using System.Diagnostics;
 
 namespace IxbeLix.Repository.Infos

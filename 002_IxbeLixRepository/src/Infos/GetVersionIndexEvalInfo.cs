@@ -3,8 +3,6 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.EndpointBindings;
-using IxbeLix.Repository.Client.Shapes;
 
 namespace IxbeLix.Repository.Infos
 {

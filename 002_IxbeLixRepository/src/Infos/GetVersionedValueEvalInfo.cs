@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.EndpointBindings;
-using IxbeLix.Repository.Client.Shapes;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 

@@ -1,4 +1,3 @@
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos.Builders;
 
 namespace IxbeLix.Repository.Infos

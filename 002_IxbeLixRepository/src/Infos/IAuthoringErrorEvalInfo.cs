@@ -1,5 +1,4 @@
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Utility;
 using System.Reflection.Emit;
 
 namespace IxbeLix.Repository.Infos

@@ -2,8 +2,6 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.Schema;
-using IxbeLix.Repository.Utility;
 using System.Reflection.Emit;
 
 namespace IxbeLix.Repository.Infos

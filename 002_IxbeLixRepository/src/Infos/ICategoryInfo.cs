@@ -1,9 +1,6 @@
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Paths;
-using IxbeLix.Repository.RuleModel;
 using IxbeLix.Repository.Serialization;
-using IxbeLix.Repository.Utility;
 using System.Reflection.Emit;
 
 namespace IxbeLix.Repository.Infos

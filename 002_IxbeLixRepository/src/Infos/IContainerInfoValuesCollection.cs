@@ -1,19 +1,11 @@
 using IxbeLix.Repository;
 using IxbeLix.Common;
-using IxbeLix.Repository.Utility;
-using IxbeLix.Repository.Schema;
-using Irony.Parsing;
-using IxbeLix.Repository.Validation;
-using IxbeLix.Compiler;
 using System.Reflection.Emit;
 using IxbeLix.Repository.Serialization;
-using IxbeLix.Repository.Exports;
 using IxbeLix.Repository.Expressions;
 using System.ComponentModel.Design;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Reflection;
 using IxbeLix.Runtime.Engine;
-using IxbeLix.Repository.Paths;
 using IxbeLix.Repository.Exceptions;
 
 namespace IxbeLix.Repository.Infos

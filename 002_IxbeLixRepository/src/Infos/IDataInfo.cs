@@ -6,7 +6,6 @@ using IxbeLix.Repository.Data;
 using IxbeLix.Repository.Exceptions;
 using System.Data.SqlClient;
 using System.Data.Common;
-using IxbeLix.Common.Validation;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -2,7 +2,6 @@ using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Common.Xml.Schema;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.Utility;
 using IxbeLix.Runtime.Engine.State.Serialization;
 
 namespace IxbeLix.Repository.Infos

@@ -5,8 +5,6 @@ using System.Data.OleDb;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Exceptions;
 using IxbeLix.Repository.Data;
-using IxbeLix.Repository.DataSql;
-using IxbeLix.Common.Validation;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -2,8 +2,6 @@ using System;
 using IxbeLix.Repository;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Schema;
-using IxbeLix.Repository.Utility;
 using IxbeLix.Repository.Infos;
 
 namespace IxbeLix.Repository.Infos

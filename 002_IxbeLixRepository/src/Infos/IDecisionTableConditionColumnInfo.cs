@@ -2,7 +2,6 @@ using System;
 using IxbeLix.Repository;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Schema;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,10 +1,8 @@
 using IxbeLix.Repository;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Schema;
 using IxbeLix.Repository.DecisionTables;
 using System.Reflection.Emit;
-using IxbeLix.Repository.Utility;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -2,7 +2,6 @@ using System;
 using IxbeLix.Repository;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Schema;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.Expressions;

@@ -1,13 +1,9 @@
 using IxbeLix.Repository;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Schema;
-using IxbeLix.Repository.Reflection;
 using System.Reflection.Emit;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.Utility;
 using IxbeLix.Repository.DecisionTables;
-using IxbeLix.Repository.ReferenceFinders;
 using IxbeLix.Repository.Exceptions;
 
 namespace IxbeLix.Repository.Infos

@@ -1,7 +1,6 @@
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Repository.Schema;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,4 +1,3 @@
-using IxbeLix.Runtime.Expressions.Elements;
 using System;
 
 namespace IxbeLix.Repository.Infos

@@ -1,4 +1,3 @@
-using IxbeLix.Runtime.Expressions;
 using System.Collections.Generic;
 
 namespace IxbeLix.Repository.Infos

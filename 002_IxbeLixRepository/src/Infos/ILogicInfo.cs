@@ -1,4 +1,3 @@
-using IxbeLix.Runtime.Expressions.Elements;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,5 +1,3 @@
-using IxbeLix.Runtime.Expressions.Elements;
-using IxbeLix.Runtime.Expressions.Elements.Serializable;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,4 +1,3 @@
-using IxbeLix.Runtime.Expressions.Elements;
 using System.Collections.Generic;
 
 namespace IxbeLix.Repository.Infos

@@ -1,4 +1,3 @@
-using IxbeLix.Runtime.Expressions;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,9 +1,6 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Repository.DecisionTables;
-using IxbeLix.Repository.ScoreTables;
 
 #pragma warning disable 1591  // Generated code
 

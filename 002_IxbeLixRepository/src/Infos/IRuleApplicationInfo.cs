@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Schema;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Repository.DecisionTables;
-using IxbeLix.Repository.ScoreTables;
 using System.Diagnostics;
 using System.Linq.Expressions;
-using IxbeLix.Web.RestApi.Data;
 using IxbeLix.Repository.Client;
-using IxbeLix.Repository.Endpoints;
 using IxbeLix.Repository.Platforms;
 using IxbeLix.Runtime;
-using IxbeLix.Repository.Diagnostics;
 using System.ServiceModel;
 
 #pragma warning disable 1591  // Generated code

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using IxbeLix.Repository.ExpressionEngine;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.EndPoints;
 
 #pragma warning disable 1591  // Generated code

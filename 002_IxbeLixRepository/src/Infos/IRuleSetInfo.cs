@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Rules;
 using IxbeLix;
-using IxbeLix.Repository.AuthoringEngine;
-using IxbeLix.Repository.Xml;
 using IxbeLix.Repository.Serialization;
 using System.ServiceModel;
 

@@ -1,10 +1,6 @@
-using IxbeLix.Repository.AuthoringEngine;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
 using System.Xml.Schema;
 using IxbeLix.Repository.Serialization;
-using IxbeLix.Repository.SchemaEngine;
-using IxbeLix.Repository.Xml;
 
 #pragma warning disable 1591  // Generated code
 

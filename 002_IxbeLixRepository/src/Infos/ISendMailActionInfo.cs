@@ -1,5 +1,4 @@
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionEngine;
 using System.Net.Mail;
 using IxbeLix;
 

@@ -1,5 +1,3 @@
-using IxbeLix.Repository.ExpressionEngine;
-using IxbeLix.Repository.Rules;
 
 #pragma warning disable 1591  // Generated code
 

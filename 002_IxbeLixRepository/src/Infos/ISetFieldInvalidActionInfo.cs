@@ -1,9 +1,6 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
 using System.ComponentModel.DataAnnotations;
-using IxbeLix.Repository.Runtime;
 using IxbeLix;
-using IxbeLix.Repository.AuthoringEngine;
 using IxbeLix.Repository.Vocabulary;
 using System.Security.Cryptography;
 

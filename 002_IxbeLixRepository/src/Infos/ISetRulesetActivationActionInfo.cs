@@ -1,6 +1,3 @@
-using IxbeLix.Repository.ExpressionEngine;
-using IxbeLix.Repository.Rules;
-using IxbeLix.Repository.AuthoringEngine;
 using System.Security.Cryptography;
 
 #pragma warning disable 1591  // Generated code

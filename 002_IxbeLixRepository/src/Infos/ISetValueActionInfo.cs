@@ -1,11 +1,7 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
 using System.ComponentModel.DataAnnotations;
-using IxbeLix.Repository.Runtime;
 using IxbeLix;
-using IxbeLix.Repository.AuthoringEngine;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Rules;
 
 #pragma warning disable 1591  // Generated code
 

@@ -1,7 +1,5 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
 using System.ComponentModel.DataAnnotations;
-using IxbeLix.Repository.Runtime;
 
 #pragma warning disable 1591  // Generated code
 

@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using IxbeLix.Repository.ExpressionEngine;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.AuthoringEngine;
 using IxbeLix;
-using IxbeLix.Repository.Runtime;
-using IxbeLix.Repository.Builders;
 
 #pragma warning disable 1591  // Generated code
 

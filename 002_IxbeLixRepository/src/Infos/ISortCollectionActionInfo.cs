@@ -1,7 +1,5 @@
 using System;
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
 
 #pragma warning disable 1591  // Generated code
 

@@ -1,7 +1,4 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
-using IxbeLix.Repository.Runtime;
 
 #pragma warning disable 1591  // Generated code
 

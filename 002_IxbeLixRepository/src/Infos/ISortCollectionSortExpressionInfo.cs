@@ -1,4 +1,3 @@
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.EndPoints;
 
 #pragma warning disable 1591  // Generated code

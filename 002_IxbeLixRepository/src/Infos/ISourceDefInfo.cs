@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using IxbeLix.Repository.Diagnostics;
 
 #pragma warning disable 1591  // Generated code
 

@@ -2,7 +2,6 @@ using System;
 using IxbeLix.Repository.EndPoints;
 using System.Data;
 using System.Data.SqlClient;
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix;
 using System.ServiceModel;
 

@@ -1,5 +1,4 @@
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionEngine;
 using System.ServiceModel;
 
 #pragma warning disable 1591  // Generated code

@@ -1,4 +1,3 @@
-using IxbeLix.Repository.ExpressionEngine;
 
 #pragma warning disable 1591  // Generated code
 

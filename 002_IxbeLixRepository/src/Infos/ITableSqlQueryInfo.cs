@@ -1,7 +1,6 @@
 using IxbeLix.Repository.EndPoints;
 using System.ComponentModel.DataAnnotations;
 using IxbeLix;
-using IxbeLix.Repository.ExpressionEngine;
 using System.ServiceModel;
 
 #pragma warning disable 1591  // Generated code

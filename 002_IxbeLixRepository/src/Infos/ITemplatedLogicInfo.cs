@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionEngine;
-using IxbeLix.Repository.Builders;
 using IxbeLix;
 
 #pragma warning disable 1591  // Generated code

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IxbeLix.Repository.Tracing;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 

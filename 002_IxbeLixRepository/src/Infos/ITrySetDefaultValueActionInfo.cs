@@ -1,6 +1,4 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.AuthoringEngine;
 using System.Security.Cryptography;
 
 #pragma warning disable 1591  // Generated code

@@ -1,4 +1,3 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
 
 #pragma warning disable 1591  // Generated code

@@ -1,5 +1,4 @@
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionEngine;
 
 #pragma warning disable 1591  // Generated code
 

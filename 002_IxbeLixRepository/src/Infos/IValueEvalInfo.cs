@@ -1,7 +1,4 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.AuthoringEngine;
-using IxbeLix.Repository.Rules;
 using IxbeLix;
 using System.Security.Cryptography;
 

@@ -1,7 +1,5 @@
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Builders;
 using System.ServiceModel;
 using System.ComponentModel.DataAnnotations;
 

@@ -1,6 +1,5 @@
 using IxbeLix.Repository.EndPoints;
 using System.ComponentModel.DataAnnotations;
-using IxbeLix.Repository.ExpressionEngine;
 using System.ServiceModel;
 
 #pragma warning disable 1591  // Generated code

@@ -3,7 +3,6 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix;
 using System.ServiceModel;
 using System.Xml.XPath;

@@ -1,4 +1,3 @@
-using IxbeLix.Repository.ExpressionEngine;
 using IxbeLix.Repository.EndPoints;
 using Expression=IxbeLix.Repository.ExpressionEngine.Expression;
 

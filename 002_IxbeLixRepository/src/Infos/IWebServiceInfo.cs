@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using IxbeLix.Repository.EndPoints;
 using System.ComponentModel.DataAnnotations;
-using IxbeLix.Repository.ExpressionEngine;
 using System.ServiceModel;
 using System.Xml.Schema;
 

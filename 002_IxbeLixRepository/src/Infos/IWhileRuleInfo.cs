@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using IxbeLix.Repository.ExpressionEngine;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.AuthoringEngine;
 using System.Security.Cryptography;
 
 #pragma warning disable 1591  // Generated code

@@ -4,17 +4,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
-using IxbeLix.Common.DataTypeManagement;
-using IxbeLix.Repository.Behaviors;
-using IxbeLix.Repository.Conditions;
-using IxbeLix.Repository.Descriptors;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.Formulas;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleExecution;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Vocabulary.Dependencies;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,7 +1,6 @@
 using System;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Tracing.Events;
-using IxbeLix.Repository.EndpointBindings;
 using System.Xml.Serialization;
 using System.Diagnostics;
 using IxbeLix.Runtime.Tracing.Frames;

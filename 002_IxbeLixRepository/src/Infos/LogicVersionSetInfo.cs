@@ -4,7 +4,6 @@ using System.Linq;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
-using IxbeLix.Repository.ValueBindings;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using IxbeLix.Common.Interop;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime.Tracing.Events;

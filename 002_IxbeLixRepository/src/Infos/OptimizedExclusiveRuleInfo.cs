@@ -9,7 +9,6 @@ using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
-using IxbeLix.Common.Extensions;
 
 
 

@@ -4,14 +4,11 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleEngine;
 using IxbeLix.Runtime;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 using IxbeLix.Common;
-using IxbeLix.Repository.Infos.Builders.BuildFrames;
-using IxbeLix.Runtime.RuleEngine;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Reflection;
 using System.IO;
 
-using IxbeLix.CustomTransformations.IxbeLix.Repository;
 
 namespace IxbeLix.Repository.Infos
 {

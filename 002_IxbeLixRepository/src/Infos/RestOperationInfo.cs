@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Common.InternalInfoHelpers;
 using IxbeLix.Repository;
-using IxbeLix.Repository.URIs;
 using System.Text.RegularExpressions;
 
 namespace IxbeLix.Repository.Infos

@@ -2,9 +2,7 @@ using System;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Common.InternalInfoHelpers;
 using IxbeLix.Repository;
-using IxbeLix.Repository.URIs;
 
 namespace IxbeLix.Repository.Infos
 {

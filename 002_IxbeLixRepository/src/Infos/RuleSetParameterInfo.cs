@@ -6,7 +6,6 @@ namespace IxbeLix.Repository.Infos
 	using Builders;
 	using Loaders;
 	using RuleElements;
-	using Rules;
 	using Runtime.Tracing.Events;
 	using Runtime.Tracing.Frames;
 

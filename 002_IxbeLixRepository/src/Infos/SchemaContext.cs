@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using IxbeLix.Common;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.Exporters;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.RuleElements;
 

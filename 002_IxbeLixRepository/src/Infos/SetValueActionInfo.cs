@@ -7,8 +7,6 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Runtime.Expressions;
-using IxbeLix.Runtime.Expressions.Support;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 

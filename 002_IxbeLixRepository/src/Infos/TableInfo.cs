@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using IxbeLix.Repository.Infos.Loaders;
-using IxbeLix.Repository.Infos.Loaders.Qa;
 using IxbeLix.Repository.Infos.Builders;
 
 namespace IxbeLix.Repository.Infos

@@ -1,4 +1,3 @@
-using IxbeLix.Repository.Builders;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -1,4 +1,3 @@
-using IxbeLix.Repository.EvaluationModel;
 
 namespace IxbeLix.Repository.Infos
 {

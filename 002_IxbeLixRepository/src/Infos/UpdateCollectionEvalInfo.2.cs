@@ -7,18 +7,11 @@ namespace IxbeLix.Repository.Infos
 	using System.ComponentModel;
 	using System.Linq;
 	using System.Security;
-	using IxbeLix.Common.Utilities.Extensions;
-	using IxbeLix.Common.Mathematics;
 	using IxbeLix.Repository;
-	using IxbeLix.Repository.DecisionSupportServices;
 	using IxbeLix.Repository.Infos;
 	using IxbeLix.Repository.Infos.Builders;
-	using IxbeLix.Repository.Infos.Parsers;
 	using IxbeLix.Repository.Vocabulary;
-	using IxbeLix.Repository.EnterpriseControl;
 		using IxbeLix.Repository.RuleElements;
-	using VersionControl;
-	using IInfoResolver = IxbeLix.Runtime.Tracing.IInfoResolver;
 
 	using IxbeLix.Runtime.Tracing.Events;
 	using IxbeLix.Runtime.Tracing.Frames;
@@ -29,7 +22,7 @@ namespace IxbeLix.Repository.Infos
 	/// Describes an update of a target collection: the target evaluation, whether it is cleared or
 	/// appended to, and the composed actions run against it.
 	/// </summary>
-	internal class UpdateCollectionEvalInfo : EvalInfo, IUpdateCollectionEvalInfo, ITraceEvaluationInfo
+	internal partial class UpdateCollectionEvalInfo : EvalInfo, IUpdateCollectionEvalInfo, ITraceEvaluationInfo
 	{
 		#region Private Fields
 		private UpdateCollectionEvalInfoActionsCollection _actions;

@@ -4,8 +4,7 @@ using System.ComponentModel;
 namespace IxbeLix.Repository.Infos {
 	[GenerateInfoClass]
 	// ReSharper disable once InconsistentNaming
-	internal class UpdateCollectionEvalInfo : EvalInfo {
-		public bool Actions_HasMembers { get; set; }
+	internal partial class UpdateCollectionEvalInfo : EvalInfo {
 	}
 
 	internal class ReadOnlyUpdateCollectionEvalInfoActionsCollection : ReadOnlyInfoCollection<IEvalInfo>, IUpdateCollectionEvalInfoActionsCollection {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IxbeLix.Repository.Documentation;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;

@@ -1,5 +1,4 @@
 using System;
-using IxbeLix.Repository.EndpointBindings;
 using IxbeLix.Repository.Infos.Builders;
 
 namespace IxbeLix.Repository.Infos

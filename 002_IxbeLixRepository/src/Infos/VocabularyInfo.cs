@@ -1,11 +1,8 @@
 using System;
 
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.DataModels;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.Parsing;
 
 namespace IxbeLix.Repository.Infos
 {

@@ -2,11 +2,7 @@ using System;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Common.InternalInfoHelpers;
 using IxbeLix.Repository.Data;
-using IxbeLix.Common.References;
-using IxbeLix.Repository.URIs;
-using IxbeLix.Common.Xml;
 using IxbeLix.Common.Xml.Schema.Xsd;
 
 namespace IxbeLix.Repository.Infos

@@ -2,7 +2,6 @@ using System;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Common.InternalInfoHelpers;
 using IxbeLix.Repository.EndPoints;
 
 namespace IxbeLix.Repository.Infos

@@ -1,7 +1,6 @@
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Common.InternalInfoHelpers;
 
 namespace IxbeLix.Repository.Infos
 {

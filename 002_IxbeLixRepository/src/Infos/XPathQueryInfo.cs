@@ -1,4 +1,3 @@
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Infos.Builders;
 using System;

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using IxbeLix.Annotations;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Logging;
+using IxbeLix.Repository.Licensing.Diagnostics;
 using IxbeLix.Repository.Logging;
 
 namespace IxbeLix.Repository.Licensing

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using IxbeLix.Common.Logging;
-using IxbeLix.Repository.Global;
 
 namespace IxbeLix.Repository.Logging
 {
@@ -14,19 +13,19 @@ namespace IxbeLix.Repository.Logging
             switch (args.Level)
             {
                 case LogLevel.Debug:
-                    Log.LogDebugMessage(sender, args.Message);
+                    Global.Log.LogDebugMessage(sender, args.Message);
                     break;
                 case LogLevel.Error:
-                    Log.LogError(sender, args.Message);
+                    Global.Log.LogError(sender, args.Message);
                     break;
                 case LogLevel.Fatal:
-                    Log.LogFatal(sender, args.Message);
+                    Global.Log.LogFatal(sender, args.Message);
                     break;
                 case LogLevel.Info:
-                    Log.LogInformation(sender, args.Message);
+                    Global.Log.LogInformation(sender, args.Message);
                     break;
                 case LogLevel.Warn:
-                    Log.LogWarning(sender, args.Message);
+                    Global.Log.LogWarning(sender, args.Message);
                     break;
             }
         }

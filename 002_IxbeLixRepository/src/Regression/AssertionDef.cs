@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using IxbeLix.Common.Serialization;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Regression;
 using System.Xml.Serialization;
@@ -174,9 +173,9 @@ namespace IxbeLix.Repository.Regression
 		/// </summary>
 		public string DisplayName
 		{
-			// Validation assertions are named by their target path; other types use text from
-			// their type info.
-			get { return this.AssertionType == AssertionType.Validation ? this.TargetElementPath : AssertionInfo.GetDisplayText(this); }
+			// An assertion with no type (None) has no type info and is named by its target path;
+			// other types use text from their type info.
+			get { return this.AssertionType == AssertionType.None ? this.TargetElementPath : AssertionInfo.GetDisplayText(this); }
 		}
 
 		/// <summary>
@@ -268,7 +267,7 @@ namespace IxbeLix.Repository.Regression
 		/// </summary>
 		private string GetSyntaxProperty(string propName, ExpectedValueDataType dataType)
 		{
-			var valueBackup = this.AddDataTypeDelimitersBeforeParsing(this.GetValue<string>(propName), dataType);
+			var valueBackup = AddDataTypeDelimitersBeforeParsing(this.GetValue<string>(propName), dataType);
 			var value = valueBackup;
 			var modifiedText = false;
 			var result = RuleRepositoryDefBase.GetSyntaxInvariant(ref value, ref modifiedText, FormulaParseFormat.Formula);

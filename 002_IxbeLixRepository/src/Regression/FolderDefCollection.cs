@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using System.Linq;
-using IxbeLix.Common.Security;
+using IxbeLix.Repository.Serialization.XmlSerializerApi;
 
 namespace IxbeLix.Repository.Regression
 {
@@ -11,7 +11,7 @@ namespace IxbeLix.Repository.Regression
 	/// Note that colletion classes don't have freestanding representations inside of reg xml, so no XmlElementAttribute usages are necessary.  The collection is composed of the XmlElementAttribute usages for the containing (parent) Defs.
 	/// </summary>
 	[DebuggerDisplay("{GetType().Name}: Count = {Count}")]
-	[XmlTypeAttribute(Namespace = RegressionDefsStringLiterals.Namespace)]
+	[XmlTypeAttribute(Namespace = XmlNamespaceSettings.RegressionSchemaNS)]
 	public sealed class FolderDefCollection : DefCollectionBase<FolderDef>
 	{
 		protected override FolderDef GetNullReturnValue() { return null; }

@@ -2,13 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
-using IxbeLix.Common.Security;
+using IxbeLix.Repository.Serialization.XmlSerializerApi;
 using System.ComponentModel.DataAnnotations;
 using IxbeLix.Repository.Regression.Utility;
 
 namespace IxbeLix.Repository.Regression
 {
-	[XmlTypeAttribute(Namespace = RegressionDefsStringLiterals.Namespace)]
+	[XmlTypeAttribute(Namespace = XmlNamespaceSettings.RegressionSchemaNS)]
 	public sealed class ReferenceToDef : IdentifiedDefBase
 	{
 		/// <summary>

@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Common.Security;
+using IxbeLix.Repository.Serialization.XmlSerializerApi;
 
 namespace IxbeLix.Repository.Regression
 {
@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Regression
 	/// Note that colletion classes don't have freestanding representations inside of reg xml, so no XmlElementAttribute usages are necessary.  The collection is composed of the XmlElementAttribute usages for the containing (parent) Defs.
 	/// </summary>
 	[DebuggerDisplay("{GetType().Name}: Count = {Count}")]
-	[XmlTypeAttribute(Namespace = RegressionDefsStringLiterals.Namespace)]
+	[XmlTypeAttribute(Namespace = XmlNamespaceSettings.RegressionSchemaNS)]
 	public sealed class ReferenceToDefCollection : DefCollectionBase<ReferenceToDef>
 	{
 		#region Properties

@@ -22,7 +22,7 @@ namespace IxbeLix.Repository.Regression
 		{
 			"name"
 		};
-		protected RuleFiredAssertionBase(bool isFired) : base(isFired ? AssertionType.RuleFired : AssertionType.RuleDidNotFire)
+		protected RuleFiredAssertionBase(bool isFired) : base(isFired ? AssertionType.RuleFired : AssertionType.RuleNotFired)
 		{
 			_firedText = isFired ? "fired" : "did not fire";
 			// Read after the base constructor has run, so AssertionType already holds the type

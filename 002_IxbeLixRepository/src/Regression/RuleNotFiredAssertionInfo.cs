@@ -7,7 +7,7 @@ namespace IxbeLix.Repository.Regression
 	public class RuleNotFiredAssertionInfo : RuleFiredAssertionBase
 	{
 		/// <summary>
-		/// Passing false selects RuleDidNotFire and the "did not fire" wording.
+		/// Passing false selects RuleNotFired and the "did not fire" wording.
 		/// </summary>
 		public RuleNotFiredAssertionInfo() : base(false)
 		{ }

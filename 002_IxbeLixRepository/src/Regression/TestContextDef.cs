@@ -1,10 +1,8 @@
 using System;
-using IxbeLix.Common.Serialization;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Regression;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using IxbeLix.Repository.Regression.Utility.Designers;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Regression.Utility;

@@ -1,10 +1,8 @@
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Common.Serialization;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Regression;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using IxbeLix.Repository.RepositoryElements;
 using IxbeLix.Repository.Regression.Utility;
 
 namespace IxbeLix.Repository.Regression

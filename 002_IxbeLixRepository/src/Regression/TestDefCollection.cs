@@ -15,7 +15,7 @@ namespace IxbeLix.Repository.Regression
 		/// Setting the container passes it on to every test already in the collection.
 		/// </summary>
 		[XmlIgnore]
-		public override IxbeLix.Repository.IDef Container
+		public override IxbeLix.Repository.Regression.IDef Container
 		{
 			get { return this._container; }
 			set

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Xml.Serialization;
-using IxbeLix.Common.Serialization;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Regression;
 

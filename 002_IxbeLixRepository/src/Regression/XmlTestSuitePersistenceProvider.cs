@@ -9,6 +9,7 @@ using System.Xml.XPath;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Regression.Exceptions;
+using IxbeLix.Repository.Serialization.XmlSerializerApi;
 using System.Globalization;
 using System.Threading;
 using System.Diagnostics.CodeAnalysis;
@@ -135,7 +136,7 @@ namespace IxbeLix.Repository.Regression
 				// schema error.
 				XmlDocument doc = ReadItem(GetSettingsDefPath());
 				XmlNamespaceManager manager = new XmlNamespaceManager(doc.NameTable);
-				manager.AddNamespace("reg", RegressionDefsStringLiterals.Namespace);
+				manager.AddNamespace("reg", XmlNamespaceSettings.RegressionSchemaNS);
 				XPathNavigator navigator = doc.CreateNavigator().SelectSingleNode("/reg:TestSuiteSettingsDef/reg:Version", manager);
 				if (navigator != null)
 				{

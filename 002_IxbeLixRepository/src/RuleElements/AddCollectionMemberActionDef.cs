@@ -491,7 +491,7 @@ namespace IxbeLix.Repository.RuleElements
             }
         }
 
-        internal override void CheckForValidationErrors(List<Infos.CompileError> errors)
+        internal override void CheckForValidationErrors(List<CompileError> errors)
         {
             base.CheckForValidationErrors(errors);
             RepositoryValidation.CheckFor_InvalidName(this, false, Name, false, errors);

@@ -187,7 +187,7 @@ namespace IxbeLix.Repository.RuleElements
                 versionDef.HandleRuleRefactor(e);
         }
 
-        internal override void CheckForValidationErrors(List<Infos.CompileError> errors)
+        internal override void CheckForValidationErrors(List<CompileError> errors)
         {
             base.CheckForValidationErrors(errors);
             RepositoryValidation.CheckFor_InvalidName(this, false, Name, false, errors);

@@ -357,7 +357,7 @@ namespace IxbeLix.Repository.RuleElements
             }
         }
 
-        internal override void CheckForValidationErrors(List<Infos.CompileError> errors)
+        internal override void CheckForValidationErrors(List<CompileError> errors)
         {
             base.CheckForValidationErrors(errors);
             if (string.IsNullOrWhiteSpace(FromCollection.FormulaText))

@@ -6,7 +6,6 @@ using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos;
 using System.ComponentModel;
-using IxbeLix.Shared.RepositorySearch;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Metadata;
 using IxbeLix.Repository.Platforms;
@@ -18,7 +17,7 @@ namespace IxbeLix.Repository.RuleElements {
 	/// Raise event when copy entity should occur.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = RepositorySchema.XsdNamespace)]
+	[XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class CopyEntityActionDef : RuleActionDef, IHandleCalcDefFormulaTextChanged {
 		#region constructors
 

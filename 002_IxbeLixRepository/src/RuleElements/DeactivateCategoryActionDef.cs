@@ -11,7 +11,7 @@ namespace IxbeLix.Repository.RuleElements {
 	/// Action that deactivates the rule sets of a category.
 	/// </summary>
 	[Serializable]
-    [XmlType(Namespace = RepositorySchema.XsdNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DeactivateCategoryActionDef : RuleActionDef {
 		#region Construct
 

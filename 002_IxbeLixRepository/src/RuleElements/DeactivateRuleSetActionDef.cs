@@ -13,7 +13,7 @@ namespace IxbeLix.Repository.RuleElements {
 	/// Action that deactivates a rule set.
 	/// </summary>
 	[Serializable]
-    [XmlType(Namespace = RepositorySchema.XsdNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DeactivateRuleSetActionDef : RuleActionDef {
         #region Construct
 

@@ -25,7 +25,7 @@ namespace IxbeLix.Repository.RuleElements {
 	/// reached.
 	/// </summary>
 	[Serializable]
-    [XmlType(Namespace = RepositorySchema.XsdNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DeclareVariableActionDef : RuleActionDef, IVariableDef, INameResolver {
 
         #region Contructor with no Args

@@ -5,8 +5,6 @@ using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Platforms;
-using IxbeLix.Repository.DataAnalysis;
-using IxbeLix.Repository.Shared;
 
 namespace IxbeLix.Repository.RuleElements {
 	#region EntityRootDef
@@ -15,7 +13,7 @@ namespace IxbeLix.Repository.RuleElements {
 	/// Represents a root item for determining entity value.
 	/// </summary>
 	[Serializable]
-    [XmlType(Namespace = RepositorySchema.XsdNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class EntityRootDef : RuleRepositoryDefBase, IContainsEntities {
 		#region Construct
 

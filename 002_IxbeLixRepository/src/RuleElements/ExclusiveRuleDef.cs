@@ -9,13 +9,8 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Platforms;
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.DataAnalysis;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.RuleFlow;
-using IxbeLix.Shared.RepositorySearch;
-using IxbeLix.Repository.Shared;
-using IxbeLix.Repository.RuleExecution;
-using IxbeLix.Repository.SyntaxTree;
 using IxbeLix.Common.Exceptions;
 
 namespace IxbeLix.Repository.RuleElements {
@@ -29,7 +24,7 @@ namespace IxbeLix.Repository.RuleElements {
     /// all other rules within this set.
     /// </summary>
     [Serializable]
-    [XmlType(Namespace = RepositorySchema.XsdNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class ExclusiveRuleDef : RuleElementDef, IContainsRuleElements, IContainsConditions, IContainsContextVersionSettings, IRuleFlowCondition {
 
         #region Construct

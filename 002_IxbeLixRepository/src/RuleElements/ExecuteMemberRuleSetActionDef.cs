@@ -17,6 +17,11 @@ namespace IxbeLix.Repository.RuleElements
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class ExecuteMemberRuleSetActionDef : RuleActionDef, IRuleFlowAction, IExecuteActionDef
 	{
+		private CalcDef _ruleSet;
+		private CalcDef _collection;
+		private CalcDef _filteredBy;
+		private ExecuteActionParamDefCollection _parameterValues;
+
 		/// <summary>
 		/// Collection and rule set expressions are always created up front, so both are never null
 		/// after construction.

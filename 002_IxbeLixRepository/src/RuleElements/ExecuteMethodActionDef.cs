@@ -23,7 +23,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// Encapsulates the metadata that describes an execute method action.
 	/// </summary>
 	[Serializable]
-	[XmlType (Namespace=RuleRepositorySchemaNamespaces.IxbeLixSchema)]
+	[XmlType (Namespace=RuleRepositorySchemaDef.Namespace)]
 	public class ExecuteMethodActionDef : RuleActionDef, IExecuteMethodDef
 	{
 		/// <summary>

@@ -12,7 +12,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// Encapsulates the metadata that describes an execute method parameter.
 	/// </summary>
 	[Serializable]
-	[XmlType (Namespace=RuleRepositorySchemaNamespaces.IxbeLixSchema)]
+	[XmlType (Namespace=RuleRepositorySchemaDef.Namespace)]
 	public class ExecuteMethodActionParamDef : RuleRepositoryDefBase
 	{
 		private string _argName;

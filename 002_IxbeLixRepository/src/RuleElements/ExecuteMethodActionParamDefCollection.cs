@@ -14,7 +14,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// parameter is defined by an <see cref="ExecuteMethodActionParamDef"/> instance.
 	/// </summary>
 	[Serializable]
-	[XmlType (Namespace=RuleRepositorySchemaNamespaces.IxbeLixSchema)]
+	[XmlType (Namespace=RuleRepositorySchemaDef.Namespace)]
 	public class ExecuteMethodActionParamDefCollection : RuleRepositoryDefCollection, IEnumerable<ExecuteMethodActionParamDef>
 	{
 		#region Constructors

@@ -3,7 +3,6 @@ using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.Images;
 using IxbeLix.Repository.SchemaOperations;
 using IxbeLix.Repository.Serialization;
 using System.Xml.Serialization;

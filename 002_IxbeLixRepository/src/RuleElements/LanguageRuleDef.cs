@@ -11,8 +11,6 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Differences;
 using System.Xml.Serialization;
-using IxbeLix.Repository.EndUser;
-using IxbeLix.Repository.Images;
 using IxbeLix.Repository.SchemaOperations;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Repository.Vocabulary;

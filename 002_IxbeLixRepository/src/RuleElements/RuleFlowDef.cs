@@ -7,9 +7,7 @@ using System.Xml.Serialization;
 using IxbeLix.Repository.Diagnostics;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Lexicon;
-using IxbeLix.Repository.RuleElements.SchemaModelVersionTransforms;
 using IxbeLix.Repository.RuleFlow;
-using IxbeLix.Repository.Upgrade;
 
 namespace IxbeLix.Repository.RuleElements
 {

@@ -126,12 +126,12 @@ namespace IxbeLix.Repository.RuleFlow
 				if (executeOf != null)
 				{
 					// A rule set that executes itself is drawn as the flow shape; other targets
-					// are drawn as nested flows or nested rule sets, and an unresolved target
+					// are drawn as flow or rule set shapes, and an unresolved target
 					// falls back to a plain rule set shape.
 					if (ReferenceEquals(executeOf, _ruleSetDef))
 						shapeType = RuleFlowShapeType.RuleFlow;
 					else
-						shapeType = executeOf is RuleFlowDef ? RuleFlowShapeType.NestedRuleFlow : RuleFlowShapeType.NestedRuleSet;
+						shapeType = executeOf is RuleFlowDef ? RuleFlowShapeType.RuleFlow : RuleFlowShapeType.RuleSet;
 				}
 				else
 					shapeType = RuleFlowShapeType.RuleSet;

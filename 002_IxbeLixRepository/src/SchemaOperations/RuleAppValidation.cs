@@ -571,7 +571,7 @@ namespace IxbeLix.Repository.SchemaOperations {
 								// A field with a state location must not appear in the schema.
 								// Inactive fields are skipped only in the branch that checks
 								// schema presence.
-								if (flValidateRevision.StateLocation != StateLocation.None) {
+								if (flValidateRevision.StateLocation != StateLocation.EntityState) {
 									if (compareEntDef.Fields.IndexOf(flValidateRevision.Name) >= 0) {
 										schemaReconciliationList.Add(string.Format("RuleApp field {0}.{1} is in schema but not marked as EntityState - is instead: {2}", compareEntDef.Name, flValidateRevision.Name, flValidateRevision.StateLocation));
 									}
@@ -606,7 +606,7 @@ namespace IxbeLix.Repository.SchemaOperations {
 											}
 										}
 
-										if (compareRevisionToEntityFieldDef.StateLocation != StateLocation.None) {
+										if (compareRevisionToEntityFieldDef.StateLocation != StateLocation.EntityState) {
 											schemaReconciliationList.Add(string.Format("Ruleapp field {0} is selected as an external schema field in '{1}' but is set to Temporary or other state location", compareRevisionToEntityFieldDef.AuthoringElementPath, schemaEndPoint));
 										}
 
@@ -1007,7 +1007,7 @@ namespace IxbeLix.Repository.SchemaOperations {
 
 				// End point names must not repeat, and must not match an entity, decision or rule
 				// set name already registered at rule app level.
-				CheckUniqueness(new MetaDef(ep.IsSchemaElement ? DefType.SchemaEndpoint : DefType.NonSchemaEndpoint, ep.Name, ruleAppDef.EndPointsRoot.AuthoringElementPath), uniqueRuleAppOtherList, false, true, uniqueRuleAppEntityList);
+				CheckUniqueness(new MetaDef(ep.IsSchemaElement ? DefType.SchemaEndPoint : DefType.EndPoint, ep.Name, ruleAppDef.EndPointsRoot.AuthoringElementPath), uniqueRuleAppOtherList, false, true, uniqueRuleAppEntityList);
 
 				if (ep is ISchemaEndPoint) {
 					CheckActiveSchema(ruleAppDef, (ISchemaEndPoint)ep, multActiveSchemasList, schemaReconciliationList);

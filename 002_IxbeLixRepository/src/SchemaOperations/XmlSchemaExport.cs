@@ -180,11 +180,11 @@ namespace IxbeLix.Repository.SchemaOperations
 				if (fieldBase.IsActive)
 				{     
 					// In temp-only mode only TemporaryState fields are kept; otherwise only
-					// WorkingMemory fields pass the next check, so any other state location is
+					// EntityState fields pass the next check, so any other state location is
 					// dropped in both modes.
 					if (!tempOnly || fieldBase.StateLocation == StateLocation.TemporaryState)
 					{
-						if ( tempOnly || fieldBase.StateLocation == StateLocation.WorkingMemory )
+						if ( tempOnly || fieldBase.StateLocation == StateLocation.EntityState )
 						{
 							XmlSchemaElement xmlSchemaElement;
 							if (fieldBase.CustomXmlNameIsAttribute)

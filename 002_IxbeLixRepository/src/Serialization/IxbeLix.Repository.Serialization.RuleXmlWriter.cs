@@ -5,15 +5,10 @@ using System.Collections.Specialized;
 
 using IxbeLix.Common;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Rest;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.RuleFlow;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.ValueTypes;
-using IxbeLix.Repository.DataBinding;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Caching;
-using IxbeLix.Serialization;
 
 namespace IxbeLix.Repository.Serialization
 {

@@ -11,13 +11,8 @@ namespace IxbeLix.Repository.Serialization
   using IxbeLix.Repository.Vocabulary;
   using IxbeLix.Repository.Vocabulary.DefTemplates;
   using IxbeLix.Repository.Data;
-  using IxbeLix.Repository.Tenancy;
-  using IxbeLix.Repository.ChangeManagement;
-  using IxbeLix.Repository.MetadataReview;
   using IxbeLix.Common;
   using System.Security.Policy;
-  using IxbeLix.Repository.Packaging;
-  using IxbeLix.Repository.QualityManagement;
 
 
   internal sealed partial class RuleXmlReader

@@ -33,7 +33,7 @@ namespace IxbeLix.Repository.Serialization
 			// The table holds boxed longs because ToEnum looks names up in it; the result is
 			// narrowed to Int32 before the enum cast, so the table values must stay within Int32
 			// range.
-			return ((IxbeLix.Repository.Vocabulary.TemplateScope)(System.Int32)(this.ToEnum(s, this.TemplateScopeValues, "global::IxbeLix.Repository.Vocabulary.TemplateScope")));
+			return ((IxbeLix.Repository.Vocabulary.TemplateScope)(System.Int32)(ToEnum(s, this.TemplateScopeValues, "global::IxbeLix.Repository.Vocabulary.TemplateScope")));
 		}
 		
 		/// <summary>
@@ -468,7 +468,7 @@ namespace IxbeLix.Repository.Serialization
 							{
 								// Read_DataType turns the element text into the enum and is
 								// expected to reject names it does not know.
-								o.DataType = this.Read_DataType(_reader.ReadElementString());
+								o.DataType = Read_DataType(_reader.ReadElementString());
 							}
 							else
 								UnknownNode(o, string.Concat(UnknownRuleRepositoryDefBaseElementNames, @", http://www.ixbelix.com/XmlSchema/Schema:DataType"));

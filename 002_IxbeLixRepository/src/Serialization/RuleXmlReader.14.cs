@@ -7,12 +7,7 @@ namespace IxbeLix.Repository.Serialization {
     using System.Xml;
     using System.Xml.Serialization;
     using IxbeLix.Repository;
-    using IxbeLix.Repository.XsdTypes;
     using IxbeLix.Repository.DecisionTables;
-    using IxbeLix.Repository.ProjectIntegration.TfsServices;
-    using IxbeLix.Repository.Rendering;
-    using IxbeLix.Repository.Rendering.Locator;
-    using IxbeLix.Repository.Rendering.Questions;
     using IxbeLix.Repository.Vocabulary;
 
     internal sealed partial class RuleXmlReader {

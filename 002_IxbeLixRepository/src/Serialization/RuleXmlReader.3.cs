@@ -746,7 +746,7 @@ namespace IxbeLix.Repository.Serialization {
                             // Unlike the string DataType fields, InputType is converted through
                             // Read_DataType. Text it does not recognise is handled there, not
                             // here.
-                            o.InputType = this.Read_DataType(_reader.ReadElementString());
+                            o.InputType = Read_DataType(_reader.ReadElementString());
                         }
                         else if (((_reader.LocalName == "ArgValue") 
                                     && (_reader.NamespaceURI == Ns))) {

@@ -9,15 +9,8 @@ namespace IxbeLix.Repository.Serialization
     using System.Collections.Specialized;
     using IxbeLix.Repository;
     using IxbeLix.Repository.RuleElements;
-    using IxbeLix.Repository.ValueTypes;
     using IxbeLix.Repository.DecisionTables;
-    using IxbeLix.Repository.ExplicitOperations;
-    using IxbeLix.Repository.ActionGroups;
     using IxbeLix.Common;
-    using IxbeLix.Repository.Tests;
-    using IxbeLix.Repository.Rulebooks;
-    using IxbeLix.Repository.BusinessTranslations;
-    using IxbeLix.Repository.BusinessEntities;
 
     internal sealed partial class RuleXmlReader
     {

@@ -83,7 +83,7 @@ namespace IxbeLix.Repository.Serialization
                 default:
                     // Unknown constants throw rather than defaulting, so a bad enum text stops the
                     // whole read.
-                    throw CreateUnknownConstantException(s, typeof(RuleElements.SourceDocumentDataType));
+                    throw CreateUnknownConstantException(s, typeof(SourceDocumentDataType));
             }
         }
 

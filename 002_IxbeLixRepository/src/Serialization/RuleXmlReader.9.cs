@@ -8,14 +8,7 @@ namespace IxbeLix.Repository.Serialization {
     using System.Xml;
     using System.Linq;
     using IxbeLix.Repository.RuleElements;
-    using IxbeLix.Repository.Rendering;
     using IxbeLix.Repository.Vocabulary;
-    using IxbeLix.Repository.Validation;
-    using IxbeLix.Repository.RuleActions;
-    using IxbeLix.Repository.ServiceReferences;
-    using IxbeLix.Repository.ExpressionElements;
-    using IxbeLix.Repository.RuleExceptions;
-    using IxbeLix.Repository.Tests;
     using IxbeLix.Repository;
     
     
@@ -602,7 +595,7 @@ namespace IxbeLix.Repository.Serialization {
                 target.Comments = source.Comments;
             }
             if (source.AttributesSpecified) {
-                foreach (var item in source.Attributes) {
+                foreach (RuleRepositoryDefBase.DefMetadataCollectionCollection.CollectionItem item in source.Attributes) {
                     target.Attributes[item.Key] = item.Collection;
                 }
             }

@@ -2,12 +2,10 @@ namespace IxbeLix.Repository.Serialization {
     using IxbeLix.Common;
     using IxbeLix.Repository;
     using IxbeLix.Repository.Serialization;
-    using IxbeLix.Repository.DecisionTable;
     using IxbeLix.Repository.Vocabulary;
     using IxbeLix.Repository.EndPoints;
     using IxbeLix.Repository.Rules;
     using System.Linq;
-    using System.Data;
     using System.Collections;
     using System.Xml;
     using System.Xml.Serialization;

@@ -1,11 +1,6 @@
 using System;
 using System.Xml;
 using IxbeLix.Repository;
-using IxbeLix.Repository.DataModel;
-using IxbeLix.Repository.DataModel.RelationalTables;
-using IxbeLix.Repository.EntityOverlays;
-using IxbeLix.Repository.RepositoryItems;
-using IxbeLix.Repository.RepositoryItems.Deployment;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Vocabulary;
 

@@ -298,9 +298,9 @@ namespace IxbeLix.Repository.Serialization
 			WriteXsiTypeStartElement(n, ns, o, needType, "DecisionDef", "http://www.ixbelix.com/XmlSchema/Schema");
 			Write_RuleRepositoryDefBase_XmlAttributes(o);
 			Write_RuleRepositoryDefBase_XmlElements(o);
-			// XmlConvert formats with the invariant culture, so IDs like 1234 never pick up locale
-			// digit grouping.
-			WriteElementStringRaw("DecisionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.DecisionID))));
+			// XmlConvert writes the Guid in the plain form that XmlConvert.ToGuid reads back, so the
+			// ID survives a save and load unchanged.
+			WriteElementStringRaw("DecisionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.DecisionID))));
 			IxbeLix.Repository.DecisionTables.ConditionNodeDefCollection a_ConditionNodes = o.ConditionNodes;
 			// A null collection omits the wrapper element entirely, while an empty one still
 			// writes an empty ConditionNodes element; the two are distinguishable on read.
@@ -360,7 +360,7 @@ namespace IxbeLix.Repository.Serialization
 			if (o.DisplayNameSpecified) {
 				WriteElementString("DisplayName", "http://www.ixbelix.com/XmlSchema/Schema", ((IxbeLix.Repository.DecisionTables.ActionDimensionDef)(o)).DisplayName);
 			}
-			WriteElementStringRaw("DimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.DimensionID))));
+			WriteElementStringRaw("DimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.DimensionID))));
 			WriteElementString("FieldName", "http://www.ixbelix.com/XmlSchema/Schema", ((IxbeLix.Repository.DecisionTables.ActionDimensionDef)(o)).FieldName);
 			IxbeLix.Repository.DecisionTables.ActionValueDefCollection a_ActionValues = ((IxbeLix.Repository.DecisionTables.ActionDimensionDef)(o)).ActionValues;
 			if (a_ActionValues != null) {
@@ -633,7 +633,7 @@ namespace IxbeLix.Repository.Serialization
 			if (WriteNullElementIfNull(n, ns, o, isNullable)) return;
 			if (!needType && (o.GetType() != typeof(IxbeLix.Repository.RuleFlow.RuleFlowConnectionState))) throw CreateUnknownTypeException(o);
 			WriteXsiTypeStartElement(n, ns, o, needType, "RuleFlowConnectionState", "http://www.ixbelix.com/XmlSchema/Schema");
-			Write_ConnectionLayout("Layout", "http://www.ixbelix.com/XmlSchema/Schema", ((IxbeLix.Repository.RuleFlow.ConnectionLayout)(o.Layout)), false, false);
+			Write_ConnectionLayout("Layout", "http://www.ixbelix.com/XmlSchema/Schema", ((IxbeLix.Repository.Designer.ConnectionLayout)(o.Layout)), false, false);
 			WriteEndElement(o);
 		}
 

@@ -23,10 +23,10 @@ namespace IxbeLix.Repository.Serialization
             if (WriteNullElementIfNull(n, ns, o, isNullable)) return;
             if (!needType && !(o.GetType() == typeof(global::IxbeLix.Repository.RuleFlow.RuleFlowDesignerItemLayout))) throw CreateUnknownTypeException(o);
             WriteXsiTypeStartElement(n, ns, o, needType, "RuleFlowDesignerItemLayout", Ns);
-            WriteElementStringRaw("ID", Ns, XmlConvert.ToString(((global::System.Int32)o.ID)));
+            WriteElementStringRaw("ID", Ns, XmlConvert.ToString(((global::System.Guid)o.ID)));
             if (o.ParentIDSpecified)
             {
-                WriteElementStringRaw("ParentID", Ns, XmlConvert.ToString(((global::System.Int32)o.ParentID)));
+                WriteElementStringRaw("ParentID", Ns, XmlConvert.ToString(((global::System.Guid)o.ParentID)));
             }
             WriteElementStringRaw("Left", Ns, XmlConvert.ToString(((global::System.Int32)o.Left)));
             WriteElementStringRaw("Top", Ns, XmlConvert.ToString(((global::System.Int32)o.Top)));
@@ -102,10 +102,10 @@ namespace IxbeLix.Repository.Serialization
             if (!(t__dotnetTypeToWrite == typeof(global::IxbeLix.Repository.Designer.DesignerItemLayout))) throw CreateUnknownTypeException(o);
             }
             WriteXsiTypeStartElement(n, ns, o, needType, "DesignerItemLayout", Ns);
-            WriteElementStringRaw("ID", Ns, XmlConvert.ToString(((global::System.Int32)o.ID)));
+            WriteElementStringRaw("ID", Ns, XmlConvert.ToString(((global::System.Guid)o.ID)));
             if (o.ParentIDSpecified)
             {
-                WriteElementStringRaw("ParentID", Ns, XmlConvert.ToString(((global::System.Int32)o.ParentID)));
+                WriteElementStringRaw("ParentID", Ns, XmlConvert.ToString(((global::System.Guid)o.ParentID)));
             }
             WriteElementStringRaw("Left", Ns, XmlConvert.ToString(((global::System.Int32)o.Left)));
             WriteElementStringRaw("Top", Ns, XmlConvert.ToString(((global::System.Int32)o.Top)));
@@ -170,9 +170,9 @@ namespace IxbeLix.Repository.Serialization
             if (WriteNullElementIfNull(n, ns, o, isNullable)) return;
             if (!needType && !(o.GetType() == typeof(global::IxbeLix.Repository.Designer.ConnectionLayout))) throw CreateUnknownTypeException(o);
             WriteXsiTypeStartElement(n, ns, o, needType, "ConnectionLayout", Ns);
-            WriteElementStringRaw("ID", Ns, XmlConvert.ToString(((global::System.Int32)o.ID)));
-            WriteElementStringRaw("SourceID", Ns, XmlConvert.ToString(((global::System.Int32)o.SourceID)));
-            WriteElementStringRaw("SinkID", Ns, XmlConvert.ToString(((global::System.Int32)o.SinkID)));
+            WriteElementStringRaw("ID", Ns, XmlConvert.ToString(((global::System.Guid)o.ID)));
+            WriteElementStringRaw("SourceID", Ns, XmlConvert.ToString(((global::System.Guid)o.SourceID)));
+            WriteElementStringRaw("SinkID", Ns, XmlConvert.ToString(((global::System.Guid)o.SinkID)));
             WriteElementStringRaw("SourcePort", Ns, XmlConvert.ToString(((global::System.Int32)o.SourcePort)));
             WriteElementStringRaw("SinkPort", Ns, XmlConvert.ToString(((global::System.Int32)o.SinkPort)));
             if (o.RouteSpecified)
@@ -584,7 +584,7 @@ namespace IxbeLix.Repository.Serialization
             {
                 // wrapped is true so the group writes inside its own Attributes element.
                 // isNullable is false, so a null group writes nothing.
-                WriteSerializable(((global::IxbeLix.Repository.RuleRepositoryAttributeGroup)def.Attributes), "Attributes", Ns, false, true);
+                WriteSerializable(((global::IxbeLix.Repository.RuleRepositoryDefBase.DefMetadataCollectionCollection)def.Attributes), "Attributes", Ns, false, true);
             }
             if (def.SecurityPermissionsSpecified)
             {

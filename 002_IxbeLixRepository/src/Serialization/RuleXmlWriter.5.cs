@@ -16,8 +16,8 @@ namespace IxbeLix.Repository.Serialization {
             WriteElementString("OverrideWhen", Ns, ((string)o.OverrideWhen));
             // Both dates are always written, even when unset, so a default DateTime is serialized
             // as its own value rather than omitted.
-            WriteElementStringRaw("EffectiveDate", Ns, this.FromDateTime(((global::System.DateTime)o.EffectiveDate)));
-            WriteElementStringRaw("CreatedAsOfDate", Ns, this.FromDateTime(((global::System.DateTime)o.CreatedAsOfDate)));
+            WriteElementStringRaw("EffectiveDate", Ns, FromDateTime(((global::System.DateTime)o.EffectiveDate)));
+            WriteElementStringRaw("CreatedAsOfDate", Ns, FromDateTime(((global::System.DateTime)o.CreatedAsOfDate)));
             WriteEndElement(o);
         }
         
@@ -110,8 +110,8 @@ namespace IxbeLix.Repository.Serialization {
             if (o.CreatedAsOfDateFormulaSpecified) {
                 WriteElementString("CreatedAsOfDateFormula", Ns, ((string)o.CreatedAsOfDateFormula));
             }
-            WriteElementStringRaw("EffectiveDate", Ns, this.FromDateTime(((global::System.DateTime)o.EffectiveDate)));
-            WriteElementStringRaw("CreatedAsOfDate", Ns, this.FromDateTime(((global::System.DateTime)o.CreatedAsOfDate)));
+            WriteElementStringRaw("EffectiveDate", Ns, FromDateTime(((global::System.DateTime)o.EffectiveDate)));
+            WriteElementStringRaw("CreatedAsOfDate", Ns, FromDateTime(((global::System.DateTime)o.CreatedAsOfDate)));
             // XmlConvert renders the bool as lowercase "true" or "false", the xsd:boolean form,
             // independent of culture.
             WriteElementStringRaw("RequiresVersionOverride", Ns, global::System.Xml.XmlConvert.ToString(((bool)o.RequiresVersionOverride)));
@@ -575,9 +575,9 @@ namespace IxbeLix.Repository.Serialization {
             
             WriteElementString("WebServiceEndPointName", Ns, ((string)o.WebServiceEndPointName));
             WriteElementString("OperationName", Ns, ((string)o.OperationName));
-            // Retry and TimeoutMs are always written, so a default false or 0 appears in the
+            // Retry and TimeoutMs are always written, so a default 0 appears in the
             // output rather than being omitted.
-            WriteElementStringRaw("Retry", Ns, global::System.Xml.XmlConvert.ToString(((bool)o.Retry)));
+            WriteElementStringRaw("Retry", Ns, global::System.Xml.XmlConvert.ToString(((int)o.Retry)));
             // TimeoutMs is written as an invariant integer, for example 30000 stays "30000" with
             // no group separators.
             WriteElementStringRaw("TimeoutMs", Ns, global::System.Xml.XmlConvert.ToString(((int)o.TimeoutMs)));

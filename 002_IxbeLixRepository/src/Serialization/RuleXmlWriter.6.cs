@@ -9,7 +9,7 @@ namespace IxbeLix.Repository.Serialization {
     
     
     /// <remarks/>
-    internal sealed partial class RuleXmlWriter : System.Xml.Serialization.XmlSerializationWriter {
+    internal sealed partial class RuleXmlWriter {
         private string GetTemplateScope(IxbeLix.Repository.Vocabulary.TemplateScope v) {
             string s = null;
             switch (v) {
@@ -47,7 +47,7 @@ namespace IxbeLix.Repository.Serialization {
             Write_RuleRepositoryDefBase_XmlElements(o);
             // The data type is written as element text through its conversion helper, so the
             // element holds a name rather than a number.
-            WriteElementString(@"DataType", Ns, Write_DataType(((IxbeLix.Repository.Vocabulary.DataType)o.DataType)));
+            WriteElementString(@"DataType", Ns, Write_DataType(((IxbeLix.Repository.DataType)o.DataType)));
             WriteEndElement((object)o);
         }
         
@@ -69,7 +69,7 @@ namespace IxbeLix.Repository.Serialization {
             Write_RuleRepositoryDefBase_XmlElements(o);
             // Category is written as a nested element with isNullable false and needType false, so
             // no nil marker or xsi:type is requested for it.
-            Write_TemplateCategory(@"Category", Ns, ((IxbeLix.Repository.Vocabulary.TemplateCategory)o.Category), false, false);
+            Write_TemplateCategory(@"Category", Ns, ((IxbeLix.Repository.Templates.Categories.TemplateCategory)o.Category), false, false);
             WriteEndElement((object)o);
         }
         
@@ -286,7 +286,7 @@ namespace IxbeLix.Repository.Serialization {
             }
             // The copy mode is turned into text by its own mapping, so an unmapped value fails
             // there rather than writing a number.
-            WriteElementString(@"CopyMode", Ns, GetCopyMode(((IxbeLix.Repository.Vocabulary.CopyMode)o.CopyMode)));
+            WriteElementString(@"CopyMode", Ns, GetCopyMode(((IxbeLix.Repository.RuleElements.CopyMode)o.CopyMode)));
             WriteEndElement((object)o);
         }
         
@@ -303,7 +303,7 @@ namespace IxbeLix.Repository.Serialization {
         
         private void Write_NotificationTemplateDef(string n, string ns, IxbeLix.Repository.Vocabulary.NotificationTemplateDef o, bool isNullable, bool needType) {
             if (!Write_TemplateDef_Start(n, ns, (IxbeLix.Repository.Vocabulary.TemplateDef)o, isNullable, needType, typeof(IxbeLix.Repository.Vocabulary.NotificationTemplateDef))) return;
-            WriteElementString(@"NotificationType", Ns, Write_NotificationType(((IxbeLix.Repository.Vocabulary.NotificationType)o.NotificationType)));
+            WriteElementString(@"NotificationType", Ns, Write_NotificationType(((IxbeLix.Repository.NotificationType)o.NotificationType)));
             // XmlConvert gives the lowercase schema forms "true" and "false". These need no
             // escaping, hence the raw write.
             WriteElementStringRaw(@"AllowMultipleNotifications", Ns, System.Xml.XmlConvert.ToString(((bool)o.AllowMultipleNotifications)));
@@ -340,7 +340,7 @@ namespace IxbeLix.Repository.Serialization {
             WriteElementString(@"AssignReturnValueToName", Ns, ((string)o.AssignReturnValueToName));
             // The target field is a nested element written with isNullable false and needType
             // false. It comes between the return name and the input values.
-            Write_CalcDef(@"AssignReturnValueToField", Ns, ((IxbeLix.Repository.RuleElements.CalcDef)o.AssignReturnValueToField), false, false);
+            Write_CalcDef(@"AssignReturnValueToField", Ns, ((IxbeLix.Repository.CalcDef)o.AssignReturnValueToField), false, false);
             IxbeLix.Repository.RuleElements.ExecuteRestServiceActionParameterValueDefCollection a4 = ((IxbeLix.Repository.RuleElements.ExecuteRestServiceActionParameterValueDefCollection)o.InputValues);
             if ((a4 != null)) {
                 WriteStartElement(@"InputValues", Ns, ((object)null), false);
@@ -382,7 +382,7 @@ namespace IxbeLix.Repository.Serialization {
             Write_RuleRepositoryDefBase_XmlElements(o);
             // ArgValue is nested inside the return value element, with isNullable false and
             // needType false.
-            Write_CalcDef(@"ArgValue", Ns, ((IxbeLix.Repository.RuleElements.CalcDef)o.ArgValue), false, false);
+            Write_CalcDef(@"ArgValue", Ns, ((IxbeLix.Repository.CalcDef)o.ArgValue), false, false);
             WriteEndElement((object)o);
         }
         
@@ -401,7 +401,7 @@ namespace IxbeLix.Repository.Serialization {
             if ((a3 != null)) {
                 WriteStartElement(@"SortFields", Ns, ((object)null), false);
                 for (int ia3 = 0; ia3 < ((int)a3.Count); ia3++) {
-                    Write_NameSortOrderDef(@"NameSortOrderDef", Ns, ((IxbeLix.Repository.RuleElements.NameSortOrderDef)a3[ia3]), true, false);
+                    Write_NameSortOrderDef(@"NameSortOrderDef", Ns, ((IxbeLix.Repository.NameSortOrderDef)a3[ia3]), true, false);
                 }
                 WriteEndElement();
             }

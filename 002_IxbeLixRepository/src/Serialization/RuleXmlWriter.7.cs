@@ -6,11 +6,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Common.Utilities.Validation;
-using IxbeLix.Repository.Decisioning;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
-using IxbeLix.Repository.Schema;
 using IxbeLix.Repository.Vocabulary;
 
 namespace IxbeLix.Repository.Serialization

@@ -20,7 +20,7 @@ namespace IxbeLix.Repository.Service
 		{
 			// Stored as XML and rebuilt on each read of Def, so the def is copied into State here,
 			// not referenced.
-			State["__def"] = Data.Def.ToXml(def);
+			State["__def"] = Def.ToXml(def);
 			State["__error"] = error.ToString();
 		}
 
@@ -31,7 +31,7 @@ namespace IxbeLix.Repository.Service
 		public IxbeLixCatalogException(Data.Def def, IxbeLixCatalogError error, string errorSpecificMsg)
 			: base(GetMessage(def, error, errorSpecificMsg))
 		{
-			State["__def"] = Data.Def.ToXml(def);
+			State["__def"] = Def.ToXml(def);
 			State["__error"] = error.ToString();
 			// Kept in State for the trip across service calls, though no property here reads it
 			// back.
@@ -45,7 +45,7 @@ namespace IxbeLix.Repository.Service
 		public IxbeLixCatalogException(Data.Def def, IxbeLixCatalogError error, Exception innerException)
 			: base(GetMessage(def, error), innerException)
 		{
-			State["__def"] = Data.Def.ToXml(def);
+			State["__def"] = Def.ToXml(def);
 			State["__error"] = error.ToString();
 		}
 
@@ -135,7 +135,7 @@ namespace IxbeLix.Repository.Service
 		protected IxbeLixCatalogException(string message, Exception innerException, Data.Def def, IxbeLixCatalogError error)
 			: base(message, innerException)
 		{
-			State["__def"] = Data.Def.ToXml(def);
+			State["__def"] = Def.ToXml(def);
 			State["__error"] = error.ToString();
 		}
 

@@ -12,12 +12,8 @@ using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Common.Xml.Schema.Xsd;
-using IxbeLix.Repository.DataSchema;
-using IxbeLix.Repository.DataSchema.Types;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.ServiceContracts;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Status;
 using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.ViewsAndControllers;
 

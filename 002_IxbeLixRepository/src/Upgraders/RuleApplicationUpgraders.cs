@@ -304,12 +304,12 @@ namespace IxbeLix.Repository.Upgraders
                         {
                             SqlQueryDef sqlQuery = (SqlQueryDef)dataElement;
 
-                            // The resulting mapping is: Enumeration becomes NumModifiedRows, Value
+                            // The resulting mapping is: Identity becomes NumModifiedRows, Value
                             // becomes Rows, and NumModifiedRows and Rows stay as they are. Any
                             // other return type is left untouched.
                             switch (sqlQuery.SqlQuerySettings.CommandReturnType)
                             {
-                                case CommandReturnType.Enumeration:
+                                case CommandReturnType.Identity:
                                     sqlQuery.SqlQuerySettings.CommandReturnType = CommandReturnType.NumModifiedRows;
                                     break;
                                 case CommandReturnType.NumModifiedRows:
@@ -1298,7 +1298,7 @@ namespace IxbeLix.Repository.Upgraders
                             // dereferenced and throws. Fields that already have a state location
                             // are left alone.
                             if (field.DataType == DataType.Entity
-                                && field.StateLocation == StateLocation.None
+                                && field.StateLocation == StateLocation.EntityState
                                 && ruleApp.Entities[field.DataTypeEntityName].ExternalSchemaEntityDef != null)
                             {
                                 field.StateLocation = StateLocation.TemporaryState;

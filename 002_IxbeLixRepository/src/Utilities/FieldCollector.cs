@@ -1,7 +1,5 @@
 using IxbeLix.Annotations;
 using IxbeLix.Repository.Decisions;
-using IxbeLix.Repository.Entities;
-using IxbeLix.Repository.EO;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Serialization;
 using System;

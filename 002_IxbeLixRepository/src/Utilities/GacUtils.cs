@@ -8,7 +8,6 @@ using IxbeLix.Repository.Utilities.Native;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Runtime;
-using IxbeLix.Common.Log;
 
 namespace IxbeLix.Repository.Utilities
 {

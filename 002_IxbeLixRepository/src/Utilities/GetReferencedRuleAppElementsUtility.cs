@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using IxbeLix.Common;
 using IxbeLix.Repository.Client;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Evaluation;
-using IxbeLix.Repository.Rendering;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.Transaction;
 using IxbeLix.Repository.DataTypes;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Common.ExpressionEngine;
-using IxbeLix.Common.WCF;
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Repository.RuleLanguage;
 
 namespace IxbeLix.Repository.Utilities
 {

@@ -10,7 +10,7 @@ using System.Xml.Serialization;
 namespace IxbeLix.Repository.Vocabulary
 {
     [Serializable]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DataTypeImpersonationDef : ImpersonationDef
     {
         private DataType _dataType;

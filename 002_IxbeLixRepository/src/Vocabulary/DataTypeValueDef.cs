@@ -11,7 +11,7 @@ using System.Xml.Serialization;
 namespace IxbeLix.Repository.Vocabulary
 {
     [Serializable]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DataTypeValueDef : PlaceholderValueDef
     {
         private DataType _dataType;

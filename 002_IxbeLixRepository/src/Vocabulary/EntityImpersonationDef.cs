@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 namespace IxbeLix.Repository.Vocabulary
 {
     [Serializable]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class EntityImpersonationDef : ImpersonationDef
     {
         private string _entityName;

@@ -1,7 +1,6 @@
 using System;
 using IxbeLix.Repository;
 using System.Xml.Serialization;
-using IxbeLix.Repository.ValueTypes;
 using IxbeLix.Repository.RuleElements;
 using System.Collections.Generic;
 using IxbeLix.Repository.Expressions;
@@ -9,7 +8,6 @@ using IxbeLix.Repository.Differences;
 using System.ComponentModel;
 using IxbeLix.Common.Utilities;
 using System.Linq;
-using IxbeLix.Repository.RuleSchema;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using IxbeLix.Repository.Lexicon;
@@ -17,7 +15,6 @@ using IxbeLix.Repository.Platforms;
 using IxbeLix.Repository.Templates;
 using IxbeLix.Repository.Templates.Categories;
 
-using IxbeLix.Repository.RuleSchema;
 
 
 namespace IxbeLix.Repository.Vocabulary

@@ -11,7 +11,7 @@ namespace IxbeLix.Repository.Vocabulary
     [XmlInclude(typeof(DataTypeImpersonationDef))]
     [XmlInclude(typeof(EntityImpersonationDef))]
     [XmlInclude(typeof(CategoryImpersonationDef))]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public abstract class ImpersonationDef : RuleRepositoryDefBase
     {
         public abstract ImpersonationDefType ImpersonationDefType { get; }

@@ -8,7 +8,7 @@ using IxbeLix.Common.Utilities;
 namespace IxbeLix.Repository.Vocabulary
 {
     [Serializable]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     [XmlInclude(typeof(DataTypeImpersonationDef))]
     [XmlInclude(typeof(EntityImpersonationDef))]
     public class ImpersonationDefCollection : RuleRepositoryDefCollection, IEnumerable<ImpersonationDef>

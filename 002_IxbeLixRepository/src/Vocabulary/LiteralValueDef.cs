@@ -9,7 +9,7 @@ using System.Xml.Serialization;
 namespace IxbeLix.Repository.Vocabulary
 {
     [Serializable]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class LiteralValueDef : PlaceholderValueDef
     {
         private string _value;

@@ -7,11 +7,8 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleSchema;
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.ValueTypes;
 
-using IxbeLix.Repository.RuleSchema;
 
 namespace IxbeLix.Repository.Vocabulary
 {

@@ -12,7 +12,7 @@ namespace IxbeLix.Repository.Vocabulary
     [XmlInclude(typeof(LiteralValueDef))]
     [XmlInclude(typeof(ListValueDef))]
     [XmlInclude(typeof(ExpressionValueDef))]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public abstract class PlaceholderValueDef : RuleRepositoryDefBase, IRuleFunctionDataTypeProvider
     {
         public abstract PlaceholderValueDefType PlaceholderValueDefType { get;}

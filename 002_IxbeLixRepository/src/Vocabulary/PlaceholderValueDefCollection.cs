@@ -13,7 +13,7 @@ namespace IxbeLix.Repository.Vocabulary
     [XmlInclude(typeof(LiteralValueDef))]
     [XmlInclude(typeof(ListValueDef))]
     [XmlInclude(typeof(ExpressionValueDef))]
-    [XmlType(Namespace = Constants.IxbeLixXmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class PlaceholderValueDefCollection : RuleRepositoryDefCollection, IEnumerable<PlaceholderValueDef>
     {
         public PlaceholderValueDefCollection()

@@ -4,11 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.ValueTypes;
 using IxbeLix.Repository.Templates;
 using IxbeLix.Repository.RuleElements;
 
-using IxbeLix.Repository.RuleSchema;
 
 
 

@@ -167,7 +167,7 @@ namespace IxbeLix.Repository.Vocabulary
             {
                 // The change events fire only when the helper reports that the collection really
                 // changed.
-                if (RuleRepositoryDefCollection.UpdateReferenceReturnChangeFlag(ref _placeholders,
+                if (RuleRepositoryDefCollection.UpdateReferenceReturnChangeFlag<TemplatePlaceholderDefCollection, TemplatePlaceholderDef>(ref _placeholders,
                                                                                 value,
                                                                                 this,
                                                                                 false,

@@ -6,7 +6,6 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.ExpressionModel;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Repository.Templates;
 using IxbeLix.Repository.Utilities;
@@ -22,7 +21,7 @@ namespace IxbeLix.Repository.Vocabulary
     /// template's Guid and the action type it compiles to, so the action can be rebuilt when the
     /// template is removed.
     /// </summary>
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class TemplateValueDef : RuleElementDef
     {
         public TemplateValueDef() :

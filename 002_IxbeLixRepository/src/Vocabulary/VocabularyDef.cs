@@ -7,8 +7,6 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.Search;
-using IxbeLix.Repository.ExpressionModel;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Shared;
@@ -190,7 +188,7 @@ namespace IxbeLix.Repository.Vocabulary
             xs.Add(XmlSchema.Read(Utility.GetResourceStreamByName("Resources.GuidSimpleType.xsd"), null));
             xs.Add(XmlSchema.Read(Utility.GetResourceStreamByName("Resources.RuleApplicationDef.xsd"), null));
 
-            return new XmlQualifiedName("VocabularyDef", RuleXmlSchemaInfo.XlmNamespace);
+            return new XmlQualifiedName("VocabularyDef", RuleRepositorySchemaDef.Namespace);
         }
 
         #endregion

@@ -8,10 +8,8 @@ namespace IxbeLix.Runtime.Engine.Compiler {
 	using ImplicitCasting;
 	using Instrumentation;
 	using Logic;
-	using Logic.Schema;
 	using Repository.Constraints;
 	using Repository.Infos;
-	using Repository.Values;
 	using State;
 
 	internal static class ExpressionBuilder {

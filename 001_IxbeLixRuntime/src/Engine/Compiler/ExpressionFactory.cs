@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using IxbeLix.Runtime.Engine.Logic;
-using IxbeLix.Runtime.Engine.Utility;
 
 namespace IxbeLix.Runtime.Engine.Compiler
 {
@@ -220,7 +219,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
 
 
         // |\ Overloads to choose the correct implementation
-        internal static Expression Call(Expression instanceExpr, MethodInfo methodInfo, params Expression[] args)
+        internal static Expression Call(this Expression instanceExpr, MethodInfo methodInfo, params Expression[] args)
         {
             // The choice depends on the declaring type, not on instanceExpr.Type. Only members of
             // value types go through the temporary-variable path, and reference types are called
@@ -270,7 +269,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
         }
 
         // |\ Overloads to choose the correct implementation
-        internal static Expression Property(Expression expression, PropertyInfo property)
+        internal static Expression Property(this Expression expression, PropertyInfo property)
         {
             if (property.DeclaringType.IsValueType)
                 return PropertyWithBlockCheck(expression, property);

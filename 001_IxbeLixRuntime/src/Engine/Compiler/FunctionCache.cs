@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using IxbeLix.Runtime.Engine.Logic;
-using IxbeLix.Runtime.Engine.Utility;
 
 namespace IxbeLix.Runtime.Engine.Compiler
 {

@@ -5,14 +5,10 @@ using IxbeLix.Common;
 using IxbeLix.Common.Instrumentation;
 using System.Linq.Expressions;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Conditions.Linq;
-using IxbeLix.Repository.EndPoints.ValueProviders;
-using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.Instrumentation;
-using IxbeLix.Runtime.Engine.Stubbing;
 
 namespace IxbeLix.Runtime.Engine.Compiler
 {

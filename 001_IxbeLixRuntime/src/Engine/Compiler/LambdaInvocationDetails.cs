@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using IxbeLix.Runtime.Engine.ValueStacks;
 
 namespace IxbeLix.Runtime.Engine.Compiler
 {

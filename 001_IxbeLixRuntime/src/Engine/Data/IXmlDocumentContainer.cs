@@ -3,7 +3,6 @@ using System.Xml.XPath;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Runtime.Engine.Constraints;
 
 namespace IxbeLix.Runtime.Engine.Data
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection;
+using FieldInfo = System.Reflection.FieldInfo;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Instrumentation;
 using IxbeLix.Runtime.Engine.State;

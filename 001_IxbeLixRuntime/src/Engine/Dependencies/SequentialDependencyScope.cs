@@ -5,8 +5,6 @@ using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Instrumentation;
-using IxbeLix.Runtime.Collections;
-using IxbeLix.Runtime.Engine.Tracing;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 

@@ -61,10 +61,10 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting {
 			// The range limits are taken from decimal's bounds after rounding to double and float.
 			// Values outside them would throw in the decimal constructor, so the TryCast methods
 			// reject them first.
-			_minDoubleValue = Convert.ToDouble(decimal.MinValue);
-			_maxDoubleValue = Convert.ToDouble(decimal.MaxValue);
-			_minFloatValue = Convert.ToSingle(decimal.MinValue);
-			_maxFloatValue = Convert.ToSingle(decimal.MaxValue);
+			_minDoubleValue = System.Convert.ToDouble(decimal.MinValue);
+			_maxDoubleValue = System.Convert.ToDouble(decimal.MaxValue);
+			_minFloatValue = System.Convert.ToSingle(decimal.MinValue);
+			_maxFloatValue = System.Convert.ToSingle(decimal.MaxValue);
 
 			_tryCastStringMethodInfo = new TryCastDelegate<string>(TryCastString).Method;
 			_tryCastDoubleMethodInfo = new TryCastDelegate<double>(TryCastDouble).Method;

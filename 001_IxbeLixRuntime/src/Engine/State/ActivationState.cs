@@ -4,7 +4,6 @@ using System.Linq;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository;
 using IxbeLix.Runtime.Engine.Instrumentation;
-using IxbeLix.Runtime.Collections;
 using IxbeLix.Runtime.Engine.State.Elements;
 
 namespace IxbeLix.Runtime.Engine.State

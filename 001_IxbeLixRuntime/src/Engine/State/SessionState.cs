@@ -11,10 +11,8 @@ using IxbeLix.Runtime.Engine.Agenda;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.Instrumentation;
-using IxbeLix.Runtime.Engine.Processor;
 using IxbeLix.Runtime.Engine.State.Elements;
 using IxbeLix.Runtime.Engine.State.Providers;
-using IxbeLix.Runtime.Repository;
 
 namespace IxbeLix.Runtime.Engine.State
 {

@@ -18,8 +18,6 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Agenda;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
-using IxbeLix.Runtime.Engine.Events;
-using IxbeLix.Runtime.Engine.Exceptions;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.Instrumentation;
 using IxbeLix.Runtime.Engine.Logic;

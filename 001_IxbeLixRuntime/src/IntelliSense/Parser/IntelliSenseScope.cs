@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Scripting;
 
 namespace IxbeLix.Runtime.IntelliSense.Parser;
 

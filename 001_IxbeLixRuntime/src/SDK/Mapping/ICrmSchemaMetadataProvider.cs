@@ -1,7 +1,5 @@
 using IxbeLix.Annotations;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Referencing;
-using IxbeLix.Repository.Source;
 
 namespace IxbeLix.Runtime.SDK.Mapping
 {

@@ -19,14 +19,14 @@ namespace IxbeLix.Runtime.SDK.Schema
 
 		internal override Guid DefGuid
 		{
-			get { return Info.SourceDefGuid; }
+			get { return ((IValueInfo)Info).SourceDefGuid; }
 		}
 
 		internal StateCollection CollectionContainer
 		{
 			get
 			{
-				return StateElement.GetTypedValue(Context.Scope, Context.FrameId, Context.ValueStack);
+				return ((CollectionElement)StateElement).GetTypedValue(Context.Scope, Context.FrameId, Context.ValueStack);
 			}
 		}
 
@@ -39,7 +39,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 		{
 			get
 			{
-				var memberCont = Info.DataType.MemberDataType;
+				var memberCont = (IContainerInfo)((ICollectionInfo)((IValueInfo)Info).DataType).MemberDataType;
 				return memberCont;
 			}
 		}
@@ -179,7 +179,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 		{
 			get
 			{
-				return Info.Name;
+				return ((IValueInfo)Info).Name;
 			}
 		}
 
@@ -458,7 +458,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 
 		internal override Guid DefGuid
 		{
-			get { return Info.SourceDefGuid; }
+			get { return ((IValueInfo)Info).SourceDefGuid; }
 		}
 
 		internal override string ContextPropertiesKey
@@ -475,7 +475,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 
 		internal StateContainer ValueContainer
 		{
-			get { return StateElement.GetTypedValue(Context.Scope, Context.FrameId, Context.ValueStack); }
+			get { return ((ContainerElement)StateElement).GetTypedValue(Context.Scope, Context.FrameId, Context.ValueStack); }
 		}
 
 		#region ITestableField Members
@@ -512,7 +512,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 		/// </summary>
 		public override string Name
 		{
-			get { return Info.Name; }
+			get { return ((IValueInfo)Info).Name; }
 		}
 
 		/// <summary>
@@ -557,7 +557,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 				{
 					try
 					{
-						var container = StateElement.GetTypedValue(Context.Scope, Context.FrameId, Context.ValueStack);
+						var container = ((ContainerElement)StateElement).GetTypedValue(Context.Scope, Context.FrameId, Context.ValueStack);
 						return container == null ? null : new Entity(container.ContainerId, container.ContainerInfo, Context);
 					}
 					catch (Exception ex)
@@ -599,7 +599,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 							}
 						}
 
-						StateElement.SetTypedValue(cnt, Context.Scope, Context.FrameId, Context.ValueStack);
+						((ContainerElement)StateElement).SetTypedValue(cnt, Context.Scope, Context.FrameId, Context.ValueStack);
 					}
 					catch (Exception ex)
 					{
@@ -657,11 +657,11 @@ namespace IxbeLix.Runtime.SDK.Schema
 		{
 			get
 			{
-				if (!Info.DataType.IsEntity)
+				if (!((IValueInfo)Info).DataType.IsEntity)
 				{
 					return null;
 				}
-				return Info.DataType.Name;
+				return ((IValueInfo)Info).DataType.Name;
 			}
 		}
 
@@ -698,7 +698,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 		/// </summary>
 		public Collection<SchemaChildElement> GetSchemaElements()
 		{
-			if (Info.DataType.IsPrimitive)
+			if (((IValueInfo)Info).DataType.IsPrimitive)
 			{
 				throw IntegrationExceptionFactory.SDKPrimitiveFieldsHaveNoChildElements();
 			}

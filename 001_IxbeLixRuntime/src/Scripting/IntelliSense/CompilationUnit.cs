@@ -16,7 +16,6 @@ using IxbeLix.Runtime.Scripting.IntelliSense.Parser;
 using IxbeLix.Runtime.Scripting.IntelliSense.Utilities;
 using IxbeLix.Runtime.Scripting.IntelliSense.WorkItems;
 using IxbeLix.Runtime.Scripting.Reflection;
-using IxbeLix.Runtime.RuleExecution;
 
 namespace IxbeLix.Runtime.Scripting.IntelliSense
 {

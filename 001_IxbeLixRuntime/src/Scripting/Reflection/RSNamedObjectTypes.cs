@@ -12,11 +12,9 @@ using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Runtime.Expressions.CoercionPolicies;
 using IxbeLix.Runtime.Scripting.IntelliSense;
 using IxbeLix.Runtime.Scripting.IntelliSense.Reflection;
 using IxbeLix.Runtime.Scripting.Reflection;
-using IxbeLix.Runtime.Utilities;
 using IxbeLix.Shared;
 
 namespace IxbeLix.Runtime.Scripting.Reflection

@@ -165,7 +165,7 @@ namespace IxbeLix.Runtime.Tracing.Events
 				// activityName is reused across iterations and overwritten by each lookup; an
 				// unmapped activity aborts the export partway through, leaving earlier lines
 				// written.
-				if (!TraceActivityNames.TryGetActivityName(evnt.ActivityType, ref activityName))
+				if (!TraceActivityNames.TryGetActivityName(evnt.ActivityType, out activityName))
 					throw new RuleException($"Unknown TraceEvent.ActivityType '{evnt.ActivityType}'.");
 
 				// Fields are written raw, so tabs or newlines inside a value break the column
@@ -228,7 +228,7 @@ namespace IxbeLix.Runtime.Tracing.Events
 				writer.WriteAttributeString("name", evnt.DisplayName);
 				writer.WriteAttributeString("result", evnt.Result);
 
-				if (!TraceActivityNames.TryGetActivityName(evnt.ActivityType, ref activityName))
+				if (!TraceActivityNames.TryGetActivityName(evnt.ActivityType, out activityName))
 					throw new RuleException($"Unknown TraceEvent.ActivityType '{evnt.ActivityType}'.");
 
 				writer.WriteAttributeString("activity", activityName);

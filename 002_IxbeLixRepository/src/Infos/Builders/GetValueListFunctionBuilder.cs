@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using IxbeLix.Repository.Decision;
-using IxbeLix.Repository.DecisionData;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Platforms;
-using IxbeLix.Repository.Rules;
 
 namespace IxbeLix.Repository.Infos.Builders
 {

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.DataAccess;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Extensions.Salesforce.EndPoints;
-using IxbeLix.Repository.Infos.ExpressionModel;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.Data;
 using IxbeLix.Repository.Decisions;
-using IxbeLix.Repository.Operations;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.UDFs;
 

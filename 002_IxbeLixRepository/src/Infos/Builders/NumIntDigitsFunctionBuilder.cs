@@ -3,9 +3,7 @@ namespace IxbeLix.Repository.Infos.Builders
 	using System;
 	using IxbeLix.Repository.Expressions;
 	using IxbeLix.Repository.Infos;
-	using IxbeLix.Repository.Infos.DataTypes;
 	using IxbeLix.Repository.Platforms;
-	using IxbeLix.Schema.Authoring;
 
 	//--------------------------------------------------------------------------------------------------------------
 

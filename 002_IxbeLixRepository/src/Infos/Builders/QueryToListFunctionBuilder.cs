@@ -1,8 +1,5 @@
-using IxbeLix.Repository.Decision;
-using IxbeLix.Repository.DecisionData;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Platforms;
-using IxbeLix.Repository.Rules;
 using System;
 
 namespace IxbeLix.Repository.Infos.Builders

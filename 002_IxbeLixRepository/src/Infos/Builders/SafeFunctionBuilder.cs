@@ -1,9 +1,6 @@
 using System;
-using IxbeLix.Repository.Decision;
-using IxbeLix.Repository.DecisionData;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Platforms;
-using IxbeLix.Repository.Rules;
 
 namespace IxbeLix.Repository.Infos.Builders
 {

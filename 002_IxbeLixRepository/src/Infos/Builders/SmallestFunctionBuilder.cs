@@ -2,12 +2,9 @@ namespace IxbeLix.Repository.Infos.Builders
 {
 	using System;
 
-	using IxbeLix.Repository.EIF;
 	using IxbeLix.Repository.Expressions;
 	using IxbeLix.Repository.Infos;
-	using IxbeLix.Repository.Infos.DataTypes;
 	using IxbeLix.Repository.Platforms;
-	using IxbeLix.Schema.Authoring;
 
 	//--------------------------------------------------------------------------------------------------------------
 

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using IxbeLix.Repository.Decision;
-using IxbeLix.Repository.DecisionData;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Platforms;
 

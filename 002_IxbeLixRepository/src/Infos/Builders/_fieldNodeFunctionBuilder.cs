@@ -1,6 +1,4 @@
 using System;
-using IxbeLix.Repository.Decision;
-using IxbeLix.Repository.DecisionData;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Platforms;
 

@@ -1,9 +1,7 @@
-using IxbeLix.Repository.DataSources;
 using IxbeLix.Repository.Extensions.Salesforce.EndPoints;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Serialization;
-using IxbeLix.Repository.RuleElements.ExternalData;
 using IxbeLix.Repository.EndPoints;
 
 namespace IxbeLix.Repository.Infos.Data_Infos

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using IxbeLix.Repository.Behaviors;
 using IxbeLix.Repository.Classifications;
-using IxbeLix.Repository.DataTypes;
-using IxbeLix.Repository.Formulas;
-using IxbeLix.Repository.ReturnTypes;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleExecution;
 using IxbeLix.Repository.UDFs;
 using IxbeLix.Repository.Vocabulary;
 

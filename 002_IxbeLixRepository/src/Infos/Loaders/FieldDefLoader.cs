@@ -1,12 +1,8 @@
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.EndPoints.AssemblyDef;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Platforms;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleElements.Dependencies;
-using IxbeLix.Repository.RuleElements.Processors;
 using IxbeLix.Repository.ValueLists;
-using IxbeLix.Repository.VocabularyInfo;
 using System.Collections.Generic;
 using System.Linq;
 

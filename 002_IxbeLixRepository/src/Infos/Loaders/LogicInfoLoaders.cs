@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using IxbeLix.Repository.Conditions;
 using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Repository.Infos.Decision_Activities;
 using IxbeLix.Repository.Infos.Logic_Infos.Actions;
 using IxbeLix.Repository.Platforms;
 using IxbeLix.Repository.RuleElements;

@@ -4,23 +4,12 @@ namespace IxbeLix.Repository.Infos.Loaders
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using IxbeLix.Repository.ClientAccess;
-	using IxbeLix.Repository.DataTypes;
 	using IxbeLix.Repository.EndPoints;
 	using IxbeLix.Repository.RuleElements;
-	using IxbeLix.Repository.Data_Infos;
-	using IxbeLix.Repository.Inference;
 	using IxbeLix.Repository.Infos.Builders;
-	using IxbeLix.Repository.RESTServices;
 	using IxbeLix.Repository.SchemaOperations;
 	using IxbeLix.Repository.ValueLists;
-	using IxbeLix.Repository.XPathQueries;
-	using IxbeLix.Repository.Versioning;
-	using IxbeLix.Repository.SqlQueries;
-	using IxbeLix.Repository.WorkflowEngineEnvironment;
-	using IxbeLix.Repository.XmlDocuments;
 	using IxbeLix.Repository.Extensions.Salesforce.EndPoints;
-	using IxbeLix.Repository.TableAdapters;
 
 	/// <summary>
 	/// Builds the runtime model in a fixed order: data types for entities, rule sets, endpoints,

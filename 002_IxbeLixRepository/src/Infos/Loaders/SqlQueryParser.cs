@@ -3,19 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using IxbeLix.Common;
-using IxbeLix.Repository.Behaviors;
-using IxbeLix.Repository.Conditions;
-using IxbeLix.Repository.DataTypes;
-using IxbeLix.Repository.DefHelpers;
-using IxbeLix.Repository.DefSources;
-using IxbeLix.Repository.EventHandling;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.Formulas;
-using IxbeLix.Repository.RuleActions;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.RuleExecution;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.Vocabulary.Dependencies;
 
 namespace IxbeLix.Repository.Infos.Loaders
 {

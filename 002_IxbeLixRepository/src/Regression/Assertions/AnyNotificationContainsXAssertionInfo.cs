@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.FieldInformation;
 using IxbeLix.Repository.Templates.TemplateCategories;
 using IxbeLix.Repository.Templates.TemplateCategories.DefName;
 using IxbeLix.Repository.Templates.TemplateCategories.Primitive.String;

@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Regression.Utility
 		/// Throws when the property is missing; a value that is not a T fails with an
 		/// InvalidCastException from the cast.
 		/// </summary>
-		public static T GetPropertyByName<T>(object obj, string propName)
+		public static T GetPropertyByName<T>(this object obj, string propName)
 		{
 			PropertyInfo propInfo = obj.GetType().GetProperty(propName);
 			if (propInfo == null)
@@ -31,7 +31,7 @@ namespace IxbeLix.Repository.Regression.Utility
 		/// Returns defaultValue only when the property is missing; a present property of the wrong
 		/// type still throws on the cast.
 		/// </summary>
-		public static T GetPropertyByName<T>(object obj, string propName, T defaultValue)
+		public static T GetPropertyByName<T>(this object obj, string propName, T defaultValue)
 		{
 			PropertyInfo propInfo = obj.GetType().GetProperty(propName);
 			if (propInfo == null)
@@ -46,7 +46,7 @@ namespace IxbeLix.Repository.Regression.Utility
 		/// Reports false only for a missing property; a type mismatch still throws rather than
 		/// returning false.
 		/// </summary>
-		public static bool TryGetPropertyByName<T>(object obj, string propName, out T value)
+		public static bool TryGetPropertyByName<T>(this object obj, string propName, out T value)
 		{
 			PropertyInfo propInfo = obj.GetType().GetProperty(propName);
 			if (propInfo == null)
@@ -66,7 +66,7 @@ namespace IxbeLix.Repository.Regression.Utility
 		/// Builds a string such as &lt;TypeName "Display" Guid="..."/&gt;, leaving out either
 		/// attribute when the property is missing.
 		/// </summary>
-		public static string GetDefDescription(IDef obj)
+		public static string GetDefDescription(this IDef obj)
 		{
 			string typeName = obj.GetType().Name;
 			string displayName;

@@ -6,7 +6,7 @@ namespace IxbeLix.Repository.Regression.Utility
         /// Walks up the Parent chain and returns the nearest def, the given one included, that is a
         /// V, or null at the root.
         /// </summary>
-        public static V GetAncestor<V>(RuleRepositoryDefBase def) where V : class
+        public static V GetAncestor<V>(this RuleRepositoryDefBase def) where V : class
         {
             if(def as V != null)
             {

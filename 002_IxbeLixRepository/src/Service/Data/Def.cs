@@ -6,9 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml;
-using IxbeLix.Repository.Service.Messages;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Common.Utilities.Assertion;
 
 namespace IxbeLix.Repository.Service.Data
 {

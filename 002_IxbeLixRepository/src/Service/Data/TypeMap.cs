@@ -6,7 +6,6 @@ namespace IxbeLix.Repository.Service.Data
     using System.Runtime.Serialization;
 
     using IxbeLix.Repository.RuleElements;
-    using IxbeLix.Repository.Server;
     
     /// <summary>
     /// Encapsulates type information for faster plug in resolution by GUID

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using IxbeLix.Repository.Service.Messages;
 
 namespace IxbeLix.Repository.Service.Headers
 {

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using IxbeLix.Repository.Service.Messages;
 using System.Net.Security;
 
 namespace IxbeLix.Repository.Service.Headers

@@ -2,8 +2,6 @@ using System;
 using System.ServiceModel;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Service.Headers;
-using IxbeLix.Common.Utilities.Reflection;
-using IxbeLix.Repository.Service.Messages;
 
 namespace IxbeLix.Repository.Service.Requests
 {

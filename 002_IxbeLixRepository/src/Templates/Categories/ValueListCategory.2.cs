@@ -8,6 +8,7 @@ namespace IxbeLix.Repository.Templates.Categories
     /// </summary>
     [System.Serializable]
     [DataContract]
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
     public class ValueListCategory : Category
     {
         public ValueListCategory()

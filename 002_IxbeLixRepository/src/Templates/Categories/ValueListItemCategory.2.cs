@@ -7,6 +7,7 @@ namespace IxbeLix.Repository.Templates.Categories
     /// </summary>
     [System.Serializable]
     [DataContract]
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
     public class ValueListItemCategory : Category
     {
         public ValueListItemCategory()

@@ -17,6 +17,14 @@ namespace IxbeLix.Repository.Templates.Categories
         }
 
         /// <summary>
+        /// VocabularyCategory constructor used by vocabulary.
+        /// </summary>
+        public VocabularyCategory(IxbeLix.Repository.Vocabulary.VocabularyDef vocab)
+            : base(vocab.Name)
+        {
+        }
+
+        /// <summary>
         /// A null def is allowed and yields the surrogate segment, e.g.
         /// "Rules._nullVocabSurrogate"; otherwise "Rules.Terms" for def named "Terms". A null
         /// parent still throws.

@@ -25,8 +25,6 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Common.Xml.Proxy;
 using IxbeLix.Common.Xml.Schema.Wsdl;
 using IxbeLix.Common.Xml.Schema.Xsd;
-using IxbeLix.Repository.Components.Xml;
-using IxbeLix.Repository.ComponentTests;
 using Microsoft.CSharp;
 using IxbeLix.Repository.Configuration;
 using IxbeLix.Repository.EndPoints;
@@ -329,7 +327,7 @@ namespace IxbeLix.Repository.ViewsAndControllers.WebService {
 			ResourceManager endpointsReader = new ResourceManager(WsdlEndpointsResourceName, proxyAssembly);
 
 			WebServiceDef.ServicesDefCollection servicesDefCollection = new WebServiceDef.ServicesDefCollection();
-			foreach (Service service in sd.Services) {
+			foreach (System.Web.Services.Description.Service service in sd.Services) {
 				WebServiceDef.ServicesDef servicesDef = new WebServiceDef.ServicesDef(service.Name);
 				servicesDefCollection.Add(servicesDef);
 				foreach (Port port in service.Ports) {

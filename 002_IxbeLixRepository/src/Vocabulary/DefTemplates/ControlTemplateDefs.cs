@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.ExpressionModel;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Templates;
 using IxbeLix.Shared;
@@ -14,7 +13,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
     /// Shared base for category templates. TargetCategory holds a category name, not a Guid, so
     /// renames must be followed through refactor events.
     /// </summary>
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public abstract class ActivateCategoryTemplateDefBase : DefTemplateBaseDef
     {
         private string _targetCategory;
@@ -67,7 +66,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
         }
     }
 
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class ActivateCategoryTemplateDef : ActivateCategoryTemplateDefBase
     {
         public override TemplateType TemplateType => TemplateType.ActivateRulesetByCategory;
@@ -88,7 +87,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
         }
     }
 
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DeactivateCategoryTemplateDef : ActivateCategoryTemplateDefBase
     {
         public override TemplateType TemplateType => TemplateType.DeactivateRulesetByCategory;
@@ -109,7 +108,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
     /// Shared base for rule-set templates. ActivationType is copied into the action but is not part
     /// of the difference check.
     /// </summary>
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public abstract class ActivateRuleSetTemplateDefBase : DefTemplateBaseDef
     {
         private string _targetRuleset;
@@ -172,7 +171,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
         }
     }
 
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class DeactivateRuleSetTemplateDef : ActivateRuleSetTemplateDefBase
     {
         public override TemplateType TemplateType => TemplateType.DeactivateRuleset;
@@ -190,7 +189,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
         }
     }
 
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class ActivateRuleSetTemplateDef : ActivateRuleSetTemplateDefBase
     {
         public override TemplateType TemplateType => TemplateType.ActivateRuleset;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.ExpressionModel;
 using IxbeLix.Repository.Facades;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Serialization;
@@ -16,7 +15,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
     /// A template that calls AliasName.MethodName. Parameter and return expressions hold
     /// placeholders that are filled from the value's PlaceholderValues when the action is built.
     /// </summary>
-    [Serializable, XmlType(Namespace = RuleXmlSchemaInfo.XlmNamespace)]
+    [Serializable, XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     // Execute Method Action with parameters
     public class ExecuteMethodTemplateDef : DefTemplateBaseDef, IExecuteMethodDef
     {

@@ -5,13 +5,10 @@ using System.Linq;
 using System.Text;
 using IxbeLix.Repository.Templates;
 using IxbeLix.Repository.Attributes;
-using IxbeLix.Repository.Clearable;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.Utilities.Errors;
 using System.Xml.Serialization;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Enumerations;
 
 namespace IxbeLix.Repository.Vocabulary.DefTemplates
 {

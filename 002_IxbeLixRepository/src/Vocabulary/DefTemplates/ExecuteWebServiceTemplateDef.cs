@@ -3,14 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IxbeLix.Repository.Attributes;
-using IxbeLix.Repository.Clearable;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Templates;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Repository.Utilities.Errors;
-using IxbeLix.Repository.Enumerations;
 
 namespace IxbeLix.Repository.Vocabulary.DefTemplates
 {

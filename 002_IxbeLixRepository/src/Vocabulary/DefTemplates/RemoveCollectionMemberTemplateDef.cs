@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Attributes;
-using IxbeLix.Repository.Clearable;
 using IxbeLix.Repository.Utilities;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Utilities.Errors;
 using IxbeLix.Repository.Differences;
 
 namespace IxbeLix.Repository.Vocabulary.DefTemplates

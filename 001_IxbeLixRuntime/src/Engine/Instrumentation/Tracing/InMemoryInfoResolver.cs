@@ -5,7 +5,6 @@ using IxbeLix.Repository.Extensions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime.Engine.State;
-using IxbeLix.Runtime.Extensions;
 using IxbeLix.Runtime.Tracing;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;

@@ -7,8 +7,6 @@ using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.Diagnostics;
-using IxbeLix.Runtime.Engine.Diagnostics.Probes.Logic_Probes;
 using MethodCall = System.Linq.Expressions.MethodCallExpression;
 using MethodInfo = System.Reflection.MethodInfo;
 

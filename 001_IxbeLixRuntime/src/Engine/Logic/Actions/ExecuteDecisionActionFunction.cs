@@ -9,7 +9,6 @@ using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using static IxbeLix.Repository.Infos.LogicInfoArgument;
 
-using ExpressionType = IxbeLix.Repository.Data.ExpressionType;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

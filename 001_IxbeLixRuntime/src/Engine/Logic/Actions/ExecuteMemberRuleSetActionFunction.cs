@@ -4,8 +4,6 @@ using IxbeLix.Repository.Infos.Logic_Infos.Actions;
 using IxbeLix.Runtime.Engine.Dependencies;
 using System.Linq.Expressions;
 using IxbeLix.Runtime.Engine.Compiler;
-using IxbeLix.Runtime.Engine.Diagnostics;
-using IxbeLix.Runtime.Engine.Diagnostics.Probes.Logic_Probes;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using MethodCall = System.Linq.Expressions.MethodCallExpression;

@@ -15,7 +15,6 @@ using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.Logic.Actions.Http;
 using IxbeLix.Runtime.Engine.Logic.Actions.Http.AuthenticationProviders;
-using IxbeLix.Runtime.Engine.Resources;
 using IxbeLix.Runtime.Engine.State.Elements;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions

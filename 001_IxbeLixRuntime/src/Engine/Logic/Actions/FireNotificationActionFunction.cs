@@ -6,22 +6,14 @@ using System.Reflection;
 using IxbeLix.Common;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Repository;
-using IxbeLix.Repository.ClientSecurity;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Logic.Functions;
-using IxbeLix.Runtime.Engine.Logic.Functions.Info;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using static IxbeLix.Runtime.Engine.State.StateContainer.Expressions;
-using IxbeLix.Runtime.Engine.Language;
-using IxbeLix.Runtime.Engine.Compiler.OptimizedVariables;
 using IxbeLix.Runtime.Engine.State.Values;
-using IxbeLix.Runtime.Engine.Logic.Expressions;
-using IxbeLix.Runtime.Engine.Logic.Functions.Aggregators;
-using IxbeLix.Runtime.Engine.ClrBridge;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

@@ -5,7 +5,6 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Logic.Functions;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using static IxbeLix.Runtime.Engine.State.StateCollection.Expressions;
@@ -13,11 +12,7 @@ using System;
 using System.Linq.Expressions;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Repository;
-using IxbeLix.Repository.ClientSecurity;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Runtime.Engine.Logic.Functions.Info;
-using IxbeLix.Runtime.Engine.Language;
-using IxbeLix.Runtime.Engine.Compiler.OptimizedVariables;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

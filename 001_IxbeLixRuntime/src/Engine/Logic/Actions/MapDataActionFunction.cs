@@ -6,22 +6,15 @@ using IxbeLix.Common;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
-using IxbeLix.Repository.ClientSecurity;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Logic.Functions;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using Newtonsoft.Json.Linq;
-using IxbeLix.Runtime.Engine.Language;
-using IxbeLix.Runtime.Engine.Compiler.OptimizedVariables;
 using IxbeLix.Runtime.Engine.State.Values;
-using IxbeLix.Runtime.Engine.Logic.Expressions;
-using IxbeLix.Runtime.Engine.Logic.Functions.Aggregators;
-using IxbeLix.Runtime.Engine.Logic.Functions.Info;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

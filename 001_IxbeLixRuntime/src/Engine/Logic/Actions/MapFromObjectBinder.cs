@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using System.Dynamic;
 using System.Reflection;
+using FieldInfo = System.Reflection.FieldInfo;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Repository.Infos;
 using System.Linq;

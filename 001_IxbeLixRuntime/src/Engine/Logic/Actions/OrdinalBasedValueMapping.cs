@@ -1,6 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using System.Reflection;
+using FieldInfo = System.Reflection.FieldInfo;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Data;
 using IxbeLix.Runtime.Engine.State;

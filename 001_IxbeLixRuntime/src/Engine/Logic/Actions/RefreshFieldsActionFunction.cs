@@ -4,19 +4,12 @@ using System.Linq.Expressions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
-using IxbeLix.Runtime.Engine.Logic.Functions;
 using IxbeLix.Runtime.Engine.State.Elements;
 using static IxbeLix.Runtime.Engine.State.StateRefresh.Expressions;
 using IxbeLix.Common;
 using IxbeLix.Common.Instrumentation;
-using IxbeLix.Repository.ClientSecurity;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Runtime.Engine.Language;
-using IxbeLix.Runtime.Engine.Compiler.OptimizedVariables;
 using IxbeLix.Runtime.Engine.State.Values;
-using IxbeLix.Runtime.Engine.Logic.Expressions;
-using IxbeLix.Runtime.Engine.Logic.Functions.Aggregators;
-using IxbeLix.Runtime.Engine.Logic.Functions.Info;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

@@ -8,7 +8,6 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Logging;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 

@@ -1,6 +1,5 @@
 using System;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Repository.ValueTypeInfo;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;

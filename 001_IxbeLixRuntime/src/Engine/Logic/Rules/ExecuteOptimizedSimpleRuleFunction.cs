@@ -4,7 +4,6 @@ using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using RuleEngine = IxbeLix.Runtime.Engine.Compiler.RuleEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;

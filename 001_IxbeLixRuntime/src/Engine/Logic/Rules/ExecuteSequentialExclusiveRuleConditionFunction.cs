@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
-using RuleEngine = IxbeLix.Runtime.Engine.Compiler.RuleEngine;
 
 namespace IxbeLix.Runtime.Engine.Logic.Rules
 {

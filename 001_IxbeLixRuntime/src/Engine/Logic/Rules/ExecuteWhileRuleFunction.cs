@@ -7,7 +7,6 @@ using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using RuleEngine = IxbeLix.Runtime.Engine.Compiler.RuleEngine;
 
 namespace IxbeLix.Runtime.Engine.Logic.Rules
 {

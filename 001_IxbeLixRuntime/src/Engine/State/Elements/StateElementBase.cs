@@ -537,7 +537,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             return this.GetType().Name + ": " + GetElementId();
         }
 
-        public DependencyValue CreateDependencyValue(int sequenceId, DependencyRelationship relationship, object value)
+        public virtual DependencyValue CreateDependencyValue(int sequenceId, DependencyRelationship relationship, object value)
         {
             // The value must already be of type T or null. Any other type throws an invalid cast.
             return new DependencyValue<T>(sequenceId, this, relationship, (T)value);

@@ -610,7 +610,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Parser
         {
             // Searches from the innermost scope outward; a non-RSObjectInfo value yields null
             // rather than continuing outward.
-            foreach (var scope in _stack.ToEngineEnumerable())
+            foreach (IntelliSenseScope scope in _stack.ToEngineEnumerable())
             {
                 if (scope.ContainsName(id))
                 {

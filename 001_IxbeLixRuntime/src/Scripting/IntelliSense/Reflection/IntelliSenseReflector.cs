@@ -22,7 +22,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Reflection
 		/// </summary>
 		public static RSObjectInfo ReflectType(string assemblyName, string typeName)
 		{
-			Assembly asm = RuleRepository.Utilities.AssemblyLoaderUtility.LoadAssembly(assemblyName);
+			Assembly asm = RuleRepository.Utilities.AssemblyLoaderUtility.LoadAssembly(assemblyName, null);
 			if (asm != null)
 			{
 				Type type = asm.GetType(typeName);

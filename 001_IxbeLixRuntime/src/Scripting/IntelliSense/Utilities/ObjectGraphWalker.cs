@@ -9,6 +9,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
     using IxbeLix.Runtime.IntelliSense.Parser;
     using IxbeLix.Runtime.Scripting.IntelliSense.Reflection;
     using IxbeLix.Runtime.Scripting.Reflection;
+    using Microsoft.Scripting;
 
     /// <summary>
     /// Resolves a dotted name such as a.b[0].c to the object info describing its last segment,

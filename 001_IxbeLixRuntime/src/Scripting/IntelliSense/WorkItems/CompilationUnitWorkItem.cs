@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using IxbeLix.Authoring.Threading;
 using IxbeLix.Common.Diagnostics;
 using IxbeLix.Runtime.IntelliSense.Parser;
 using IxbeLix.Runtime.Scripting.IntelliSense.Parser;
 using IxbeLix.Runtime.Scripting.Reflection;
+using Microsoft.Scripting;
 using Microsoft.Scripting.Ast;
 
 namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems

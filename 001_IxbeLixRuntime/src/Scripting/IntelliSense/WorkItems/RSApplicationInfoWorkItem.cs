@@ -2,6 +2,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Linq;
 
     using IxbeLix.Authoring.Model;

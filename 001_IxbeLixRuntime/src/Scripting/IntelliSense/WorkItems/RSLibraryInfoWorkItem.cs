@@ -1,6 +1,7 @@
 namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
 {
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Linq;
 
     using IxbeLix.Authoring.Threading;

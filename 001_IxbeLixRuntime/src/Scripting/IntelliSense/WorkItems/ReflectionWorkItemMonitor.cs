@@ -1,6 +1,7 @@
 namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
 {
     using System;
+    using System.ComponentModel;
     using System.Threading;
 
     using IxbeLix.Authoring.Model;

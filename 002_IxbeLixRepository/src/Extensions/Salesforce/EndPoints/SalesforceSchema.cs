@@ -49,7 +49,7 @@ namespace IxbeLix.Repository.Extensions.Salesforce.EndPoints
 			{
 				if (value != null)
 				{
-					this._fields = value.ToDictionary(field => field.IxbeLixFieldGuid);
+					this._fields = value.ToDictionary(@field => @field.IxbeLixFieldGuid);
 				}
 			}
 		}

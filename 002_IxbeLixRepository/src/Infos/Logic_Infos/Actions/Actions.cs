@@ -1,5 +1,4 @@
 using IxbeLix.Repository.Collections;
-using IxbeLix.Repository.TraceEvents;
 
 namespace IxbeLix.Repository.Infos.Logic_Infos.Actions
 {

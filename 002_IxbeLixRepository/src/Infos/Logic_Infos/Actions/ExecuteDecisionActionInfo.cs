@@ -6,7 +6,6 @@ using IxbeLix.Repository.Decisions;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Runtime.ExpressionEvaluation;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 

@@ -7,7 +7,6 @@ using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
-using IxbeLix.Runtime.Engine.Execution.Dependencies;
 using IxbeLix.Runtime.Engine.State;
 
 namespace IxbeLix.Runtime.Engine.Logic.Rules.DecisionTables

@@ -1,13 +1,10 @@
 using IxbeLix.Repository;
-using IxbeLix.Repository.ComplexTypes;
-using IxbeLix.Repository.EOD;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.Compiler;
-using IxbeLix.Runtime.Functions;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Aggregate
 {

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Runtime.Debugging;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;

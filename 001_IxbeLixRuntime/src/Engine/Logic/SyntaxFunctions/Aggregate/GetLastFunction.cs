@@ -1,5 +1,4 @@
 using System.Reflection;
-using IxbeLix.Common.ExtensionMethods;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.State;

@@ -29,7 +29,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Aggregate
 			typeof(decimal), typeof(decimal?),
 			typeof(bool), typeof(bool?),
 			typeof(DateTime), typeof(DateTime?),
-			typeof(Date), typeof(Date?),
+			typeof(IxbeLix.Runtime.Date), typeof(IxbeLix.Runtime.Date?),
 			typeof(string)
 		};
 

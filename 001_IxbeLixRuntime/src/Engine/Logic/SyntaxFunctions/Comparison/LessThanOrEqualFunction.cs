@@ -6,7 +6,6 @@ using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String;
-using IxbeLix.Runtime.Debugging;
 
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Comparison

@@ -2,11 +2,9 @@ using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Runtime.Engine.Ast;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Data;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.ListSupport;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Data
 {

@@ -121,7 +121,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Data
                 return new IntegerDataTypeInfo();
             if (arg is Decimal)
                 return new DecimalDataTypeInfo();
-            if (arg is Date)
+            if (arg is IxbeLix.Runtime.Date)
                 return new DateDataTypeInfo();
             if (arg is DateTime)
                 return new DateTimeDataTypeInfo();

@@ -7,7 +7,6 @@ using IxbeLix.Runtime.Engine.Data;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Comparison;
 using IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Conversion;
-using IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Text;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Data
 {

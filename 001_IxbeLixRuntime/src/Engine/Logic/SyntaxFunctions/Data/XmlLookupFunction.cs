@@ -119,7 +119,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Data
 
 		public static class Expressions
 		{
-			private static readonly MethodInfo _getXmlLookupFromXDocContainer = ((Func<IXmlDocumentContainer/*container*/, String /*xPathQuery*/, object /*defaultValue*/, DependencyScope /*scope*/, long /*frameId*/,object>)XmlLookupFunction.XmlLookupFromXDocContainer).Method;
+			private static readonly MethodInfo _getXmlLookupFromXDocContainer = ((Func<IXmlDocumentContainer/*container*/, string /*xPathQuery*/, object /*defaultValue*/, DependencyScope /*scope*/, long /*frameId*/,object>)XmlLookupFunction.XmlLookupFromXDocContainer).Method;
 			private static readonly MethodInfo _getXmlLookupFromXmlString = ((Func<string /*xml*/, string /*xPathQuery*/, object /*defaultValue*/, object>)XmlLookupFunction.XmlLookupFromXmlString).Method;
 
 			public static Expression XmlLookup_XDocument(FunctionCompileContext compileContext, Expression container, Expression xPathQuery, Expression defaultValue)

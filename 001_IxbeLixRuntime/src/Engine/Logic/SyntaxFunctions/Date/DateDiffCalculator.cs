@@ -1,6 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using System.Reflection;
+using FieldInfo = System.Reflection.FieldInfo;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;

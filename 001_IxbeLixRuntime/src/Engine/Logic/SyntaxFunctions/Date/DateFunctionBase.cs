@@ -44,7 +44,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Date
             // step is taken.
             int inc = days > 0 ? 1 : -1;
             // Math.Abs throws OverflowException for int.MinValue.
-            days = Math.Abs(days);
+            days = System.Math.Abs(days);
             while (step < days)
             {
                 // The time of day is kept; only the date moves.

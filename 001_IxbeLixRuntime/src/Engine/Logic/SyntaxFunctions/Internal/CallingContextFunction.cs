@@ -3,6 +3,7 @@ using System.Linq.Expressions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.Compiler;
+using static IxbeLix.Runtime.Engine.Compiler.ExpressionBuilder;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 {

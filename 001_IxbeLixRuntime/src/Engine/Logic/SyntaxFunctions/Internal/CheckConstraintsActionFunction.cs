@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
+using static IxbeLix.Runtime.Engine.Compiler.ExpressionBuilder;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;

@@ -1,10 +1,10 @@
 using System;
 using System.Linq.Expressions;
 using System.Reflection;
-using IxbeLix.Repository.EntityMetadata;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.Compiler;
+using static IxbeLix.Runtime.Engine.Compiler.ExpressionBuilder;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
 
@@ -35,7 +35,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal {
 		/// as an assignment target, wrapped in instrumentation.
 		/// </summary>
 		public override Expression BuildAssignmentTargetExpressionTree(IEvalInfo targetInfo, FunctionCompileContext compileContext) {
-			Func<Info, FunctionCompileContext, Expression> compileExpression = (incomingInfo, incomingContext) => {
+			Func<IInfo, FunctionCompileContext, Expression> compileExpression = (incomingInfo, incomingContext) => {
 				IContextValueEvalInfo info = (IContextValueEvalInfo) incomingInfo;
 
 				IEvalInfo contextArg = info.ContextArg;

@@ -56,7 +56,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
                         return equalToExpr;
                     };
                 // The ordinal keeps each generated lambda name distinct within the delegate cache.
-                comparandExprs.Add(EvalResult.Expressions.NewEvalResult(compileContext,String.Format("DictionaryAccessMemberComparisonFunctionLambda_{0}",compileContext.DelegateCache.GetNextDynamicMethodOrdinal()),true,makeEqualExpressionTree, comparandParameter));
+                comparandExprs.Add(EvalResult.Expressions.NewEvalResult(compileContext,string.Format("DictionaryAccessMemberComparisonFunctionLambda_{0}",compileContext.DelegateCache.GetNextDynamicMethodOrdinal()),true,makeEqualExpressionTree, comparandParameter));
                 // Assignment targets are built lazily for the same reason, so they resolve against
                 // the newly added member.
                 elementExprs.Add(cc => ExpressionBuilder.BuildFunctionArgumentAssignmentTarget(cc, memberEval));
@@ -70,7 +70,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 
             // This array of element references is only evaluated when a new member has been added,
             // to write the key values into it.
-            Expression getMemberElementRefsExpr = EvalResult.Expressions.NewEvalResult(compileContext, String.Format("DictionaryAccessGetElementRefsFunctionLambda_{0}",compileContext.DelegateCache.GetNextDynamicMethodOrdinal()),true,
+            Expression getMemberElementRefsExpr = EvalResult.Expressions.NewEvalResult(compileContext, string.Format("DictionaryAccessGetElementRefsFunctionLambda_{0}",compileContext.DelegateCache.GetNextDynamicMethodOrdinal()),true,
                                                                                         cc =>
                                                                                         Expression.NewArrayInit(
                                                                                             typeof (IStateElement),

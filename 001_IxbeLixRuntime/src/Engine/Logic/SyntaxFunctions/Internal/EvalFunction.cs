@@ -63,7 +63,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
         public static object DynamicEvaluateToObject(StateContainer container, DependencyScope scope,
                                               IValueStack valueStack, long frameId,int evalInfoId, string expressionText)
         {
-            FormattedTextEvalDelegate expressionFunc = scope.Engine.DelegateCache
+            EvaluationDelegate<object> expressionFunc = scope.Engine.DelegateCache
                 .GetEvalFunctionDelegate(container.ContainerInfo, evalInfoId, expressionText,
                                          scope.Engine, frameId);
             return expressionFunc(container, scope, frameId, valueStack);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using ParameterInfo = System.Reflection.ParameterInfo;
 using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;

@@ -18,7 +18,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Literals {
 
 			// Only the date part is kept. The value is registered as a constant, not embedded
 			// directly.
-			Date value = Date.FromDateTime(info.DateValue);
+			IxbeLix.Runtime.Date value = IxbeLix.Runtime.Date.FromDateTime(info.DateValue);
 			
 			return compileContext.RegisterConstant(value);
 		}

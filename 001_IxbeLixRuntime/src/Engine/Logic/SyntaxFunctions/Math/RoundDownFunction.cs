@@ -4,7 +4,6 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.Logic.Evaluation;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Math
 {

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Runtime.Debugging;
 using IxbeLix.Runtime.Engine.Compiler;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String
@@ -27,7 +26,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String
 			{
 				return Expressions.FormatDecimal(firstArgumentExpression, args[1]);
 			}
-			if (firstArgumentExpression.Type == typeof(DateTime) || firstArgumentExpression.Type == typeof(DateTime?) || firstArgumentExpression.Type == typeof(Date) || firstArgumentExpression.Type == typeof(Date?))
+			if (firstArgumentExpression.Type == typeof(DateTime) || firstArgumentExpression.Type == typeof(DateTime?) || firstArgumentExpression.Type == typeof(IxbeLix.Runtime.Date) || firstArgumentExpression.Type == typeof(IxbeLix.Runtime.Date?))
 			{
 				return Expressions.FormatDateTime(firstArgumentExpression, args[1]);
 			}

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
-using IxbeLix.Runtime.Debugging;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 

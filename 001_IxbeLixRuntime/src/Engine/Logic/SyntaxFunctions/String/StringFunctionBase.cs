@@ -205,7 +205,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 			// Zero or negative counts give an empty string; counts at or past the length return
 			// the whole value.
 			if (value == null || value.Length == 0 || numChars < 1)
-				return String.Empty;
+				return string.Empty;
 			if (numChars < value.Length)
 				return value.Substring(0, numChars);
 
@@ -214,7 +214,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 
 		public static string RightSubstring(string value, int numChars) {
 			if (value == null || value.Length == 0 || numChars < 1)
-				return String.Empty;
+				return string.Empty;
 			// Takes the last numChars characters, e.g. "abcdef" with 2 gives "ef".
 			if (numChars < value.Length)
 				return value.Substring(value.Length - numChars, numChars);
@@ -226,7 +226,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 			// Start is zero-based and must fall inside the value. Length is clamped to the end of
 			// the string, e.g. "abcdef", 4, 10 gives "ef".
 			if (value == null || start >= value.Length || length < 1)
-				return String.Empty;
+				return string.Empty;
 			// Widened to long so that a large start plus length cannot overflow int and wrongly
 			// pass the check.
 			if ((long)start + length <= value.Length)
@@ -484,7 +484,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 
 		public static string ReplaceSubstring(string value, string subString, string replaceWith) {
 			if (value == null || value.Length == 0)
-				return String.Empty;
+				return string.Empty;
 			// A null or empty search string leaves the value unchanged, because String.Replace
 			// rejects an empty old value.
 			if (subString == null || subString.Length == 0)
@@ -495,14 +495,14 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 
 		public static string ToLowerCase(string value) {
 			if (value == null)
-				return String.Empty;
+				return string.Empty;
 
 			return CultureInfo.CurrentCulture.TextInfo.ToLower(value);
 		}
 
 		public static string ToUpperCase(string value) {
 			if (value == null)
-				return String.Empty;
+				return string.Empty;
 
 			return CultureInfo.CurrentCulture.TextInfo.ToUpper(value);
 		}
@@ -512,7 +512,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 
 		public static string TrimLeadingTrailingWhitespace(string value) {
 			if (value == null)
-				return String.Empty;
+				return string.Empty;
 
 			return value.Trim();
 		}
@@ -523,7 +523,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 		/// </summary>
 		public static string TrimAllWhitespace(string value) {
 			if (value == null || value.Length == 0)
-				return String.Empty;
+				return string.Empty;
 
 			StringBuilder sb = new StringBuilder(value.Length);
 			// int.MinValue marks that no non-whitespace character has been seen yet, so leading

@@ -1,5 +1,4 @@
 using System.IO;
-using IxbeLix.Runtime.Engine.TestScenario;
 
 namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 {

@@ -2,7 +2,7 @@ using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Utilities.ProtocolBuffers;
 using IxbeLix.Runtime.Engine.Dependencies;
-using IxbeLix.Runtime.Engine.State.ActivationState;
+using static IxbeLix.Runtime.Engine.State.ActivationState;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -8,7 +8,7 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Utilities.ProtocolBuffers;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.Logic.Actions;
-using IxbeLix.Runtime.Engine.State.ActivationState;
+using static IxbeLix.Runtime.Engine.State.ActivationState;
 using IxbeLix.Runtime.Engine.State.Elements;
 
 using static IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState.TestScenarioSchema_v10;

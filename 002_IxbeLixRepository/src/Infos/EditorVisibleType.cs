@@ -1,0 +1,11 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Whether a member marked with EditorVisibleAttribute is shown in editors.
+    /// </summary>
+    internal enum EditorVisibleType
+    {
+        Visible,
+        Hidden,
+    }
+}

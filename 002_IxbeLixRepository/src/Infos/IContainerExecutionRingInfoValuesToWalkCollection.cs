@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Read-only view of the ValueInfo members.
+    /// </summary>
+    internal interface IContainerExecutionRingInfoValuesToWalkCollection : IInfoCollection<IValueInfo>
+    {
+    }
+}

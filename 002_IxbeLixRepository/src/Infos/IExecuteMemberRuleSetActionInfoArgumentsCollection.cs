@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Read-only view of the ExecuteRuleSetArgumentInfo members.
+    /// </summary>
+    internal interface IExecuteMemberRuleSetActionInfoArgumentsCollection : IInfoCollection<IExecuteRuleSetArgumentInfo>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of LiteralNullEvalInfo; it adds nothing to ILiteralValueEvalInfo.
+    /// </summary>
+    internal interface ILiteralNullEvalInfo : ILiteralValueEvalInfo
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of NamedValueAccessorDataTypeInfo; it adds nothing to IDataTypeInfo.
+    /// </summary>
+    internal interface INamedValueAccessorDataTypeInfo : IDataTypeInfo
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of OperatorEvalInfo; it adds nothing to IFunctionEvalInfo.
+    /// </summary>
+    internal interface IOperatorEvalInfo : IFunctionEvalInfo
+    {
+    }
+}

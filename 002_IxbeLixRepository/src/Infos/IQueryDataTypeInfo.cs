@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of QueryDataTypeInfo; it adds nothing to IDataTypeInfo.
+    /// </summary>
+    internal interface IQueryDataTypeInfo : IDataTypeInfo
+    {
+    }
+}

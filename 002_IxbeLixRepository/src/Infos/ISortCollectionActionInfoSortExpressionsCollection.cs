@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Read-only view of the SortCollectionSortExpressionInfo members.
+    /// </summary>
+    internal interface ISortCollectionActionInfoSortExpressionsCollection : IInfoCollection<ISortCollectionSortExpressionInfo>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of TableInfo; it adds nothing to IVersionableDataInfo.
+    /// </summary>
+    internal interface ITableInfo : IVersionableDataInfo
+    {
+    }
+}

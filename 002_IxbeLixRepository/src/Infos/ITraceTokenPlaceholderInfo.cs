@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of TraceTokenPlaceholderInfo; it adds nothing to ITraceTokenInfo.
+    /// </summary>
+    internal interface ITraceTokenPlaceholderInfo : ITraceTokenInfo
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxbeLix.Repository.Infos
+{
+    /// <summary>
+    /// Contract of UnknownDataTypeInfo; it adds nothing to IDataTypeInfo.
+    /// </summary>
+    internal interface IUnknownDataTypeInfo : IDataTypeInfo
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace IxbeLix.Annotations
+{
+	/// <summary>
+	/// Indicates that the value of the marked element can never be null.
+	/// </summary>
+	[AttributeUsage(
+		AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+		AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event |
+		AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.GenericParameter)]
+	public sealed class NotNullAttribute : Attribute
+	{
+	}
+}

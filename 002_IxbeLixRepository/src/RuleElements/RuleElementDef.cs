@@ -1,0 +1,103 @@
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Repository.Platforms;
+
+namespace IxbeLix.Repository.RuleElements
+{
+	/// <summary>
+	/// Base class for the elements a rule set is made of: rules, actions, decision tables and
+	/// language rules. An element can have versions that replace it by date.
+	/// </summary>
+	[Serializable]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
+	public abstract class RuleElementDef : RuleRepositoryDefBase, IRuleElementDef, IPlatformSupport
+	{
+		private RuleElementVersionCollection _versions;
+
+		#region Constructors
+
+		protected RuleElementDef()
+		{
+		}
+
+		protected RuleElementDef(string name)
+			: base(name)
+		{
+		}
+
+		internal RuleElementDef(IParent parent)
+			: base(parent)
+		{
+		}
+
+		#endregion Constructors
+
+		#region Properties
+
+		/// <summary>
+		/// Gets the kind of the rule element.
+		/// </summary>
+		[XmlAttribute]
+		public abstract RuleElementType RuleElementType { get; }
+
+		/// <summary>
+		/// Gets whether the element may stand in its current parent (for drag and drop, cut and
+		/// paste).
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		[XmlIgnore]
+		public virtual bool IsAllowedInParentContext
+		{
+			get { return true; }
+		}
+
+		/// <summary>
+		/// Gets or sets the versions of this element.
+		/// </summary>
+		public RuleElementVersionCollection Versions
+		{
+			get { return _versions ?? (_versions = new RuleElementVersionCollection(this)); }
+			set
+			{
+				_versions = value;
+				if (_versions != null)
+					_versions._itemParent = this;
+			}
+		}
+
+		[XmlIgnore, EditorBrowsable(EditorBrowsableState.Never)]
+		public bool VersionsSpecified
+		{
+			get { return _versions != null && _versions.Count > 0; }
+			set { }
+		}
+
+		/// <summary>
+		/// Gets whether the element belongs to a decision.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsDecisionRule
+		{
+			get { return ThisDecision != null; }
+		}
+
+		#endregion Properties
+
+		/// <summary>
+		/// Returns a copy of this element with the same reference GUIDs.
+		/// </summary>
+		public new RuleElementDef CopyWithSameGuids()
+		{
+			return (RuleElementDef)base.CopyWithSameGuids();
+		}
+
+		bool IPlatformSupport.SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error) => SupportsPlatform(platform, out error);
+
+		/// <summary>
+		/// By default every platform is supported; subclasses override this to refuse some.
+		/// </summary>
+		internal virtual bool SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error) { error = null; return true; }
+	}
+}

@@ -1,0 +1,11 @@
+using IxbeLix.Repository.RuleElements;
+
+namespace IxbeLix.Repository.RuleFlow
+{
+	/// <summary>
+	/// A rule element that can stand as a shape in a rule flow.
+	/// </summary>
+	public interface IRuleFlowElement : IRuleElementDef
+	{
+	}
+}

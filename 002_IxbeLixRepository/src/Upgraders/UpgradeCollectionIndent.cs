@@ -1,0 +1,33 @@
+using System.Xml.Linq;
+
+namespace IxbeLix.Repository.Upgraders
+{
+    /// <summary>
+    /// Pre-74 step. Rule applications saved before IndentUnboundCollectionXml existed wrote entity
+    /// collection members without an outer element. The setting now defaults to true, so an older
+    /// document that does not carry it is given an explicit false to keep its XML shape.
+    /// </summary>
+    internal sealed class UpgradeCollectionIndent
+    {
+        private readonly XDocument _xdoc;
+
+        public UpgradeCollectionIndent(XDocument xdoc)
+        {
+            _xdoc = xdoc;
+        }
+
+        public XDocument Load()
+        {
+            XElement root = _xdoc.Root;
+            if (root != null && root.Name.LocalName == "RuleApplicationDef")
+            {
+                // The element takes the root's namespace, so documents written with or without the
+                // schema namespace are both handled.
+                XName indentName = root.Name.Namespace + "IndentUnboundCollectionXml";
+                if (root.Element(indentName) == null)
+                    root.Add(new XElement(indentName, "false"));
+            }
+            return _xdoc;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+namespace IxbeLix.Repository.Utilities.Native
+{
+	/// <summary>
+	/// Ids of the properties of a native assembly name; the order gives the native values, so
+	/// never reorder.
+	/// </summary>
+	enum ASM_NAME
+	{
+		ASM_NAME_PUBLIC_KEY = 0,
+		ASM_NAME_PUBLIC_KEY_TOKEN,
+		ASM_NAME_HASH_VALUE,
+		ASM_NAME_NAME,
+		ASM_NAME_MAJOR_VERSION,
+		ASM_NAME_MINOR_VERSION,
+		ASM_NAME_BUILD_NUMBER,
+		ASM_NAME_REVISION_NUMBER,
+		ASM_NAME_CULTURE,
+		ASM_NAME_PROCESSOR_ID_ARRAY,
+		ASM_NAME_OSINFO_ARRAY,
+		ASM_NAME_HASH_ALGID,
+		ASM_NAME_ALIAS,
+		ASM_NAME_CODEBASE_URL,
+		ASM_NAME_CODEBASE_LASTMOD,
+		ASM_NAME_NULL_PUBLIC_KEY,
+		ASM_NAME_NULL_PUBLIC_KEY_TOKEN,
+		ASM_NAME_CUSTOM,
+		ASM_NAME_NULL_CUSTOM,
+		ASM_NAME_MVID,
+		ASM_NAME_MAX_PARAMS
+	}
+}
