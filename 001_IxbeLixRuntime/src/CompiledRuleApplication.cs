@@ -263,8 +263,7 @@ namespace IxbeLix.Runtime
                         ruleAppDef = reference.GetRuleApplicationDef(stats);
                     }
                     var infoProvider = reference.GetInfoProvider(ruleAppDef);
-                    var ruleAppInfo = BuildEngine.BuildRuleApplicationInfo(infoProvider, ruleAppDef, PlatformValidation.IxbeLix,
-                        calculateHashCode: true);
+                    var ruleAppInfo = BuildEngine.BuildRuleApplicationInfo(infoProvider, ruleAppDef, PlatformValidation.IxbeLix);
 
                     // Need to clear the rules caches if we have successfully built a new _ruleAppInfo.
                     this.ClearCaches();

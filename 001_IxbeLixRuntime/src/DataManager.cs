@@ -144,14 +144,14 @@ namespace IxbeLix.Runtime
 				IDataVersionInfo versionInfo = tableInfo.GetMatchingVersion(versionName);
 				if (!versionInfo.IsDefaultVersion)
 				{
-					localDataContainer = _ruleSessionDataProvider.GetTable(tableInfo, effectiveDate: versionInfo.EffectiveAsOfDate, createdDate: versionInfo.CreatedAsOfDate);
+					localDataContainer = _ruleSessionDataProvider.GetTable(tableInfo, effectiveAsOfDate: versionInfo.EffectiveAsOfDate, createdAsOfDate: versionInfo.CreatedAsOfDate);
 				}
 			}
 			// This also covers a named version that resolved to the default version, so the
 			// current data is loaded.
 			if (localDataContainer == null)
 			{
-				localDataContainer = _ruleSessionDataProvider.GetTable(tableInfo, effectiveDate: null, createdDate: null);
+				localDataContainer = _ruleSessionDataProvider.GetTable(tableInfo, effectiveAsOfDate: null, createdAsOfDate: null);
 			}
 			// Only inline tables can be returned as a DataTable. Any other container is reported
 			// the same way as a missing table.

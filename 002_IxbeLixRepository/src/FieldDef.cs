@@ -261,7 +261,7 @@ namespace IxbeLix.Repository
 			{
 				ChangeCalcExpressionAsNeeded(Calc, e);
 			}
-			else if (e.RefactorType == RuleRefactorType.RenameDef)
+			else if (e.RefactorType == RuleRefactorType.DefRenaming)
 			{
 				DefNameRefactorEventArgs defNameRefactor = (DefNameRefactorEventArgs)e;
 				if (defNameRefactor.Def is EntityDef && DataType == DataType.Entity && string.Equals(DataTypeEntityName, defNameRefactor.OldName, StringComparison.Ordinal))

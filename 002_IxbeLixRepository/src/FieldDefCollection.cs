@@ -30,6 +30,11 @@ namespace IxbeLix.Repository
 			set { base[name] = value; }
 		}
 
+		public new FieldDef this[string name, bool useNameCache]
+		{
+			get { return (FieldDef)base[name, useNameCache]; }
+		}
+
 		public new FieldDef this[Guid guid]
 		{
 			get { return (FieldDef)base[guid]; }

@@ -43,5 +43,13 @@ namespace IxbeLix.Repository
 			get { return _sortOrder != SortOrderDefault; }
 			set { }
 		}
+
+		/// <summary>
+		/// Used to compare sort fields during change detection.
+		/// </summary>
+		internal string ToText()
+		{
+			return string.Format("Name: {0}, SortOrder: {1}", Name, SortOrder);
+		}
 	}
 }

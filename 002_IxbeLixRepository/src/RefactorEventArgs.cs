@@ -56,7 +56,7 @@ namespace IxbeLix.Repository
 			}
 		}
 
-		public void Add(string invalidName, Guid associatedGuid, string foundName)
+		public void Add(string invalidName, Guid associatedGuid, string foundName = null)
 		{
 			// Names are lowercased with the invariant culture so that comparisons do not change
 			// with the user's locale, e.g. "Max" and "MAX" both become "max".

@@ -18,6 +18,7 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.Decisions;
+using DecisionDef = IxbeLix.Repository.Decisions.DecisionDef;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Expressions;

@@ -191,6 +191,26 @@ namespace IxbeLix.Repository
 		}
 
 		/// <summary>
+		/// Gets the definition with the given name, or null; with <paramref name="useNameCache"/>
+		/// false the items are searched without the name lookup.
+		/// </summary>
+		public RuleRepositoryDefBase this[string name, bool useNameCache]
+		{
+			get
+			{
+				if (useNameCache)
+					return GetByName(name);
+
+				foreach (RuleRepositoryDefBase def in InnerList)
+				{
+					if (def.Name == name)
+						return def;
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// Gets the definition with the given guid, or null; setting replaces that definition
 		/// or adds the value when no definition has the guid.
 		/// </summary>

@@ -76,7 +76,7 @@ namespace IxbeLix.Repository
             {
                 return;
             }
-            if (e.RefactorType == RuleRefactorType.Name)
+            if (e.RefactorType == RuleRefactorType.DefRenaming)
             {
                 var nbrea = (DefNameRefactorEventArgs)e;
                 // Only renames of XmlDocumentDef elements whose old name matches the referenced

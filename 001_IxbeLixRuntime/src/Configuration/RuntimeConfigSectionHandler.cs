@@ -50,7 +50,7 @@ namespace IxbeLix.Runtime.Configuration
 				catch (ConfigurationErrorsException)
 				{
 					// log warning
-					Common.Logging.Log.Logger.LogWarning(typeof(RuntimeConfigSectionHandler).FullName, IntegrationExceptionFactory.AppSettingsSectionMissingOrMalformed().Message);
+					Logger.LogWarning(typeof(RuntimeConfigSectionHandler).FullName, IntegrationExceptionFactory.AppSettingsSectionMissingOrMalformed().Message);
 
 					return toReturn;
 				}
@@ -88,7 +88,7 @@ namespace IxbeLix.Runtime.Configuration
 				// the legacy app settings are used instead.
 				if (runtimeConfigSectionHandler == null || !runtimeConfigSectionHandler.ElementInformation.IsPresent)
 				{
-					Common.Logging.Log.Logger.LogDebug(typeof (RuntimeConfigSectionHandler).FullName, IntegrationExceptionFactory.ConfigurationSectionMissing(SectionHandlerName).Message);
+					Logger.LogDebug(typeof (RuntimeConfigSectionHandler).FullName, IntegrationExceptionFactory.ConfigurationSectionMissing(SectionHandlerName).Message);
 					runtimeConfigSectionHandler = DefaultConfigSectionWithLegacyAppSettingsLoaded;
 				}
 				return runtimeConfigSectionHandler;
@@ -98,7 +98,7 @@ namespace IxbeLix.Runtime.Configuration
 				if (suppressExceptionOnMalformedConfigurationSection)
 				{
 					//log warning
-					Common.Logging.Log.Logger.LogWarning(typeof(RuntimeConfigSectionHandler).FullName, IntegrationExceptionFactory.ConfigurationSectionMalformed(SectionHandlerName, cex.Message).Message);
+					Logger.LogWarning(typeof(RuntimeConfigSectionHandler).FullName, IntegrationExceptionFactory.ConfigurationSectionMalformed(SectionHandlerName, cex.Message).Message);
 
 					return DefaultConfigSectionWithLegacyAppSettingsLoaded;
 				}

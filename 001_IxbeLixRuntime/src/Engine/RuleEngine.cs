@@ -492,7 +492,7 @@ namespace IxbeLix.Runtime.Engine
             IContainerContext targetContext = null;
             foreach (var parentContext in newContainer.GetParentContexts())
             {
-                if (parentContext.ContextType == StateContainerParentContextType.Field && 
+                if (parentContext.ContextType == StateContainerParentContextType.ContainerField && 
                     parentContext.Element.Equals(target))
                 {
                     targetContext = parentContext;
@@ -514,7 +514,7 @@ namespace IxbeLix.Runtime.Engine
         {
             // Containers whose ring number exceeds the scope's ring are left for a later ring.
             // When the ring numbers are equal, the container runs.
-            if (container.RingNumber > scope.Ring)
+            if (((IAgendaItem) container).RingNumber > scope.Ring)
             {
                 return;
             }
@@ -526,17 +526,17 @@ namespace IxbeLix.Runtime.Engine
 
             try
             {
-                ExecuteElement(container.GetRootElement(), scope, stack, frameId);
+                ExecuteElement((IExecutableElement) container.GetRootElement(), scope, stack, frameId);
             }
             finally
             {
-                container.AgendaExecutionComplete(scope.Ring);
+                ((IAgendaItem) container).AgendaExecutionComplete(scope.Ring);
             }
         }
 
         public void ExecuteContainerField(StateContainer container, IValueInfo valueInfo, DependencyScope scope, long frameId, IValueStack valueStack)
         {
-            var valueElement = container.GetElement(valueInfo);
+            var valueElement = (ContainerElement)container.GetElement(valueInfo);
             var valueContainer = valueElement.GetTypedValue(scope, frameId, valueStack);
             if (valueContainer == null)
             {
@@ -1342,7 +1342,7 @@ namespace IxbeLix.Runtime.Engine
 
         public void Instrument_LogExecuteRuleElement(StateContainer container, IExecutableInfo info)
         {
-            LogConsumer.Log_ExecuteRuleElement(container, info);
+            LogConsumer.Log_ExecuteRuleElement(container, info, null);
         }
 
         public void Instrument_LogDecisionTableRow(DecisionTableElement decisionTableElement, IDecisionTableRowInfo rowInfo, bool[] conditionResults, int conditionsEvaluated, bool rowResult)

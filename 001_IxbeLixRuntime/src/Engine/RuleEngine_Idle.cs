@@ -4,7 +4,6 @@ using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Instrumentation;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Values;
 
 namespace IxbeLix.Runtime.Engine
 {

@@ -359,9 +359,9 @@ namespace IxbeLix.Repository.DecisionTables
 					}
 
 					// Refactor ValueList references
-					if (e.RefactorType == RuleRefactorType.ToRuleApp && cdef.ValueList != null)
+					if (e.RefactorType == RuleRefactorType.DefRenaming && cdef.ValueList != null)
 					{
-						// The cast is valid only because the ToRuleApp refactor type is raised
+						// The cast is valid only because the DefRenaming refactor type is raised
 						// with DefNameRefactorEventArgs.
 						DefNameRefactorEventArgs dnre = (DefNameRefactorEventArgs)e;
 	

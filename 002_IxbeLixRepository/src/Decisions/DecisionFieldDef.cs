@@ -261,7 +261,7 @@ namespace IxbeLix.Repository.Decisions
 		{
 			switch (e.RefactorType)
 			{
-				case RuleRefactorType.RenameDef:
+				case RuleRefactorType.DefRenaming:
 					var args = (DefNameRefactorEventArgs)e;
 					if (args.Def is EntityDef)
 					{

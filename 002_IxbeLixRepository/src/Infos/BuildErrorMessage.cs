@@ -36,7 +36,7 @@ namespace IxbeLix.Repository.Infos
         /// If the template is null or fails to format, the message falls back to
         /// "Code(token1,token2)" built from the code and the tokens.
         /// </summary>
-        public static BuildErrorMessage Create(AuthoringErrorCode errorCode, string? messageTemplateString, string?[]? ordinalTokens)
+        public static BuildErrorMessage Create(AuthoringErrorCode errorCode, string? messageTemplateString, params string?[]? ordinalTokens)
         {
             string? messageText = null;
             if (messageTemplateString != null)

@@ -7,7 +7,7 @@ namespace IxbeLix.Repository.Infos
 	/// Base for data sources; Initialize runs only when a provider is assigned through
 	/// IRequiresInfoProvider.
 	/// </summary>
-	abstract class DataInfo : IRequiresInfoProvider, IInfo, IDataInfo, IVisualDisplayInfo
+	abstract class DataInfo : IRequiresInfoProvider, IInfo, IDataInfo, IDefInfo, IVisualDisplayInfo
 	{
 		protected IRuleAppInfoProvider _provider;
 

@@ -33,7 +33,7 @@ namespace IxbeLix.Repository.Infos
 		/// </summary>
 		public static DecisionTableBuildErrorMessage Create(AuthoringErrorCode errorCode,
 			string? messageTemplateString, int row, int column,
-			string?[]? ordinalTokens)
+			params string?[]? ordinalTokens)
 		{
 			string? messageText = null;
 			if (messageTemplateString != null)

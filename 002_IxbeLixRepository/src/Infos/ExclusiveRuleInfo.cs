@@ -10,7 +10,7 @@ namespace IxbeLix.Repository.Infos
     /// Exclusive rule: an ordered list of conditions where only the first that holds runs its
     /// actions, plus an optional "Otherwise" branch; its data type is set to Boolean by the loader.
     /// </summary>
-    internal class ExclusiveRuleInfo : LogicInfo, IExclusiveRuleInfo, ILogicalContainerInfo
+    internal class ExclusiveRuleInfo : LogicInfo, IExclusiveRuleInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
     {
         /// <summary>
         /// Group keys under which child logic is stored in the parent container's values;

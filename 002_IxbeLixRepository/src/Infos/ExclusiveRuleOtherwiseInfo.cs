@@ -6,7 +6,7 @@ namespace IxbeLix.Repository.Infos
     /// <summary>
     /// Fallback branch of an exclusive rule; it holds the actions that run when no condition holds.
     /// </summary>
-    internal class ExclusiveRuleOtherwiseInfo : LogicInfo, IExclusiveRuleOtherwiseInfo, ILogicalContainerInfo
+    internal class ExclusiveRuleOtherwiseInfo : LogicInfo, IExclusiveRuleOtherwiseInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
     {
         public static class LogicGroupKeys
         {

@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Infos {
     /// Holds information about a Repository ExecuteMethodArgumentValue
     /// Arguments on repository Action
     /// </summary>
-    internal class ExecuteMethodArgumentInfo : IRequiresInfoProvider, IExecuteMethodArgumentInfo
+    internal class ExecuteMethodArgumentInfo : IRequiresInfoProvider, IExecuteMethodArgumentInfo, IDefInfo
     {
         /// <summary>
         /// This is assigned through SetInfoProvider, which calls Initialize, so anything that

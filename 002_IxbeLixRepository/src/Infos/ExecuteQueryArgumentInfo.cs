@@ -20,7 +20,7 @@ namespace IxbeLix.Repository.Infos {
     /// <summary>
     /// Holds information about an Repository DatabaseArgumentParameter
     /// </summary>
-    internal class ExecuteQueryArgumentInfo : IRequiresInfoProvider, IExecuteQueryArgumentInfo
+    internal class ExecuteQueryArgumentInfo : IRequiresInfoProvider, IExecuteQueryArgumentInfo, IDefInfo, ILogicDebugString
     {
         /// <summary>
         /// Set through SetInfoProvider, and Initialize runs right after it.

@@ -10,13 +10,16 @@ namespace IxbeLix.Repository.Infos
       /// Value the target ruleset's active flag is set to; false deactivates it.
       /// </summary>
       bool SetIsActiveToValue { get; }
-      string TargetRulesetName { get; }
       IRuleSetInfo TargetRulesetInfo { get; }
       /// <summary>
       /// Used only when SetActivationByInstance is set, to pick one ruleset instance instead of all
       /// of them.
       /// </summary>
       IEvalInfo TargetRuleSetInstanceEvalInfo { get; }
+      /// <summary>
+      /// When true the target name is built as an expression to a rule set instance; when false
+      /// it is resolved as a rule set name.
+      /// </summary>
       bool SetActivationByInstance { get; }
 
     }

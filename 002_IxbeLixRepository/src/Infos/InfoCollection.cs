@@ -23,7 +23,7 @@ namespace IxbeLix.Repository.Infos
 		private readonly Action<TInfo> _assignForeignKey;
 		protected readonly List<TInfo> _membersList;
 
-		protected InfoCollection(IRuleAppInfoProvider provider, Action<TInfo> assignForeignKey)
+		protected InfoCollection(IRuleAppInfoProvider provider, Action<TInfo> assignForeignKey = null)
 		{
 			_provider = provider;
 			_assignForeignKey = assignForeignKey;

@@ -589,7 +589,7 @@ namespace IxbeLix.Repository.Infos
                 // A fresh visited set per call keeps GetResolvableNames from looping on
                 // self-referencing containers within this step; sibling branches each get their
                 // own set.
-                foreach (ResolvableNamePath resolvableNamePath in fromContainer.GetResolvableNames(visitedInfos, false))
+                foreach (ResolvableNamePath resolvableNamePath in fromContainer.GetResolvableNames(visitedInfos, false, null))
                 {
                     // Several resolvable names can share one step name, so every matching field is
                     // followed and all reachable containers are yielded, not only the first.

@@ -15,7 +15,7 @@ namespace IxbeLix.Repository.Infos
     /// Holds the default logic plus one group of logic per dated version, and a formula that picks
     /// the active version at run time.
     /// </summary>
-    internal class LogicVersionSetInfo : LogicInfo, ILogicVersionSetInfo
+    internal class LogicVersionSetInfo : LogicInfo, ILogicVersionSetInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
     {
         protected override void Initialize()
         {

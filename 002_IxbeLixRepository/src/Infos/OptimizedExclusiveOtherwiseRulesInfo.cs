@@ -14,7 +14,7 @@ namespace IxbeLix.Repository.Infos
     /// Optimized form of an exclusive rule's fallback branch. It passes its inner logic through
     /// and, in the trace, is always shown as having run.
     /// </summary>
-    internal class OptimizedExclusiveOtherwiseRulesInfo : PassthruLogicContainerInfo, IOptimizedExclusiveOtherwiseRulesInfo
+    internal class OptimizedExclusiveOtherwiseRulesInfo : PassthruLogicContainerInfo, IOptimizedExclusiveOtherwiseRulesInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
     {
         #region Initialization
 

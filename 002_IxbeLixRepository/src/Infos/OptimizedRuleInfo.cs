@@ -13,7 +13,7 @@ namespace IxbeLix.Repository.Infos
 	/// Rule info for optimized execution: one condition with Then and Else child groups, both
 	/// stored in the parent container's value table under this rule.
 	/// </summary>
-	class OptimizedRuleInfo : LogicInfo, IOptimizedRuleInfo
+	class OptimizedRuleInfo : LogicInfo, IOptimizedRuleInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
 	{
 		private ILogicInfo[] _cachedChildLogicElements_ExcludingParameters;
 

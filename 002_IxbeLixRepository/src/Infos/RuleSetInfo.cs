@@ -388,7 +388,7 @@ namespace IxbeLix.Repository.Infos
 		/// </summary>
 		public static IEnumerable<VariableInfo> GetAllVariablesUnderLogicalContainer(ILogicalContainerInfo logicalContainer)
 		{
-			LogicInfo[] allChildren = logicalContainer.ContainerInfo.Values.GetChildLogicFor(logicalContainer).ToArray();
+			LogicInfo[] allChildren = logicalContainer.ContainerInfo.Values.GetChildLogicFor(logicalContainer, null).ToArray();
 			foreach (VariableInfo variable in from info in allChildren
 				where info is VariableInfo
 				select (VariableInfo)info)

@@ -18,19 +18,9 @@ namespace IxbeLix.Repository.Infos
     /// Authoring-side view of an action that turns a rule set on or off, either by name or through
     /// an expression that yields a rule set instance.
     /// </summary>
-    public interface ISetRulesetActivationActionInfo : IActionInfo
+    internal partial interface ISetRulesetActivationActionInfo : IActionInfo
     {
-        bool SetIsActiveToValue { get; }
         string TargetRulesetName { get; set; }
-        IRuleSetInfo TargetRulesetInfo { get; }
-        IEvalInfo TargetRuleSetInstanceEvalInfo { get; }
-
-        /// <summary>
-        /// When true the target name is built as an expression to a rule set instance; when false
-        /// it is resolved as a rule set name.
-        /// </summary>
-        bool SetActivationByInstance { get; }
-
     }
 
     #endregion Interface

@@ -18,14 +18,11 @@ namespace IxbeLix.Repository.Infos
     /// Authoring-side view of an action that assigns the value of one expression to the target of
     /// another.
     /// </summary>
-    public interface ISetValueActionInfo : IActionInfo
+    internal partial interface ISetValueActionInfo : IActionInfo
     {
         string ValueSourceExpression { get; set; }
 
         string TargetSourceExpression { get; set; }
-
-        IEvalInfo TargetEvalInfo { get; }
-        IEvalInfo ValueEvalInfo { get; }
     }
 
     #endregion Interface

@@ -12,7 +12,7 @@ namespace IxbeLix.Repository.Infos
 	/// <summary>
 	/// Rule info for sequential execution: one condition and a single child group.
 	/// </summary>
-	class SimpleRuleInfo : LogicInfo, ISimpleRuleInfo
+	class SimpleRuleInfo : LogicInfo, ISimpleRuleInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
 	{
 		private ILogicInfo[] _cachedChildLogicElements_ExcludingParameters;
 

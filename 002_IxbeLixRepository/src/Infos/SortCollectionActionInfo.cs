@@ -18,10 +18,8 @@ namespace IxbeLix.Repository.Infos
     /// Authoring-side view of an action that sorts a collection of complex or entity members by one
     /// or more fields.
     /// </summary>
-    public interface ISortCollectionActionInfo : IActionInfo
+    internal partial interface ISortCollectionActionInfo : IActionInfo
     {
-        IEvalInfo Action { get; }
-
         string TargetCollectionExpression { get; set; }
     }
 

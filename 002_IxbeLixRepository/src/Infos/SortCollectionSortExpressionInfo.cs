@@ -9,10 +9,8 @@ namespace IxbeLix.Repository.Infos
 {
     #region Interface
 
-    public interface ISortCollectionSortExpressionInfo : IInfo
+    internal partial interface ISortCollectionSortExpressionInfo : IInfo
     {
-        CollectionSortDirection SortDirection { get; }
-
         string SourceExpression { get; }
     }
 

@@ -17,10 +17,8 @@ namespace IxbeLix.Repository.Infos
     /// Authoring-side view of an action that applies a default value to a target; both evals are
     /// supplied from outside rather than built from text here.
     /// </summary>
-    public interface ITrySetDefaultValueActionInfo : IActionInfo
+    internal partial interface ITrySetDefaultValueActionInfo : IActionInfo
     {
-        IEvalInfo TargetEvalInfo { get; }
-        IEvalInfo ValueEvalInfo { get; }
     }
 
     #endregion Interface

@@ -15,7 +15,7 @@ namespace IxbeLix.Repository.Infos
     /// Build-time logic for a loop rule: a condition plus child rules that repeat while it holds,
     /// with an optional override of the version selection formulas.
     /// </summary>
-    internal class WhileRuleInfo : LogicInfo, IWhileRuleInfo
+    internal class WhileRuleInfo : LogicInfo, IWhileRuleInfo, ILogicalContainerInfo, ILogicElementsContainerInfo
     {
         protected override void Initialize()
         {

@@ -14,7 +14,7 @@ namespace IxbeLix.Repository.RuleElements
     ///the Activate Rule action in the authoring environment.
     ///</summary>
     [Serializable]
-    [XmlType(Namespace = XmlSchema.XmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class ActivateRuleSetActionDef : RuleActionDef
     {
         /// <summary>

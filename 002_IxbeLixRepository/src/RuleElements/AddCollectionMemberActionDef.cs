@@ -15,7 +15,7 @@ namespace IxbeLix.Repository.RuleElements
     ///the Add Collection Member action in the authoring environment.
     ///</summary>
     [Serializable]
-    [XmlType(Namespace = XmlSchema.XmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class AddCollectionMemberActionDef : RuleActionDef
     {
         /// <summary>

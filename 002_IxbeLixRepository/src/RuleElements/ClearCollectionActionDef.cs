@@ -11,7 +11,7 @@ namespace IxbeLix.Repository.RuleElements
     ///equivalent of the Clear Collection action in the authoring environment.
     ///</summary>
     [Serializable]
-    [XmlType(Namespace = XmlSchema.XmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class ClearCollectionActionDef : RuleActionDef
     {
         /// <summary>

@@ -13,7 +13,7 @@ namespace IxbeLix.Repository.RuleElements
     ///equivalent of the Copy Collection action in the authoring environment.
     ///</summary>
     [Serializable]
-    [XmlType(Namespace = XmlSchema.XmlNamespace)]
+    [XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
     public class CopyCollectionActionDef : RuleActionDef
     {
         private CalcDef _fromCollection;

@@ -61,7 +61,7 @@ namespace IxbeLix.Repository.RuleElements
 
 			switch (e.RefactorType)
 			{
-				case RuleRefactorType.Rename:
+				case RuleRefactorType.DefRenaming:
 					DefNameRefactorEventArgs thisE = (DefNameRefactorEventArgs) e;
 
 					if (thisE.Def is DecisionFieldDef decisionFieldDef)

@@ -139,7 +139,7 @@ namespace IxbeLix.Repository.RuleElements
         {
             switch (e.RefactorType)
             {
-                case RuleRefactorType.Rename:
+                case RuleRefactorType.DefRenaming:
                     // Handle Refactor/Rename expressions...
                     DefNameRefactorEventArgs thisE = (DefNameRefactorEventArgs)e;
 

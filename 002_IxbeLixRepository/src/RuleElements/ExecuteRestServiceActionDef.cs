@@ -55,7 +55,7 @@ namespace IxbeLix.Repository.RuleElements
   			// value.
   			ChangeCalcExpressionAsNeeded(AssignReturnValueToField, e);
 	     
-			if (e.RefactorType == RuleRefactorType.DefNameRefactorEventArgs)
+			if (e.RefactorType == RuleRefactorType.DefRenaming)
 			{
 				var nameRefactorEdits = (DefNameRefactorEventArgs)e;
 				// Only renames of a REST operation whose old name equals this action's Operation

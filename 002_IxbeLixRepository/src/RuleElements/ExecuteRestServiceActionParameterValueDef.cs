@@ -101,7 +101,7 @@ namespace IxbeLix.Repository.RuleElements
 
 		internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
 		{
-			if (e.RefactorType == RuleRefactorType.DefNameRefactorEventArgs)
+			if (e.RefactorType == RuleRefactorType.DefRenaming)
 			{
 				var nameRefactorEdits = (DefNameRefactorEventArgs)e;
 				if (nameRefactorEdits.Def is RestOperationInputParameterDef)

@@ -159,7 +159,7 @@ namespace IxbeLix.Repository.RuleElements
 
             switch (e.RefactorType)
             {
-                case RuleRefactorType.DefNameChanged:
+                case RuleRefactorType.DefRenaming:
                     var nameChange = (DefNameRefactorEventArgs)e;
                     if (IsIndependent && nameChange.Def is EntityDef)
                     {

@@ -1084,7 +1084,7 @@ namespace IxbeLix.Repository.SchemaOperations {
 		}
 
 		private static void Validate_Decisions(RuleApplicationDef ruleAppDef, List<CompileError> otherDefIssuesList, Dictionary<string, List<MetaDef>> uniqueRuleAppEntityList, HashSet<string> independentRuleSetNames) {
-			foreach (DecisionDef dec in ruleAppDef.Decisions) {
+			foreach (IxbeLix.Repository.Decisions.DecisionDef dec in ruleAppDef.Decisions) {
 				// this has to be done after inner-rule-sets have been validated since we are just looking for a RuleSet type
 				foreach (RuleSetDef rsd in dec.RuleSets) {
 					if (independentRuleSetNames.Contains(rsd.Name)) {

@@ -310,7 +310,7 @@ namespace IxbeLix.Repository.Serialization
                             case "HaltRuleSetActionDef":
                                 // HaltRuleSetActionDef is the only case that also passes a
                                 // factory, CreateExecuteDecisionActionDef, into its reader.
-                                return Read_HaltRuleSetActionDef(isNullable, false, CreateExecuteDecisionActionDef);
+                                return (RuleActionDef)Read_HaltRuleSetActionDef(isNullable, false, CreateExecuteDecisionActionDef);
                             case "CopyCollectionActionDef":
                                 return Read_CopyCollectionActionDef(isNullable, false);
                             case "SortCollectionActionDef":

@@ -333,8 +333,8 @@ namespace IxbeLix.Repository.Serialization
 			if (WriteNullElementIfNull(n, ns, o, isNullable)) return;
 			if (!needType && (o.GetType() != typeof(IxbeLix.Repository.DecisionTables.ActionNodeDef))) throw CreateUnknownTypeException(o);
 			WriteXsiTypeStartElement(n, ns, o, needType, "ActionNodeDef", "http://www.ixbelix.com/XmlSchema/Schema");
-			WriteElementStringRaw("SourceDimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.SourceDimensionID))));
-			WriteElementStringRaw("SourceValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.SourceValueID))));
+			WriteElementStringRaw("SourceDimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.SourceDimensionID))));
+			WriteElementStringRaw("SourceValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.SourceValueID))));
 			WriteEndElement(o);
 		}
 
@@ -343,8 +343,8 @@ namespace IxbeLix.Repository.Serialization
 			if (WriteNullElementIfNull(n, ns, o, isNullable)) return;
 			if (!needType && (o.GetType() != typeof(IxbeLix.Repository.DecisionTables.ConditionNodeDef))) throw CreateUnknownTypeException(o);
 			WriteXsiTypeStartElement(n, ns, o, needType, "ConditionNodeDef", "http://www.ixbelix.com/XmlSchema/Schema");
-			WriteElementStringRaw("SourceDimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.SourceDimensionID))));
-			WriteElementStringRaw("SourceValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.SourceValueID))));
+			WriteElementStringRaw("SourceDimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.SourceDimensionID))));
+			WriteElementStringRaw("SourceValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.SourceValueID))));
 			WriteEndElement(o);
 		}
 
@@ -393,7 +393,7 @@ namespace IxbeLix.Repository.Serialization
 		/// </summary>
 		public void Write_ActionValueDefContents(IxbeLix.Repository.DecisionTables.ActionValueDef o)
 		{
-			WriteElementStringRaw("ValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.ValueID))));
+			WriteElementStringRaw("ValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.ValueID))));
 			// Tokens serialize themselves through IXmlSerializable inside a Tokens wrapper
 			// element.
 			WriteSerializable(((System.Xml.Serialization.IXmlSerializable)(o.Tokens)), "Tokens", "http://www.ixbelix.com/XmlSchema/Schema", false, true);
@@ -435,7 +435,7 @@ namespace IxbeLix.Repository.Serialization
 			if (o.DisplayNameSpecified) {
 				WriteElementString("DisplayName", "http://www.ixbelix.com/XmlSchema/Schema", ((IxbeLix.Repository.DecisionTables.ConditionDimensionDef)(o)).DisplayName);
 			}
-			WriteElementStringRaw("DimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.DimensionID))));
+			WriteElementStringRaw("DimensionID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.DimensionID))));
 			if (o.AllowExpressionSpecified) {
 				WriteElementStringRaw("AllowExpression", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((bool)(o.AllowExpression))));
 			}
@@ -472,7 +472,7 @@ namespace IxbeLix.Repository.Serialization
 			if (o.LastAuthoringViewSpecified) {
 				WriteAttribute("LastAuthoringView", "", Write_AuthoringView(((IxbeLix.Repository.DecisionTables.ConditionValueDef)(o)).LastAuthoringView));
 			}
-			WriteElementStringRaw("ValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((int)(o.ValueID))));
+			WriteElementStringRaw("ValueID", "http://www.ixbelix.com/XmlSchema/Schema", System.Xml.XmlConvert.ToString(((global::System.Guid)(o.ValueID))));
 			WriteSerializable(((System.Xml.Serialization.IXmlSerializable)(o.Tokens)), "Tokens", "http://www.ixbelix.com/XmlSchema/Schema", false, true);
 			// ConditionType is always written; None is a valid value and maps to "None" rather
 			// than being omitted.

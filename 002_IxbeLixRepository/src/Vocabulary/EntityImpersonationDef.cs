@@ -66,7 +66,7 @@ namespace IxbeLix.Repository.Vocabulary
         {
             switch (e.RefactorType)
             {
-                case RuleRefactoringType.Rename:
+                case RuleRefactorType.DefRenaming:
                     DefNameRefactorEventArgs args = (DefNameRefactorEventArgs)e;
                     // Matches on the exact old name, so only references that still hold that name
                     // are updated.

@@ -48,7 +48,7 @@ namespace IxbeLix.Repository.Vocabulary
         {
             switch (e.RefactorType)
             {
-                case RuleRefactoringType.Rename:
+                case RuleRefactorType.DefRenaming:
                     DefNameRefactorEventArgs args = (DefNameRefactorEventArgs)e;
                     // Only an exact match on the old name is rewritten.
                     if (args.Def is EntityDef && EntityName == args.OldName)

@@ -124,7 +124,7 @@ namespace IxbeLix.Repository.Vocabulary
 		#region Internal Methods
 		internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
 		{
-			if (e.RefactorType == RuleRefactorType.DefNameChanged)
+			if (e.RefactorType == RuleRefactorType.DefRenaming)
 			{
 				// Only a rename of a decision matters here; other defs pass through to the base
 				// and prototype handling below.

@@ -102,7 +102,7 @@ namespace IxbeLix.Repository.Vocabulary
         {
             switch(e.RefactorType)
             {
-                case RuleRefactoringType.Rename:
+                case RuleRefactorType.DefRenaming:
                     var args = (DefNameRefactorEventArgs)e;
                     if(args.Def is ValueLists.ValueListDef &&
                         args.OldName == ListName)

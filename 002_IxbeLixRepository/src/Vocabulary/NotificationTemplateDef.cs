@@ -221,7 +221,7 @@ namespace IxbeLix.Repository.Vocabulary
 			actionText.FillFromArguments(valueDef.PlaceholderValues);
 
 			notificationAction.NotificationType = _notificationType;
-			notificationAction.NotificationMode = _allowMultipleNotifications ? NotificationMode.AllowMultiple : NotificationMode.DisallowMultiple;
+			notificationAction.NotificationMode = _allowMultipleNotifications ? NotificationMode.Multiple : NotificationMode.Single;
 
 			string contextName;
 			// In a referenced context, the context wrappers on the placeholders are removed first,

@@ -50,8 +50,8 @@ namespace IxbeLix.Repository.Vocabulary
             {
                 switch(dde.DataElementType)
                 {
-                    case DataElementType.ValueList:
-                    case DataElementType.ListSet:
+                    case DataElementType.InlineValueList:
+                    case DataElementType.LinkedValueList:
                         yield return (ValueListDef)dde;
                         break;
 

@@ -43,6 +43,11 @@ namespace IxbeLix.Runtime.Engine.Compiler
         }
 
         // |\ Helper Extensions
+        public static Expression Convert(this Expression value, Type type)
+        {
+            return Expression.Convert(value, type);
+        }
+
         public static Expression IsNull(this Expression value)
         {
             // Nullable<T> is a value type, so it has to be tested before the plain value-type

@@ -342,7 +342,7 @@ namespace IxbeLix.Runtime.Engine.Data
 			var parm = cmd.CreateParameter();
 			parm.ParameterName = info.ParameterName;
 			parm.Direction = info.ParameterDirection;
-			parm.DbType = ToDbType(TypeUtils.ToCLRType(info.ParameterType, treatNumericsAsDecimal: false));
+			parm.DbType = ToDbType(TypeUtils.ToCLRType(info.ParameterType, useNullableTypes: false));
 			SetOutputParameterSize(parm);
 			// Output decimals get precision 28 and scale 9, so a returned value keeps 19 integer
 			// and 9 fractional digits.

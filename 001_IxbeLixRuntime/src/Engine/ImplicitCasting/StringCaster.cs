@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Repository;
-using IxbeLix.Repository.CodeGeneration;
 
 namespace IxbeLix.Runtime.Engine.ImplicitCasting
 {

@@ -1,6 +1,5 @@
 using IxbeLix.Authoring.Threading;
 using IxbeLix.Common.Instrumentation;
-using IxbeLix.Repository.ExpressionModel;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Instrumentation.Tracing;

@@ -133,8 +133,8 @@ namespace IxbeLix.Runtime.Engine.State
 						scope,
 				        frameId: frameId,
 				        stack: stack,
-				        eventRefreshingValueHashCounter: ref eventRefreshingValueHashCounter,
-				        recursionGuard: recursionGuard
+				        stateRefreshStackDepth: ref eventRefreshingValueHashCounter,
+				        checkedContainers: recursionGuard
 			        );
 		        }
 	        }

@@ -218,7 +218,7 @@ namespace IxbeLix.Runtime.Scripting.Reflection
 					               if (_allowedMethods == null)
 					               {
 						               _allowedMethods = new SortedList<string,string>();
-						               foreach (var mi in TypeUtils.GetAllowedMembersForUdfs(method.DeclaringType, bindingFlags).Where(mi => mi.MemberType == MemberTypes.Method))
+						               foreach (var mi in IxbeLix.Shared.TypeUtils.GetAllowedMembersForUdfs(method.DeclaringType, bindingFlags).Where(mi => mi.MemberType == MemberTypes.Method))
 						               {
 							               if (!_allowedMethods.ContainsKey(mi.Name))
 							               {
@@ -293,7 +293,7 @@ namespace IxbeLix.Runtime.Scripting.Reflection
 						if (_allowedProperties == null)
 						{
 							_allowedProperties = new SortedList<string, string>();
-							foreach (var mi in TypeUtils.GetAllowedMembersForUdfs(property.DeclaringType, bindingFlags).Where(mi => mi.MemberType == MemberTypes.Property))
+							foreach (var mi in IxbeLix.Shared.TypeUtils.GetAllowedMembersForUdfs(property.DeclaringType, bindingFlags).Where(mi => mi.MemberType == MemberTypes.Property))
 							{
 								if (!_allowedProperties.ContainsKey(mi.Name))
 								{

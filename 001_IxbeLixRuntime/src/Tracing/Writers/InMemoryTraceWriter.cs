@@ -7,7 +7,6 @@ using System.Threading;
 using System.Xml;
 using IxbeLix.Authoring.Threading;
 using IxbeLix.Common.Instrumentation;
-using IxbeLix.Common.Xml;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String;

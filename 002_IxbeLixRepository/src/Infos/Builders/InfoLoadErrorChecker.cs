@@ -207,7 +207,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		/// </summary>
 		public bool Ensure_IsValidElementName(string name, bool isForCollectionOrFunction, RuleRepositoryDefBase onDef,
 		                                     string elementDefaultDisplayName,
-			List<string> siblingsList)
+			List<string> siblingsList = null)
 		{
 			BuildErrorMessage problemMessage;
 			// The display name and sibling list are accepted but not used; only the name itself is

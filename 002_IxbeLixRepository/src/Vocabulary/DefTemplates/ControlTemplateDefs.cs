@@ -53,7 +53,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
             base.HandleRuleRefactor(e);
             switch (e.RefactorType)
             {
-                case RuleRefactorType.RenameDef:
+                case RuleRefactorType.DefRenaming:
                     {
                         DefNameRefactorEventArgs evt = (DefNameRefactorEventArgs)e;
                         // The name alone is not enough; only renames of a CategoryDef apply,
@@ -158,7 +158,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
             base.HandleRuleRefactor(e);
             switch (e.RefactorType)
             {
-                case RuleRefactorType.RenameDef:
+                case RuleRefactorType.DefRenaming:
                     {
                         DefNameRefactorEventArgs evt = (DefNameRefactorEventArgs)e;
                         // Only renames of a RuleSetDef retarget this template; a category with the

@@ -220,7 +220,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
             base.HandleRuleRefactor(e);
             switch (e.RefactorType)
             {
-                case RuleRefactorType.RenameDef:
+                case RuleRefactorType.DefRenaming:
                     {
                         DefNameRefactorEventArgs evt = (DefNameRefactorEventArgs)e;
                         // Only renames of an AssemblyDef change the alias.

@@ -274,7 +274,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
 
         internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
         {
-            if (e.RefactorType == RuleRefactorType.Rename)
+            if (e.RefactorType == RuleRefactorType.DefRenaming)
             {
                 var de = (DefNameRefactorEventArgs)e;
                 // Only a rename whose old name matches the referenced query is followed.

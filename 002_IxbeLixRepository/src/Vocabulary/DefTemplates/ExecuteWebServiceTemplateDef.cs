@@ -200,7 +200,7 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
 
         internal override void HandleRuleRefactor(RuleRefactorEventArgs e) {
             base.HandleRuleRefactor(e);
-            if (e.RefactorType == RuleRefactorType.Rename) {
+            if (e.RefactorType == RuleRefactorType.DefRenaming) {
                 var de = (DefNameRefactorEventArgs)e;
                 // The type check keeps a rename of some other element with the same name from
                 // rebinding the endpoint.

@@ -72,7 +72,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 				var containsFields = def as IContainsFields;
 				if (containsFields != null)
 				{
-					foreach (var clsification in containsFields.Classifications)
+					foreach (RuleRepositoryDefBase clsification in containsFields.Classifications)
 						yield return clsification;
 				}
 				else
@@ -87,7 +87,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 							var childCollections = regularLanguageRule.RuleElement.GetAllChildCollections();
 							foreach (var childCollection in childCollections)
 							{
-								foreach (var child in childCollection)
+								foreach (RuleRepositoryDefBase child in childCollection)
 									yield return child;
 							}
 						}
@@ -109,7 +109,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 										var childCollections = actionValue.RuleElement.GetAllChildCollections();
 										foreach (var childCollection in childCollections)
 										{
-											foreach (var child in childCollection)
+											foreach (RuleRepositoryDefBase child in childCollection)
 												yield return child;
 										}
 									}
@@ -130,7 +130,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 								var decision = def as DecisionDef;
 								if (decision != null)
 								{
-									foreach (var field in decision.Fields)
+									foreach (RuleRepositoryDefBase field in decision.Fields)
 										yield return field;
 								}
 							}
@@ -169,6 +169,21 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 			}
 
 			return result;
+		}
+
+		/// <summary>
+		/// Walks the collections and every child collection below them, adding each def of type T.
+		/// </summary>
+		private static void LookupItems<T>(IEnumerable<RuleRepositoryDefCollection> collections, HashSet<T> items) where T : RuleRepositoryDefBase
+		{
+			foreach (var def in collections.SelectMany(collection => collection.Cast<RuleRepositoryDefBase>()))
+			{
+				var item = def as T;
+				if (item != null)
+					items.Add(item);
+
+				LookupItems(def.GetAllChildCollections(), items);
+			}
 		}
 
 		private void CacheVersionedRuleElements(RuleElementDef rule, Dictionary<Guid, RuleRepositoryDefBase> cache, LanguageRuleDef languageRuleDef)
@@ -246,7 +261,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 			else if (def is RuleElementDef)
 				parent = def.ThisRuleSet;
 			else
-				parent = def.ThisEntity ?? def.ThisDecision;
+				parent = (RuleRepositoryDefBase) def.ThisEntity ?? def.ThisDecision;
 
 			return parent == null ? null : parent.Name;
 		}

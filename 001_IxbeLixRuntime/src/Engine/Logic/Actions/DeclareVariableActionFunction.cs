@@ -26,7 +26,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
     {
       var info = (IVariableInfo) targetInfo;
       // The cast requires TrueExpression to be a constant; any other expression kind throws here.
-      Expression variableExpr = ExpressionBuilder.InstrumentFunctionArgument(compileContext, info, VariableInfo, (ConstantExpression) TrueExpression);
+      Expression variableExpr = ExpressionBuilder.InstrumentFunctionArgument(compileContext, info, LogicInfoArgument.VariableInfo, (ConstantExpression) TrueExpression);
 
       return variableExpr;
     }

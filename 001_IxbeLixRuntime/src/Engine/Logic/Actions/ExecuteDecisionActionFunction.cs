@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using Expression = System.Linq.Expressions.Expression;
 using IxbeLix.Repository.Infos.Logic_Infos.Actions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;

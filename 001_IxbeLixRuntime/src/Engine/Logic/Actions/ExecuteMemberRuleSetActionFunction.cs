@@ -3,6 +3,7 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Logic_Infos.Actions;
 using IxbeLix.Runtime.Engine.Dependencies;
 using System.Linq.Expressions;
+using Expression = System.Linq.Expressions.Expression;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;

@@ -55,7 +55,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				}
 
 				//Field that maps to the Value property of the primitive StateCollectionMember
-				var memberValueFieldInfo = collectionInfo.MemberDataType.Fields.Single(f => f.Name == "Value");
+				var memberValueFieldInfo = ((IContainerInfo)collectionInfo.MemberDataType).Fields.Single(f => f.Name == "Value");
 
 				//Build values into a chosen type
 				var values = collection.GetMembers().Select(memberContainer => memberContainer.MemberValue.GetElement(memberValueFieldInfo).GetValue(scope, frameId, stack));
@@ -147,7 +147,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				{
 					paramType = typeof(StateCollection);
 				}
-				else if(((IParameterInfo)functionParm).ParameterType.IsValueList)
+				else if(((DataTypeInfo)((IParameterInfo)functionParm).ParameterType).IsValueList)
 				{
 					paramType = typeof(ValueListDataContainer);
 				}
@@ -175,7 +175,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 					//if boundValues are being passed and set back to fields - need to create a container for it
 					if(argument.InputValueEval.ResultDataType.IsContainer)
 					{
-						expressionToSet = CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)argument.InputValueEval.ResultDataType, paramVar, useUnsetValue: false);
+						expressionToSet = CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)argument.InputValueEval.ResultDataType, paramVar, flagAsNewContainerOnDependencyScope: false);
 					}
 
 					valueWriteExpressions.Add(ProcessOutputValue(argument.EvalToOutputValueTarget, argument.InputValueEval.ResultDataType is ICollectionInfo, expressionToSet, compileContext));
@@ -270,7 +270,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				// wrapped into a new container. A UDF already returns state objects.
 				if(methodInfo.ReturnType.IsContainer && !isUdfInvocation)
 				{
-					callExpr = CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)methodInfo.ReturnType, callExpr, useUnsetValue: false);
+					callExpr = CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)methodInfo.ReturnType, callExpr, flagAsNewContainerOnDependencyScope: false);
 				}
 				else if(!(methodInfo.ReturnType is ICollectionInfo))
 				{

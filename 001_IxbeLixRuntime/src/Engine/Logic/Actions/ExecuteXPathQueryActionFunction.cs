@@ -10,15 +10,12 @@ using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Repository.Shared;
-using IxbeLix.Runtime.Engine.Caching;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.Instrumentation;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Values;
 using IxbeLix.Runtime.Engine.Data;
 using static IxbeLix.Runtime.Engine.Data.ValueAccessor.Expressions;
 

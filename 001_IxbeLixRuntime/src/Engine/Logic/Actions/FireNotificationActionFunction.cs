@@ -13,7 +13,6 @@ using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using static IxbeLix.Runtime.Engine.State.StateContainer.Expressions;
-using IxbeLix.Runtime.Engine.State.Values;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

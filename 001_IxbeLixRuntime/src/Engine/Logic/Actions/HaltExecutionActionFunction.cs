@@ -9,7 +9,6 @@ using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State.Elements;
-using IxbeLix.Runtime.Engine.State.Values;
 using static IxbeLix.Runtime.Engine.State.StateContainer.Expressions;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions

@@ -8,7 +8,6 @@ using FieldInfo = System.Reflection.FieldInfo;
 using Expression = System.Linq.Expressions.Expression;
 using IxbeLix.Repository;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.Data;
 using IxbeLix.Runtime.Engine.Dependencies;
@@ -43,7 +42,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
         {
             // Only valid when IsCollection() is true; the cast throws for a non-collection result
             // type.
-            return ((ICollectionInfo)MappingInfo.InternalValueEval.ResultDataType).MemberDataType;
+            return (IContainerInfo)((ICollectionInfo)MappingInfo.InternalValueEval.ResultDataType).MemberDataType;
         }
 
         public override bool IsCollection()

@@ -14,7 +14,6 @@ using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;
 using Newtonsoft.Json.Linq;
-using IxbeLix.Runtime.Engine.State.Values;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {
@@ -62,7 +61,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             {
                 // JSON always uses the Merge strategy, so the mapping merges into the target's
                 // existing data rather than choosing a strategy per action.
-                JsonValueMapper.Map(source, JsonValueMapper.MergeStrategy.Merge, ignoreCastingErrors, ignoreDataShapeErrors, useCaseInsensitiveNameMatch, targetElement, scope, frameId, valueStack);
+                JsonValueMapper.Map(source, JsonValueMapper.MergeStrategy.Merge, ignoreCastingErrors, ignoreDataShapeErrors, useCaseInsensitiveNameMatch, targetElement, scope, frameId, valueStack, null);
             }
         }
 

@@ -9,7 +9,6 @@ using static IxbeLix.Runtime.Engine.State.StateRefresh.Expressions;
 using IxbeLix.Common;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Runtime.Engine.State.Values;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

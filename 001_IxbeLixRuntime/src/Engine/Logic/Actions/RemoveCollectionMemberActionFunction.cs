@@ -8,7 +8,6 @@ using IxbeLix.Common;
 using IxbeLix.Common.Instrumentation;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
-using IxbeLix.Runtime.Engine.State.Values;
 
 namespace IxbeLix.Runtime.Engine.Logic.Actions
 {

@@ -314,7 +314,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 			// A map is partial only when the child mappings cover fewer or more non-system fields
 			// than the target has and AutoMap is off. For example, 5 fields with 3 mappings and
 			// AutoMap off is partial, but the same counts with AutoMap on are not.
-			return MappingInfo.InternalValueEval.ResultDataType.NonSystemFields.Count !=
+			return ((IContainerInfo)MappingInfo.InternalValueEval.ResultDataType).NonSystemFields.Count !=
 			       MappingInfo.ChildMappings.Count && !MappingInfo.AutoMap;
 		}
 

@@ -1,5 +1,6 @@
 using System.Xml;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.State;
 using IxbeLix.Runtime.Engine.State.Elements;

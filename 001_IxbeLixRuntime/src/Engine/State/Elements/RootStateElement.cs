@@ -14,7 +14,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
     /// An executable element that stands for a whole container; it holds no value of its own and
     /// passes execution and identity through to its container.
     /// </summary>
-    internal class RootStateElement : IExecutableElement
+    internal class RootStateElement : IExecutableElement, IStateElement
     {
         private readonly StateContainer _container;
         private readonly List<IStateElement> _dependsUponMe;

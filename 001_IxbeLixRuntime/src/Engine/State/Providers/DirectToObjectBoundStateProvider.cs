@@ -30,7 +30,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 			{
 				// Only primitive collections record a member type. Value must be non-null here, or
 				// this throws.
-				ContractedMemberType = boundValue.Value.GetType().GetMemberType();
+				ContractedMemberType = TypeUtils.GetMemberType(boundValue.Value.GetType());
 			}
 		}
 

@@ -386,7 +386,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 			// A capacity always routes through CreateArray, even for list types.
 			if (initialCollectionCapacity.HasValue)
 			{
-				defaultValue = boundType.CreateArray(initialCollectionCapacity);
+				defaultValue = TypeUtils.CreateArray(boundType, initialCollectionCapacity);
 				ex = null;
 				return true;
 			}
@@ -570,7 +570,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 				if (method == null)
 					throw EngineExceptionFactory.NoInstanceMethodMatchForConfiguredArgumentTypes(methodName);
 
-				var resultExpr = method.CallMethod(ExpressionFactory.Property<ObjectStateValue>(BindingUtils.GetLimitExpression(this), val => val.Value).EnsureCastTo(boundValueType), args.Select(arg => arg.Expression).ToArray()).EnsureObjectResult();
+				var resultExpr = TypeUtils.CallMethod(method, ExpressionFactory.Property<ObjectStateValue>(BindingUtils.GetLimitExpression(this), val => val.Value).EnsureCastTo(boundValueType), args.Select(arg => arg.Expression).ToArray()).EnsureObjectResult();
 				var restr = BindingUtils.GetTypeRestriction(this);
 				// The restriction checks the bound value's runtime type as well as the state
 				// object's, so a cached call site rebinds when the wrapped object changes type.

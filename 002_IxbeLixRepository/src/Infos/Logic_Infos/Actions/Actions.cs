@@ -10,11 +10,17 @@ namespace IxbeLix.Repository.Infos.Logic_Infos.Actions
 
 	/// <summary>
 	/// Compiled information for running a decision: its container, start rule set and the key for
-	/// its context value stack.
+	/// its context value stack. Info class for <see cref="Repository.RuleElements.ExecuteDecisionActionDef"/>.
 	/// </summary>
 	internal interface IExecuteDecisionActionInfo : IActionInfo
 	{
+		/// <summary>
+		/// Gets the Decision container rule set info.
+		/// </summary>
 		IContainerInfo DecisionContainerInfo { get; }
+		/// <summary>
+		/// Gets the Starting rule set info of the Decision.
+		/// </summary>
 		IRuleSetInfo DecisionStartRuleSetInfo { get; }
 		string DecisionContextValueStackKey { get; }
 		/// <summary>
@@ -23,8 +29,14 @@ namespace IxbeLix.Repository.Infos.Logic_Infos.Actions
 		/// </summary>
 		bool Inputs_HasMembers { get; }
 		bool Outputs_HasMembers { get; }
+		/// <summary>
+		/// Gets the recurring input actions of the Execute Decision Action.
+		/// </summary>
 		IExecuteDecisionActionInfoInputActionsCollection InputActions { get; }
 		bool InputActions_HasMembers { get; }
+		/// <summary>
+		/// Gets the recurring output actions of the Execute Decision Action.
+		/// </summary>
 		IExecuteDecisionActionInfoOutputActionsCollection OutputActions { get; }
 		bool OutputActions_HasMembers { get; }
 	}

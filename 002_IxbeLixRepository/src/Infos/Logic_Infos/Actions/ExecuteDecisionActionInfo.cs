@@ -12,32 +12,6 @@ using IxbeLix.Runtime.Tracing.Frames;
 namespace IxbeLix.Repository.Infos.Logic_Infos.Actions
 {
     /// <summary>
-    /// Info class for <see cref="Repository.RuleElements.ExecuteDecisionActionDef"/>
-    /// </summary>
-    internal interface IExecuteDecisionActionInfo : IActionInfo
-    {
-        /// <summary>
-        /// Gets the Decision container rule set info.
-        /// </summary>
-        IContainerInfo DecisionContainerInfo { get; }
-
-        /// <summary>
-        /// Gets the Starting rule set info of the Decision.
-        /// </summary>
-        IRuleSetInfo DecisionStartRuleSetInfo { get; }
-
-        /// <summary>
-        /// Gets the recurring input actions of the Execute Decision Action.
-        /// </summary>
-        IExecuteDecisionActionInfoInputActionsCollection InputActions { get; }
-
-        /// <summary>
-        /// Gets the recurring output actions of the Execute Decision Action.
-        /// </summary>
-        IExecuteDecisionActionInfoOutputActionsCollection OutputActions { get; }
-    }
-
-    /// <summary>
     /// ReadOnly info collection for <see cref="Repository.RuleElements.ExecuteDecisionActionDef"/> inputs
     /// </summary>
     internal interface IExecuteDecisionActionInfoInputsCollection : IInfoCollection<IExecuteDecisionActionFieldValueInfo>
@@ -578,9 +552,6 @@ namespace IxbeLix.Repository.Infos.Logic_Infos.Actions
             }
         }
     }
-
-    internal interface IExecuteDecisionActionFieldValueInfo
-    { }
 
     internal class ExecuteDecisionActionFieldValueInfo : Info, IExecuteDecisionActionFieldValueInfo
     {

@@ -100,7 +100,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Data
 			}
 
 			bool hasRows;
-		    var resultValue = container.ExecuteRows(engine, container.Info, 
+		    var resultValue = container.ExecuteRows(engine, (IDataInfo) container.Info, 
                     frameId, container.CacheTimeout, new[] { returnField }, 
                     out hasRows, queryParameterList.ToArray(),
                     whereClauseBuilder.ToString(), null).Rows.FirstOrDefault();

@@ -69,7 +69,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Data
 		/// </summary>
 		public static object XmlLookupFromXDocContainer(IXmlDocumentContainer container, string xPathQuery, object defaultValue, DependencyScope scope, long frameId)
 		{
-		    var navigators = container.Execute(scope.Engine, container.Info, frameId, xPathQuery);
+		    var navigators = container.Execute(scope.Engine, (IDataInfo) container.Info, frameId, xPathQuery);
 		    foreach (var navigator in navigators)
 		    {
                 // Return the first entry in the nav list, if we have one

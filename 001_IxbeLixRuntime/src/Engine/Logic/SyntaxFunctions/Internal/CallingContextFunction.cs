@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.Compiler;
-using static IxbeLix.Runtime.Engine.Compiler.ExpressionBuilder;
 
 namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 {
@@ -22,7 +21,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 
 			// Only the first argument is compiled, under the calling context. It assumes at least
 			// one argument exists.
-			return BuildFunctionArgumentWithCallingContext(compileContext, info.Arguments[0]);
+			return ExpressionBuilder.BuildFunctionArgumentWithCallingContext(compileContext, info.Arguments[0]);
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
-using static IxbeLix.Runtime.Engine.Compiler.ExpressionBuilder;
 using IxbeLix.Runtime.Engine.Dependencies;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
@@ -69,8 +68,8 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 
 			Expression actionElementExpr = StateContainer.Expressions.GetElement(compileContext.ContextExpr, info.ElementOrdinal);
 
-			Expression targetFieldExpr = BuildFunctionArgument(compileContext, info.TargetFieldEvalInfo, LogicInfoArgument.TargetField);
-			Expression isInvalidFieldExpr = BuildFunctionArgument(compileContext, info.TargetIsInvalidFieldEvalInfo, LogicInfoArgument.IsInvalidField);
+			Expression targetFieldExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, info.TargetFieldEvalInfo, LogicInfoArgument.TargetField);
+			Expression isInvalidFieldExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, info.TargetIsInvalidFieldEvalInfo, LogicInfoArgument.IsInvalidField);
 
 			ParameterExpression messagesExpr = Expression.Variable(typeof (List<string>));
 
@@ -88,10 +87,10 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 				updateAllowConstraintsExpr = Function.FalseExpression;
 				foreach (IFieldConstraintInfo constraint in info.AllowConstraints)
 				{
-					Expression conditionExpr = BuildFunctionArgument(compileContext, constraint.EvalInfo, LogicInfoArgument.AllowConstraints);
+					Expression conditionExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, constraint.EvalInfo, LogicInfoArgument.AllowConstraints);
 					updateAllowConstraintsExpr = Expression.OrElse(updateAllowConstraintsExpr, conditionExpr.EnsureCastToBool());
 				}
-				Expression allowMsgExpr = BuildFunctionArgument(compileContext, info.NotAllowedValueMessageEval, LogicInfoArgument.NotAllowedValueMessage);
+				Expression allowMsgExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, info.NotAllowedValueMessageEval, LogicInfoArgument.NotAllowedValueMessage);
 				updateAllowConstraintsExpr = Expression.Condition(updateAllowConstraintsExpr, Expression.Empty(), getListAddExpr(allowMsgExpr));
 			}
 
@@ -100,7 +99,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal
 			List<Expression> updateDenyConstraintsListExpr = new List<Expression>();
 			foreach (IFieldConstraintInfo constraint in info.DenyConstraints)
 			{
-				Expression conditionExpr = BuildFunctionArgument(compileContext, constraint.EvalInfo, LogicInfoArgument.DenyConstraints);
+				Expression conditionExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, constraint.EvalInfo, LogicInfoArgument.DenyConstraints);
 				updateDenyConstraintsListExpr.Add(
 					Expression.Condition(conditionExpr.EnsureCastToBool(), getListAddExpr(Expression.Constant(constraint.Message)), Expression.Empty()));
 			}

@@ -4,7 +4,6 @@ using System.Reflection;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Runtime.Engine.Compiler;
-using static IxbeLix.Runtime.Engine.Compiler.ExpressionBuilder;
 using IxbeLix.Runtime.Engine.ImplicitCasting;
 using IxbeLix.Runtime.Engine.State;
 
@@ -41,12 +40,12 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal {
 				IEvalInfo contextArg = info.ContextArg;
 				IEvalInfo valueArg = info.ValueArg;
 
-				Expression contextExpr = BuildFunctionArgument(incomingContext, contextArg, LogicInfoArgument.ContextArg).EnsureCastTo(typeof(StateContainer));
+				Expression contextExpr = ExpressionBuilder.BuildFunctionArgument(incomingContext, contextArg, LogicInfoArgument.ContextArg).EnsureCastTo(typeof(StateContainer));
 				// The context is stored in a local so it is evaluated once and can be null-checked
 				// before the value is read through it.
 				StackValueExpression contextContainerExpr = incomingContext.DeclareLocal("contextContainer", typeof(StateContainer));
 
-				var valueExpr = BuildFunctionArgumentAssignmentTargetWithNewContext(incomingContext, valueArg, LogicInfoArgument.ValueArgNewContext, contextContainerExpr);
+				var valueExpr = ExpressionBuilder.BuildFunctionArgumentAssignmentTargetWithNewContext(incomingContext, valueArg, LogicInfoArgument.ValueArgNewContext, contextContainerExpr);
 
 				// Assigning first, then checking the local for null, means a null context throws
 				// instead of being read through.
@@ -58,7 +57,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal {
 						valueExpr));
 			};
 
-			return InstrumentFunction(compileContext, targetInfo, GetType(), compileExpression);
+			return ExpressionBuilder.InstrumentFunction(compileContext, targetInfo, GetType(), compileExpression);
 		}
 
 		protected override Expression BuildExpression(IInfo targetInfo, FunctionCompileContext compileContext) {
@@ -69,10 +68,10 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Internal {
 			
 			// The context argument is cast to StateContainer, which the null check and the value
 			// lookup both rely on.
-			Expression contextExpr = BuildFunctionArgument(compileContext, contextArg, LogicInfoArgument.ContextArg).EnsureCastTo(typeof(StateContainer));
+			Expression contextExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, contextArg, LogicInfoArgument.ContextArg).EnsureCastTo(typeof(StateContainer));
 			StackValueExpression contextContainerExpr = compileContext.DeclareLocal("contextContainer", typeof(StateContainer));
 
-			var valueExpr = BuildFunctionArgumentWithNewContext(compileContext, valueArg, LogicInfoArgument.ValueArgNewContext, contextContainerExpr);
+			var valueExpr = ExpressionBuilder.BuildFunctionArgumentWithNewContext(compileContext, valueArg, LogicInfoArgument.ValueArgNewContext, contextContainerExpr);
 			
 			// Same shape as the assignment-target variant: assign the local, null-check it, then
 			// read the value in the new context.

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using ParameterInfo = System.Reflection.ParameterInfo;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;

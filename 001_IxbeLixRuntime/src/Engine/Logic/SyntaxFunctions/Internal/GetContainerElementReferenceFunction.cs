@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime.Engine.Compiler;
 using IxbeLix.Runtime.Engine.ImplicitCasting;

@@ -96,7 +96,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.UDFs
 				var resultObjectContainer = Expression.Condition(
 					Expression.TypeIs(resultObjectVariable, typeof(StateContainer)),
 					resultObjectVariable.EnsureCastTo(((IEvalInfo)info).ResultDataType.ToCLRType(true)),
-					CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)((IEvalInfo)info).ResultDataType, invokeUdfExpression, isXmlChildContainer: false));
+					CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)((IEvalInfo)info).ResultDataType, invokeUdfExpression, flagAsNewContainerOnDependencyScope: false));
 
 				return Expression.Block(new[] { resultObjectVariable }, Expression.Assign(resultObjectVariable, invokeUdfExpression), resultObjectContainer);
 			}

@@ -62,8 +62,8 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
             // The first key must be field 1 with wire type LengthDelimited, or the data is not a
             // binary scenario. The header string is still read either way so that it can be named
             // in the error message.
-            bool firstBytes = firstStream.ReadFieldKey(ref wt, ref keyType) && keyType == 1 && wt == WireType.LengthDelimited;
-            string header = firstStream.ReadString();
+            bool firstBytes = firstStream.ReadFieldKey(out wt, out keyType) && keyType == 1 && wt == WireType.LengthDelimited;
+            string header = LengthDelimitedEncoder.ReadString(firstStream);
             if (!firstBytes || header != TestScenarioHeader) {
                 //try rewinding to the beginning of the memory stream
                 firstStream.Position = 0;
@@ -88,10 +88,10 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
             uint testScenarioVersionKeyType = default;
             // Field 2 must directly follow the header, with the Uint32 wire type. Reading resumes
             // from the original stream because all 20 header bytes have been consumed.
-            if (!stream.ReadFieldKey(ref testScenarioVersionKeyTypeWireType, ref testScenarioVersionKeyType) || testScenarioVersionKeyTypeWireType != WireType.Uint32 || testScenarioVersionKeyType != 2) {
+            if (!stream.ReadFieldKey(out testScenarioVersionKeyTypeWireType, out testScenarioVersionKeyType) || testScenarioVersionKeyTypeWireType != WireType.Varint || testScenarioVersionKeyType != 2) {
                 throw new RuleException("Invalid TestScenario: Unable to find TestScenario version.");
             }            
-            version = stream.ReadUInt32();
+            version = VarintEncoder.ReadUInt32(stream);
             return true;
         }
 
@@ -326,13 +326,13 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
         }
 
         public void WriteSchema(Stream stream) {
-            stream.WriteField(1, _tag);
-            stream.WriteField(2, SessionStateSerializer.ConvertContainerNameForSerialization(_containerName));
+            VarintEncoder.WriteField(stream, 1, _tag);
+            LengthDelimitedEncoder.WriteField(stream, 2, SessionStateSerializer.ConvertContainerNameForSerialization(_containerName));
             foreach (FieldSchema fieldSchema in _fieldSchemas) {
                 //write in a sub-stream to determine length, so we only have to skip data we don't recognize later
                 var memoryStream = new MemoryStream();
                 fieldSchema.WriteSchema(memoryStream);
-                stream.WriteField(3, memoryStream.ToArray());
+                LengthDelimitedEncoder.WriteField(stream, 3, memoryStream.ToArray());
             }
         }
 
@@ -346,18 +346,18 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
             // Reading stops at the section boundary, so unknown or malformed trailing data never
             // spills into the next section.
             while (stream.CanRead && stream.Position < endOfSection) {
-                if (!stream.ReadFieldKey(ref wireType, ref keyType)) {
+                if (!stream.ReadFieldKey(out wireType, out keyType)) {
                     stream.SkipSection(endOfSection);
                     break;
                 }
                 switch (keyType) {
                     //case 1: the container tag as a uint.
-                    case 1: tag = stream.ReadUInt32(); break;
+                    case 1: tag = VarintEncoder.ReadUInt32(stream); break;
                     //case 2: "ContainerName" like "FooContainer$Member" represented as a string.
-                    case 2: containerName = SessionStateSerializer.ConvertDeserializedContainerName(stream.ReadString()); break;
+                    case 2: containerName = SessionStateSerializer.ConvertDeserializedContainerName(LengthDelimitedEncoder.ReadString(stream)); break;
                     //case 3: "fields"  encoded as an embedded message that begins as fieldNumber 1: tag.
                     case 3: // FieldSchema
-                        var length = stream.ReadFieldLength();
+                        var length = LengthDelimitedEncoder.ReadFieldLength(stream);
                         if (length > 0) {
                             var fs = FieldSchema.ReadSchema(stream, length);
                             if (fs != null)
@@ -390,15 +390,15 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
                 }
                 field.WriteFieldValue(stream, container, scope, frameId, stack);
             }
-            stream.WriteField(_loadSequenceTag, (uint)container.LoadSequence);
-            stream.WriteField(_typeLoadSequenceTag, (uint)container.TypeLoadSequence);
+            VarintEncoder.WriteField(stream, _loadSequenceTag, (uint)container.LoadSequence);
+            VarintEncoder.WriteField(stream, _typeLoadSequenceTag, (uint)container.TypeLoadSequence);
 
             if (!writeBoundObject) return;
             using (var boundObjectStream = new MemoryStream()) {
                 var xmlWriter = XmlWriter.Create(boundObjectStream);
                 container.WriteXml(xmlWriter, null, scope, frameId, stack);
                 xmlWriter.Flush();
-                stream.WriteField(_boundObjectTag, boundObjectStream.ToArray());
+                LengthDelimitedEncoder.WriteField(stream, _boundObjectTag, boundObjectStream.ToArray());
             }
         }
 
@@ -420,7 +420,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
             uint fieldNumber = default;
             WireType wireType = default;
             while (stream.CanRead && stream.Position < endOfSection) {
-                if (!stream.ReadFieldKey(ref wireType, ref fieldNumber)) {
+                if (!stream.ReadFieldKey(out wireType, out fieldNumber)) {
                     stream.SkipSection(endOfSection);
                     break;
                 }
@@ -432,12 +432,12 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
                     else
                         wireType.SkipTag(stream, fieldNumber);
                 }
-                else if (fieldNumber == _loadSequenceTag && wireType == WireType.Uint32)
-                    loadSequence = stream.ReadUInt32();
-                else if (fieldNumber == _typeLoadSequenceTag && wireType == WireType.Uint32)
-                    containerTypeLoadSequence = stream.ReadUInt32();
+                else if (fieldNumber == _loadSequenceTag && wireType == WireType.Varint)
+                    loadSequence = VarintEncoder.ReadUInt32(stream);
+                else if (fieldNumber == _typeLoadSequenceTag && wireType == WireType.Varint)
+                    containerTypeLoadSequence = VarintEncoder.ReadUInt32(stream);
                 else if (fieldNumber == _boundObjectTag && wireType == WireType.LengthDelimited)
-                    boundObject = stream.ReadBytes();
+                    boundObject = LengthDelimitedEncoder.ReadBytes(stream);
                 else
                     wireType.SkipTag(stream, fieldNumber);
             }
@@ -445,7 +445,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
             // A container is created only if both sequence numbers were read and are nonzero.
             // Otherwise the data is treated as incomplete and null is returned.
             if (loadSequence > 0 && containerTypeLoadSequence > 0) {
-                var container = scope.Engine.SessionState.CreateContainer(_containerInfo, scope, frameId, EntityOrigin.Internal, callingScope: scope.ScopeId);
+                var container = scope.Engine.SessionState.CreateContainer(_containerInfo, scope, frameId, EntityOrigin.Internal, null, null, false, false, createdByScopeId: scope.ScopeId);
                 container.LoadSequence = (int)loadSequence;
                 container.TypeLoadSequence = (int)containerTypeLoadSequence;
 

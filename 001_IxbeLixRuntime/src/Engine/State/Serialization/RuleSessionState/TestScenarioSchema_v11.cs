@@ -236,7 +236,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 			// Reading stops at field 5, leaving the stream positioned at the session state.
 			while (stream.CanRead && !done)
 			{
-				if (!stream.ReadFieldKey(ref wireType, ref tag)) break;
+				if (!stream.ReadFieldKey(out wireType, out tag)) break;
 				switch (tag)
 				{
 					case 3:
@@ -283,7 +283,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 			// eos is an absolute stream position, the end of the rule app schema field.
 			while (stream.CanRead && stream.Position < eos)
 			{
-				if (!stream.ReadFieldKey(ref wireType, ref tag)) break;
+				if (!stream.ReadFieldKey(out wireType, out tag)) break;
 				switch (tag)
 				{
 					case 1:
@@ -321,7 +321,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 
 			while (stream.CanRead)
 			{
-				if (!stream.ReadFieldKey(ref wireType, ref tag)) break;
+				if (!stream.ReadFieldKey(out wireType, out tag)) break;
 
 				if (tag == _endPointStateTag)
 				{
@@ -382,7 +382,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 			uint tag = 0;
 			while (stream.CanRead && stream.Position < endOfContainer)
 			{
-				if (!stream.ReadFieldKey(ref wireType, ref tag)) break;
+				if (!stream.ReadFieldKey(out wireType, out tag)) break;
 				switch (tag)
 				{
 					case 1:

@@ -1,0 +1,10 @@
+namespace IxbeLix.Common.Utilities
+{
+	/// <summary>
+	/// The area a debugging utility method serves.
+	/// </summary>
+	public enum DebugUtilityType
+	{
+		Service
+	}
+}
