@@ -27,6 +27,11 @@ namespace IxbeLix.Repository
 		{
 		}
 
+		public CalcDef(FormulaParseFormat formulaParseFormat)
+		{
+			_formulaParseFormat = formulaParseFormat;
+		}
+
 		internal CalcDef(IParent parent)
 			: base(parent)
 		{

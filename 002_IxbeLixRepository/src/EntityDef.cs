@@ -8,7 +8,6 @@ using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Utilities;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Vocabulary;
-using IxbeLix.Repository.ReadableRuleText;
 using IxbeLix.Common.Utilities;
 using System.ComponentModel;
 using System.Reflection;

@@ -162,13 +162,13 @@ namespace IxbeLix.Repository
 							if (!(obj.IxbeLixEntityGuid != entityDef.Guid))
 							{
 								{
-									foreach (SalesforceFieldMetadata field in obj.Fields)
+									foreach (SalesforceFieldMetadata @field in obj.Fields)
 									{
 										// Only the first field mapping holding the old identifier
 										// is rewritten; any later duplicates keep the old value.
-										if (field.IxbeLixFieldGuid == guid)
+										if (@field.IxbeLixFieldGuid == guid)
 										{
-											field.IxbeLixFieldGuid = value;
+											@field.IxbeLixFieldGuid = value;
 											break;
 										}
 									}

@@ -1,6 +1,5 @@
 using System;
 using IxbeLix.Repository.Infos;
-using IxbeLix.Repository.Exporters;
 using IxbeLix.Repository.Infos.Builders;
 
 namespace IxbeLix.Repository

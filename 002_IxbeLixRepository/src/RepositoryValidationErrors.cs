@@ -5,11 +5,7 @@ namespace IxbeLix.Repository
 	using IxbeLix.Repository.Infos;
 	using IxbeLix.Repository.RuleElements;
 	using IxbeLix.Repository.Expressions;
-	using IxbeLix.Repository.DataSources;
-	using IxbeLix.Comparers;
-	using IxbeLix.Repository.PropertyHandling;
 	using IxbeLix.Repository.SchemaOperations;
-	using IxbeLix.Analysis.CopyMode;
 	using System.Collections;
 
 	/// <summary>

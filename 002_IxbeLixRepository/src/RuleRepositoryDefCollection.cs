@@ -287,6 +287,22 @@ namespace IxbeLix.Repository
 		}
 
 		/// <summary>
+		/// Tells whether a definition has the given name.
+		/// </summary>
+		public bool Contains(string name)
+		{
+			return GetByName(name) != null;
+		}
+
+		/// <summary>
+		/// Tells whether a definition has the given guid.
+		/// </summary>
+		public bool Contains(Guid guid)
+		{
+			return this[guid] != null;
+		}
+
+		/// <summary>
 		/// Builds the lookup of the definitions by name.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]

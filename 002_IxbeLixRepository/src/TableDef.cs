@@ -29,6 +29,14 @@ namespace IxbeLix.Repository
 		}
 
 		/// <summary>
+		/// Creates a new instance of <see cref="TableDef"/> with the specified name and table source.
+		/// </summary>
+		public TableDef(string name, TableSourceType tableSourceType) : this(name)
+		{
+			TableSettings.TableSourceType = tableSourceType;
+		}
+
+		/// <summary>
 		/// Data element type.
 		/// </summary>
 		public override DataElementType DataElementType

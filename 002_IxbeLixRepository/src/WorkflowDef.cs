@@ -583,7 +583,7 @@ namespace IxbeLix.Repository
 			/// </summary>
 			internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
 			{
-				if (e.RefactorType == RuleRefactorType.DefName)
+				if (e.RefactorType == RuleRefactorType.DefRenaming)
 				{
 					//name refactor event
 					DefNameRefactorEventArgs ea = (DefNameRefactorEventArgs)e;

@@ -91,6 +91,16 @@ namespace IxbeLix.Repository
 			_items.Add(new XmlSerializableStringDictionaryItem(key, value));
 		}
 
+		public void Add(XmlSerializableStringDictionaryItem item)
+		{
+			Add(item.Key, item.Value);
+		}
+
+		public bool Contains(string key)
+		{
+			return IndexOfKey(key) >= 0;
+		}
+
 		public bool ContainsKey(string key)
 		{
 			return IndexOfKey(key) >= 0;

@@ -472,7 +472,10 @@ namespace IxbeLix.Runtime
         CannotCallAsyncMethodsFromAUDF = 414,
         SdkUnableToCreateDecision = 415,
         DecisionNameNotFound = 416,
-        SDKUnableToApplyOverrides = 417
+        SDKUnableToApplyOverrides = 417,
+        UnableToInitializeBoundField = 418,
+        UnableToGetOrCreateCreateBoundCollectionWithInitialCapacity = 419,
+        RuntimeCannotCreateInstanceWithImplicitConstructor = 420
     }
 
     /// <summary>

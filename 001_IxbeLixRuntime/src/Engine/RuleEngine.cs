@@ -776,9 +776,9 @@ namespace IxbeLix.Runtime.Engine
                 scope.Engine.LogConsumer.Log_ErrorMessage(ex);
                 scope.Engine.TraceConsumer.TraceError(ex, frameId);
                 // A failed calculated field stores false, and execution continues unless the
-                // policy is StopRuleExecution.
+                // policy is Halt.
                 element.StoreResult(false, scope, frameId, stack);
-                if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.StopRuleExecution)
+                if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.Halt)
                 {
                     throw new StopEngineOnErrorException();
                 }
@@ -787,14 +787,14 @@ namespace IxbeLix.Runtime.Engine
             {
                 scope.Engine.LogConsumer.Log_ErrorMessage(ex);
                 scope.Engine.TraceConsumer.TraceError(ex, frameId);
-                // A failed rule element stores false. StopCurrentRuleSetExecution converts the
+                // A failed rule element stores false. ContinueWithNextRuleSet converts the
                 // error into a ruleset halt, which the enclosing ruleset absorbs.
                 element.StoreResult(false, scope, frameId, stack);
-                if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.StopRuleExecution)
+                if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.Halt)
                 {
                     throw new StopEngineOnErrorException();
                 }
-                else if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.StopCurrentRuleSetExecution)
+                else if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.ContinueWithNextRuleSet)
                 {
                     //If we are to skip the rest of the ruleset, then do so by throwing a special marker exception.
                     throw new HaltRuleSetException("Halting ruleset execution on error. Continuing with next ruleset.");
@@ -812,7 +812,7 @@ namespace IxbeLix.Runtime.Engine
                 scope.Engine.LogConsumer.Log_ErrorMessage(ex);
                 scope.Engine.TraceConsumer.TraceError(ex, frameId);
                 element.StoreResult(false, scope, frameId, stack);
-                if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.StopRuleExecution)
+                if (scope.Engine.RuleApplicationInfo.RuntimeErrorHandlingPolicy == RuntimeErrorHandlingPolicy.Halt)
                 {
                     throw new StopEngineOnErrorException();
                 }

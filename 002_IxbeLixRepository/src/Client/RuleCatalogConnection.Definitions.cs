@@ -6,7 +6,6 @@ using System.Management;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using IxbeLix.Common.Config;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;

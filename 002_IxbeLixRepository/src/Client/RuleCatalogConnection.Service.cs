@@ -8,7 +8,6 @@ using System.ServiceModel;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
-using IxbeLix.Common.Config;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;
@@ -1383,7 +1382,7 @@ namespace IxbeLix.Repository.Client {
 
 				// Keeps roughly the old position, clamped to the end of the target collection.
 				// Example: index 5 with 3 items in the target inserts at 3.
-				int index = priorToUndoCollection.IndexOf(d.Guid);
+				int index = priorToUndoCollection.IndexOf(d);
 				priorToUndoCollection.Remove(d); //removing from the other collection
 				// Detached from its old parent before insertion, so it belongs to only one tree.
 				d.SetParent(null);

@@ -5,7 +5,6 @@ using System.Security.Principal;
 using System.ServiceModel;
 using System.Xml;
 using System.Xml.Serialization;
-using IxbeLix.Common.Config;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository;

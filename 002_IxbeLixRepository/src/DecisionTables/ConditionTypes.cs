@@ -4,7 +4,6 @@ using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Common;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.ProtocolBuffers.ProtoBuf;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
           using IxbeLix.Runtime;

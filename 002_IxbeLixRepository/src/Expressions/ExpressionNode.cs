@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Common.Expressions;
 using System.ComponentModel;
 
 namespace IxbeLix.Repository.Expressions

@@ -1,5 +1,4 @@
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Common.Util.Text;
 using IxbeLix.Common.Utilities;
 using System;
 using System.Collections.Generic;

@@ -56,6 +56,24 @@ namespace IxbeLix.Repository.Infos
 			get { return true; }
 		}
 		#endregion
+
+		#region Build Support
+		/// <summary>
+		/// Builds one aspect of the action; a build error is recorded against this action under the
+		/// aspect's name, so the other aspects still get built.
+		/// </summary>
+		protected void BuildAspectWithErrorCheck(BuildEngine engine, string aspectName, System.Action buildAspect)
+		{
+			try
+			{
+				buildAspect();
+			}
+			catch (BuildException exc)
+			{
+				engine.RecordAuthoringError(this, aspectName, exc);
+			}
+		}
+		#endregion
 	}
 	#endregion
 }

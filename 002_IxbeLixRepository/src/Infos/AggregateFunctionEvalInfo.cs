@@ -5,7 +5,7 @@ using IxbeLix.Repository;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 using IxbeLix.Common.Instrumentation;
-using Ids = IxbeLix.Repository.FunctionIds;
+using Ids = IxbeLix.Repository.Infos.FunctionIds;
 
 namespace IxbeLix.Repository.Infos
 {
@@ -114,7 +114,7 @@ namespace IxbeLix.Repository.Infos
 	    private TraceEventEvaluationDetail CreateGetSortedFilteredCollectionMembersEvaluationDetail(IInfoResolver infoResolver, ITraceFrame evalFunctionArgFrame, ITraceFrame evalFunctionFrame, TraceEventEvaluationDetailSourceKey sourceKey)
 	    {
 	        var collectionArgDetail = new EvalDetailArg(this.FunctionSyntax, this.FunctionSyntax, evalFunctionArgFrame.FrameId, sourceKey.ToString(), evalFunctionArgFrame.ArgumentIndex, this.NodeType);
-	        collectionArgDetail.Add(this.GetCollectionArg(infoResolver, evalFunctionFrame, sourceKey));
+	        collectionArgDetail.Add(GetCollectionArg(infoResolver, evalFunctionFrame, sourceKey));
 	        // Argument 1 holds the comparison members and argument 2 the filter members, so the
 	        // trace shows sort terms before filter terms.
 	        collectionArgDetail.Add(this.GetMemberSetArg(infoResolver, evalFunctionFrame, sourceKey, 1, InstrumentationPayloadNames.Comparison.ToString()));

@@ -44,7 +44,7 @@ namespace IxbeLix.Repository.Infos
 	    internal static EvalInfo Create(IxbeLix.Repository.Infos.Builders.BuildEngine engine, BuildErrorInfo associatedBuildError)
 	    {
 	        AuthoringErrorEvalInfo result = engine.NewInfo<AuthoringErrorEvalInfo>();
-	        result.FunctionId = Repository.FunctionIds.RaiseAuthoringErrorFunction;
+	        result.FunctionId = FunctionIds.RaiseAuthoringErrorFunction;
 	        result.ErrorInfo = associatedBuildError;
 	        result.FunctionSyntax = "Error";
 	        // The unknown data type keeps type checks from assuming a result for a node that

@@ -1,7 +1,6 @@
 using System;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
-using Ids = IxbeLix.Repository.FunctionIds;
 using IxbeLix.Repository;
 
 namespace IxbeLix.Repository.Infos

@@ -139,7 +139,7 @@ namespace IxbeLix.Repository.Infos
                 return new[] { TraceEventFrameSet.Passthrough(frame) };
             }
 
-            var traceEvent = new TraceEvent(parentEventId, frame, TraceActivityType.SetValueAction)
+            var traceEvent = new TraceEvent(parentEventId, frame, TraceActivityType.SetValueAction, false, null)
             {
                 DisplayName = this.DisplayName,
                 Context = infoResolver.ResolveAuthoringContext(this.ColumnInfo.DecisionTableInfo.LogicalParentContainer),

@@ -209,12 +209,12 @@ namespace IxbeLix.Repository.Infos
             get
             {
                 // The role of a child follows from this condition's role. Any role other than
-                // None, Sequence or SequenceChild throws.
+                // None, SequenceOwner or SequenceChild throws.
                 switch (LogicDependencyRole)
                 {
                     case LogicDependencyRole.None:
                         return LogicDependencyRole.None;
-                    case LogicDependencyRole.Sequence:
+                    case LogicDependencyRole.SequenceOwner:
                     case LogicDependencyRole.SequenceChild:
                         return LogicDependencyRole.SequenceChild;
                     default:

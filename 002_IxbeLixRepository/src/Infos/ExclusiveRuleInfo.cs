@@ -181,12 +181,12 @@ namespace IxbeLix.Repository.Infos
         {
             get
             {
-                // A child runs in sequence whether this rule is a parallel child or a sequence
+                // A child runs in sequence whether this rule is a sequence owner or a sequence
                 // child; any other role throws.
                 switch (this.LogicDependencyRole)
                 {
                     case LogicDependencyRole.None: return LogicDependencyRole.None;
-                    case LogicDependencyRole.ParallelChild:
+                    case LogicDependencyRole.SequenceOwner:
                     case LogicDependencyRole.SequenceChild: return LogicDependencyRole.SequenceChild;
                 }
                 throw new Exception("Invalid ruleset execution model");

@@ -140,7 +140,7 @@ namespace IxbeLix.Repository.Infos
                 switch (this.LogicDependencyRole)
                 {
                     case LogicDependencyRole.None: return LogicDependencyRole.None;
-                    case LogicDependencyRole.ParallelChild:
+                    case LogicDependencyRole.SequenceOwner:
                     case LogicDependencyRole.SequenceChild: return LogicDependencyRole.SequenceChild;
                 }
                 throw new System.Exception("Invalid ruleset execution model");

@@ -9,9 +9,7 @@ namespace IxbeLix.Repository.Infos {
 	using IxbeLix.Repository.Infos.Builders;
 	using IxbeLix.Repository.Infos.Loaders;
 	using Data=System.Data;
-	using DataTypes=IxbeLix.Repository.DataTypes;
 	using RuleElements=IxbeLix.Repository.RuleElements;
-	using ValueSources=IxbeLix.Repository.ValueSources;
 	using IxbeLix.Runtime.Tracing;
 	using IxbeLix.Runtime.Tracing.Events;
 	using IxbeLix.Runtime.Tracing.Frames;

@@ -7,9 +7,7 @@ namespace IxbeLix.Repository.Infos {
 	using IxbeLix.Repository;
 	using IxbeLix.Repository.Infos.Builders;
 	using Data=System.Data;
-	using DataTypes=IxbeLix.Repository.DataTypes;
 	using RuleElements=IxbeLix.Repository.RuleElements;
-	using ValueSources=IxbeLix.Repository.ValueSources;
 
 
     /// <summary>

@@ -7,10 +7,7 @@ namespace IxbeLix.Repository.Infos {
 	using IxbeLix.Repository.Infos.Builders;
 	using IxbeLix.Repository.Infos.Loaders;
 	using Data=System.Data;
-	using DataTypes=IxbeLix.Repository.DataTypes;
 	using RuleElements=IxbeLix.Repository.RuleElements;
-	using ValueSources=IxbeLix.Repository.ValueSources;
-	using ERM=IxbeLix.Repository.EditorRenderModel;
 	using Runtime=IxbeLix.Runtime;
 	using Runtime.Tracing;
 	using Runtime.Tracing.Events;

@@ -1145,7 +1145,7 @@ namespace IxbeLix.Repository.Infos
             var subCalcEvents = new List<TraceEventFrameSet>();
             // Non-error events from nested calculations are passed on at once. Error events are
             // held back so they come after this field's own event.
-            foreach (var child in CalculationEvalInfo.GenerateNestedCalculationTraceEvents(parentEventId, frame, infoResolver, languageRuleDefId))
+            foreach (var child in EvalInfo.GenerateNestedCalculationTraceEvents(parentEventId, frame, infoResolver, languageRuleDefId))
             {
                 if (child.TraceEvent.ActivityType == TraceActivityType.Error)
                 {

@@ -37,7 +37,7 @@ namespace IxbeLix.Repository.Infos
         /// an empty Guid marks the language rule or legacy table id as unused only if the
         /// implementer treats it that way.
         /// </summary>
-        TraceEvent CreateTraceEvent(int parentEventId, ITraceFrame rootFrame, TraceActivityType activityType, string displayNameOverride, string result, bool valueChanged, Guid languageRuleDefId, Guid legacyDecisionTableDefId);
+        TraceEvent CreateTraceEvent(int parentEventId, ITraceFrame rootFrame, TraceActivityType activityType, string displayNameOverride = null, string result = null, bool valueChanged = false, Guid languageRuleDefId = default(Guid), Guid legacyDecisionTableDefId = default(Guid));
 
         string ResolveStateContainerName(Guid containerId);
 

@@ -1,5 +1,4 @@
 using IxbeLix.Repository.EndPoints;
-using Expression=IxbeLix.Repository.ExpressionEngine.Expression;
 
 #pragma warning disable 1591  // Generated code
 

@@ -30,7 +30,7 @@ namespace IxbeLix.Repository.Infos
 				{
 					overrideNameLoadContext.SetOneTimeNameOverride(decisionTableDef.Name, out overrideNameLoadContext);
 				}
-				overrideNameLoadContext.Set_IsVisibleToAuthor(isVisibleToAuthor: false, out overrideNameLoadContext);
+				overrideNameLoadContext.Set_IsVisibleToAuthor(value: false, out overrideNameLoadContext);
 				// Tables with versions go through the versioned loader, which calls
 				// LoadTransformedDefaultLogic for its default logic; a null or empty version list
 				// falls back to one direct transform.
@@ -43,7 +43,7 @@ namespace IxbeLix.Repository.Infos
 					RuleElementDef ruleElementDef = decisionTableDef.GenerateCompilerDefinition();
 					// The generated definition may carry element names that fail authoring checks,
 					// so auto-repair is enabled before it is loaded.
-					overrideNameLoadContext.SetAutoRepairElementNameProblems(autoRepairElementNameProblems: true, out overrideNameLoadContext);
+					overrideNameLoadContext.SetAutoRepairElementNameProblems(value: true, out overrideNameLoadContext);
 					LogicDefLoader.LoadLogicElement(currentTaskFrame, overrideNameLoadContext, ruleElementDef);
 				}
 			}
@@ -61,7 +61,7 @@ namespace IxbeLix.Repository.Infos
 				}
 				// The updated context is discarded, so auto-repair is applied only through
 				// whatever the setter changes in place.
-				context.SetAutoRepairElementNameProblems(autoRepairElementNameProblems: true, out var _);
+				context.SetAutoRepairElementNameProblems(value: true, out var _);
 				LogicDefLoader.LoadLogicElement(taskFrame, context, ruleElementDef);
 			}
 		}

@@ -257,11 +257,11 @@ namespace IxbeLix.Repository.Infos
 		{
 			TraceEvent traceEvent = infoResolver.CreateTraceEvent(
 				parentEventId: parentEventId,
-				frame: frame,
-				tracedActivityType: TraceActivityType.Unknown,
-				bodyRaw: null,
-				resultRaw: frame.Result,
-				isUpdate: false,
+				rootFrame: frame,
+				activityType: TraceActivityType.Unknown,
+				displayNameOverride: null,
+				result: frame.Result,
+				valueChanged: false,
 				languageRuleDefId: languageRuleDefId,
 				legacyDecisionTableDefId: legacyDecisionTableDefId);
 

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using IxbeLix.Repository.Infos.Builders;
+using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;

@@ -172,7 +172,7 @@ namespace IxbeLix.Repository.Infos
 					ruleSetInfo.AuthoringElementPath = ruleSetDef.AuthoringElementPath;
 					// Only a contained ruleset that is not explicit uses its DefaultActivation
 					// flag; independent or explicit rulesets are always active by default.
-					ruleSetInfo.ActivationSetting = ((!ruleSetDef.IsIndependent && ruleSetDef.FireMode != RuleSetFireMode.Explicit) ? (ruleSetDef.DefaultActivation ? ActivationSetting.ActiveByDefault : ActivationSetting.ActiveWhenNeeded) : ActivationSetting.ActiveByDefault);
+					ruleSetInfo.ActivationSetting = ((!ruleSetDef.IsIndependent && ruleSetDef.FireMode != RuleSetFireMode.Explicit) ? (ruleSetDef.DefaultActivation ? ActivationSetting.ActiveByDefault : ActivationSetting.InActiveByDefault) : ActivationSetting.ActiveByDefault);
 					ruleSetInfo.IsVisibleToAuthor = true;
 					engine.CreateSourceDefInfo(ruleSetDef, ruleSetInfo);
 					ruleSetInfo.OverriddenVersionDateExpressions = VersionSelectionFormulasInfo.VersionDefLoader.CheckCreateContextVersionDateSettings(currentTaskFrame, engine, ruleSetDef);
@@ -251,7 +251,7 @@ namespace IxbeLix.Repository.Infos
 					ClearAgendaBehaviorInfo clearAgendaBehavior = engine.BuildEngine.GetClearAgendaAction(ruleSetInfo.RingNumber, AgendaClearMode.NoContainers);
 					ruleSetInfo.PostExecuteAgendaBehavior = clearAgendaBehavior;
 					ruleSetInfo.PreExecuteAgendaBehavior = clearAgendaBehavior;
-					logicDefLoadContext.SetClearAgendaAfterExecute(clearAgendaAfterExecute: true, out logicDefLoadContext);
+					logicDefLoadContext.SetClearAgendaAfterExecute(value: true, out logicDefLoadContext);
 					break;
 				}
 				default:

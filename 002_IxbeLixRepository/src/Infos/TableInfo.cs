@@ -26,7 +26,7 @@ namespace IxbeLix.Repository.Infos
 			// Uses the default version's icon when there is one, so inline and database tables
 			// show differently.
 			return (this.DefaultVersion != null)
-				? this.DefaultVersion.TreeIconName
+				? ((IVisualDisplayInfo)this.DefaultVersion).TreeIconName
 				: "DatabaseTable";
 		}
 		#endregion

@@ -193,6 +193,24 @@ namespace IxbeLix.Repository.Infos
 		}
 
 		public bool OnValueChangedActions_HasMembers { get; set; }
+
+		/// <summary>
+		/// The get-value eval built once for this value by ValueEvalInfo.Factory.BuildEvalToValueInfo.
+		/// </summary>
+		public ValueEvalInfo CachedValueEvalInfo { get; set; }
+
+		private ValueInfoResultContext _cachedValueInfoResultContext;
+
+		/// <summary>
+		/// The context is created once and reused.
+		/// </summary>
+		public ValueInfoResultContext GetValueInfoResultContext()
+		{
+			if (_cachedValueInfoResultContext == null)
+				_cachedValueInfoResultContext = new ValueInfoResultContext(this);
+
+			return _cachedValueInfoResultContext;
+		}
 		#endregion
 
 		#region Execution
@@ -351,7 +369,7 @@ namespace IxbeLix.Repository.Infos
 			return false;
 		}
 
-		string IVisualDisplayInfo.TreeIconName
+		public string TreeIconName
 		{
 			get { return GetIconName(); }
 		}

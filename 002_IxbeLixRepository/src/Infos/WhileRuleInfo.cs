@@ -7,7 +7,6 @@ using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
-using LiteralExpressionInfo = IxbeLix.Repository.ValueBindings.LiteralExpressionInfo;
 
 namespace IxbeLix.Repository.Infos
 {

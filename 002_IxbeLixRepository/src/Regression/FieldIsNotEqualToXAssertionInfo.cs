@@ -1,4 +1,4 @@
-using IxbeLix.Repository.Templates.TemplateCategories;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 
 namespace IxbeLix.Repository.Regression {
     /// <summary>Describes the FieldIsNotEqualToX assertion</summary>

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using IxbeLix.Common.Exceptions;
 
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Templates.TemplateCategories;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Vocabulary;
@@ -48,7 +48,7 @@ namespace IxbeLix.Repository.Regression {
 
                 // The single placeholder accepts only schema fields. The placeholder key must
                 // match _args[0], or this indexer lookup fails.
-                template.Placeholders[_args[0]].Accepts.AddCategory((string)(Category)SchemaElement.Field);
+                template.Placeholders[_args[0]].Accepts.AddCategory(SchemaElement.Field);
                 this.ValidateTemplate(template);
                 return template;
             }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using IxbeLix.Common.Exceptions;
 
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Templates.TemplateCategories;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Vocabulary;
@@ -43,7 +43,7 @@ namespace IxbeLix.Repository.Regression {
                 template.BusinessLanguagePrototype = "Field $" + _args[0] + "$ is not valid";
 
                 // Only schema fields may fill the one placeholder, and its key must be _args[0].
-                template.Placeholders[_args[0]].Accepts.AddCategory((string)(Category)SchemaElement.Field);
+                template.Placeholders[_args[0]].Accepts.AddCategory(SchemaElement.Field);
                 this.ValidateTemplate(template);
                 return template;
             }

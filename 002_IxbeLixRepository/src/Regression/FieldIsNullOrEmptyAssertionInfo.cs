@@ -4,7 +4,7 @@ using System.ComponentModel;
 using IxbeLix.Common.Exceptions;
 
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Templates.TemplateCategories;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Vocabulary;
@@ -47,7 +47,7 @@ namespace IxbeLix.Repository.Regression {
 
                 // The placeholder named by _args[0] accepts only schema fields, and
                 // ValidateTemplate runs after it is set up.
-                template.Placeholders[_args[0]].Accepts.AddCategory((string)(Category)SchemaElement.Field);
+                template.Placeholders[_args[0]].Accepts.AddCategory(SchemaElement.Field);
                 this.ValidateTemplate(template);
                 return template;
             }

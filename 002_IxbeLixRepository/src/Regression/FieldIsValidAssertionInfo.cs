@@ -4,7 +4,7 @@ using System.ComponentModel;
 using IxbeLix.Common.Exceptions;
 
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Templates.TemplateCategories;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Vocabulary;
@@ -56,7 +56,7 @@ namespace IxbeLix.Repository.Regression
 
 				// Only schema fields can fill the "name" placeholder, and its key must equal
 				// _args[0].
-				template.Placeholders[_args[0]].Accepts.AddCategory((string)(Category)SchemaElement.Field);
+				template.Placeholders[_args[0]].Accepts.AddCategory(SchemaElement.Field);
 				this.ValidateTemplate (template);
 				return template;
 			}

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using IxbeLix.Common.Exceptions;
 
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Templates.TemplateCategories;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Vocabulary;

@@ -7,7 +7,6 @@ using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos;
 using System.ComponentModel;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.Metadata;
 using IxbeLix.Repository.Platforms;
 
 namespace IxbeLix.Repository.RuleElements {

@@ -4,13 +4,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using IxbeLix.Common.Interop.Generated.RuleCatalog;
 using IxbeLix.Common.Utilities;
-using IxbeLix.Common.Utilities.Extensions;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Formatting;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Platforms;
 using IxbeLix.Repository.UDFs;
@@ -287,7 +284,7 @@ namespace IxbeLix.Repository.RuleElements
 
 		internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
 		{
-			if (e.RefactorType == RuleRefactorType.ChangeRuleElementName)
+			if (e.RefactorType == RuleRefactorType.DefRenaming)
 			{
 				DefNameRefactorEventArgs defNameArgs = (DefNameRefactorEventArgs)e;
 				// Plain name matches apply only to elements of this action's own rule set, or to

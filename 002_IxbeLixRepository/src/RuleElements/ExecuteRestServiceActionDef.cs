@@ -4,10 +4,8 @@ using System.Linq;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Differences;
-using IxbeLix.Repository.DocumentationModel;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Platforms;
-using IxbeLix.Repository.RestServices;
 
 namespace IxbeLix.Repository.RuleElements
 {

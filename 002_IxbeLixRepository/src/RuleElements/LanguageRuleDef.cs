@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Common.SchemaOperations;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Differences;
@@ -116,7 +115,7 @@ namespace IxbeLix.Repository.RuleElements
 		{
 			switch (e.RefactorType)
 			{
-				case RuleRefactorType.DefRenamed:
+				case RuleRefactorType.DefRenaming:
 					var defRename = (DefNameRefactorEventArgs)e;
 					// A renamed entity used as a parameter type in an independent rule set is
 					// updated only after the rename completes, through a callback, so the

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Platforms;
+using IxbeLix.Repository.Templates;
 
 namespace IxbeLix.Repository.RuleElements
 {
@@ -12,7 +13,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// </summary>
 	[Serializable]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
-	public abstract class RuleElementDef : RuleRepositoryDefBase, IRuleElementDef, IPlatformSupport
+	public abstract class RuleElementDef : RuleRepositoryDefBase, IRuleElementDef, IHaveHintTable, IPlatformSupport
 	{
 		private RuleElementVersionCollection _versions;
 
@@ -91,6 +92,20 @@ namespace IxbeLix.Repository.RuleElements
 		public new RuleElementDef CopyWithSameGuids()
 		{
 			return (RuleElementDef)base.CopyWithSameGuids();
+		}
+
+		/// <summary>
+		/// Clears all the entries in the Default Language Hint attribute table.
+		/// </summary>
+		public void ClearLanguageHintTable()
+		{
+			((IHaveHintTable)this).HintTable.Clear();
+		}
+
+		XmlSerializableStringDictionary IHaveHintTable.HintTable
+		{
+			// The hint table lives in the Attributes entry under the reserved key.
+			get { return Attributes[ReservedIxbeLixTokenKey]; }
 		}
 
 		bool IPlatformSupport.SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error) => SupportsPlatform(platform, out error);

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using IxbeLix.Repository.Diagnostics;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Lexicon;
 using IxbeLix.Repository.RuleFlow;

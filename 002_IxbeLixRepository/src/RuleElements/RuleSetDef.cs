@@ -12,7 +12,6 @@ using IxbeLix.Repository.Decisions;
 using System.Linq;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Platforms;
-using IxbeLix.Repository.RuleElements.SchemaModelVersionTransforms.BaseClasses;
 using IxbeLix.Repository.Templates;
 
 namespace IxbeLix.Repository.RuleElements
@@ -311,7 +310,7 @@ namespace IxbeLix.Repository.RuleElements
         /// </summary>
 		public RuleSetParameterDefCollection Parameters
         {
-			[JetBrains.Annotations.InstantHandle]
+			[IxbeLix.Annotations.InstantHandle]
             get { return _parameters ?? (_parameters = new RuleSetParameterDefCollection(this)); }
             set
             {
@@ -457,7 +456,7 @@ namespace IxbeLix.Repository.RuleElements
         /// </summary>
         public RuleElementDefCollection Rules
         {
-			[JetBrains.Annotations.InstantHandle]
+			[IxbeLix.Annotations.InstantHandle]
 			get { return _rules ?? (_rules = new RuleElementDefCollection(this)); }
             set
             {

@@ -7,7 +7,6 @@ using System.Reflection;
 
 using IxbeLix.Common.Utilities;
 using IxbeLix.Common.Exceptions;
-using IxbeLix.Repository.EndpointBinding;
 using IxbeLix.Repository.Attributes;
 
 namespace IxbeLix.Repository.RuleElements

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.Templates;
-using IxbeLix.Repository.Validation;
 
 namespace IxbeLix.Repository.Vocabulary
 {

@@ -55,7 +55,7 @@ namespace IxbeLix.Repository.Vocabulary
         {
             // Only name refactors of a DecisionFieldDef whose old name equals FieldName rename the
             // field; the setter then raises PropertyChanged.
-            if (e.RefactorType == RefactorType.Name)
+            if (e.RefactorType == RuleRefactorType.DefRenaming)
             {
                 DefNameRefactorEventArgs defArgs = (DefNameRefactorEventArgs)e;
                 if (defArgs.Def is DecisionFieldDef && FieldName == defArgs.OldName)

@@ -4,10 +4,8 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
-using IxbeLix.Common.CustomTypeConverters;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Repository.Attributes;
-using IxbeLix.Repository.FormulaElements;
 using IxbeLix.Repository.Templates;
 
 using IxbeLix.Repository.Decisions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using IxbeLix.Common.CustomTypeConverters;
 using IxbeLix.Repository.Attributes;
 
 using IxbeLix.Repository.Differences;

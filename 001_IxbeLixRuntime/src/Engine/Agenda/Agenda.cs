@@ -199,7 +199,7 @@ namespace IxbeLix.Runtime.Engine.Agenda
 		public IAgendaItem GetNextItemInRing(AgendaClearMode clearMode)
 		{
 			// we have to make sure that we maintain adherence to ruleneginefocused agenda clearing.
-			if (_containers.Count > 0 && clearMode != AgendaClearMode.RuleEngineFocused)
+			if (_containers.Count > 0 && clearMode != AgendaClearMode.NoContainers)
 				return _containers.First.Value;
 			return _subrings.Count == 0 ? null : (IAgendaItem) _subrings.Values[0].PopNextItem();
 		}

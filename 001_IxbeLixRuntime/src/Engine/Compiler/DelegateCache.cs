@@ -179,7 +179,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
 				}
 				else
 				{
-					var info = engine.RuleApplicationInfo.MakeEvalInfoForExpression(containerInfo, expressionText, PlatformValidation.CSharp);
+					var info = engine.RuleApplicationInfo.MakeEvalInfoForExpression(containerInfo, expressionText, PlatformValidation.IxbeLix);
 
 					_dynamicEvalDelegates[key] = cacheItem = new EvalFunctionCacheItem(info);
 				}

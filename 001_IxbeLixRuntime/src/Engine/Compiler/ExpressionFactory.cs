@@ -254,7 +254,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
         }
 
         // |\ Overloads to choose the correct implementation
-        internal static Expression Call(Expression instanceExpr, MethodInfo methodInfo, IEnumerable<Expression> args)
+        internal static Expression Call(this Expression instanceExpr, MethodInfo methodInfo, IEnumerable<Expression> args)
         {
             if (methodInfo.DeclaringType.IsValueType)
                 return CallWithBlockCheck(instanceExpr, methodInfo, args.ToArray());
@@ -263,7 +263,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
         }
 
         // |\ Overloads to choose the correct implementation
-        internal static Expression Property(Expression expression, string propertyName)
+        internal static Expression Property(this Expression expression, string propertyName)
         {
             // Unlike the PropertyInfo overload, this one tests the expression's own type, because
             // no member metadata is available yet.
@@ -293,7 +293,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
         }
 
         // |\ Overloads to choose the correct implementation
-        internal static Expression PropertyOrField(Expression expression, string propertyName)
+        internal static Expression PropertyOrField(this Expression expression, string propertyName)
         {
             if (expression.Type.IsValueType)
                 return PropertyOrFieldWithBlockCheck(expression, propertyName);

@@ -28,8 +28,8 @@ namespace IxbeLix.Runtime.Engine.Data
 				case DatabaseConnectionProviderType.OleDb:
 					return (IDbConnection)TypeUtils.CreateInstance(typeof(System.Data.OleDb.OleDbConnection), connectionString);
 
-				case DatabaseConnectionProviderType.Oracle:
-				case DatabaseConnectionProviderType.OracleODP:
+				case DatabaseConnectionProviderType.OracleClient:
+				case DatabaseConnectionProviderType.OracleODPClient:
 					var conType = TypeUtils.GetType(OracleDatabaseClientAssmQualifiedTypeName);
 					if (conType == null)
 					{
@@ -42,7 +42,7 @@ namespace IxbeLix.Runtime.Engine.Data
 					}
 					return (IDbConnection)TypeUtils.CreateInstance(conType, connectionString);
 
-				case DatabaseConnectionProviderType.SqlServer:
+				case DatabaseConnectionProviderType.SqlClient:
 					return (IDbConnection)TypeUtils.CreateInstance(typeof(System.Data.SqlClient.SqlConnection), connectionString);
 
 				default:

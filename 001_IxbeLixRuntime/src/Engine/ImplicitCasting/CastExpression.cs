@@ -24,9 +24,15 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 
 			var nonNullableSourceType = Nullable.GetUnderlyingType(source.Type) ?? source.Type;
 			if (nonNullableSourceType.IsEnum && !targetType.IsAssignableFrom(source.Type))
-				// An enum has no caster of its own; boxed, it is cast from its runtime value (a
-				// string target falls back to the enum's name).
+			{
+				// An enum has no caster of its own. As a number it goes through its underlying
+				// integer type; otherwise it is boxed and cast from its runtime value (a string
+				// target falls back to the enum's name).
+				if (targetType != typeof(string) && source.Type == nonNullableSourceType)
+					return Create(Expression.Convert(source, Enum.GetUnderlyingType(nonNullableSourceType)), targetType);
+
 				return Create(Expression.Convert(source, typeof(object)), targetType);
+			}
 
 			ImplicitCaster caster;
 			ImplicitCaster.ExplicitCast outputExplicitCast;

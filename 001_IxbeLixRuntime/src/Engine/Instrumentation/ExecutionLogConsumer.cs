@@ -180,7 +180,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 			if (IsRuleValueChangeMessage(info))
 				_ruleValueChanges.Add(new ValueChangeLogMessage(Interlocked.Increment(ref _messageCount), source, ValueChangeType.Rule, value));
 			else if (IsStateValueChangeMessage(info))
-				_stateValueChanges.Add(new ValueChangeLogMessage(Interlocked.Increment(ref _messageCount), source, info.IsCalculatedField ? ValueChangeType.Calc : ValueChangeType.Field, value));
+				_stateValueChanges.Add(new ValueChangeLogMessage(Interlocked.Increment(ref _messageCount), source, info.IsCalculatedField ? ValueChangeType.Calculation : ValueChangeType.Field, value));
 		}
 
 		public void Log_TextFeedback(string message)
@@ -236,7 +236,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 			if (value is StateContainer container)
 				value = container.GetElementId();
 
-			_idleValueChanges.Add(new ValueChangeLogMessage(Interlocked.Increment(ref _messageCount), source, info.IsCalculatedField ? ValueChangeType.Calc : ValueChangeType.Field, value));
+			_idleValueChanges.Add(new ValueChangeLogMessage(Interlocked.Increment(ref _messageCount), source, info.IsCalculatedField ? ValueChangeType.Calculation : ValueChangeType.Field, value));
 		}
 
 		public void Log_Idle_TextFeedback(string message)

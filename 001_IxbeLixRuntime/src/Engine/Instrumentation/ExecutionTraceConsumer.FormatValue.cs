@@ -22,7 +22,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 					dataType = TraceDataType.String;
 					return text;
 				case bool boolean:
-					dataType = TraceDataType.Bool;
+					dataType = TraceDataType.Boolean;
 					return boolean ? "true" : "false";
 				case int _:
 				case long _:

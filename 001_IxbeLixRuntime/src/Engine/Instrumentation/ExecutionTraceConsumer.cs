@@ -257,7 +257,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 			var exceptionFrameId = this.GetNextFrameId();
 			this._writer.BeginFrame(now, InstrumentationType.VertexException, exceptionFrameId, parentFrameId, executingContainerId, executingInfoId);
 			this._writer.RecordAspect(now, exceptionFrameId, "Type", baseException.GetType().ToString(), TraceDataType.String);
-			this._writer.RecordAspect(now, exceptionFrameId, "Error Message", baseException.Message, TraceDataType.Text);
+			this._writer.RecordAspect(now, exceptionFrameId, "Error Message", baseException.Message, TraceDataType.String);
 			this._writer.EndFrame(now, InstrumentationType.VertexException, exceptionFrameId, parentFrameId);
 		}
 
@@ -337,7 +337,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 			_writer.BeginFrame(now, InstrumentationType.ValueWrite, frameId, parentFrameId, source.ContainerId, source.InfoId);
 			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.Value.ToString(), FormatValue(value, out TraceDataType type), type);
 			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.ValueChanged.ToString(), FormatValue(valueChanged, out type), type);
-			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.ElementId.ToString(), elementId, TraceDataType.ID);
+			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.ElementId.ToString(), elementId, TraceDataType.Identifier);
 			_writer.EndFrame(now, InstrumentationType.ValueWrite, frameId, parentFrameId);
 		}
 
@@ -565,7 +565,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 		{
 			// Only the result is recorded here. The container, condition info and parent id are
 			// accepted to match the start call's shape and are not used.
-			_writer.RecordAspect(_timer.UtcNow, frameId, InstrumentationPayloadNames.Result.ToString(), result ? "true" : "false", TraceDataType.Bool);
+			_writer.RecordAspect(_timer.UtcNow, frameId, InstrumentationPayloadNames.Result.ToString(), result ? "true" : "false", TraceDataType.Boolean);
 		}
 
 		/// <summary>
@@ -600,7 +600,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 		{
 			// Records the row result on the frame opened by TraceDecisionTableRowStart without
 			// ending it.
-			_writer.RecordAspect(_timer.UtcNow, frameId, InstrumentationPayloadNames.Result.ToString(), result ? "true" : "false", TraceDataType.Bool);
+			_writer.RecordAspect(_timer.UtcNow, frameId, InstrumentationPayloadNames.Result.ToString(), result ? "true" : "false", TraceDataType.Boolean);
 		}
 
 		/// <summary>

@@ -45,14 +45,14 @@ namespace IxbeLix.Runtime.Engine.State
         private static DataType GetDataType(IDataTypeInfo dataType)
         {
             if (dataType.IsString) return DataType.String;
-            if (dataType.IsDecimal) return DataType.Decimal;
+            if (dataType.IsDecimal) return DataType.Number;
             if (dataType.IsInteger) return DataType.Integer;
             if (dataType.IsBoolean) return DataType.Boolean;
             if (dataType.IsDateTime) return DataType.DateTime;
             if (dataType.IsDate) return DataType.Date;
             if (dataType.IsComplex) return DataType.Entity;
-            // Char is the result for any type not matched above.
-            return DataType.Char;
+            // None is the result for any type not matched above.
+            return DataType.None;
         }
 
         /// <summary>

@@ -390,7 +390,7 @@ namespace IxbeLix.Runtime.Engine.State
 			switch (_info.ValueClass)
 			{
 				case ValueClass.Root:
-				case ValueClass.Context:
+				case ValueClass.ContextContainer:
 					return _elementId;
 				case ValueClass.ComplexContext:
 					var contextContainerInfo = (IContextContainerInfo)ContainerInfo;
@@ -415,7 +415,7 @@ namespace IxbeLix.Runtime.Engine.State
 		{
 			var ids = new List<string>();
 			if (ContainerInfo.ValueClass == ValueClass.Root ||
-				ContainerInfo.ValueClass == ValueClass.Context ||
+				ContainerInfo.ValueClass == ValueClass.ContextContainer ||
 				ContainerInfo.ValueClass == ValueClass.ComplexContext)
 			{
 				ids.Add(GetElementId());
@@ -643,7 +643,7 @@ namespace IxbeLix.Runtime.Engine.State
 			reader.MoveToContent();
 
 			var schemaInfo = ContainerInfo.SchemaEndPointXmlInfo;
-			if (schemaInfo.Serializer == ContainerSerializer.RuleEngineXml || _boundProvider == null || !_boundProvider.BoundMember.UsesAuthoredBoundType)
+			if (schemaInfo.Serializer == ContainerSerializer.StateContainerXmlSerializer || _boundProvider == null || !_boundProvider.BoundMember.UsesAuthoredBoundType)
 			{
 				ReinitializeValues(scope, frameId);
 				scope.Engine.XmlSerializer.ReadXml(reader, this, scope, frameId, stack);
@@ -655,15 +655,15 @@ namespace IxbeLix.Runtime.Engine.State
 				{
 					switch (schemaInfo.Serializer)
 					{
-						case ContainerSerializer.XmlSchema:
+						case ContainerSerializer.XmlSerializer:
 							var xs = new XmlSerializer(BoundValue.Value.GetType());
 							TypeUtils.InvokeWithRegisteredAssemblyHandler(()=>UpdateBoundObject(xs.Deserialize(reader), scope, frameId)); 
 							break;
-						case ContainerSerializer.DataContract:
+						case ContainerSerializer.DataContractSerializer:
 							var dcs = new DataContractSerializer(BoundValue.Value.GetType(), new Type[] { }, int.MaxValue, false, true, new CustomDataContractSurrogate());
 							TypeUtils.InvokeWithRegisteredAssemblyHandler(()=>UpdateBoundObject(dcs.ReadObject(reader), scope, frameId));
 							break;
-						case ContainerSerializer.XmlBinary:
+						case ContainerSerializer.BinaryFormatter:
 							AssertNameCheckReadStartElement(BinaryFormattedDataElementName, reader);
 							reader.Read();
 							reader.MoveToContent();
@@ -684,7 +684,7 @@ namespace IxbeLix.Runtime.Engine.State
 		{
 			scope = scope.CreateNoDepsScope();
 			var schemaInfo = ContainerInfo.SchemaEndPointXmlInfo;
-			if (schemaInfo.Serializer == ContainerSerializer.RuleEngineXml || _boundProvider == null || !_boundProvider.BoundMember.UsesAuthoredBoundType)
+			if (schemaInfo.Serializer == ContainerSerializer.StateContainerXmlSerializer || _boundProvider == null || !_boundProvider.BoundMember.UsesAuthoredBoundType)
 			{
 				scope.Engine.XmlSerializer.WriteXml(writer, this, outerElementName, scope, frameId, stack);
 			}
@@ -694,14 +694,14 @@ namespace IxbeLix.Runtime.Engine.State
 				{
 					switch (schemaInfo.Serializer)
 					{
-						case ContainerSerializer.XmlSchema:
+						case ContainerSerializer.XmlSerializer:
 							// Raw System.Xml.Serialization
 							if (!ContainerInfo.SchemaEndPointXmlInfo.AllowDuplicateEntityRenderingOnWriteXml)
 								CheckForDuplicateContainers(scope, frameId, stack);
 							var xs = new XmlSerializer(BoundValue.Value.GetType());
 							xs.Serialize(writer, BoundValue.Value);
 							break;
-						case ContainerSerializer.DataContract:
+						case ContainerSerializer.DataContractSerializer:
 							var serializerSettings = new DataContractSerializerSettings
 							{
 								MaxItemsInObjectGraph = int.MaxValue,
@@ -712,7 +712,7 @@ namespace IxbeLix.Runtime.Engine.State
 
 							dcs.WriteObject(writer, BoundValue.Value);
 							break;
-						case ContainerSerializer.XmlBinary:
+						case ContainerSerializer.BinaryFormatter:
 							writer.WriteStartElement(BinaryFormattedDataElementName);
 							BinaryFormatterUtility.ObjectToXmlBinaryBase64Writer(BoundValue.Value, writer, "http://www.ixbelix.example/XmlSchema/Schema");
 							writer.WriteEndElement();

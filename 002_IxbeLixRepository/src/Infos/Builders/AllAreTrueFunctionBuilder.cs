@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
 		{
 			// Zero arguments are allowed, so an empty call still builds, with no arguments at all.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 0);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 0);
 
 			var result = engine.NewInfo<FunctionEvalInfo>();
 			for (int i = 0, l = functionNode.Arguments.Count; i < l; i++)

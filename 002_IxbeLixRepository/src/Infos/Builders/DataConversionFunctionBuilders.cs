@@ -1,16 +1,10 @@
 using System;
 using ExpressionNode =
 	IxbeLix.Repository.Expressions.ExpressionNode;
-using ConstantNode =
-	IxbeLix.Repository.Expressions.ConstantNode;
 using FunctionNode =
 	IxbeLix.Repository.Expressions.FunctionNode;
 using FieldNode =
 	IxbeLix.Repository.Expressions.FieldNode;
-using ExpressionStatement =
-	IxbeLix.Repository.Expressions.ExpressionStatement;
-using ExpressionNodeExtensions =
-	IxbeLix.Repository.Expressions.ExpressionNodeExtensions;
 
 namespace IxbeLix.Repository.Infos.Builders
 {

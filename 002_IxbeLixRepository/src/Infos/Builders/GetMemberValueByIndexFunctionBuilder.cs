@@ -20,7 +20,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Four to six arguments; the fifth (sort reference) and sixth (direction) are
 			// optional.
-			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 4, maxArgumentCount: 6);
+			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 4, maxArgs: 6);
 			var collectionRefNode = functionNode.Arguments[0];
 			var collectionMatchRefNode = functionNode.Arguments[1];
 			var valueComparisonNode = functionNode.Arguments[2];

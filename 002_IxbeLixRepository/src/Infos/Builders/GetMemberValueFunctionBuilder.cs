@@ -21,7 +21,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Exactly four arguments: the collection, the member reference to match, the value
 			// read from the matching member, and the default used when nothing matches.
-			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 4, maxArgumentCount: 4);
+			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 4, maxArgs: 4);
 			var collectionRefNode = functionNode.Arguments[0];
 			var collectionMatchRefNode = functionNode.Arguments[1];
 			var valueComparisonNode = functionNode.Arguments[2];

@@ -19,7 +19,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Layout: the subject, then pairs of comparison value and result, with an optional
 			// trailing default; there must be at least two arguments.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 2);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 2);
 
 			var result = engine.NewInfo<FunctionEvalInfo>();
 			foreach (var arg in functionNode.Arguments)

@@ -18,7 +18,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Layout: condition and value pairs, with an optional trailing else-value; one
 			// argument alone is allowed.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 1);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 1);
 
 			var result = engine.NewInfo<FunctionEvalInfo>();
 			foreach (var arg in functionNode.Arguments)

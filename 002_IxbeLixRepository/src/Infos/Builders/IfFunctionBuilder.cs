@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
 		{
 			// Takes a condition, a then-value and an optional else-value.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 2, maxArgumentCount: 3);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 2, maxArgs: 3);
 
 			var result = engine.NewInfo<FunctionEvalInfo>();
 			foreach (var arg in functionNode.Arguments)

@@ -252,7 +252,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Without versions, or with version selection disabled, the base formula is returned
 			// unwrapped.
-			if (calc.Versions == null || calc.Versions.Count == 0 || RuleAppInfo.VersionSelectionFormulas.VersionSelectionMode == VersionSelectionMode.Disabled)
+			if (calc.Versions == null || calc.Versions.Count == 0 || RuleAppInfo.VersionSelectionFormulas.VersionSelectionMode == VersionSelectionMode.None)
 				return calc.BuildFormattedRuleFormula();
 
 			var builder = new GetVersionBuilder(RuleAppInfo.VersionSelectionFormulas.VersionSelectionMode);

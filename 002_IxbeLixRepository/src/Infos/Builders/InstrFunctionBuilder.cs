@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
 		{
 			// Exactly two arguments; they are built without any type check.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 2, maxArgumentCount: 2);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 2, maxArgs: 2);
 
 			var result = engine.NewInfo<FunctionEvalInfo>();
 			result.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));

@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
 		{
 			// Exactly three arguments: a value and two bounds.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 3, maxArgumentCount: 3);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 3, maxArgs: 3);
 			
 			var result = engine.NewInfo<FunctionEvalInfo>();
 			result.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));

@@ -18,7 +18,7 @@ namespace IxbeLix.Repository.Infos.Builders
 
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
 		{
-			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 2, maxArgumentCount: 2);
+			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 2, maxArgs: 2);
 			var entityRef = functionNode.Arguments[0];
 			var target = functionNode.Arguments[1];
 

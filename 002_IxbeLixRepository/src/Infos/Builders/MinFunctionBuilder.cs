@@ -17,7 +17,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Two or three arguments: the collection member reference, the value expression, and
 			// an optional field path at index 2.
-			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 2, maxArgumentCount: 3);
+			var functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 2, maxArgs: 3);
 
 			var result = engine.NewInfo<AggregateFunctionEvalInfo>();
 

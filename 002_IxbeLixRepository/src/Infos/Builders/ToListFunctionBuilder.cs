@@ -20,7 +20,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		{
 			// Two or three arguments: the collection member reference, the starting value
 			// expression, and an optional maximum count.
-			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgumentCount: 2, maxArgumentCount:3);
+			FunctionNode functionNode = sourceNode.Assert_FunctionNode(engine, this, minArgs: 2, maxArgs:3);
 			
 			var result = engine.NewInfo<AggregateFunctionEvalInfo>();
 			const int startWithArgIndex = 1;

@@ -73,7 +73,7 @@ namespace IxbeLix.Repository.Infos.Loaders
 						// same name is recorded as a duplicate and is not added.
 						if(ruleAppInfo.GetCategory(categoryDef.Name) != null)
 						{
-							var errorRecord = AuthoringErrorMessages.Factory.DuplicateNameInSameContext(categoryDef.Name);
+							var errorRecord = AuthoringErrorMessages.Factory.DuplicateNameInSameContext(categoryDef.Name, "");
 							engine.RecordAuthoringError(categoryDef, errorRecord);
 						}
 						else

@@ -4,9 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.Templates.TemplateCategories;
-using IxbeLix.Repository.Templates.TemplateCategories.DefName;
-using IxbeLix.Repository.Templates.TemplateCategories.Primitive.String;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 using IxbeLix.Repository.Vocabulary;
 
 namespace IxbeLix.Repository.Regression.Assertions
@@ -68,7 +66,7 @@ namespace IxbeLix.Repository.Regression.Assertions
 
 				var nameArg = exp.Placeholders[_args[0]];
 
-				nameArg.Accepts.AddCategory(StringValue.StringDesigner);
+				nameArg.Accepts.AddCategory(Primitive.String.StringValue.StringDesigner);
 				nameArg.Accepts.AddCategory(SchemaElement.Field);
 
 				ValidateTemplate(exp);

@@ -4,9 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository.Expressions;
-using IxbeLix.Repository.Templates.TemplateCategories;
-using IxbeLix.Repository.Templates.TemplateCategories.DefName;
-using IxbeLix.Repository.Templates.TemplateCategories.Primitive.String;
+using static IxbeLix.Repository.Templates.TemplateCategories;
 using IxbeLix.Repository.Vocabulary;
 
 namespace IxbeLix.Repository.Regression.Assertions
@@ -63,11 +61,11 @@ namespace IxbeLix.Repository.Regression.Assertions
 
 				var nameArg = exp.Placeholders[_args[0]];
 
-				nameArg.Accepts.AddCategory(RuleName.NotificationName);
+				nameArg.Accepts.AddCategory(DefName.RuleName.NotificationName);
 
 				var modeArg = exp.Placeholders[_args[1]];
 
-				modeArg.Accepts.AddCategory(StringValue.StringDesigner);
+				modeArg.Accepts.AddCategory(Primitive.String.StringValue.StringDesigner);
 				modeArg.Accepts.AddCategory(SchemaElement.Field);
 
 				ValidateTemplate(exp);

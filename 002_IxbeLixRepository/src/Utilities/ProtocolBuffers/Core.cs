@@ -32,6 +32,7 @@ namespace IxbeLix.Repository.Utilities.ProtocolBuffers
         SFIXED64,
         BOOL,
         STRING,
-        BYTES
+        BYTES,
+        Guid
     }
 }

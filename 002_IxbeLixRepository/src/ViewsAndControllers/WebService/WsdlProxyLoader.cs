@@ -545,7 +545,7 @@ namespace IxbeLix.Repository.ViewsAndControllers.WebService {
 		public static Assembly LoadProxyAssembly(IWebServiceInfo webServiceInfo, String wsdlUri) {
 			EmbeddedXmlSchema[] embeddedWsdl = webServiceInfo.EmbeddedSchemaInfos.Select(embeddedSchemaInfo =>
 				new EmbeddedXmlSchema {
-					Type = embeddedSchemaInfo.Type,
+					Type = (EmbeddedXmlSchema.SchemaType)embeddedSchemaInfo.Type,
 					Schema = embeddedSchemaInfo.Schema
 				}).ToArray();
 			// A null override falls back to the URI stored on the service info.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.EndPoints;
-using IxbeLix.Repository.Facades;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.Serialization;
 using IxbeLix.Repository.Templates;

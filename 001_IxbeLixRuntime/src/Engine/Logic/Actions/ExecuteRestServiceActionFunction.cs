@@ -318,7 +318,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                         messageFormat = BodyFormat.Json;
                         break;
 
-                    case RestOperationBodyFormat.Form:
+                    case RestOperationBodyFormat.FormEncoded:
                         messageFormat = BodyFormat.Form;
                         break;
 
@@ -329,10 +329,10 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                 IAuthenticationProvider authProvider;
                 switch (restServiceSettings.RestServiceAuthenticationType)
                 {
-                    case RestServiceAuthenticationType.Anonymous:
-                    // OAuth requests go out with no credentials here; any token has to come from
+                    case RestServiceAuthenticationType.None:
+                    // Custom requests go out with no credentials here; any token has to come from
                     // headers or token values.
-                    case RestServiceAuthenticationType.OAuth:
+                    case RestServiceAuthenticationType.Custom:
                         authProvider = new AnonymousAuthenticationProvider();
                         break;
 
@@ -340,8 +340,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                         authProvider = new BasicAuthenticationProvider(restServiceSettings.UserName, restServiceSettings.Password);
                         break;
 
-                    case RestServiceAuthenticationType.Windows:
-                    case RestServiceAuthenticationType.Dynamics:
+                    case RestServiceAuthenticationType.NTLM:
+                    case RestServiceAuthenticationType.Kerberos:
                         authProvider = new NetworkCredentialAuthenticationProvider(restServiceSettings.UserName, restServiceSettings.Password, restServiceSettings.Domain);
                         break;
 

@@ -52,7 +52,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 			Expression resultExpr;
 			Expression outputParametersExpr;
 
-			if (actionInfo.CommandType == SqlQueryCommandType.ReturnRows)
+			if (actionInfo.CommandType == SqlQueryCommandType.SelectRows)
 			{
 				resultVar = Expression.Variable(typeof(DataQueryResultSet));
 				resultExpr = ValueAccessor.Expressions.DataQueryResultSet_Rows(resultVar);
@@ -63,7 +63,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
 				queryResultExpr = DataContainerExpressions.QueryDataContainer_ExecuteRows(compileContext, sqlQueryCondtainer, sqlParametersExpr, returnFirstRowExpr);
 			}
-			else if (actionInfo.CommandType == SqlQueryCommandType.NonQuery)
+			else if (actionInfo.CommandType == SqlQueryCommandType.Execute)
 			{
 				resultVar = Expression.Variable(typeof(DataQueryExecuteResult));
 				resultExpr = ValueAccessor.Expressions.DataQueryExecuteResult_Value(resultVar);
@@ -77,9 +77,9 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				resultExpr = ValueAccessor.Expressions.DataQueryScalarResult_Row(resultVar);
 				outputParametersExpr = ValueAccessor.Expressions.DataQueryScalarResult_OutputParameters(resultVar);
 
-				// ReturnFirstRow chooses between taking the first row and taking all rows of the
+				// ReturnFirstRow chooses between taking the first row and expecting at most one row of the
 				// scalar result.
-				var returnRows = actionInfo.ReturnFirstRow ? ScalarResultRowsBehavior.FirstRow : ScalarResultRowsBehavior.AllRows;
+				var returnRows = actionInfo.ReturnFirstRow ? ScalarResultRowsBehavior.TakeFirstRow : ScalarResultRowsBehavior.ExpectOnlyOneRow;
 				queryResultExpr = DataContainerExpressions.QueryDataContainer_ExecuteScalar(compileContext, sqlQueryCondtainer, sqlParametersExpr, returnRows, defaultValueExpr);
 			}
 

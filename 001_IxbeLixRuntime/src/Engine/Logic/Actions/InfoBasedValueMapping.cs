@@ -69,7 +69,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
         public override bool IsNull()
         {
-            return MappingInfo.InternalValueEval.ResultDataType.ValueClass == ValueClass.NULL;
+            return MappingInfo.InternalValueEval.ResultDataType.ValueClass == ValueClass.Null;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             }
 
             // Every type other than XmlDocument is treated as JSON.
-            if (dataType == SourceDocumentDataType.XmlDocument)
+            if (dataType == SourceDocumentDataType.XML)
             {
                 XmlValueMapper.Map(source, ignoreCastingErrors, ignoreDataShapeErrors, useCaseInsensitiveNameMatch, targetElement, scope, frameId, valueStack);
             }

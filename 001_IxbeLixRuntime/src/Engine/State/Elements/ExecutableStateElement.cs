@@ -304,7 +304,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             
             if (_elementInfo is IRuleSetInfo)
             {
-                if(this.Container.ContainerInfo.ValueClass != ValueClass.Context)
+                if(this.Container.ContainerInfo.ValueClass != ValueClass.ContextContainer)
                     return new RuleSet(ContainerId, _elementInfo, context);
                 
                 return new ContextRuleSet(ContainerId, _elementInfo, context);

@@ -139,7 +139,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
         {
             // For a List container the entity id is taken from the parsed element id; for every
             // other value class the element id itself is returned.
-            return _container.ContainerInfo.ValueClass == ValueClass.List
+            return _container.ContainerInfo.ValueClass == ValueClass.ComplexCollectionMemberContainer
                 ? ElementIdentifier.Parse(GetElementId()).EntityId.ToString()
                 : _container.GetElementId();
         }
@@ -157,7 +157,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             IContextContainerInfo contextContainerInfo;
             // A Context container is swapped for its cached child container before the switch, so
             // the SDK element reflects that child.
-            if (containerInfo.ValueClass == ValueClass.Context)
+            if (containerInfo.ValueClass == ValueClass.ContextContainer)
             {
                 contextContainerInfo = (IContextContainerInfo)containerInfo;
                 container = ((ContainerElement)container.GetElement(contextContainerInfo.ContextChildContainerFieldInfo)).GetCachedValue();
@@ -167,11 +167,11 @@ namespace IxbeLix.Runtime.Engine.State.Elements
 
             switch (containerInfo.ValueClass)
             {
-                case ValueClass.Entity:
+                case ValueClass.EntityContainer:
                     {
                         return new Entity(elementId, containerInfo, context);
                     }
-                case ValueClass.List:
+                case ValueClass.ComplexCollectionMemberContainer:
                     {
                         var parentCollection = (ComplexCollection)container.GetImplicitParent().GetElement(containerInfo.AnchoredParentCollectionField).ToSdkElement(context);
                         // Single() throws unless the container has exactly one parent context, and
@@ -182,12 +182,12 @@ namespace IxbeLix.Runtime.Engine.State.Elements
                         complexMemberElement.Initialize(parentContainerId);
                         return complexMemberElement;
                     }
-                case ValueClass.Complex:
+                case ValueClass.ComplexFieldContainer:
                     {
                         var complexElement = (FieldContext)container.GetParentContexts().Single();
                         return ((ContainerElement)complexElement.Element).ToSdkElement(context);
                     }
-                case ValueClass.RuleSet:
+                case ValueClass.IndependentRuleset:
                     {
                         // SingleOrDefault gives null when no value is named "Rules" and throws
                         // when there is more than one.

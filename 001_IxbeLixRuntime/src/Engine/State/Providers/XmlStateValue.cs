@@ -121,7 +121,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 				}
 				else
 				{
-					memberExpression = Expressions.GetEntityFromXml(boundValueExpression, memberName, info.DataType.ValueClass == ValueClass.Entity);
+					memberExpression = Expressions.GetEntityFromXml(boundValueExpression, memberName, info.DataType.ValueClass == ValueClass.EntityContainer);
 				}
 				getter = new BoundGetterInfo(
 					Expression.Lambda<Func<object, object>>(memberExpression, new[] { valueExpression }).Compile(), null);

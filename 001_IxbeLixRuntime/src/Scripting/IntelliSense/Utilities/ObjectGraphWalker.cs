@@ -5,7 +5,6 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
     using System.Linq;
     using System.Reflection;
 
-    using IxbeLix.Common.Utilities.Extensions;
     using IxbeLix.Runtime.IntelliSense.Parser;
     using IxbeLix.Runtime.Scripting.IntelliSense.Reflection;
     using IxbeLix.Runtime.Scripting.Reflection;

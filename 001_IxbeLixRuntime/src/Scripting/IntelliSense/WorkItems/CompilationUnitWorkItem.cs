@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using IxbeLix.Authoring.Threading;
-using IxbeLix.Common.Diagnostics;
 using IxbeLix.Runtime.IntelliSense.Parser;
 using IxbeLix.Runtime.Scripting.IntelliSense.Parser;
 using IxbeLix.Runtime.Scripting.Reflection;

@@ -4,10 +4,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
     using System.ComponentModel;
     using System.Threading;
 
-    using IxbeLix.Authoring.Model;
     using IxbeLix.Authoring.Threading;
-    using IxbeLix.Authoring.WorkEngine;
-    using IxbeLix.Common.Utilities.Extensions;
     using IxbeLix.Repository;
 
     /// <summary>

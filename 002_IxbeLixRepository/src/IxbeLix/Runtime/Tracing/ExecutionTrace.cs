@@ -44,6 +44,10 @@ namespace IxbeLix.Runtime.Tracing
 		EntityIdentifier,
 		ElementIdentifier,
 		Name,
+		/// <summary>
+		/// The traced value was null (or no value was recorded).
+		/// </summary>
+		Null,
 		Unknown
 	}
 }

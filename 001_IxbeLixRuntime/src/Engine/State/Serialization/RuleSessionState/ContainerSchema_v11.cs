@@ -43,7 +43,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 				var fieldSchema = _fieldSchemas[i];
 				var value = values[i];
 				// Container-typed fields are skipped here and linked later, during reconcile.
-				if (value == null || fieldSchema.ValueInfo == null || fieldSchema.IxbeLixType == IxbeLixDataType.Container)
+				if (value == null || fieldSchema.ValueInfo == null || fieldSchema.IxbeLixType == IxbeLixDataType.CONTAINER)
 					continue;
 				container.GetElement(fieldSchema.ValueInfo).SetValue(value, scope, frameId, stack);
 				if (fieldSchema.ValueInfo.IsCalculatedField)
@@ -90,7 +90,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 			var containerFieldIndices = new List<int>();
 			for (var i = 0; i < _fieldSchemas.Length; i++)
 			{
-				if (_fieldSchemas[i].IxbeLixType == IxbeLixDataType.Container)
+				if (_fieldSchemas[i].IxbeLixType == IxbeLixDataType.CONTAINER)
 					containerFieldIndices.Add(i);
 			}
 			_containerFieldIndices = containerFieldIndices.ToArray();
@@ -274,7 +274,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 
 		public StateContainer CreateStateContainer(DependencyScope scope, long frameId, IValueStack stack, bool isRoot, object[] values, object boundObject)
 		{
-			var container = scope.Engine.SessionState.CreateContainer(_containerInfo, scope, frameId, isRoot ? EntityOrigin.Repository : EntityOrigin.Container, boundObject, null, false, false, scope.ScopeId);
+			var container = scope.Engine.SessionState.CreateContainer(_containerInfo, scope, frameId, isRoot ? EntityOrigin.RootSDK : EntityOrigin.Internal, boundObject, null, false, false, scope.ScopeId);
 			LoadContainerPrimitiveValues(container, scope, frameId, stack, values);
 
 			return container;

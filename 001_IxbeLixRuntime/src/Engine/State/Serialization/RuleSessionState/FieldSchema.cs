@@ -39,7 +39,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
             }
             if (!valueInfo.DataType.TryGetScalerValueType(out _scalarType))
             {
-                _scalarType = ScalarValueType.String;
+                _scalarType = ScalarValueType.STRING;
             }
         }
 

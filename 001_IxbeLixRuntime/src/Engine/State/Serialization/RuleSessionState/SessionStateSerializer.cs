@@ -467,7 +467,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
                     // Concept fields hold container ids rather than values. They are linked
                     // through callbacks that run once the referenced container has been read,
                     // because it may appear later in the file.
-                    if (fieldSchema.IxbeLixType == IxbeLixDataType.Concept) {
+                    if (fieldSchema.IxbeLixType == IxbeLixDataType.CONTAINER) {
                         // We're dealing with a child concept of this current container.  Hook up a modification
                         // event that will populate the value -- either as a single container property, or as
                         // an element in a collection.

@@ -16,6 +16,14 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 		RuleSetActivations = 1 << 3,
 		RuleValues = 1 << 4,
 		WorkingMemory = 1 << 5,
-		TemporaryState = 1 << 6
+		TemporaryState = 1 << 6,
+		/// <summary>
+		/// The features of a scenario saved without temporary state: the entity state only.
+		/// </summary>
+		scenario2018 = EntityState,
+		/// <summary>
+		/// A scenario that also keeps temporary fields and rule set activations.
+		/// </summary>
+		TempState = scenario2018 | TemporaryState | RuleSetActivations
 	}
 }

@@ -521,7 +521,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 		{
 			// A fabricated model group collection writes each member's particles inline with no
 			// wrapper element. Attributes are not written for members.
-			if (particleInfo.Type == XsdDirectiveType.ModelGroupType)
+			if (particleInfo.Type == XsdDirectiveType.ModelGroup)
 			{
 				var modelGroupInfo = (XsdModelGroup)particleInfo;
 
@@ -816,7 +816,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 
 				// Entities whose group needs a fabricated collection get their particles in a new
 				// member of that collection and not directly on the container.
-				if (container.ContainerInfo.ValueClass == ValueClass.Entity && modelGroup.RequiresFabricatedModelGroupCollection)
+				if (container.ContainerInfo.ValueClass == ValueClass.EntityContainer && modelGroup.RequiresFabricatedModelGroupCollection)
 				{
 					var particleContainer = (StateCollection)container.GetElement(modelGroup.FieldInfo).GetValue(scope, frameId, stack);
 
@@ -858,7 +858,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 							{
 								switch (particle.FieldInfo.DataType.ValueClass)
 								{
-									case ValueClass.Simple:
+									case ValueClass.Primitive:
 									{
 										if (ReadNilElement(reader))
 										{
@@ -871,7 +871,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 										DeserializeXmlElement_PrimitiveField(reader, particleContext.Current, particleContext.Current.Container, particle, scope, frameId, stack);
 										break;
 									}
-									case ValueClass.Entity:
+									case ValueClass.EntityContainer:
 									{
 										if (ReadNilElement(reader))
 										{
@@ -880,7 +880,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 										DeserializeXmlElement_EntityField(reader, particleContext.Current.Container, particle, scope, frameId, stack);
 										break;
 									}
-									case ValueClass.EntityCollection:
+									case ValueClass.Collection:
 									{
 										if (particle.FieldInfo.IsEntityCollection)
 										{
@@ -903,7 +903,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 										}
 										break;
 									}
-									case ValueClass.Complex:
+									case ValueClass.ComplexFieldContainer:
 									{
 										if (ReadNilElement(reader))
 										{
@@ -964,19 +964,19 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 				{
 					switch (particle.FieldInfo.DataType.ValueClass)
 					{
-						case ValueClass.Simple:
+						case ValueClass.Primitive:
 						{
 							SerializeXmlElement_PrimitiveField(writer, container, (XsdElement)particle, scope, frameId, stack);
 							break;
 						}
-						case ValueClass.Complex:
+						case ValueClass.ComplexFieldContainer:
 						{
 							SerializeXmlElement_ComplexField(writer, container, (XsdElement)particle, scope, frameId, stack);
 							break;
 						}
-						case ValueClass.EntityCollection:
+						case ValueClass.Collection:
 						{
-							if (((ICollectionInfo)particle.FieldInfo.DataType).MemberDataType.ValueClass == ValueClass.Entity)
+							if (((ICollectionInfo)particle.FieldInfo.DataType).MemberDataType.ValueClass == ValueClass.EntityContainer)
 							{
 								SerializeXmlElement_EntityCollection(writer, container, (XsdElement)particle, scope, frameId, stack);
 								break;
@@ -988,7 +988,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 								break;
 							}
 						}
-						case ValueClass.Entity:
+						case ValueClass.EntityContainer:
 						{
 							SerializeXmlElement_EntityField(writer, container, (XsdElement)particle, scope, frameId, stack);
 							break;
@@ -1110,7 +1110,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 			{
 				foreach (var particle in modelGroup.Particles)
 				{
-					if (particle.Type == XsdDirectiveType.ModelGroupType)
+					if (particle.Type == XsdDirectiveType.ModelGroup)
 					{
 						var nestedModelGroup = (XsdModelGroup)particle;
 

@@ -11,6 +11,10 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 		BOOLEAN,
 		DATE,
 		DATETIME,
-		CONTAINER
+		CONTAINER,
+		/// <summary>
+		/// A value whose data type has no tag of its own.
+		/// </summary>
+		Any
 	}
 }
