@@ -429,7 +429,7 @@ namespace IxbeLix.Repository
 			error = null;
 
 			// Return supported if IxbeLix or if unspecified, else return not supported.
-			if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.Unspecified)
+			if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.None)
 			{
 				return true;
 			}

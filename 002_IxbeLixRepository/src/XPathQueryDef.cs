@@ -319,7 +319,7 @@ namespace IxbeLix.Repository
         internal override bool SupportsPlatform(Repository.Platforms.PlatformValidation platform, out Infos.BuildErrorMessage error)
         {
             if (platform == Repository.Platforms.PlatformValidation.IxbeLix ||
-                platform == Repository.Platforms.PlatformValidation.CSharp)
+                platform == Repository.Platforms.PlatformValidation.None)
             {
                 error = null;
                 return true;

@@ -263,7 +263,7 @@ namespace IxbeLix.Repository
         internal override bool SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error)
         {
             if (platform == PlatformValidation.IxbeLix ||
-                platform == PlatformValidation.CSharp)
+                platform == PlatformValidation.None)
             {
                 error = null;
                 return true;

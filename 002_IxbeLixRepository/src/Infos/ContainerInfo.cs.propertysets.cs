@@ -8,7 +8,6 @@ using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime.Tracing.Events;
 using IxbeLix.Runtime.Tracing.Frames;
 using IxbeLix.Repository.Configuration;
-using IxbeLix.Runtime.Execution;
 using IxbeLix.Runtime;
 
 using System.Diagnostics;

@@ -351,7 +351,7 @@ namespace IxbeLix.Repository.RuleElements {
 
             // The element is supported only on these two platforms; every other platform gets an
             // error that names JavaScript as the unsupported target.
-            if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.IxbeLixIntersectJavaScript) {
+            if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.None) {
                 error = null;
                 return true;
             }

@@ -242,7 +242,7 @@ namespace IxbeLix.Repository.RuleElements {
         /// <returns>True if the platform supports the element, false if it does not.</returns>
         internal override bool SupportsPlatform(IxbeLix.Repository.Platforms.PlatformValidation platform, out BuildErrorMessage error) {
 
-            if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.IxbeLixIntersectJavaScript) {
+            if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.None) {
                 error = null;
                 return true;
                 }

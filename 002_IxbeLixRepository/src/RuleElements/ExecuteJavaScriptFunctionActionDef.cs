@@ -243,7 +243,7 @@ namespace IxbeLix.Repository.RuleElements
         {
             // Passes only for JavaScript or all-platform validation; every other platform gets an
             // unsupported error.
-            if ((platform == PlatformValidation.JavaScript) || (platform == PlatformValidation.All))
+            if ((platform == PlatformValidation.JavaScript) || (platform == PlatformValidation.Universal))
             {
                 error = null;
                 return true;

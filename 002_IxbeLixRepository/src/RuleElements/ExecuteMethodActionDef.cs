@@ -503,7 +503,7 @@ namespace IxbeLix.Repository.RuleElements
 				// Pickup field values if they are entity names
 				foreach (FieldDef fieldDef in GetAllFields(thisEntity, thisRuleSet, name))
 				{
-					if (fieldDef.IsAnEntityDataType && fieldDef.FieldDefType == FieldDefType.StandardField)
+					if (fieldDef.IsAnEntityDataType && fieldDef.FieldDefType == FieldDefType.Field)
 					{
 						// Entity fields go in at one level and then as "field.childField" for
 						// entity fields of that entity; nothing deeper is listed.
@@ -516,7 +516,7 @@ namespace IxbeLix.Repository.RuleElements
 								foreach (FieldDef cntrFieldDef in fieldDef.ThisRuleApp.Entities[fieldDef.DataTypeEntityName].Fields)
 								{
 									if (cntrFieldDef.IsAnEntityDataType &&
-										cntrFieldDef.FieldDefType == FieldDefType.StandardField)
+										cntrFieldDef.FieldDefType == FieldDefType.Field)
 									{
 										AddToListIfAppropriate( fieldDef.Name, cntrFieldDef, methodContexts, ruleApplicationDef );
 									}
@@ -703,7 +703,7 @@ namespace IxbeLix.Repository.RuleElements
 			{
 				// Only these two platforms support this action; all others fail.
 				case PlatformValidation.IxbeLix:
-				case PlatformValidation.SSRS:
+				case PlatformValidation.None:
 					error = null;
 					return true;
 				default:

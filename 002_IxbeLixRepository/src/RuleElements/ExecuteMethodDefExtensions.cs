@@ -40,7 +40,7 @@ namespace IxbeLix.Repository.RuleElements
 		/// Return UdfArgumentDef information as ExecuteMethodActionParamDef values suitable for use as IExecuteMethodDef.ParameterValues
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static ExecuteMethodActionParamDefCollection ExecuteMethodActionParamDefCollection_int(this IExecuteMethodDef def)
+		public static ExecuteMethodActionParamDefCollection ExecutingUDF_ParameterValues(this IExecuteMethodDef def)
 		{
 			// Built in the function's argument order, not the order of the stored values, so
 			// positions line up with the UDF signature.

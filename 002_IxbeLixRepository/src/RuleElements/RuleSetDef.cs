@@ -716,7 +716,7 @@ namespace IxbeLix.Repository.RuleElements
 	    {
 		    // Here a rule set runs only in explicit fire mode or in sequential-run-once mode, and
 		    // never under a complex or entity-typed field.
-		    if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.NoOp)
+		    if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.None)
 		    {
 			    error = null;
 			    return true;

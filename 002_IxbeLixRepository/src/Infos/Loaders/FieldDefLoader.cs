@@ -157,7 +157,7 @@ namespace IxbeLix.Repository.Infos.Loaders
             // Must follow setting DataType, since CreateImplicitParentField reads it to find the
             // member container.
             CreateImplicitParentField(newField);
-            cinfo.Vocabulary = VocabularyLoader.Load_ExpressionTemplateVocabulary(engine, cinfo.FullName, fieldDef);
+            cinfo.Vocabulary = VocabularyInfo.VocabularyLoader.Load_ExpressionTemplateVocabulary(engine, cinfo.FullName, fieldDef);
             Load_Fields(currentTaskFrame, engine, cinfo, fieldDef.Fields);
             Load_Context_Logic(currentTaskFrame, engine, cinfo, fieldDef.RuleElements.GetFolderFlattenedActiveRuleSets(engine));
 
@@ -209,7 +209,7 @@ namespace IxbeLix.Repository.Infos.Loaders
             }
 
             CreateImplicitParentField(newField);
-            memberContainerInfo.Vocabulary = VocabularyLoader.Load_ExpressionTemplateVocabulary(engine, memberContainerInfo.FullName, fieldDef);
+            memberContainerInfo.Vocabulary = VocabularyInfo.VocabularyLoader.Load_ExpressionTemplateVocabulary(engine, memberContainerInfo.FullName, fieldDef);
 
             Load_Fields(currentTaskFrame, engine, memberContainerInfo, fieldDef.Fields);
 
@@ -256,7 +256,7 @@ namespace IxbeLix.Repository.Infos.Loaders
 
         private static bool HasContextFieldsLogicOrVocab(FieldDef fieldDef)
         {
-            if (VocabularyLoader.HasVocabularly(fieldDef))
+            if (VocabularyInfo.VocabularyLoader.HasVocabularly(fieldDef))
             {
                 // A complex field's container never has _parentContainer yet: it was just created,
                 // so the first field referencing it creates it. Entity containers are shared by
@@ -321,7 +321,7 @@ namespace IxbeLix.Repository.Infos.Loaders
                 // logic or vocabulary. A collection whose members are not containers passes null
                 // as the child type.
                 ContextContainerInfo contextContainer = EnsureContextContainer(engine, entityFieldInfo, containerInfo);
-                contextContainer.Vocabulary = VocabularyLoader.Load_ExpressionTemplateVocabulary(engine, contextContainer.FullName, entityFieldDef);
+                contextContainer.Vocabulary = VocabularyInfo.VocabularyLoader.Load_ExpressionTemplateVocabulary(engine, contextContainer.FullName, entityFieldDef);
 
                 Load_Fields(currentTaskFrame, engine, contextContainer, entityFieldDef.Fields);
                 Load_Context_Logic(currentTaskFrame, engine, contextContainer, entityFieldDef.RuleElements.GetFolderFlattenedActiveRuleSets(engine));

@@ -8,6 +8,7 @@ using IxbeLix.Repository.Templates;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Expressions;
 using IxbeLix.Common.Utilities;
+using IxbeLix.Repository.EndPoints;
 
 namespace IxbeLix.Repository.Vocabulary.DefTemplates
 {

@@ -53,7 +53,8 @@ namespace IxbeLix.Runtime.Engine.State.Elements
         /// <summary>
         /// Prepares the collection for a new set of count values. When the existing members are not
         /// kept, a new collection is made with room for count members (a bound array gets that
-        /// length), so members can then be set by position; no member is created here.
+        /// length), so members can then be set by position; no member is created here. Dropping
+        /// the old members counts as a change to the collection.
         /// </summary>
         public void InitializeValue(int count, bool keepExistingMembers, DependencyScope scope, long frameId)
         {
@@ -64,6 +65,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             }
 
             ReplaceHeldCollection(CreateCollection(count, scope, frameId), scope, frameId);
+            OnCollectionChanged(scope, frameId, new ValueStack());
         }
 
         /// <summary>
@@ -194,9 +196,12 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             return new ComplexCollection(ContainerId, _elementInfo, context);
         }
 
+        /// <summary>
+        /// Only an element of a container still in session state makes a new collection.
+        /// </summary>
         private StateCollection EnsureCollection(int? initialCollectionCapacity, DependencyScope scope, long frameId)
         {
-            if (_cachedValue == null)
+            if (_cachedValue == null && IsAlive)
                 ReplaceHeldCollection(CreateCollection(initialCollectionCapacity, scope, frameId), scope, frameId);
 
             return _cachedValue;

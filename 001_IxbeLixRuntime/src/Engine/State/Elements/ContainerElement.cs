@@ -48,11 +48,11 @@ namespace IxbeLix.Runtime.Engine.State.Elements
 
         /// <summary>
         /// A container held in a bound parent is built on the first read from the bound object
-        /// the parent holds, and linked to this element.
+        /// the parent holds, and linked to this element, while the parent is in session state.
         /// </summary>
         public override StateContainer GetTypedValue(DependencyScope scope, long frameId, IValueStack valueStack)
         {
-            if (_cachedValue == null && BoundBehavior == BoundStateValueBehavior.BoundWithParentStorage)
+            if (_cachedValue == null && IsAlive && BoundBehavior == BoundStateValueBehavior.BoundWithParentStorage)
             {
                 var boundObject = _boundProvider.GetContainerValue(_elementInfo);
                 if (boundObject != null)
