@@ -24,7 +24,7 @@ namespace IxbeLix.Repository
 #pragma warning disable 0618
 	[System.Xml.Serialization.XmlInclude(typeof(EntityDefInfo))]
 	[DebuggerDisplay("{ToDebuggerDisplay()}")]
-	[XmlType(Namespace = RuleRepositoryDefBase.XmlNameSpace)]
+	[XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 	public class EntityDef : RuleRepositoryDefBase, IContainsFields, INotifyPropertyChanged, IContainsRuleElements, INameResolver, IContainsContextVersionSettings, IContainsVocabulary
 	{
 		#region Events
@@ -106,7 +106,7 @@ namespace IxbeLix.Repository
 				// Only Salesforce schema end points carry an entity guid link. The inner loop
 				// stops at the first object that matches, so each end point updates at most one
 				// object.
-				foreach (IEndPointDef endPoint in ruleApp.EndPoints)
+				foreach (EndPointDef endPoint in ruleApp.EndPoints)
 				{
 					var spDef = endPoint as SalesforceSchemaDef;
 					if (spDef == null)

@@ -333,7 +333,7 @@ namespace IxbeLix.Repository
 
 		public DataTable GetDataTypeListDisplayNames()
 		{
-			DataTable dataTypeListDisplayNames = TypeUtils.GetListDisplayNames(typeof(DataType), limitToSelectorDisplayableMapping: true);
+			DataTable dataTypeListDisplayNames = TypeUtils.GetListDisplayNames(typeof(DataType), requireDisplayNameAttrib: true);
 			if (FieldDefType == FieldDefType.Collection)
 			{
 				DataTable ret = dataTypeListDisplayNames.Clone();
@@ -1721,7 +1721,7 @@ namespace IxbeLix.Repository
 				if (schemaOriginatedValueList != null)
 				{
 					bool bindEnumerationFieldsToValueLists = true;
-					if (ExternalSchemaFieldDef.GetEntity(includeInactiveFields: false) is EntityDefInfo entityDefInfo && entityDefInfo.Parent is ISchemaEndPoint schemaEndPoint)
+					if (ExternalSchemaFieldDef.GetEntity(throwIfNullReturn: false) is EntityDefInfo entityDefInfo && entityDefInfo.Parent is ISchemaEndPoint schemaEndPoint)
 					{
 						bindEnumerationFieldsToValueLists = schemaEndPoint.BindEnumerationFieldsToValueLists;
 					}
@@ -1819,7 +1819,7 @@ namespace IxbeLix.Repository
 				{
 					return true;
 				}
-				RuleVisitor ruleVisitor = new RuleVisitor(this, includeLocked: true, includeChildRuleSets: true, includeOnEntryRuleSets: true, includeOnSaveRuleSets: true, includeRequire: false, includeConstraints: true, includeActions: true, includeParentRuleSets: false, includeNonActions: true);
+				RuleVisitor ruleVisitor = new RuleVisitor(this, includeEntityRuleSets: true, includeFieldRuleSets: true, includeCollectionRuleSets: true, includeComplexRuleSets: true, includeIndependentRuleSets: false, includeExplicit: true, includeAuto: true, excludeInactive: false, excludeEntityChildFields: true);
 				bool found = false;
 				ruleVisitor.Visit(delegate(RuleElementDef rule)
 				{

@@ -106,13 +106,13 @@ namespace IxbeLix.Repository
 			
 			switch (type)
 			{
-				case InvalidTemplateNameType.Name:
+				case InvalidTemplateNameType.Template:
 					_invalidNameAndGuids.Add(tuple);
 					break;
-				// Template display names and parameter display names share one list, so either
-				// kind can collide with a template name.
-				case InvalidTemplateNameType.DisplayName:
-				case InvalidTemplateNameType.ParameterDisplayName:
+				// Field and entity display names share one list, so either kind can collide with a
+				// template name.
+				case InvalidTemplateNameType.Field:
+				case InvalidTemplateNameType.Entity:
 					_invalidDisplayNameAndGuids.Add(tuple);
 					break;
 				default:

@@ -72,7 +72,7 @@ namespace IxbeLix.Repository
       {
         // Only the general error code appends the inner message, so callers of the other codes see
         // just their own text.
-        if (Code == RuleRepositoryErrorCode.GeneralRepositoryException
+        if (Code == RuleRepositoryErrorCode.InternalError
             && InnerException != null)
           return base.Message + ": " + InnerException.Message;
         else

@@ -92,7 +92,7 @@ namespace IxbeLix.Repository
     {
       // A name counts as reserved when the function builder factory recognises it, unless it only
       // yields a deferred-resolution builder.
-      IFunctionNode functionNode = new FunctionNode(functionName);
+      FunctionNode functionNode = new FunctionNode(functionName);
       IFunctionBuilder functionBldr = FunctionBuilderFactory.CreateBuilder(functionNode);
       if (functionBldr == null)
       {

@@ -699,9 +699,9 @@ namespace IxbeLix.Repository
                 // callback returns false). Entities are checked afterwards only when none was
                 // found.
                 var ruleVisitor =
-                new RuleVisitor(this, defaultRuleVersion: false, collectNotOrForDefaultElses: false,
-                    visitRuleSetRoot: false, visitEndPointMembers: false, visitEmbeddedEntityFields: true,  visitEntityFields: true, visitOutOfScopeDataMembers: true,
-                    visitChildren: false, visitRupMemberRefs: true);
+                new RuleVisitor(this, includeEntityRuleSets: false, includeFieldRuleSets: false,
+                    includeCollectionRuleSets: false, includeComplexRuleSets: false, includeIndependentRuleSets: true,  includeExplicit: true, includeAuto: true,
+                    excludeInactive: false, excludeEntityChildFields: true);
                 var found = false;
                 ruleVisitor.Visit(rule =>
                 {

@@ -1,6 +1,5 @@
 namespace IxbeLix.Repository
 {
-	using Resources;
 
 	/// <summary>
 	/// The IxbeLix Repository defines a set of error codes to assist the developer in identifying the source of the problem.  To view

@@ -445,7 +445,7 @@ namespace IxbeLix.Repository
 			foreach (DataColumn col in InlineDataTable.Columns)
 			{
 				// One row per column, in the inline table's column order.
-				dt.Rows.Add(new object[] { GetIsPk(col), col.ColumnName, col.DataType.GetEnumTypeEquivalentFromType(typeof(DataType)) });
+				dt.Rows.Add(new object[] { GetIsPk(col), col.ColumnName, TypeUtils.GetEnumTypeEquivalentFromType(col.DataType, typeof(DataType)) });
 			}
 
 			return dt;

@@ -1,5 +1,4 @@
 using IxbeLix.Common.Utilities;
-using RuleRuntimeConnectivity.Database;
 using IxbeLix.Repository.Data;
 using System.ComponentModel;
 

@@ -134,7 +134,7 @@ namespace IxbeLix.Repository.Data
                 xmlDocument.XmlResolver = null;
                 switch (settings.SourceType)
                 {
-                    case XmlDocumentSourceType.XmlFilePath:
+                    case XmlDocumentSourceType.Linked:
                         XmlDocumentPathDef endpoint = GetEndPointToUse(settings.SourceLocationXmlDocumentPathEndpoint) as XmlDocumentPathDef;
                         if (endpoint == null)
                             throw new RuleException("XmlDocumentPathDef '" + settings.SourceLocationXmlDocumentPathEndpoint + "' not found in ruleapp.");
@@ -259,7 +259,7 @@ namespace IxbeLix.Repository.Data
                 // table named by the value list.
                 SqlQueryDef synthSqlQuery = new SqlQueryDef();
 
-                if (tableElement.TableSettings.TableSourceType == TableSourceType.Server)
+                if (tableElement.TableSettings.TableSourceType == TableSourceType.LinkedTable)
                 {
                     // A cache duration is set only for server-side tables. Other table sources
                     // keep the default of a new SqlQueryDef.

@@ -148,7 +148,7 @@ namespace IxbeLix.Repository.Data
 
             switch (settings.SqlQuerySource)
             {
-                case SqlQuerySource.Database:
+                case SqlQuerySource.DatabaseEndPoint:
                     if (conn == null)
                         dbcon = GetDatabaseConnection(ra, settings.DatabaseEndPointName, endPointOverrides);
                     break;
@@ -207,12 +207,12 @@ namespace IxbeLix.Repository.Data
                 CreateQueryDbParams(cmd.DbCommand, settings, args);
 				switch (settings.CommandType)
 				{
-					case IxbeLix.Repository.CommandType.NonQuery:
+					case IxbeLix.Repository.CommandType.Execute:
                         modRowCount = cmd.DbCommand.ExecuteNonQuery();
                         GetOutParameterValues(cmd, outputParams);
                         break;
-                    case IxbeLix.Repository.CommandType.StoredProcedure:
-                    case IxbeLix.Repository.CommandType.Text:
+                    case IxbeLix.Repository.CommandType.Select:
+                    case IxbeLix.Repository.CommandType.SelectValue:
                         {
                             StringBuilder sb = new StringBuilder();
                             sb.Append("~");

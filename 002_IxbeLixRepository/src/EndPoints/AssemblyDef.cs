@@ -486,6 +486,23 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         }
 
         /// <summary>
+        /// Gets whether a value of the type can be null: true for reference types, collections
+        /// and Nullable&lt;T&gt;, false for enums and the other value types.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsNullableType
+        {
+            get
+            {
+                if (IsCollectionType() || string.IsNullOrEmpty(_fullTypeName))
+                    return true;
+                if (_fullTypeName.StartsWith("System.Nullable`1", StringComparison.Ordinal))
+                    return true;
+                return !_isTypeEnum && !_valueTypeNames.Contains(_fullTypeName);
+            }
+        }
+
+        /// <summary>
         /// Fills the type settings from a type.
         /// </summary>
         protected void SetType(Type type)
@@ -517,7 +534,7 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
             return enumerable == null ? null : enumerable.GetGenericArguments()[0];
         }
 
-        private static string GetDisplayName(Type type)
+        internal static string GetDisplayName(Type type)
         {
             if (!type.IsGenericType)
                 return type.FullName ?? type.Name;
@@ -537,6 +554,16 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
             typeof(float).FullName, typeof(double).FullName, typeof(decimal).FullName,
             typeof(DateTime).FullName, typeof(DateTimeOffset).FullName, typeof(TimeSpan).FullName,
             typeof(Guid).FullName, typeof(object).FullName, typeof(void).FullName
+        });
+
+        private static readonly HashSet<string> _valueTypeNames = new HashSet<string>(new[]
+        {
+            typeof(char).FullName, typeof(bool).FullName,
+            typeof(byte).FullName, typeof(sbyte).FullName, typeof(short).FullName, typeof(ushort).FullName,
+            typeof(int).FullName, typeof(uint).FullName, typeof(long).FullName, typeof(ulong).FullName,
+            typeof(float).FullName, typeof(double).FullName, typeof(decimal).FullName,
+            typeof(DateTime).FullName, typeof(DateTimeOffset).FullName, typeof(TimeSpan).FullName,
+            typeof(Guid).FullName
         });
 
         private static bool IsPrimitiveTypeName(string fullTypeName)
@@ -776,6 +803,7 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         public static bool IsSchemaEndPoint;
 
         private string _fullName;
+        private string _fullDisplayName;
         private string _assemblyName;
         private bool _isEntity;
         private bool _isFunctionLibrary;
@@ -795,6 +823,7 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         {
             Name = type.Name;
             _fullName = type.FullName;
+            _fullDisplayName = InfoWithTypeBase.GetDisplayName(type);
             _assemblyName = type.Assembly.GetName().Name;
             _isStatic = type.IsAbstract && type.IsSealed;
             _isEntity = IsSchemaEndPoint && !_isStatic;
@@ -838,6 +867,23 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         {
             get { return _fullName; }
             set { _fullName = value; }
+        }
+
+        /// <summary>
+        /// The class name as written in C#, e.g. "Pair&lt;Order, Customer&gt;"; only kept when it
+        /// differs from the full name.
+        /// </summary>
+        public string FullDisplayName
+        {
+            get { return string.IsNullOrEmpty(_fullDisplayName) ? _fullName : _fullDisplayName; }
+            set { _fullDisplayName = value; }
+        }
+
+        [XmlIgnore, EditorBrowsable(EditorBrowsableState.Never)]
+        public bool FullDisplayNameSpecified
+        {
+            get { return !string.IsNullOrEmpty(_fullDisplayName) && _fullDisplayName != _fullName; }
+            set { }
         }
 
         public string AssemblyName

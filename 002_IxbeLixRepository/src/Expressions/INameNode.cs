@@ -1,8 +1,5 @@
-using Irony.Ast;
-using Irony.Compiler;
 using System.Reflection.Emit;
 using IxbeLix.Repository;
-using Irony.Interpreter.Ast;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Common;
 using IxbeLix.Repository.Infos;

@@ -188,8 +188,8 @@ namespace IxbeLix.Repository.Infos
 			}
 
 			return EvalInfo.GenerateTraceEventAndEvaluationDetails(ruleElementEvent, frame, infoResolver, languageRuleDefId,
-				generateValueResultDetail: true, generateActionResultDetail: true,
-				additionalDetailConfigs: new EvaluationDetailConfig(LogicInfoArgument.Condition, EvaluationDetailType.Evaluation, childFrame =>
+				true, true,
+				new EvaluationDetailConfig(LogicInfoArgument.Condition, EvaluationDetailType.Evaluation, childFrame =>
 				{
 					// Frames with no matching column fall back to the plain label "Condition".
 					return childFrameNameLookup.TryGetValue(childFrame.StateValueId, out var conditionColumnName) ? conditionColumnName : "Condition";

@@ -517,11 +517,10 @@ namespace IxbeLix.Repository.Infos {
         /// <returns></returns>
         public override IEnumerable<TraceEventFrameSet> GenerateTraceEvent(int parentEventId, IxbeLix.Runtime.Tracing.Frames.ITraceFrame frame,
             IInfoResolver infoResolver, Guid languageRuleDefId, Guid legacyDecisionTableDefId) {
-            // The trace event and details are produced only when an error occurs, as traceOnError
-            // and captureDetailsOnlyOnError are both set. Successful calls add no detail.
+            // State changes and errors are both taken into the trace details.
             var traceEvent = infoResolver.CreateTraceEvent(parentEventId, frame, TraceActivityType.ExecuteMethodAction, null, null, false, languageRuleDefId, legacyDecisionTableDefId);
             return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId,
-                traceOnError: true, captureDetailsOnlyOnError: true, evaluationDetailConfigs: EvaluationDetailConfigs);
+                true, true, EvaluationDetailConfigs);
         }
 
         /// <summary>

@@ -520,9 +520,9 @@ namespace IxbeLix.Repository.Infos
 				frame,
 				infoResolver,
 				languageRuleDefId,
-				evaluateArguments:true, 
-				localScope:true, 
-				details:EvaluationDetailConfigs);
+				true, 
+				true, 
+				EvaluationDetailConfigs);
 		}
 	}
 

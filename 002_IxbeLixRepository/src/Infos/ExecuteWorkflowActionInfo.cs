@@ -98,9 +98,9 @@ namespace IxbeLix.Repository.Infos
 					frame, 
 					infoResolver, 
 					languageRuleDefId, 
-					evaluateArguments:false, 
-					localScope:true, 
-					details:EvaluationDetailConfigs);
+					false, 
+					true, 
+					EvaluationDetailConfigs);
 		}
 
 		public decimal Timeout { get; set; }

@@ -31,6 +31,6 @@ namespace IxbeLix.Repository.Infos
         IRuleApplicationInfo RuleApplicationInfo { get; }
         bool TryGetXsdDataType(out XsdDataType xsdDataType);
         bool TryGetScalerValueType(out IxbeLix.Repository.Utilities.ProtocolBuffers.ScalarValueType xsdDataType);
-        bool TryGetIxbeLixDataType(out RuleSessionState.IxbeLixDataType xsdDataType);
+        bool TryGetIxbeLixDataType(out IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState.IxbeLixDataType xsdDataType);
     }
 }

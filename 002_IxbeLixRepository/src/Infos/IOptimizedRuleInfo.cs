@@ -6,7 +6,7 @@ namespace IxbeLix.Repository.Infos
     /// Optimized conditional rule. The condition is kept both as source text and as an eval, with
     /// separate then and else logic.
     /// </summary>
-    internal interface IOptimizedRuleInfo : ILogicInfo, IValueInfo, IInfo, Info, IExecutableInfo, ITraceEventInfo
+    internal interface IOptimizedRuleInfo : ILogicInfo, IValueInfo, IInfo, Info, IExecutableInfo, ITraceEventInfo, ILogicElementsContainerInfo
     {
         string SourceConditionExpression { get; }
 

@@ -6,7 +6,7 @@ using IxbeLix;
 
 namespace IxbeLix.Repository.Infos
 {
-    internal partial interface ISimpleRuleInfo : ILogicInfo
+    internal partial interface ISimpleRuleInfo : ILogicInfo, ILogicElementsContainerInfo
     {
       /// <summary>
       /// Condition text as authored; ConditionEval is its compiled form.

@@ -62,7 +62,7 @@ namespace IxbeLix.Repository.Infos {
 		IEnumerable<TraceEventFrameSet> ITraceEvaluationInfo.GenerateTraceEvaluation(int parentEventId, ITraceFrame frame, IInfoResolver infoResolver, TraceEvent traceEvent, Guid languageRuleDefId) {
 			// Name/value frames and unconfigured frames are both processed, not only the
 			// configured arguments.
-			return GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, processNameValueFrames: true, processOtherFrames: true, EvaluationDetailConfigs);
+			return GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, true, true, EvaluationDetailConfigs);
 		}
 		#endregion
 	}

@@ -243,7 +243,7 @@ namespace IxbeLix.Repository.Infos
                                                       TraceActivityType.ActivateRuleSetAction, null,
                                                       frame.Value, false, languageRuleDefId, legacyDecisionTableDefId);
 
-            return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, expandCompositesInChildCollections: false, evaluationDetailConfigsForTopLevelFrames: EvaluationDetailConfigs);
+            return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, false, true, EvaluationDetailConfigs);
         }
 
         #endregion Trace Events & Execution/Debug Counts

@@ -211,7 +211,7 @@ namespace IxbeLix.Repository.Infos
                                                                   TraceActivityType.SetValueAction, null, null, false, languageRuleDefId, legacyDecisionTableDefId);
 
 
-            return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, expandCompositesInChildCollections: false, evaluationDetailConfigsForTopLevelFrames: EvaluationDetailConfigs);
+            return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, false, true, EvaluationDetailConfigs);
         }
 
         #endregion Trace Events & Execution/Debug Counts

@@ -48,7 +48,7 @@ namespace IxbeLix.Repository.Infos {
 			new EvaluationDetailConfig(LogicInfoArgument.Value, EvaluationDetailType.Evaluation, TraceLiterals.Value),
 		};
 		IEnumerable<TraceEventFrameSet> ITraceEvaluationInfo.GenerateTraceEvaluation(int parentEventId, ITraceFrame frame, IInfoResolver infoResolver, TraceEvent traceEvent, Guid languageRuleDefId) {
-			return GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, processNameValueFrames: true, processOtherFrames: true, EvaluationDetailConfigs);
+			return GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, true, true, EvaluationDetailConfigs);
 		}
 		#endregion
 		

@@ -164,7 +164,7 @@ namespace IxbeLix.Repository.Infos
                                                                   TraceActivityType.SortCollectionAction,
                                                                   null, frame.Result, false, languageRuleDefId, legacyDecisionTableDefId);
 
-            return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, expandCompositesInChildCollections: true,evaluationDetailConfigsForTopLevelFrames: new EvaluationDetailConfig[] { new EvaluationDetailConfig(LogicInfoArgument.Action, EvaluationDetailType.ComposedAction) });
+            return EvalInfo.GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, true, true, new EvaluationDetailConfig[] { new EvaluationDetailConfig(LogicInfoArgument.Action, EvaluationDetailType.ComposedAction) });
         }
 
         #endregion Trace Events & Execution/Debug Counts

@@ -116,7 +116,7 @@ namespace IxbeLix.Repository.Infos
 		IEnumerable<TraceEventFrameSet> ITraceEvaluationInfo.GenerateTraceEvaluation(int parentEventId, ITraceFrame frame, IInfoResolver infoResolver, TraceEvent traceEvent, Guid languageRuleDefId)
 		{
 			// Traced as an update, with action-executed properties set.
-			return GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, setActionHasExecutedProperties: true, isTracingUpdate: true, logicInfoEvaluationConfigs: EvaluationDetailConfigs);
+			return GenerateTraceEventAndEvaluationDetails(traceEvent, frame, infoResolver, languageRuleDefId, true, true, EvaluationDetailConfigs);
 		}
 
 		#endregion

@@ -364,7 +364,7 @@ namespace IxbeLix.Repository.RuleElements {
                 case DataType.Number:
                 case DataType.Boolean:
                 case DataType.String:
-                case DataType.Currency:
+                case DataType.Integer:
                 case DataType.DateTime:
                 // Complex is grouped with the primitive types here; Entity and any other type
                 // yield an empty string.

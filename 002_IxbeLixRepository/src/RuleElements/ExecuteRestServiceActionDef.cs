@@ -10,7 +10,7 @@ using IxbeLix.Repository.Platforms;
 namespace IxbeLix.Repository.RuleElements
 {
 	[Serializable]
-	[XmlType(Namespace = Namespaces.XMLSCHEMA)]
+	[XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public sealed class ExecuteRestServiceActionDef : RuleActionDef, IExecuteRestServiceActionDef
 	{

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 namespace IxbeLix.Repository.RuleElements
 {
 	[Serializable]
-	[XmlType(Namespace = IxbeLix.Repository.Namespaces.XMLSCHEMA)]
+	[XmlType(Namespace = RuleRepositorySchemaDef.Namespace)]
 	public class ExecuteRestServiceActionParameterValueDef : RuleRepositoryDefBase
 	{
 		

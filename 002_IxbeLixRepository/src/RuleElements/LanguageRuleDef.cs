@@ -493,7 +493,7 @@ namespace IxbeLix.Repository.RuleElements
 			// against the rule application schema.
 			xs.Add(XmlSchema.Read(Utility.GetResourceStreamByName("Resources.GuidSimpleType.xsd"), null));
 			xs.Add(XmlSchema.Read(Utility.GetResourceStreamByName("Resources.RuleApplicationDef.xsd"), null));
-			return new XmlQualifiedName("LanguageRuleDef", "http://www.rules-schema.example/XmlSchema/Schema");
+			return new XmlQualifiedName("LanguageRuleDef", "http://www.ixbelix.com/XmlSchema/Schema");
 		}
 		XmlSchema IXmlSerializable.GetSchema()
 		{

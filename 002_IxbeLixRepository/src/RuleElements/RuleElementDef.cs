@@ -55,6 +55,35 @@ namespace IxbeLix.Repository.RuleElements
 		}
 
 		/// <summary>
+		/// Gets whether the element is authored as one unit whose child rule elements belong to
+		/// it (a language rule); plain elements are not.
+		/// </summary>
+		[XmlIgnore]
+		public virtual bool IsAuthoringContainer
+		{
+			get { return false; }
+		}
+
+		/// <summary>
+		/// Gets the nearest element, this one or one of its ancestors, that is an authoring
+		/// container (see <see cref="IsAuthoringContainer"/>); null when there is none.
+		/// </summary>
+		[XmlIgnore]
+		public RuleElementDef ThisAuthoringContainer
+		{
+			get
+			{
+				for (RuleRepositoryDefBase def = this; def != null; def = def.Parent)
+				{
+					RuleElementDef element = def as RuleElementDef;
+					if (element != null && element.IsAuthoringContainer)
+						return element;
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// Gets or sets the versions of this element.
 		/// </summary>
 		public RuleElementVersionCollection Versions

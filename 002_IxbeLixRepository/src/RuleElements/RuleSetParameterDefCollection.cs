@@ -36,6 +36,23 @@ namespace IxbeLix.Repository.RuleElements
 			set { base[guid] = value; }
 		}
 
+		/// <summary>
+		/// Returns a field for each parameter (same name, data type, entity type and collection
+		/// setting), parented to the rule set, so the parameters can be used where fields are
+		/// expected.
+		/// </summary>
+		public FieldDefCollection ToFieldDefCollection(RuleSetDef ruleSet)
+		{
+			FieldDefCollection fields = new FieldDefCollection(ruleSet);
+			foreach (RuleSetParameterDef parameter in this)
+			{
+				FieldDef field = new FieldDef(parameter.Name, parameter.DataType, parameter.DataTypeEntityName);
+				field.IsCollection = parameter.IsCollection;
+				fields.Add(field);
+			}
+			return fields;
+		}
+
 		public RuleSetParameterDef Add(RuleSetParameterDef value)
 		{
 			return (RuleSetParameterDef)base.Add(value);

@@ -1,6 +1,5 @@
 using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.Rules;
 using IxbeLix.Repository.Utilities;
 using IxbeLix.Repository.Vocabulary;
 using System;

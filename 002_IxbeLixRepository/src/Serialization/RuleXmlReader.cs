@@ -4,7 +4,6 @@ namespace IxbeLix.Repository.Serialization {
     using IxbeLix.Repository.Serialization;
     using IxbeLix.Repository.Vocabulary;
     using IxbeLix.Repository.EndPoints;
-    using IxbeLix.Repository.Rules;
     using System.Linq;
     using System.Collections;
     using System.Xml;

@@ -317,7 +317,7 @@ namespace IxbeLix.Repository.Serialization {
             
             // ID and Filter must come before Write_RuleRepositoryDefBase_XmlElements because no
             // attribute can be added once a child element has started.
-            WriteAttribute("ID", "", global::System.Xml.XmlConvert.ToString(((int)o.ID)));
+            WriteAttribute("ID", "", global::System.Xml.XmlConvert.ToString(((global::System.Guid)o.ID)));
             // Filter accepts only Exclude or Include; any other value throws before the element is
             // closed.
             WriteAttribute("Filter", "", this.GetTemplateAvailability(((global::IxbeLix.Repository.Vocabulary.TemplateAvailability)o.Filter)));

@@ -14,6 +14,8 @@ namespace IxbeLix.Repository.ValueLists
 		private string _valueColumnName;
 		private string _displayNameColumnName;
 		private SqlValueListParameterDefCollection _parameters;
+		[NonSerialized]
+		private bool _sourceUnavailable;
 
 		public SqlValueListDef()
 		{
@@ -62,17 +64,22 @@ namespace IxbeLix.Repository.ValueLists
 		}
 
 		/// <summary>
-		/// Gets whether the source data element exists in the rule application.
+		/// Gets whether the list can be read: its source data element exists in the rule
+		/// application and reading it has not failed. Setting false marks the source as down
+		/// (for example when its connection could not be opened); setting true clears that mark.
 		/// </summary>
 		[XmlIgnore]
 		public bool IsAvailable
 		{
 			get
 			{
+				if (_sourceUnavailable)
+					return false;
 				RuleApplicationDef ruleApp = ThisRuleApp;
 				return ruleApp != null && !string.IsNullOrEmpty(_sourceDataElementName)
 					&& ruleApp.DataElementsRoot.FindDataElement(_sourceDataElementName) != null;
 			}
+			set { _sourceUnavailable = !value; }
 		}
 
 		public override RuleRepositoryDefCollection[] GetAllChildCollections()

@@ -306,11 +306,11 @@ namespace IxbeLix.Repository.Vocabulary
         /// </summary>
         [System.Reflection.Obfuscation]
         RuleFunctionParameter IRuleFunctionParameterProvider.RuleFunctionParameter => new RuleFunctionParameter(name: Name,
-                                                                                                                dataType: Accepts?.Count == 1 ? Accepts[0].RuleFunctionDataType : RuleFunctionDataType.Any,
-                                                                                                                doc: new RuleDocumentation(Description),
-                                                                                                                isOutput: false,
-                                                                                                                isRequired: true,
-                                                                                                                allowDefault: false);
+                                                                                                                parameterType: Accepts?.Count == 1 ? Accepts[0].RuleFunctionDataType : RuleFunctionDataType.Any,
+                                                                                                                documentation: new RuleDocumentation(Description),
+                                                                                                                isParamsArray: false,
+                                                                                                                isOptional: false,
+                                                                                                                isNamed: false);
 
         internal string ToText()
         {

@@ -86,7 +86,7 @@ namespace IxbeLix.Repository.Vocabulary
                 errors.Add(RepositoryValidationErrors.AdhocErrorMessage(this, "Name is required."));
         }
 
-        public override RuleRepositoryDefCollection[] GetAllChildCollections() => new[] { Templates, TemplateAvailabilitySettings };
+        public override RuleRepositoryDefCollection[] GetAllChildCollections() => new RuleRepositoryDefCollection[] { Templates, TemplateAvailabilitySettings };
         internal RuleRepositoryDefCollection GetAllChildren() => new RuleRepositoryDefCollection(Templates, TemplateAvailabilitySettings, false);
 
         /// <summary>

@@ -37,8 +37,16 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 			ImplicitCaster caster;
 			ImplicitCaster.ExplicitCast outputExplicitCast;
 			Expression cast;
-			if (ImplicitCaster.TryGetCaster(targetType, out caster, out outputExplicitCast) && caster.TryGetCast(source, targetType, out cast))
-				return cast;
+			if (ImplicitCaster.TryGetCaster(targetType, out caster, out outputExplicitCast))
+			{
+				if (caster.TryGetCast(source, targetType, out cast))
+					return cast;
+
+				// A source type the caster has no rule for is cast from its runtime value, as an
+				// object source is (a string target falls back to ToString).
+				if (source.Type != typeof(object) && source.Type != typeof(void) && caster.TryGetCast(Expression.Convert(source, typeof(object)), targetType, out cast))
+					return cast;
+			}
 
 			if (targetType.IsAssignableFrom(source.Type) || source.Type.IsAssignableFrom(targetType))
 				return Expression.Convert(source, targetType);

@@ -1322,7 +1322,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 		public static object UnwrapElementValue(ElementValue value)
 		{
 			// InlineArray values are read with GetValue(false); all others through ToObject.
-			return value.Type == ElementValueType.InlineArray ? value.GetValue(false) : value.ToObject();
+			return value.Type == ElementValue.ValueType.InlineArray ? value.GetValue(false) : value.ToObject();
 		}
 
 		public static object UnwrapField(Field field)

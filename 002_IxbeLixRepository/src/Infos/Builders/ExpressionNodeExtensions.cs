@@ -51,6 +51,14 @@ namespace IxbeLix.Repository.Infos.Builders
 			}
 		}
 
+		/// <summary>
+		/// Reads the node as the given node kind; a node of another kind throws InvalidCastException.
+		/// </summary>
+		public static T As<T>(this ExpressionNode node) where T : ExpressionNode
+		{
+			return (T)node;
+		}
+
 		public static FunctionNode Assert_FunctionNode(this ExpressionNode node, BuildEngine engine, IFunctionBuilder builder, int minArgs)
 		{
 			var funcNode = (FunctionNode)node;

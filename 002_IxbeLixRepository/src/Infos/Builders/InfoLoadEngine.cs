@@ -123,7 +123,7 @@ namespace IxbeLix.Repository.Infos.Builders
 
 			// Duplicate or invalid names among the active classifications stop the load of all
 			// classifications for this owner.
-			if (!AuthoringErrorCheckers.Ensure_NoInvalidOrDuplicateNames<RuleRepositoryDefBase>(activeClassifications,
+			if (!AuthoringErrorCheckers.Ensure_NoInvalidOrDuplicateNames(activeClassifications,
 				new Dictionary<string, RuleRepositoryDefBase>(), "Classification", activeNames))
 				return;
 

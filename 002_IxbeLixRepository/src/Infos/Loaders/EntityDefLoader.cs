@@ -152,7 +152,7 @@ namespace IxbeLix.Repository.Infos.Loaders {
 			// ToDictionary throws if two active entities have the same name.
 			var activeEntitiesByName = engine.RuleAppDef.ActiveEntities.ToDictionary(entity => entity.Name);
 
-			foreach(var schemaEndPoint in engine.RuleAppDef.ActiveEndPoints.Where(endPoint => endPoint.IsSchemaElement)) {
+			foreach(var schemaEndPoint in engine.RuleAppDef.ActiveEndPoints.Where(endPoint => endPoint.IsSchemaElement).Cast<EndPoints.ISchemaEndPoint>()) {
 				var isAssemblySeps = ( schemaEndPoint is EndPoints.AssemblyDef );
 				var isXmlSchemaSeps = ( schemaEndPoint is EndPoints.XmlSchemaDef );
 

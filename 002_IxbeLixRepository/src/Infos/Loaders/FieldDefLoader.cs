@@ -393,7 +393,7 @@ namespace IxbeLix.Repository.Infos.Loaders
             var ruleset = containerInfo.ApplyDefaultsRuleSetInfo;
             if (ruleset == null)
             {
-                ruleset = containerInfo.AddNewChild<RuleSetInfo>("ApplyDefaults");
+                ruleset = ((ILogicalContainerInfo)containerInfo).AddNewChild<RuleSetInfo>("ApplyDefaults");
 
                 ruleset.IsForDefaultValues = true;
                 ruleset.DataType = engine.DataTypes.Boolean;

@@ -13,7 +13,7 @@ namespace IxbeLix.Repository.Service.Data {
   /// Maps each definition owner's GUID to the GUIDs it depends on. GetDefsDependentUpon inverts
   /// this by scanning every entry.
   /// </summary>
-  [DataContract(Namespace = Constants.Schema.XmlNamespace)]
+  [DataContract(Namespace = Service.Constants.Schema.XmlNamespace)]
   public sealed class RuleAppDependencies {
 
     [DataMember]

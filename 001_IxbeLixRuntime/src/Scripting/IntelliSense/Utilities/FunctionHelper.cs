@@ -2,8 +2,6 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
 {
     using System;
 
-    using IxbeLix.Authoring.Model;
-    using IxbeLix.Authoring.WorkEngine;
     using IxbeLix.Repository.ValueLists;
     using IxbeLix.Repository;
     using IxbeLix.Runtime.Scripting.Reflection;
