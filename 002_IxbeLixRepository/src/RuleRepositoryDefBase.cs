@@ -2641,7 +2641,7 @@ namespace IxbeLix.Repository
 		[Serializable]
 		[XmlInclude(typeof(DefMetadataCollectionCollection.CollectionItem))]
 		[XmlSchemaProvider("GetXmlSchema")]
-		public class DefMetadataCollectionCollection : IEnumerable, IXmlSerializable
+		public class DefMetadataCollectionCollection : IEnumerable<DefMetadataCollectionCollection.CollectionItem>, IXmlSerializable
 		{
 			[Serializable]
 			[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
@@ -2802,9 +2802,13 @@ namespace IxbeLix.Repository
 			{
 				return _dic.ContainsKey(key);
 			}
-			public IEnumerator GetEnumerator()
+			public IEnumerator<CollectionItem> GetEnumerator()
 			{
 				return _dic.Values.GetEnumerator();
+			}
+			IEnumerator IEnumerable.GetEnumerator()
+			{
+				return GetEnumerator();
 			}
 			internal bool HasMembers
 			{

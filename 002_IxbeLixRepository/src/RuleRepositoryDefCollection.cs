@@ -281,6 +281,14 @@ namespace IxbeLix.Repository
 			return List.IndexOf(value);
 		}
 
+		/// <summary>
+		/// Returns the position of the definition with the given name, or -1 when there is none.
+		/// </summary>
+		public int IndexOf(string name)
+		{
+			return IndexOf(GetByName(name));
+		}
+
 		public bool Contains(RuleRepositoryDefBase value)
 		{
 			return List.Contains(value);

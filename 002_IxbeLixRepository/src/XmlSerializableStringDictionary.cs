@@ -14,7 +14,7 @@ namespace IxbeLix.Repository
 	/// </summary>
 	[Serializable]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
-	public class XmlSerializableStringDictionary : IEnumerable, IXmlSerializable
+	public class XmlSerializableStringDictionary : IEnumerable<XmlSerializableStringDictionary.XmlSerializableStringDictionaryItem>, IXmlSerializable
 	{
 		private const string ItemElementName = "anyType";
 		private const string XsiNamespace = "http://www.w3.org/2001/XMLSchema-instance";
@@ -138,9 +138,14 @@ namespace IxbeLix.Repository
 			return -1;
 		}
 
-		public IEnumerator GetEnumerator()
+		public IEnumerator<XmlSerializableStringDictionaryItem> GetEnumerator()
 		{
 			return _items.GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		#region XML

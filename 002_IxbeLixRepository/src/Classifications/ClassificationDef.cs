@@ -146,7 +146,9 @@ namespace IxbeLix.Repository.Classifications
             get { return this.Attributes[RuleRepositoryDefBase.ReservedIxbeLixTokenKey]; }
         }
 
-        bool IPlatformSupport.SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error)
+        bool IPlatformSupport.SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error) => SupportsPlatform(platform, out error);
+
+        internal bool SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error)
         {
             // The default enum value counts as supported, so an unspecified platform passes.
             if (PlatformValidation.IxbeLix == platform || default(PlatformValidation) == platform)

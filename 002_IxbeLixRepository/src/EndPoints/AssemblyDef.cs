@@ -364,6 +364,16 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         }
 
         /// <summary>
+        /// Gets whether an alias other than the name is set (and so is written out).
+        /// </summary>
+        [XmlIgnore, EditorBrowsable(EditorBrowsableState.Never)]
+        public bool AliasSpecified
+        {
+            get { return !string.IsNullOrEmpty(_alias) && _alias != _name; }
+            set { }
+        }
+
+        /// <summary>
         /// Gets or sets whether the item was found in the assembly when it was last imported.
         /// </summary>
         [XmlIgnore]

@@ -228,11 +228,11 @@ namespace IxbeLix.Repository.Infos
 
                 // Conditions load before the Otherwise branch, so condition infos come first under
                 // this rule.
-                currentTaskFrame.InvokeWithErrorCheck(Load_ExclusiveRuleDef_Conditions, conditionsLoadContext, exclusiveRuleInfo, exclusiveRuleDef);
+                currentTaskFrame.InvokeWithErrorCheck(Load_ExclusiveRuleDef_Conditions, currentTaskFrame, conditionsLoadContext, exclusiveRuleInfo, exclusiveRuleDef);
 
                 Loaders.LogicDefLoadContext otherwiseLoadContext = loadContext.ForChildLogicContainer(exclusiveRuleInfo, LogicGroupKeys.Otherwise);
 
-                currentTaskFrame.InvokeWithErrorCheck(ExclusiveRuleOtherwiseInfo.ExclusiveRuleOtherwiseDefLoader.Load_ExclusiveRuleOtherwiseDef, otherwiseLoadContext, exclusiveRuleInfo,
+                currentTaskFrame.InvokeWithErrorCheck(ExclusiveRuleOtherwiseInfo.ExclusiveRuleOtherwiseDefLoader.Load_ExclusiveRuleOtherwiseDef, currentTaskFrame, otherwiseLoadContext, exclusiveRuleInfo,
                     exclusiveRuleDef);
 
                 if (loadContext.AutoRepairElementNameProblems)

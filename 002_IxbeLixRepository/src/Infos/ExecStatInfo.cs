@@ -85,6 +85,35 @@ namespace IxbeLix.Common.Utilities
 		}
 
 		/// <summary>
+		/// Starts timing; disposing the returned object records the time since then as one sample.
+		/// </summary>
+		public IDisposable RecordDuration()
+		{
+			return new DurationRecorder(this);
+		}
+
+		private sealed class DurationRecorder : IDisposable
+		{
+			private readonly ExecStatInfo _stat;
+			private readonly Stopwatch _stopwatch = Stopwatch.StartNew();
+			private bool _recorded;
+
+			public DurationRecorder(ExecStatInfo stat)
+			{
+				_stat = stat;
+			}
+
+			public void Dispose()
+			{
+				if (_recorded)
+					return;
+				_recorded = true;
+				_stopwatch.Stop();
+				_stat.AddSample(_stopwatch.Elapsed);
+			}
+		}
+
+		/// <summary>
 		/// Runs the action and records its duration as one sample.
 		/// </summary>
 		public void RecordDuration(Action action)

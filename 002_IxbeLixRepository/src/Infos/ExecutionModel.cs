@@ -9,6 +9,10 @@ namespace IxbeLix.Repository.Infos
         Explicit,
         Finite,
         Infinite,
-        ContainerWalkByRing
+        ContainerWalkByRing,
+        /// <summary>
+        /// Like Explicit logic, held logic is placed in a ring instead of running on its own.
+        /// </summary>
+        HoldQueue
     }
 }

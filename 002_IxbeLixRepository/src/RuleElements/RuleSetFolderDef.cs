@@ -10,7 +10,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// </summary>
 	[Serializable]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
-	public class RuleSetFolderDef : RuleSetDefBase
+	public class RuleSetFolderDef : RuleSetDefBase, IContainsRuleElements
 	{
 		private RuleSetDefBaseCollection _ruleSets;
 
@@ -47,6 +47,16 @@ namespace IxbeLix.Repository.RuleElements
 				if (_ruleSets != null)
 					_ruleSets._itemParent = this;
 			}
+		}
+
+		/// <summary>
+		/// The folder's rule elements are its rule sets and folders; only a
+		/// <see cref="RuleSetDefBaseCollection"/> can be assigned.
+		/// </summary>
+		RuleElementDefCollection IContainsRuleElements.RuleElements
+		{
+			get { return RuleSets; }
+			set { RuleSets = (RuleSetDefBaseCollection)value; }
 		}
 
 		[XmlIgnore]

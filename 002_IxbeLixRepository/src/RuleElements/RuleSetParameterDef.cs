@@ -10,7 +10,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// </summary>
 	[Serializable]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
-	public class RuleSetParameterDef : RuleElementDef, IFieldOrParameterDef
+	public class RuleSetParameterDef : RuleActionDef, IFieldOrParameterDef
 	{
 		private DataType _dataType;
 		private string _dataTypeEntityName;
@@ -38,6 +38,12 @@ namespace IxbeLix.Repository.RuleElements
 		public override RuleElementType RuleElementType
 		{
 			get { return RuleElementType.None; }
+		}
+
+		[XmlAttribute]
+		public override RuleActionType RuleActionType
+		{
+			get { return RuleActionType.RuleSetParameter; }
 		}
 
 		/// <summary>

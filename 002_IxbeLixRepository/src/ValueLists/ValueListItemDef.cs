@@ -19,6 +19,14 @@ namespace IxbeLix.Repository.ValueLists
 		{
 		}
 
+		/// <summary>
+		/// Creates an item with no display text of its own.
+		/// </summary>
+		public ValueListItemDef(string value)
+			: this(value, null)
+		{
+		}
+
 		public ValueListItemDef(string value, string displayText)
 		{
 			_value = value;

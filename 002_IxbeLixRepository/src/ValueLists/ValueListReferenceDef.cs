@@ -25,6 +25,15 @@ namespace IxbeLix.Repository.ValueLists
 		}
 
 		/// <summary>
+		/// Creates a reference to the named list, owned by the given parent (e.g. a field).
+		/// </summary>
+		internal ValueListReferenceDef(string sourceValueListName, IParent parent)
+			: base(parent)
+		{
+			_sourceValueListName = sourceValueListName;
+		}
+
+		/// <summary>
 		/// The name of the referenced value list.
 		/// </summary>
 		public string SourceValueListName

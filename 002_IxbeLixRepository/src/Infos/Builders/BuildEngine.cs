@@ -1306,7 +1306,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		/// <param name="allowRuntimeNameResolution"></param>
 		/// <param name="passThruParameterList"></param>
 		/// <returns></returns>
-		public EvalInfo BuildEvalToValueList(BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode valueListExpressionNode, bool useFieldsAssociatedListIfField, bool allowRuntimeNameResolution, List<NamedEvalValuePairInfo> passThruParameterList)
+		public EvalInfo BuildEvalToValueList(BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode valueListExpressionNode, bool useFieldsAssociatedListIfField, bool allowRuntimeNameResolution, List<NamedEvalValuePairInfo> passThruParameterList = null)
 		{
 			var possibleValueListEval = BuildEvalInfo(taskFrame, schemaContext, valueListExpressionNode);
 			if (possibleValueListEval.ResultDataType.IsValueList)

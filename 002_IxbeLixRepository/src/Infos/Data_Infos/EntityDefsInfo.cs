@@ -60,6 +60,11 @@ namespace IxbeLix.Repository
 		public DateTime LastSyncDateTime { get; set; }
 
 		/// <summary>
+		/// The import time of the schema the last synchronization applied.
+		/// </summary>
+		public DateTime LastSyncImportDateTime { get; set; }
+
+		/// <summary>
 		/// The imported XML schema text, when the schema came from an XSD.
 		/// </summary>
 		public string XmlSchemaString { get; set; }

@@ -108,7 +108,7 @@ namespace IxbeLix.Repository.Infos.Loaders {
 			}
 
 			using(var logicTaskFrame = currentTaskFrame.BeginFrame("Load Logic")) {
-				foreach(var ruleSet in decisionDef.RuleSets) {
+				foreach(RuleSetDef ruleSet in decisionDef.RuleSets) {
 					logicTaskFrame.InvokeWithErrorCheck(RuleSetInfo.RuleSetDefLoader.Load_ContainerRulesetDef, logicTaskFrame, engine, decisionInfo, ruleSet);
 				}
 			}
@@ -276,7 +276,7 @@ namespace IxbeLix.Repository.Infos.Loaders {
 					// parent, so everything below it keeps its default XML names.
 					var fieldDefInfo = parentDefInfo == null ? null : ( parentDefInfo.Fields.Contains(field.Name) ? (FieldDefInfo) parentDefInfo.Fields[field.Name] : null );
 
-					if(field.StateLocation == FieldStateLocation.Standard && fieldDefInfo != null) {
+					if(field.StateLocation == StateLocation.EntityState && fieldDefInfo != null) {
 						fieldInfo.XmlName = fieldDefInfo.MappedSourceFieldName;
 						// When the schema gives no namespace, the field uses the namespace of its
 						// container.

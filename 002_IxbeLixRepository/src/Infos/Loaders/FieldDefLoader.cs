@@ -845,7 +845,7 @@ namespace IxbeLix.Repository.Infos.Loaders
                             : null);
 
                     // Temporary-state fields get no XML mapping from the schema.
-                    if (fieldDef.StateLocation == StateLocation.Default && fieldDefInfo != null)
+                    if (fieldDef.StateLocation == StateLocation.EntityState && fieldDefInfo != null)
                     {
                         fieldInfo.XmlName = fieldDefInfo.MappedSourceFieldName;
                         // A field with no namespace of its own takes the container's.

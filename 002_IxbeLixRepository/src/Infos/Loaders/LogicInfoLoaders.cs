@@ -351,7 +351,7 @@ namespace IxbeLix.Repository.Infos.Loaders
                     {
                         loadTaskFrame.RecordAuthoringError(errorMessage);
                     }
-                    loadTaskFrame.InvokeWithErrorCheck(RuleSetInfo.RuleSetDefLoader.Load_ContainerRulesetDef, engine, parentContainerInfo, e);
+                    loadTaskFrame.InvokeWithErrorCheck(RuleSetInfo.RuleSetDefLoader.Load_ContainerRulesetDef, loadTaskFrame, engine, parentContainerInfo, e);
                 }
             }
         }
@@ -364,7 +364,7 @@ namespace IxbeLix.Repository.Infos.Loaders
         {
             using (var buildTaskFrame = parentTaskFrame.BeginFrame("Load ChildLogic"))
             {
-                buildTaskFrame.InvokeWithErrorCheck(Load_ChildLogic_Internal, loadContext, logicDefsCollection);
+                buildTaskFrame.InvokeWithErrorCheck(Load_ChildLogic_Internal, buildTaskFrame, loadContext, logicDefsCollection);
             }
         }
 
@@ -394,7 +394,7 @@ namespace IxbeLix.Repository.Infos.Loaders
                     buildTaskFrame.RecordAuthoringError(errorMessage);
                     return;
                 }
-                buildTaskFrame.InvokeWithErrorCheck(Inner_LoadLogicElement, loadContext, ruleDef);
+                buildTaskFrame.InvokeWithErrorCheck(Inner_LoadLogicElement, buildTaskFrame, loadContext, ruleDef);
             }
         }
 

@@ -17,15 +17,22 @@ namespace IxbeLix.Common.Utilities
 	public static class Utility
 	{
 		/// <summary>
-		/// Opens the embedded resource of this assembly whose manifest name is the given name or
+		/// Opens the embedded resource of the calling assembly (else of this one) whose manifest name is the given name or
 		/// ends with "." and the given name (e.g. "Resources.GuidSimpleType.xsd").
 		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static Stream GetResourceStreamByName(string name)
 		{
-			Assembly assembly = typeof(Utility).Assembly;
+			Assembly assembly = Assembly.GetCallingAssembly();
 			string suffix = "." + name;
 			string manifestName = assembly.GetManifestResourceNames()
 				.FirstOrDefault(n => n == name || n.EndsWith(suffix, StringComparison.Ordinal));
+			if (manifestName == null && assembly != typeof(Utility).Assembly)
+			{
+				assembly = typeof(Utility).Assembly;
+				manifestName = assembly.GetManifestResourceNames()
+					.FirstOrDefault(n => n == name || n.EndsWith(suffix, StringComparison.Ordinal));
+			}
 			if (manifestName == null)
 				throw new RuleException("Embedded resource '" + name + "' not found in " + assembly.GetName().Name + ".");
 			return assembly.GetManifestResourceStream(manifestName);
