@@ -567,7 +567,7 @@ namespace IxbeLix.Repository.Infos
       }
       else
       {
-        var traceActivityType = IsDecision ? TraceActivityType.DecisionContainer : TraceActivityType.ContainerLogic;
+        var traceActivityType = IsDecision ? TraceActivityType.ProcessDecision : TraceActivityType.ProcessContainer;
         yield return new TraceEventFrameSet(infoResolver.CreateTraceEvent(parentEventId, frame, traceActivityType, frame.Name, null, false, languageRuleDefId, legacyDecisionTableDefId), frame.GetNonPassthroughChildFrames());
       }
     }

@@ -160,11 +160,8 @@ namespace IxbeLix.Repository.Infos
             {
                 var expressionNodeTypeValues = System.Enum.GetValues(typeof(ExpressionNodeType));
                 _formulaExpressionNodeTypes = new bool[(int)expressionNodeTypeValues.GetValue(expressionNodeTypeValues.Length - 1) + 1];//value at last index is the max
-                _formulaExpressionNodeTypes[(int)ExpressionNodeType.NumericLiteral] = true;
-                _formulaExpressionNodeTypes[(int)ExpressionNodeType.IntegerLiteral] = true;
-                _formulaExpressionNodeTypes[(int)ExpressionNodeType.RealLiteral] = true;
-                _formulaExpressionNodeTypes[(int)ExpressionNodeType.DecimalLiteral] = true;
-                _formulaExpressionNodeTypes[(int)ExpressionNodeType.LongLiteral] = true;
+                _formulaExpressionNodeTypes[(int)ExpressionNodeType.LiteralInteger] = true;
+                _formulaExpressionNodeTypes[(int)ExpressionNodeType.LiteralDecimal] = true;
             }
 
             /// <summary>

@@ -3,6 +3,7 @@ namespace IxbeLix.Repository.Infos
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using IxbeLix.Repository.Infos.Loaders;
     using IxbeLix.Runtime.Tracing.Events;
     using IxbeLix.Runtime.Tracing.Frames;
 

@@ -2,6 +2,7 @@ namespace IxbeLix.Repository.Infos
 {
     using System.Collections.Generic;
     using System.Linq;
+    using IxbeLix.Repository.Infos.Loaders;
 
     /// <summary>
     /// Fallback branch of an exclusive rule; it holds the actions that run when no condition holds.

@@ -229,7 +229,7 @@ namespace IxbeLix.Repository.Infos
 						continue;
 
 					var internalPath = fieldDef.Name;
-					var fieldMappingDef = objMapping.FieldMappings.FirstOrDefault(mapping => mapping.FieldName == fieldDef.Name);
+					var fieldMappingDef = objMapping.FieldMappings.FirstOrDefault(mapping => mapping.FieldPath == fieldDef.Name);
 					// With no authored mapping the field name serves as the external path, and
 					// data type and collection flag stay unset.
 					string psuedoExternalPath = fieldMappingDef?.MappedPath ?? fieldDef.Name;

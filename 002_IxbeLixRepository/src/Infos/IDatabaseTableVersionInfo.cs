@@ -1,6 +1,5 @@
 using IxbeLix.Common;
 using IxbeLix.Common.Utilities;
-using Label = IxbeLix.Repository.EndPoints.DatabaseTableVersionDef.Label;
 using IxbeLix.Repository.Data;
 
 namespace IxbeLix.Repository.Infos

@@ -45,7 +45,7 @@ namespace IxbeLix.Repository.Infos
 		/// </summary>
 		protected override bool TryGetXsdDataType(out XsdDataType xsdDataType)
 		{
-			xsdDataType = XsdDataType.LongInt;
+			xsdDataType = XsdDataType.Long;
 			return true;
 		}
 

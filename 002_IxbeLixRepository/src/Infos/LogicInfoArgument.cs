@@ -190,6 +190,8 @@ namespace IxbeLix.Repository.Infos
     ValueArgNewContext,
     VariableInfo,
     WhenCondition,
+    CopyEntityAction_TargetVariable,
+    ExecuteDecisionAction_DecisionContainer,
   }
 }
 #pragma warning restore 1591

@@ -153,7 +153,7 @@ namespace IxbeLix.Repository.Infos
 				// other definitions continues.
 				switch (queryDef.SqlQuerySettings.SqlQuerySource)
 				{
-					case SqlQuerySource.Database:
+					case SqlQuerySource.DatabaseEndPoint:
 						Load_SqlQueryDefAgainstDatabase(engine, queryDef);
 						break;
 					case SqlQuerySource.InlineTable:

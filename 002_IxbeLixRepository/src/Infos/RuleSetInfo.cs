@@ -563,7 +563,7 @@ namespace IxbeLix.Repository.Infos
 			switch (base.ExecutionModel)
 			{
 				case ExecutionModel.Explicit:
-					logicalStartActivity = (IsIndependent ? TraceActivityType.ApplyIndependentExplicitRuleSet : TraceActivityType.ApplyExplicitRuleSet);
+					logicalStartActivity = (IsIndependent ? TraceActivityType.ApplyIndependentRuleSet : TraceActivityType.ApplyExplicitSinglePassRuleSet);
 					break;
 				case ExecutionModel.Finite:
 					logicalStartActivity = TraceActivityType.ApplyAutoSinglePassRuleSet;
@@ -576,7 +576,7 @@ namespace IxbeLix.Repository.Infos
 						yield return TraceEventFrameSet.Passthrough(frame);
 						yield break;
 					}
-					logicalStartActivity = ((base.LogicDependencyRole == LogicDependencyRole.OptimizedOwner) ? TraceActivityType.ApplyAutoOptimisticProceduralRuleSet : TraceActivityType.ApplyAutoSequentialProceduralRuleSet);
+					logicalStartActivity = ((base.LogicDependencyRole == LogicDependencyRole.OptimizedOwner) ? TraceActivityType.ApplyAutoOptimizedRuleSet : TraceActivityType.ApplyAutoSequentialRuleSet);
 					break;
 			}
 

@@ -16,7 +16,7 @@ namespace IxbeLix.Repository.Infos
 				// The activity type of the parent trace event is rewritten from the traced
 				// IsActive value, so a trace shows an activate or a deactivate event; any result
 				// other than the exact string "true" counts as deactivate.
-				parentTraceEvent.ActivityType = childFrame.Result == "true" ? Runtime.Tracing.Frames.TraceActivityType.SetCategoryActivationActionSetIsActiveTrue : Runtime.Tracing.Frames.TraceActivityType.SetCategoryActivationActionSetIsActiveFalse;
+				parentTraceEvent.ActivityType = childFrame.Result == "true" ? Runtime.Tracing.Frames.TraceActivityType.ActivateCategoryAction : Runtime.Tracing.Frames.TraceActivityType.DeactivateCategoryAction;
 			})
 		};
 

@@ -52,7 +52,7 @@ namespace IxbeLix.Repository.Infos
 
 				switch (tableDef.TableSettings.TableSourceType)
 				{
-					case TableSourceType.Linked:
+					case TableSourceType.LinkedTable:
 						Load_TableDef_Linked(engine, tableDef);
 						break;
 					case TableSourceType.Inline:

@@ -63,7 +63,7 @@ namespace IxbeLix.Repository.Infos
 				templatedLogicInfo.SourceLogicTemplate = sourceLogicTemplate;
 
 				// Each placeholder keeps its raw source expression text, keyed by name.
-				foreach (var placeholderValue in templateValueDef.PlaceholderValues)
+				foreach (KeyValuePair<string, string> placeholderValue in templateValueDef.PlaceholderValues)
 				{
 					var placeholderInfo = templatedLogicInfo.Placeholders.AddNew();
 					placeholderInfo.PlaceholderName = placeholderValue.Key;

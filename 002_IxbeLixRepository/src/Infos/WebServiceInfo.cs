@@ -131,10 +131,10 @@ namespace IxbeLix.Repository.Infos
 						info.Schema = embeddedSchema.Schema;
 						switch (embeddedSchema.Type)
 						{
-							case IxbeLix.Common.Xml.Schema.Xsd.EmbeddedXmlSchema.SchemaType.XSD:
+							case IxbeLix.Common.Xml.Schema.Xsd.EmbeddedXmlSchema.SchemaType.Xsd:
                                 info.Type = WebServiceEmbeddedSchemaInfo.SchemaType.XSD;
 								break;
-							case IxbeLix.Common.Xml.Schema.Xsd.EmbeddedXmlSchema.SchemaType.WSDL:
+							case IxbeLix.Common.Xml.Schema.Xsd.EmbeddedXmlSchema.SchemaType.Wsdl:
                                 info.Type = WebServiceEmbeddedSchemaInfo.SchemaType.WSDL;
 								break;
 							// Any schema type other than XSD or WSDL throws rather than being

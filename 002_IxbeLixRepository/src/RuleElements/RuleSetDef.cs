@@ -310,7 +310,7 @@ namespace IxbeLix.Repository.RuleElements
         /// </summary>
 		public RuleSetParameterDefCollection Parameters
         {
-			[IxbeLix.Annotations.InstantHandle]
+			[JetBrains.Annotations.InstantHandle]
             get { return _parameters ?? (_parameters = new RuleSetParameterDefCollection(this)); }
             set
             {
@@ -456,7 +456,7 @@ namespace IxbeLix.Repository.RuleElements
         /// </summary>
         public RuleElementDefCollection Rules
         {
-			[IxbeLix.Annotations.InstantHandle]
+			[JetBrains.Annotations.InstantHandle]
 			get { return _rules ?? (_rules = new RuleElementDefCollection(this)); }
             set
             {

@@ -35,6 +35,11 @@ namespace IxbeLix.Repository.UDFs
 		}
 
 		/// <summary>
+		/// Gets or sets the description of the argument, shown when the function is called.
+		/// </summary>
+		public string Description { get; set; }
+
+		/// <summary>
 		/// Gets or sets whether the argument is passed out or by reference (only input arguments are
 		/// valid for a user-defined function).
 		/// </summary>

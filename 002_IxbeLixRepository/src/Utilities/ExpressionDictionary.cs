@@ -133,18 +133,18 @@ namespace IxbeLix.Repository.Utilities
 
 		bool ICollection<KeyValuePair<string, string>>.IsReadOnly => InnerDictionary.IsReadOnly;
 
-		IEnumerator<KeyValuePair<string, string>> IEnumerable<KeyValuePair<string, string>>.GetEnumerator() {
-			return InnerDictionary.GetEnumerator();
-		}
-
 		/// <summary>
 		/// Return an enumerator for the collection.
 		/// </summary>
 		/// <returns></returns>
-		public IEnumerator GetEnumerator() {
+		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() {
+			return InnerDictionary.GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator() {
 			// Delegates to the generic enumerator, so the pairs come back with invariant values,
 			// not localized ones.
-			return ((IEnumerable<KeyValuePair<string, string>>)this).GetEnumerator();
+			return GetEnumerator();
 		}
 		#endregion
 

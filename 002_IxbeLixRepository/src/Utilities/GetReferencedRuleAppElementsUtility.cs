@@ -7,7 +7,6 @@ using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
-using IxbeLix.Repository.DataTypes;
 using IxbeLix.Common.Utilities;
 using IxbeLix.Common.Exceptions;
 

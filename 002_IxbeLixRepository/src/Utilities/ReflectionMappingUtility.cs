@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using IxbeLix.Common.Utilities;
+using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
 
 namespace IxbeLix.Repository.Utilities

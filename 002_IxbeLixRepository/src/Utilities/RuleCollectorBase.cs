@@ -72,7 +72,7 @@ namespace IxbeLix.Repository.Utilities
 
 					// RESOLVE ENTITY TYPE FROM DECLARE VARIABLE ACTION
 
-					foreach (DeclareVariableActionDef variable in GetAllDeclaredVariablesInScopeRecurse(ruleElement.ParentCollection).Where(variable => variable.DataType == DataType.Entity))
+					foreach (DeclareVariableActionDef variable in GetAllDeclaredVariablesInScopeRecurse(ruleElement.ParentCollection as RuleElementDefCollection).Where(variable => variable.DataType == DataType.Entity))
 					{
 						var entityDef = variable.ThisRuleApp.Entities[variable.DataTypeEntityName];
 						if (entityDef == null)

@@ -24,10 +24,10 @@ namespace IxbeLix.Repository.Infos.Builders
 			const int fieldPathArgIndex = 2;
 			const int valueArgIndex = 1;
 
-			// collectionArgIndex -1 means there is no separate collection argument; index 2 is
-			// read only when a field path is given.
+			// The collection is argument 0 and there is no sort argument; index 2 is read only
+			// when it is given.
 			CheckedEvalToCollection checkedCollectionEvalInfo = FunctionBuilderArgUtility.MakeCollectionEvalInfo(engine, taskFrame, schemaContext,
-				simpleCollectionMemberArgIndex: 0, collectionArgIndex: -1, complexMemberArgIndex: fieldPathArgIndex, arguments: functionNode.Arguments);
+				0, -1, fieldPathArgIndex, functionNode.Arguments);
 			// The value expression is built in the member's context, so it is evaluated against
 			// each member.
 			EvalSchemaContext subContext = FunctionBuilderArgUtility.GetMemberSchemaContext(schemaContext, checkedCollectionEvalInfo);

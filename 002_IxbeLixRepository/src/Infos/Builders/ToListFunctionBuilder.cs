@@ -26,10 +26,10 @@ namespace IxbeLix.Repository.Infos.Builders
 			const int startWithArgIndex = 1;
 			const int maxCountArgIndex = 2;
 
-			// Unlike Max, Min and Sum, complexMemberArgIndex is -1 here, so this function takes no
-			// field path argument.
+			// Unlike Max, Min and Sum, the third index is -1 here, so this function reads no
+			// argument at index 2.
 			CheckedEvalToCollection checkedCollectionEvalInfo = FunctionBuilderArgUtility.MakeCollectionEvalInfo(engine, taskFrame, schemaContext,
-				 simpleCollectionMemberArgIndex: 0, collectionArgIndex: -1, complexMemberArgIndex: -1, arguments: functionNode.Arguments);
+				 0, -1, -1, functionNode.Arguments);
 			EvalSchemaContext subContext = FunctionBuilderArgUtility.GetMemberSchemaContext(schemaContext, checkedCollectionEvalInfo);
 			result.Arguments.Add(checkedCollectionEvalInfo.InnerEvalInfo);
 			result.Arguments.Add(engine.BuildEvalInfo(taskFrame, subContext, functionNode.Arguments[startWithArgIndex]));

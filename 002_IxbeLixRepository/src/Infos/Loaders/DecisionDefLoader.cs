@@ -24,7 +24,7 @@ namespace IxbeLix.Repository.Infos.Loaders {
 				engine.RecordAuthoringError(decisionDef, errorMessage);
 			}
 
-			foreach(var ruleSet in decisionDef.RuleSets) {
+			foreach(RuleSetDef ruleSet in decisionDef.RuleSets) {
 				if(ruleSet.FireMode != RuleSetFireMode.Explicit) {
 					engine.RecordAuthoringError(decisionDef, AuthoringErrorMessages.Factory.DecisionsOnlySupportExplictRulesets(ruleSet.Name));
 				}

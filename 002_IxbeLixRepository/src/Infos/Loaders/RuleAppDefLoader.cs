@@ -496,9 +496,9 @@ namespace IxbeLix.Repository.Infos.Loaders
 							taskFrame.InvokeWithErrorCheck(WebServiceInfo.WebServiceDefLoader.LoadWebServiceDef, engine, (IxbeLix.Repository.EndPoints.WebServiceDef)endpointDef);
 							continue;
 						}
-						if(endpointDef is IxbeLix.Repository.WorkflowEngineEnvironment.WorkflowDef)
+						if(endpointDef is IxbeLix.Repository.WorkflowDef)
 						{
-							taskFrame.InvokeWithErrorCheck(WorkflowInfo.WorkflowDefLoader.LoadWorkflowDef, engine, (IxbeLix.Repository.WorkflowEngineEnvironment.WorkflowDef)endpointDef);
+							taskFrame.InvokeWithErrorCheck(WorkflowInfo.WorkflowDefLoader.LoadWorkflowDef, engine, (IxbeLix.Repository.WorkflowDef)endpointDef);
 							continue;
 						}
 						if(endpointDef is IxbeLix.Repository.EndPoints.XmlDocumentPathDef)
