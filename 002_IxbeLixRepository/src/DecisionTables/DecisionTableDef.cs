@@ -20,7 +20,7 @@ namespace IxbeLix.Repository.DecisionTables
 	/// </summary>
 	///<inheritdoc cref="RuleElementDef"/>
 	[Serializable()]
-	[XmlType(Namespace = "http://www.rules.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class DecisionTableDef : RuleElementDef, IContainsContextVersionSettings
 	{
 		/// <summary>

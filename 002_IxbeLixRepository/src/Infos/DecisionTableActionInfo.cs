@@ -243,11 +243,11 @@ namespace IxbeLix.Repository.Infos
                         //actions are not in the first column.
                         if (sourceValueCalcDef.FormulaText.Trim().IndexOf(' ') == -1)
                         {
-                            // A single word is parsed as an Integral formula when it is a numeric
-                            // literal, otherwise as a Real formula.
+                            // A single word is parsed as a formula when it is a numeric literal,
+                            // otherwise it is taken as literal text.
                             sourceValueCalcDef.FormulaParseFormat = IsIntegralExpression(sourceValueCalcDef)
-                                ? FormulaParseFormat.Integral
-                                : FormulaParseFormat.Real;
+                                ? FormulaParseFormat.Formula
+                                : FormulaParseFormat.Literal;
                         }
                         else
                         {

@@ -270,11 +270,11 @@ namespace IxbeLix.Repository.Infos
 
 					switch(conditionInfo.ComparisonType)
 					{
-						// Each Among, Between or Mask condition gets its own expression
+						// Each Among, Between or Expression condition gets its own expression
 						// evaluation, because its condition expression is specific to that value.
 						case ConditionTypes.Among:
 						case ConditionTypes.Between:
-						case ConditionTypes.Mask:
+						case ConditionTypes.Expression:
 							DecisionTableConditionEvaluationInfo expressionConditionEvalInfo = DecisionTableConditionEvaluationInfo.Loader.LoadExpressionCondition(currentTaskFrame, loadContext, conditionInfo.ComparisonType);
 							conditionColumnInfo.ConditionEvaluations.Add(expressionConditionEvalInfo);
 							conditionInfo.ConditionEvaluationInfo = expressionConditionEvalInfo;

@@ -218,7 +218,7 @@ namespace IxbeLix.Repository.Infos
 					break;
 				}
 				default:
-					// Mask and any other unlisted types use the authored value expression as the
+					// Expression and any other unlisted types use the authored value expression as the
 					// whole condition.
 					this.ConditionEvaluationInfo.ConditionEval = engine.BuildEvalInfoForAuthoredValueExpressionWithErrorCheck(taskFrame, decisionTableInfo, "Condition", schemaContext, this.ComparisonValueExpression);
 					break;

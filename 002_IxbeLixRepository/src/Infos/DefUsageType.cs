@@ -27,6 +27,19 @@ namespace IxbeLix.Repository.Infos
         Classifies,
         ClassifiedBy,
         UsesType,
-        TypeUsedBy
+        TypeUsedBy,
+        /// <summary>
+        /// References that do not make one def depend on another.
+        /// </summary>
+        Citation,
+        PostAction,
+        PreAction,
+        EntitySchemaSchema,
+        EntitySchemaEntity,
+        EntitySchemaVocabulary,
+        EntitySchemaAttribute,
+        RepositoryAnnotation,
+        TestScenarioEntityDataSchemaErrorPatch,
+        DependencyOrphanedByDeletionOfDependentArtifact
     }
 }

@@ -22,5 +22,13 @@ namespace IxbeLix.Repository.Infos
         /// Mirrors the ILogicalContainerInfo setting of the same name.
         /// </summary>
         bool ChildrenCanOwnDependencies { get; }
+
+        /// <summary>
+        /// Declared again so that they are not ambiguous between IExecutableInfo and
+        /// ILogicElementsContainerInfo.
+        /// </summary>
+        new string Name { get; }
+
+        new string FullName { get; }
     }
 }

@@ -19,6 +19,12 @@ namespace IxbeLix.Repository.Infos
       /// them.
       /// </summary>
       bool ChildrenCanOwnDependencies { get; }
+      /// <summary>
+      /// Declared again so that they are not ambiguous between IExecutableInfo and
+      /// ILogicElementsContainerInfo.
+      /// </summary>
+      new string Name { get; }
+      new string FullName { get; }
 
     }
 }

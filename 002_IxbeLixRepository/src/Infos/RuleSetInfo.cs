@@ -535,9 +535,10 @@ namespace IxbeLix.Repository.Infos
 				}
 				try
 				{
-					// The default expression is built without caching, once per variable.
-					EvalInfo assignEval = engine.BuildEvalInfoForDefaultValue(taskFrame, EvalSchemaContext.NewFromSource(this), variable.DataType, variable.DefaultValueSourceExpression, disableCache: true);
-					SetValueEvalInfo setValueEval = engine.BuildEvalForSetValue(engine.BuildEvalToValueInfo(variable), assignEval, hasElementValueAccess: true);
+					// The default expression is built once per variable; a container it creates is
+					// flagged as new on the dependency scope.
+					EvalInfo assignEval = engine.BuildEvalInfoForDefaultValue(taskFrame, EvalSchemaContext.NewFromSource(this), variable.DataType, variable.DefaultValueSourceExpression, true);
+					SetValueEvalInfo setValueEval = engine.BuildEvalForSetValue(engine.BuildEvalToValueInfo(variable), assignEval, true);
 					InitializeVariablesEvals.Add(setValueEval);
 				}
 				catch (BuildException ex)

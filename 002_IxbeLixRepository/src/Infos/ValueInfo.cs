@@ -160,11 +160,12 @@ namespace IxbeLix.Repository.Infos
 		public int LogicalParentContainerInfoId { get; set; }
 
 		/// <summary>
-		/// Looked up by LogicalParentContainerInfoId, so it follows whatever id is set.
+		/// Looked up by LogicalParentContainerInfoId, so it follows whatever id is set; null when
+		/// that id names no logical container.
 		/// </summary>
 		public ILogicalContainerInfo LogicalParentContainer
 		{
-			get { return _provider.GetInfo<ILogicalContainerInfo>(LogicalParentContainerInfoId); }
+			get { return _provider.GetInfo<IInfo>(LogicalParentContainerInfoId) as ILogicalContainerInfo; }
 		}
 
 		public string LogicalGroupKey { get; set; }

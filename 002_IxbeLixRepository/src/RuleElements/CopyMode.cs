@@ -1,8 +1,9 @@
 namespace IxbeLix.Repository.RuleElements
 {
 	/// <summary>
-	/// Values are ordered None, ByReference, ShallowCopy, DeepCopy (0 to 3); they are not flags,
-	/// because DeepCopy equals ByReference | ShallowCopy.
+	/// Values are ordered None, ByReference, ShallowCopy, DeepCopy (0 to 3), then the two
+	/// "WhenMismatchedMemberTypes" modes (4 and 5); they are not flags, because DeepCopy equals
+	/// ByReference | ShallowCopy.
 	/// </summary>
 	public enum CopyMode
 	{
@@ -68,6 +69,20 @@ namespace IxbeLix.Repository.RuleElements
 		/// <br/>
 		/// <b>Templates</b>: the template value is duplicated
 		/// </remarks>
-		DeepCopy=		0x03
+		DeepCopy=		0x03,
+
+		/// <summary>
+		/// Like ShallowCopy, but a collection whose members on both sides share one simple member
+		/// type is copied by reference; a complex collection or a mismatch of member types is
+		/// copied shallowly.
+		/// </summary>
+		ShallowCopyWhenMismatchedMemberTypes=	0x04,
+
+		/// <summary>
+		/// Like DeepCopy, but a collection whose members on both sides share one simple member
+		/// type is copied by reference; a complex collection or a mismatch of member types is
+		/// copied shallowly.
+		/// </summary>
+		DeepCopyWhenMismatchedMemberTypes=	0x05
 	}
 }

@@ -310,7 +310,7 @@ namespace IxbeLix.Repository.RuleElements
         /// </summary>
 		public RuleSetParameterDefCollection Parameters
         {
-			[JetBrains.Annotations.InstantHandle]
+			[IxbeLix.Annotations.InstantHandle]
             get { return _parameters ?? (_parameters = new RuleSetParameterDefCollection(this)); }
             set
             {
@@ -456,7 +456,7 @@ namespace IxbeLix.Repository.RuleElements
         /// </summary>
         public RuleElementDefCollection Rules
         {
-			[JetBrains.Annotations.InstantHandle]
+			[IxbeLix.Annotations.InstantHandle]
 			get { return _rules ?? (_rules = new RuleElementDefCollection(this)); }
             set
             {

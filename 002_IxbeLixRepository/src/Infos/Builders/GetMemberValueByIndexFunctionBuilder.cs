@@ -35,7 +35,7 @@ namespace IxbeLix.Repository.Infos.Builders
 			// The index finder is argument 0 of the result; its output becomes the active context
 			// for the value expression built next.
 			var indexFinder = GetMemberByIndexFunctionBuilder.BuildEvalToGetMemberByIndex(engine, taskFrame, schemaContext,
-				collectionRefNode, collectionMatchRefNode, sortRefNode, directionNode, valueOnly: true);
+				collectionRefNode, collectionMatchRefNode, sortRefNode, directionNode, nullIfNoMember: true);
 			result.Arguments.Add(indexFinder);
 			// The value expression is built against the found member, while the default below uses
 			// the outer context and so cannot refer to that member.

@@ -30,7 +30,7 @@ namespace IxbeLix.Repository.Infos.Builders
 			// Delegates to the first-value builder with no count limit, so both functions share
 			// the same argument checks, typing and evaluation shape.
 			return GetFirstValueFunctionBuilder.BuildEvalToGetFirstValue(engine, taskFrame, schemaContext,
-				collectionRefNode, collectionMatchRefNode, valueComparisonNode, maxCount: null, alternateValueNode: defaultValueNode);
+				collectionRefNode, valueComparisonNode, defaultValueNode, filter: collectionMatchRefNode);
 		}
 	}
 }
