@@ -27,13 +27,13 @@ namespace IxbeLix.Repository.Serialization {
         // attributes the shared base reader did not take, so base attributes never reach
         // UnknownNode.
         if (!Read_RuleRepositoryDefBaseAttribute(o))
-        if (((System.Object)(_reader.LocalName) == (System.Object)(@"Value")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(string.Empty))) {
+        if ((_reader.LocalName == @"Value") && (_reader.NamespaceURI == string.Empty)) {
           o.Value = _reader.Value;
         }
-        else if (((System.Object)(_reader.LocalName) == (System.Object)(@"DisplayName")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(string.Empty))) {
+        else if ((_reader.LocalName == @"DisplayName") && (_reader.NamespaceURI == string.Empty)) {
           o.DisplayName = _reader.Value;
         }
-        else if (((System.Object)(_reader.LocalName) == (System.Object)(@"SortKey")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(string.Empty))) {
+        else if ((_reader.LocalName == @"SortKey") && (_reader.NamespaceURI == string.Empty)) {
           o.SortKey = _reader.Value;
         }
         else if (!IsXmlnsAttribute(_reader.Name)) {
@@ -172,7 +172,7 @@ namespace IxbeLix.Repository.Serialization {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
           // Items must be in the schema namespace Ns. An element with the right local name but a
           // different namespace is reported as unknown and is not added.
-          if (((System.Object)(_reader.LocalName) == (System.Object)(@"RuleElementDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+          if ((_reader.LocalName == @"RuleElementDef") && (_reader.NamespaceURI == Ns)) {
             list.Add(Read_RuleElementDef(true, true));
           }
           else {
@@ -205,7 +205,7 @@ namespace IxbeLix.Repository.Serialization {
 
       while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-          if (((System.Object)(_reader.LocalName) == (System.Object)(@"RuleSetDefBase")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+          if ((_reader.LocalName == @"RuleSetDefBase") && (_reader.NamespaceURI == Ns)) {
             list.Add(Read_RuleSetDefBase(true, true));
           }
           else {
@@ -236,7 +236,7 @@ namespace IxbeLix.Repository.Serialization {
 
       while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-          if (((System.Object)(_reader.LocalName) == (System.Object)(@"SimpleRuleDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+          if ((_reader.LocalName == @"SimpleRuleDef") && (_reader.NamespaceURI == Ns)) {
             list.Add(Read_SimpleRuleDef(true, true));
           }
           else {
@@ -267,7 +267,7 @@ namespace IxbeLix.Repository.Serialization {
 
       while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-          if (((System.Object)(_reader.LocalName) == (System.Object)(@"RuleSetParameterDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+          if ((_reader.LocalName == @"RuleSetParameterDef") && (_reader.NamespaceURI == Ns)) {
             list.Add(Read_RuleSetParameterDef(true, true));
           }
           else {
@@ -305,7 +305,7 @@ namespace IxbeLix.Repository.Serialization {
             // Read_Versions is tried before this type's own names. Because of this order, a
             // Versions element is never passed to the branches below.
             if (!Read_Versions(o)) {
-            if (((System.Object)(_reader.LocalName) == (System.Object)(@"MemberValues")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            if ((_reader.LocalName == @"MemberValues") && (_reader.NamespaceURI == Ns)) {
               // A MemberValues element marked xsi:nil leaves the object's existing collection as
               // it is, rather than setting it to null.
               if (!ReadNull()) {
@@ -322,7 +322,7 @@ namespace IxbeLix.Repository.Serialization {
 
                 while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
                   if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-                    if (((System.Object)(_reader.LocalName) == (System.Object)(@"NameExpressionPairDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+                    if ((_reader.LocalName == @"NameExpressionPairDef") && (_reader.NamespaceURI == Ns)) {
                       memberValues.Add(Read_NameExpressionPairDef(true, true));
                     }
                     else {
@@ -338,15 +338,15 @@ namespace IxbeLix.Repository.Serialization {
               }
               } // end if (!ReadNull())
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"FromEntityFieldName")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"FromEntityFieldName") && (_reader.NamespaceURI == Ns)) {
               // FromEntityFieldName and Collection are read as non-nullable CalcDef values with
               // type checking on.
               o.FromEntityFieldName = Read_CalcDef(false, true);
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"Collection")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"Collection") && (_reader.NamespaceURI == Ns)) {
               o.Collection = Read_CalcDef(false, true);
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"CopyMode")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"CopyMode") && (_reader.NamespaceURI == Ns)) {
               // ReadElementString reads the whole CopyMode element as text and moves past it, so
               // no extra MoveToContent is needed before the next check.
               o.CopyMode = Read_CopyMode( _reader.ReadElementString());
@@ -387,7 +387,7 @@ namespace IxbeLix.Repository.Serialization {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
           if (!Read_RuleRepositoryDefBaseElement(o)) {
             if (!Read_Versions(o)) {
-            if (((System.Object)(_reader.LocalName) == (System.Object)(@"Collection")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            if ((_reader.LocalName == @"Collection") && (_reader.NamespaceURI == Ns)) {
               o.Collection = Read_CalcDef(false, true);
             }
             else {
@@ -424,13 +424,13 @@ namespace IxbeLix.Repository.Serialization {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
           if (!Read_RuleRepositoryDefBaseElement(o)) {
             if (!Read_Versions(o)) {
-            if (((System.Object)(_reader.LocalName) == (System.Object)(@"CopyFromField")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            if ((_reader.LocalName == @"CopyFromField") && (_reader.NamespaceURI == Ns)) {
               o.CopyFromField = Read_CalcDef(false, true);
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"CopyToField")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"CopyToField") && (_reader.NamespaceURI == Ns)) {
               o.CopyToField = Read_CalcDef(false, true);
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"CopyMode")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"CopyMode") && (_reader.NamespaceURI == Ns)) {
               o.CopyMode = Read_CopyMode( _reader.ReadElementString());
             }
             else {
@@ -466,10 +466,10 @@ namespace IxbeLix.Repository.Serialization {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
           if (!Read_RuleRepositoryDefBaseElement(o)) {
             if (!Read_Versions(o)) {
-            if (((System.Object)(_reader.LocalName) == (System.Object)(@"Target")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            if ((_reader.LocalName == @"Target") && (_reader.NamespaceURI == Ns)) {
               o.Target = Read_CalcDef(false, true);
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"ParameterValues")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"ParameterValues") && (_reader.NamespaceURI == Ns)) {
               // A nil ParameterValues element leaves the existing collection as it is. Items are
               // appended to o.ParameterValues rather than put in a new collection.
               if (!ReadNull()) {
@@ -483,7 +483,7 @@ namespace IxbeLix.Repository.Serialization {
 
                 while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
                   if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-                    if (((System.Object)(_reader.LocalName) == (System.Object)(@"ExecuteActionParamDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+                    if ((_reader.LocalName == @"ExecuteActionParamDef") && (_reader.NamespaceURI == Ns)) {
                       parameterValues.Add(Read_ExecuteActionParamDef(true, true));
                     }
                     else {
@@ -536,7 +536,7 @@ namespace IxbeLix.Repository.Serialization {
             // ColumnMappings and OutputParameterColumnMappings both hold NameExpressionPairDef
             // items but fill separate collections. The element name alone decides which one an
             // item goes into.
-            if (((System.Object)(_reader.LocalName) == (System.Object)(@"ColumnMappings")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            if ((_reader.LocalName == @"ColumnMappings") && (_reader.NamespaceURI == Ns)) {
               if (!ReadNull()) {
               IxbeLix.Repository.RuleElements.NameExpressionPairDefCollection columnMappings = o.ColumnMappings;
               if (_reader.IsEmptyElement) {
@@ -548,7 +548,7 @@ namespace IxbeLix.Repository.Serialization {
 
                 while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
                   if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-                    if (((System.Object)(_reader.LocalName) == (System.Object)(@"NameExpressionPairDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+                    if ((_reader.LocalName == @"NameExpressionPairDef") && (_reader.NamespaceURI == Ns)) {
                       columnMappings.Add(Read_NameExpressionPairDef(true, true));
                     }
                     else {
@@ -564,7 +564,7 @@ namespace IxbeLix.Repository.Serialization {
               }
               } // end if (!ReadNull())
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"OutputParameterColumnMappings")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"OutputParameterColumnMappings") && (_reader.NamespaceURI == Ns)) {
               if (!ReadNull()) {
               IxbeLix.Repository.RuleElements.NameExpressionPairDefCollection outputParameterColumnMappings = o.OutputParameterColumnMappings;
               if (_reader.IsEmptyElement) {
@@ -576,7 +576,7 @@ namespace IxbeLix.Repository.Serialization {
 
                 while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
                   if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-                    if (((System.Object)(_reader.LocalName) == (System.Object)(@"NameExpressionPairDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+                    if ((_reader.LocalName == @"NameExpressionPairDef") && (_reader.NamespaceURI == Ns)) {
                       outputParameterColumnMappings.Add(Read_NameExpressionPairDef(true, true));
                     }
                     else {
@@ -592,18 +592,18 @@ namespace IxbeLix.Repository.Serialization {
               }
               } // end if (!ReadNull())
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"SqlQuery")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"SqlQuery") && (_reader.NamespaceURI == Ns)) {
               // The query text is kept exactly as written. ReadElementString gives an empty string
               // for an empty element, not null.
               o.SqlQuery =  _reader.ReadElementString();
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"DefaultReturnValue")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"DefaultReturnValue") && (_reader.NamespaceURI == Ns)) {
               o.DefaultReturnValue =  _reader.ReadElementString();
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"QueryReturnAssignTo")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"QueryReturnAssignTo") && (_reader.NamespaceURI == Ns)) {
               o.QueryReturnAssignTo =  _reader.ReadElementString();
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"ParameterValues")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"ParameterValues") && (_reader.NamespaceURI == Ns)) {
               // A nil ParameterValues element leaves the existing parameter collection unchanged.
               if (!ReadNull()) {
               IxbeLix.Repository.RuleElements.ExecuteSqlQueryActionParameterValueDefCollection parameterValues = o.ParameterValues;
@@ -616,7 +616,7 @@ namespace IxbeLix.Repository.Serialization {
 
                 while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
                   if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
-                    if (((System.Object)(_reader.LocalName) == (System.Object)(@"ExecuteSqlQueryActionParameterValueDef")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+                    if ((_reader.LocalName == @"ExecuteSqlQueryActionParameterValueDef") && (_reader.NamespaceURI == Ns)) {
                       parameterValues.Add(Read_ExecuteSqlQueryActionParameterValueDef(true, true));
                     }
                     else {
@@ -632,13 +632,13 @@ namespace IxbeLix.Repository.Serialization {
               }
               } // end if (!ReadNull())
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"AppendToTargetCollection")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"AppendToTargetCollection") && (_reader.NamespaceURI == Ns)) {
               // XmlConvert.ToBoolean accepts "true", "false", "1" and "0", with surrounding
               // whitespace trimmed. Any other text, such as "True" or "yes", throws a
               // FormatException.
               o.AppendToTargetCollection = System.Xml.XmlConvert.ToBoolean( _reader.ReadElementString());
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"ReturnFirstRow")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"ReturnFirstRow") && (_reader.NamespaceURI == Ns)) {
               o.ReturnFirstRow = System.Xml.XmlConvert.ToBoolean( _reader.ReadElementString());
             }
             else {
@@ -676,19 +676,19 @@ namespace IxbeLix.Repository.Serialization {
       while (_reader.NodeType != System.Xml.XmlNodeType.EndElement && _reader.NodeType != System.Xml.XmlNodeType.None) {
         if (_reader.NodeType == System.Xml.XmlNodeType.Element) {
           if (!Read_RuleRepositoryDefBaseElement(o)) {
-            if (((System.Object)(_reader.LocalName) == (System.Object)(@"ArgName")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            if ((_reader.LocalName == @"ArgName") && (_reader.NamespaceURI == Ns)) {
               o.ArgName =  _reader.ReadElementString();
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"ParamType")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"ParamType") && (_reader.NamespaceURI == Ns)) {
               // ParamType and ParameterDirection are parsed from element text by their own
               // converters. Their order in the document does not matter, because each child is
               // matched by name.
               o.ParamType = Read_DataType( _reader.ReadElementString());
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"ParameterDirection")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"ParameterDirection") && (_reader.NamespaceURI == Ns)) {
               o.ParameterDirection = Read_ParameterDirection( _reader.ReadElementString());
             }
-            else if (((System.Object)(_reader.LocalName) == (System.Object)(@"ArgValue")) && ((System.Object)(_reader.NamespaceURI) == (System.Object)(Ns))) {
+            else if ((_reader.LocalName == @"ArgValue") && (_reader.NamespaceURI == Ns)) {
               // ArgValue is a non-nullable CalcDef read with type checking on, the same as the
               // other expression fields in this file.
               o.ArgValue = Read_CalcDef(false, true);

@@ -5,10 +5,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
     using System.ComponentModel;
     using System.Linq;
 
-    using IxbeLix.Authoring.Model;
     using IxbeLix.Authoring.Threading;
-    using IxbeLix.Authoring.WorkEngine;
-    using IxbeLix.Common.Utilities.Extensions;
     using IxbeLix.Repository;
     using IxbeLix.Runtime.Scripting.Reflection;
     using IxbeLix.Runtime.Scripting.IntelliSense.Utilities;
