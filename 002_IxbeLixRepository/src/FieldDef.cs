@@ -29,7 +29,7 @@ using System.Xml.Serialization;
 namespace IxbeLix.Repository
 {
 	[Serializable]
-	[XmlType(Namespace="http://www.ixbelix.example/XmlSchema/Schema")]
+	[XmlType(Namespace="http://www.ixbelix.com/XmlSchema/Schema")]
 	[XmlInclude(typeof(FieldDefInfo))]
 	[DebuggerDisplay("{ToDebuggerDisplay()}")]
 	public class FieldDef : RuleRepositoryDefBase, IContainsFields, IRuleRepositoryDefBase, INamedGuid, IChild, IParent, IDisposable, INotifyPropertyChanged, IContainsFieldsCore, INameResolver, IxbeLix.Repository.RuleElements.IContainsRuleElements, IxbeLix.Repository.Vocabulary.IContainsVocabulary, IxbeLix.Repository.Templates.IContainsIHaveHintTables, IFieldOrParameterDef

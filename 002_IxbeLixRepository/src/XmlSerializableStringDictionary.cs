@@ -13,7 +13,6 @@ namespace IxbeLix.Repository
 	/// each holding a Key and a Value attribute.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class XmlSerializableStringDictionary : IEnumerable<XmlSerializableStringDictionary.XmlSerializableStringDictionaryItem>, IXmlSerializable
 	{
 		private const string ItemElementName = "anyType";

@@ -20,7 +20,7 @@ namespace IxbeLix.Repository.EndPoints
 	/// how entities are imported from it, and which validation and enumeration options apply.
 	/// </summary>
 	[XmlInclude(typeof(InternalXmlSchemaDef))]//we need to include our internal subclass, so it will be serialized when an InternalXmlSchemaDef object graph is serialized
-	[XmlType(Namespace = "http://www.ixbelix.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	[Serializable]
 	public class XmlSchemaDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal, IDataSetSchemaEndPoint
 	{

@@ -21,9 +21,8 @@ namespace IxbeLix.Repository.Upgraders
             XElement root = _xdoc.Root;
             if (root != null && root.Name.LocalName == "RuleApplicationDef")
             {
-                // The element takes the root's namespace, so documents written with or without the
-                // schema namespace are both handled.
-                XName indentName = root.Name.Namespace + "IndentUnboundCollectionXml";
+                // The root's members are in the schema namespace, as in XmlElementNames.
+                XName indentName = XName.Get("IndentUnboundCollectionXml", UpgraderState.NamespaceUri);
                 if (root.Element(indentName) == null)
                     root.Add(new XElement(indentName, "false"));
             }

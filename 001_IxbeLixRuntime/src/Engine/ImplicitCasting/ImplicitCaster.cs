@@ -1321,8 +1321,8 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 		/// </summary>
 		public static object UnwrapElementValue(ElementValue value)
 		{
-			// InlineArray values are read with GetValue(false); all others through ToObject.
-			return value.Type == ElementValue.ValueType.InlineArray ? value.GetValue(false) : value.ToObject();
+			// Primitive values are read with GetValue(false); all others through ToObject.
+			return value.Type == ElementValue.ValueType.Primitive ? value.GetValue(false) : value.ToObject();
 		}
 
 		public static object UnwrapField(Field field)

@@ -215,9 +215,9 @@ namespace IxbeLix.Runtime.Engine.State
 
             ContainerGroup group;
 
-            // Only concept containers are looked up by bound value. Any other value class always
+            // Only entity containers are looked up by bound value. Any other value class always
             // returns null here, so the caller creates a new container.
-            if (boundValue != null && info.ValueClass == ValueClass.Concept)
+            if (boundValue != null && info.ValueClass == ValueClass.EntityContainer)
             {
                 if (_containersByType.TryGetValue(info.Name, out group))
                 {
@@ -681,7 +681,7 @@ namespace IxbeLix.Runtime.Engine.State
 
         public void UpdateBoundValueForContainer(object oldBoundValue, StateContainer container)
         {
-            if (container.ContainerInfo.ValueClass == ValueClass.Concept)
+            if (container.ContainerInfo.ValueClass == ValueClass.EntityContainer)
             {
                 // The group indexer throws if no group exists for the container's type name.
                 _containersByType[container.ContainerInfo.Name].UpdateBoundValue(oldBoundValue, container);

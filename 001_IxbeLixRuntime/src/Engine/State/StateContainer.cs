@@ -389,10 +389,10 @@ namespace IxbeLix.Runtime.Engine.State
 		{
 			switch (_info.ValueClass)
 			{
-				case ValueClass.Root:
-				case ValueClass.ContextContainer:
+				case ValueClass.EntityContainer:
+				case ValueClass.IndependentRuleset:
 					return _elementId;
-				case ValueClass.ComplexContext:
+				case ValueClass.ContextContainer:
 					var contextContainerInfo = (IContextContainerInfo)ContainerInfo;
 					var containerContext = ((ContainerElement)GetElement(contextContainerInfo.ContextChildContainerFieldInfo)).GetCachedValue().GetParentContexts().SingleOrDefault(parentContext => parentContext.ContextContainer != null && parentContext.ContextContainer.ContainerId == ContainerId);
 					return containerContext != null ? containerContext.ElementId : _elementId;
@@ -414,9 +414,9 @@ namespace IxbeLix.Runtime.Engine.State
 		public string[] GetAllElementIds()
 		{
 			var ids = new List<string>();
-			if (ContainerInfo.ValueClass == ValueClass.Root ||
-				ContainerInfo.ValueClass == ValueClass.ContextContainer ||
-				ContainerInfo.ValueClass == ValueClass.ComplexContext)
+			if (ContainerInfo.ValueClass == ValueClass.EntityContainer ||
+				ContainerInfo.ValueClass == ValueClass.IndependentRuleset ||
+				ContainerInfo.ValueClass == ValueClass.ContextContainer)
 			{
 				ids.Add(GetElementId());
 			}
@@ -961,7 +961,7 @@ namespace IxbeLix.Runtime.Engine.State
 			// Visit nested containers
 			foreach (var field in container.ContainerInfo.Fields)
 			{
-				if (((IValueInfo)field).DataType.ValueClass == ValueClass.Container)
+				if (((IValueInfo)field).DataType.ValueClass == ValueClass.ComplexFieldContainer)
 				{
 					var element = container.GetElement(field);
 					if (element.CanGetValue)
@@ -1105,7 +1105,7 @@ namespace IxbeLix.Runtime.Engine.State
 		public void AddParentContext(IStateElement element, DependencyScope scope, long frameId)
 		{
 			var parentContainer = element.Container;
-			if (parentContainer.ContainerInfo.ValueClass == ValueClass.ComplexContext)
+			if (parentContainer.ContainerInfo.ValueClass == ValueClass.ContextContainer)
 				return;
 			var context = new FieldContext((ContainerElement)element, CreateContextContainer(element, scope, frameId));
 			_parentContexts.Add(element, context);
@@ -1123,7 +1123,7 @@ namespace IxbeLix.Runtime.Engine.State
 		public void RemoveParentContext(IStateElement element, DependencyScope scope, long frameId)
 		{
 			var parentContainer = element.Container;
-			if (parentContainer.ContainerInfo.ValueClass == ValueClass.ComplexContext)
+			if (parentContainer.ContainerInfo.ValueClass == ValueClass.ContextContainer)
 				return;
 
 			// Take down nested contexts

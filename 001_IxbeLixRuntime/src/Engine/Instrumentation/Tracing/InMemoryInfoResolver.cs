@@ -127,7 +127,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 							}
 							else
 							{
-								var decision = def as DecisionDef;
+								var decision = def as IxbeLix.Repository.Decisions.DecisionDef;
 								if (decision != null)
 								{
 									foreach (RuleRepositoryDefBase field in decision.Fields)

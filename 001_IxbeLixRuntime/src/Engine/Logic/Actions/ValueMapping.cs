@@ -278,7 +278,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
 			// If the internal value eval's result type is a member or a container that is
 			// wider than the external object...
-			if (MappingInfo.InternalValueEval.ResultDataType.ValueClass == ValueClass.Container
+			if (MappingInfo.InternalValueEval.ResultDataType.ValueClass == ValueClass.ComplexFieldContainer
 				|| IsPartialMap())
 			{
 				// ...perform a full map. (If we don't do this, the internal element isn't
