@@ -1163,18 +1163,18 @@ namespace IxbeLix.Runtime
                     {
                         // Agenda processing is not capped in cycles from here, because
                         // Int32.MaxValue is passed as the limit.
-                        engine.ProcessAgendaItems(frame_Session, AgendaClearMode.None, Int32.MaxValue);
+                        engine.ProcessAgendaItems(frame_Session, AgendaClearMode.Everything, Int32.MaxValue);
 
                         // On later laps, validations and notifications marked for removal are
                         // cleared. The agenda runs again in between, so rules fired by the removal
                         // are applied before notifications are cleared.
                         if (args.ExecutionLap > 1)
                         {
-                            var procDepScope = new ProcedureDependencyScope(engine, FunctionTypeFlags.Update);
+                            var procDepScope = new ProcedureDependencyScope(engine, 0);
                             ValueStack valueStack = new ValueStack();
                             // Marking applied to initial state has already taken place...resubscribe all forward chain events and reapply to do second lap after validations and notifications were cleared
                             engine.SessionState.RemoveMarkedValidationReasons(procDepScope, frame_Session, valueStack);
-                            engine.ProcessAgendaItems(frame_Session, AgendaClearMode.None, Int32.MaxValue);
+                            engine.ProcessAgendaItems(frame_Session, AgendaClearMode.Everything, Int32.MaxValue);
 
                             engine.SessionState.RemoveMarkedNotifications(procDepScope, frame_Session);
                         }

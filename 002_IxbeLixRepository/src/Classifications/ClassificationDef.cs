@@ -12,7 +12,7 @@ namespace IxbeLix.Repository.Classifications
     /// <summary>
     /// Represents a classification definition in the IxbeLix repository.
     /// </summary>
-    [Serializable, XmlType(Namespace = "http://schemas.example/XmlSchema/Schema")]
+    [Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
     public sealed class ClassificationDef : RuleRepositoryDefBase, IHaveHintTable, INamedGuid, IPlatformSupport
     {
         private string _displayName;
@@ -170,7 +170,7 @@ namespace IxbeLix.Repository.Classifications
     /// <summary>
     /// A collection of <see cref="ClassificationDef" />s.
     /// </summary>
-    [Serializable, XmlType(Namespace = "http://schemas.example/XmlSchema/Schema")]
+    [Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
     public class ClassificationDefCollection : RuleRepositoryDefCollection, IEnumerable<ClassificationDef>
     {
         /// <summary>

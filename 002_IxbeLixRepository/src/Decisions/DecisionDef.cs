@@ -14,8 +14,8 @@ namespace IxbeLix.Repository.Decisions
 	/// dotted names against them.
 	/// </summary>
 	[System.Serializable]
-	[XmlType(TypeName = "Decisions_DecisionDef", Namespace = "http://www.acme.example/XmlSchema/Schema")]
-	[XmlRoot(ElementName = "Decisions_DecisionDef", Namespace = "http://www.acme.example/XmlSchema/Schema")]
+	[XmlType(TypeName = "Decisions_DecisionDef", Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
+	[XmlRoot(ElementName = "Decisions_DecisionDef", Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class DecisionDef : RuleRepositoryDefBase, IContainsRuleElements, IContainsVocabulary, IContainsContextVersionSettings, INameResolver
 	{
 		#region events

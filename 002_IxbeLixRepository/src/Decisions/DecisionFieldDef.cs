@@ -11,7 +11,7 @@ namespace IxbeLix.Repository.Decisions
 	/// Input or output field of a decision; it can also resolve names through its entity type.
 	/// </summary>
 	[System.Serializable]
-	[XmlType(Namespace = "http://www.acme.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class DecisionFieldDef : RuleRepositoryDefBase, INameResolver, IFieldOrParameterDef
 	{
 		private DataType _dataType;

@@ -14,7 +14,7 @@ namespace IxbeLix.Repository.Designer
 	/// Serialized under a fixed XML namespace; renaming members changes the persisted XML text.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace="http://www.rules-schema.example/XmlSchema/Schema")]
+	[XmlType(Namespace="http://www.ixbelix.com/XmlSchema/Schema")]
 	public enum AnchorSymbol
 	{
 		None,

@@ -14,7 +14,7 @@ namespace IxbeLix.Repository.Designer
 	/// Serialized by name under a fixed XML namespace, so renaming members breaks stored documents.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace="http://www.rules-schema.example/XmlSchema/Schema")]
+	[XmlType(Namespace="http://www.ixbelix.com/XmlSchema/Schema")]
 	public enum ConnectionType
 	{
 		/// <summary>

@@ -17,7 +17,7 @@ namespace IxbeLix.Repository.EndPoints {
 	/// connection or transaction supplied by the caller. The live objects are NonSerialized and are
 	/// lost on serialization.
 	/// </summary>
-	[Serializable, XmlType(Namespace = "http://www.schemas-vendor.example/XmlSchema/Schema")]
+	[Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class DatabaseConnection : EndPointDef, IDataSetSchemaEndPoint, ISchemaEndPoint, ISchemaEndPointInternal {
 
 		////////////////////////////////////////////////////////////////////////////////

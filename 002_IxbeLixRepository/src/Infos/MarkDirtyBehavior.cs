@@ -10,6 +10,10 @@ namespace IxbeLix.Repository.Infos
     IfRuleConditionChangedThenAgendaAndDirty,
     MarkDependentsOnly,
     MarkDependentsAndAgenda,
+    /// <summary>
+    /// The value is not marked dirty and passes no dirty marking on to its dependents.
+    /// </summary>
+    IgnoreMarkDirty,
   }
 }
 #pragma warning restore 1591

@@ -12,7 +12,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// <summary>
 	/// Allows actions to be applied to elements that contain cardinality.
 	/// </summary>
-	[Serializable, XmlType(Namespace = "http://www.rules-schema.example/XmlSchema/Schema")]
+	[Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public sealed class ForEachActionDef : RuleActionDef, IContainsRuleElements, INameResolver
 	{
 		/// <summary>

@@ -12,7 +12,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// <summary>
 	/// A rule element that can be used to halt the execution of the rule session.
 	/// </summary>
-	[Serializable, XmlType(Namespace = "http://www.rules-schema.example/XmlSchema/Schema")]
+	[Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class HaltRuleSetActionDef : RuleActionDef, IRuleFlowTerminal
 	{
 		/// <summary>

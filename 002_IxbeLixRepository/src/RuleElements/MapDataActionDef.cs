@@ -11,7 +11,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// are held as CalcDef objects so renames can rewrite them.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = "http://schemas.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class MapDataActionDef : RuleActionDef, IMapDataActionDef
 	{

@@ -14,7 +14,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// difference check.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace="http://schemas.example/XmlSchema/Schema")]
+	[XmlType(Namespace="http://www.ixbelix.com/XmlSchema/Schema")]
 	public class RefreshFieldsActionDef : RuleActionDef
 	{
 

@@ -13,7 +13,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// reports formula edits through IHandleCalcDefFormulaTextChanged.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = "http://schemas.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class RemoveCollectionMemberActionDef : RuleActionDef, IHandleCalcDefFormulaTextChanged
 	{
 

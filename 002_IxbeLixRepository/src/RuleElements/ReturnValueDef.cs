@@ -9,7 +9,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// Returned value of a rule, held as a single expression.
 	/// </summary>
 	[Serializable()]
-	[XmlType(Namespace="http://schemas.example/XmlSchema/Schema")]
+	[XmlType(Namespace="http://www.ixbelix.com/XmlSchema/Schema")]
 	public class ReturnValueDef : RuleRepositoryDefBase
 	{
 

@@ -9,7 +9,7 @@ namespace IxbeLix.Repository.RuleElements
 	/// given by RuleActionType.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = "http://schemas.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public abstract class RuleActionDef : RuleElementDef, IRuleActionDef
 	{
 		[XmlAttribute]

@@ -11,7 +11,7 @@ using IxbeLix.Repository.RuleFlow;
 namespace IxbeLix.Repository.RuleElements
 {
     [Serializable]
-    [XmlType(Namespace = "http://www.schema-host.example/XmlSchema/Schema")]
+    [XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
     /// <summary>
     /// Rule flow is an entity assembly that allows an author to define
     /// the order of execution, conditions, transitions, and assignment

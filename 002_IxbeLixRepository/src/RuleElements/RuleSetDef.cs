@@ -18,7 +18,7 @@ namespace IxbeLix.Repository.RuleElements
 {
 	[Serializable]
     [XmlInclude(typeof(RuleFlowDef))]
-    [XmlType(Namespace = "http://www.schema-host.example/XmlSchema/Schema")]
+    [XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
     /// <summary>
     /// RuleSets are homogenous groups of executable criteria that live as procedural units under entities.
     /// </summary>

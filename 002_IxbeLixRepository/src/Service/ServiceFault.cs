@@ -25,10 +25,18 @@ namespace IxbeLix.Common.Exceptions
 		{
 			ExceptionTypeName = exception.GetType().FullName;
 			Message = exception.Message;
-			using (var stream = new MemoryStream())
+			// An exception that cannot be serialized travels by its message alone.
+			try
 			{
-				new BinaryFormatter().Serialize(stream, exception);
-				SerializedException = stream.ToArray();
+				using (var stream = new MemoryStream())
+				{
+					new BinaryFormatter().Serialize(stream, exception);
+					SerializedException = stream.ToArray();
+				}
+			}
+			catch (SerializationException)
+			{
+				SerializedException = null;
 			}
 		}
 

@@ -9,7 +9,7 @@ namespace IxbeLix.Repository.Templates
 	/// Serialised by both DataContract and XmlSerializer, so renaming a member or changing the
 	/// namespace changes stored XML.
 	/// </summary>
-	[Serializable, DataContract, XmlType(Namespace = "http://www.rulesvendor.example/XmlSchema/Schema")]
+	[Serializable, DataContract, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public enum TemplateArgumentArrayType
 	{
 		[EnumMember]

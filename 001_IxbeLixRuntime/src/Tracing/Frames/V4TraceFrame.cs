@@ -20,21 +20,21 @@ namespace IxbeLix.Runtime.Tracing.Frames
 		private readonly Lazy<IInfoResolver> _infoResolver;
 		/// <summary>
 		/// Keyed by the InstrumentationType name, so renaming an enum member silently maps it to
-		/// Unknown. DependentRuleSets deliberately shares ExternalMethodInvocation.
+		/// Unknown. DependentRuleSets deliberately shares ExecuteMethodAction.
 		/// </summary>
 		private static readonly Dictionary<string, TraceActivityType> _activityTypes
 			= new Dictionary<string, TraceActivityType>
 			{
-				[InstrumentationType.Action.ToString()] = TraceActivityType.ActionExecution,
-				[InstrumentationType.Expression.ToString()] = TraceActivityType.ExpressionEvaluation,
-				[InstrumentationType.ExternalInvokeMethod.ToString()] = TraceActivityType.ExternalMethodInvocation,
-				[InstrumentationType.Evaluate.ToString()] = TraceActivityType.RuleEvaluation,
-				[InstrumentationType.Execute.ToString()] = TraceActivityType.RuleExecution,
-				[InstrumentationType.ModifyValue.ToString()] = TraceActivityType.ModifyValue,
-				[InstrumentationType.ApplyValue.ToString()] = TraceActivityType.ApplyValue,
-				[InstrumentationType.TableDrivenOperation.ToString()] = TraceActivityType.TableDrivenOperation,
+				[InstrumentationType.Action.ToString()] = TraceActivityType.ExecuteAction,
+				[InstrumentationType.Expression.ToString()] = TraceActivityType.EvaluateFunction,
+				[InstrumentationType.ExternalInvokeMethod.ToString()] = TraceActivityType.ExecuteMethodAction,
+				[InstrumentationType.Evaluate.ToString()] = TraceActivityType.EvaluateRule,
+				[InstrumentationType.Execute.ToString()] = TraceActivityType.ProcessElement,
+				[InstrumentationType.ModifyValue.ToString()] = TraceActivityType.ValueChanged,
+				[InstrumentationType.ApplyValue.ToString()] = TraceActivityType.ValueSet,
+				[InstrumentationType.TableDrivenOperation.ToString()] = TraceActivityType.DecisionTable,
 				[InstrumentationType.OperationOverride.ToString()] = TraceActivityType.OperationOverride,
-				[InstrumentationType.DependentRuleSets.ToString()] = TraceActivityType.ExternalMethodInvocation
+				[InstrumentationType.DependentRuleSets.ToString()] = TraceActivityType.ExecuteMethodAction
 			};
 		private ITraceAspectCollection _aspects;
 

@@ -44,7 +44,7 @@ namespace IxbeLix.Repository.Templates.Categories
 	[System.Runtime.Serialization.KnownType(typeof(ValueListItemCategory))]
 	[System.Runtime.Serialization.KnownType(typeof(ValueListQueryCategory))]
 	[System.Runtime.Serialization.KnownType(typeof(VocabularyCategory))]
-	[System.Xml.Serialization.XmlType(Namespace = "http://www.vendor.example/XmlSchema/Schema")]
+	[System.Xml.Serialization.XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	[System.Runtime.Serialization.DataContract()]
 	public abstract class Category : System.Runtime.Serialization.ISerializable
 	{

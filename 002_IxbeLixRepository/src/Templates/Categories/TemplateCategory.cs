@@ -9,7 +9,7 @@ namespace IxbeLix.Repository.Templates.Categories
 	/// </summary>
 	[System.Runtime.Serialization.DataContract()]
 	[System.Serializable()]
-	[XmlType(Namespace = "http://www.vendor.example/XmlSchema/Schema")]
+	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class TemplateCategory : Category
 	{
 		/// <summary>

@@ -282,7 +282,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 			if (!TryLookupDef(containerDefId, out containerDef))
 				return;
 
-			if (activityType == TraceActivityType.EvaluateExpression)
+			if (activityType == TraceActivityType.LanguageRule)
 			{
 				LanguageRuleDef languageRuleDef;
 				if (_languageRuleVersions.TryGetValue(containerDef.Guid, out languageRuleDef))
@@ -310,7 +310,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 		{
 			if (def is DecisionTableDef)
 			{
-				traceEvent.ActivityType = TraceActivityType.ExecuteDecisionTable;
+				traceEvent.ActivityType = TraceActivityType.DecisionTable;
 				traceEvent.SourceDefId  = def.Guid;
 				traceEvent.DisplayName  = def.Name;
 
@@ -326,15 +326,15 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 
 				if (activityType == TraceActivityType.ExecuteAction)
 				{
-					traceEvent.ActivityType = TraceActivityType.ExecuteDecisionTableActionCell;
+					traceEvent.ActivityType = TraceActivityType.ExecuteAction;
 					traceEvent.SourceDefId  = defId;
 					traceEvent.DisplayName  = decisionTable.Name + " (" + rootFrame.Name + ")";
 				}
-				else if (activityType == TraceActivityType.SetValue)
+				else if (activityType == TraceActivityType.SetValueAction)
 				{
 					// Get first child of type ValueInfo (FieldInfo not currently exposed, so we need to check the actual type)
 					// This is a hack to support prior behavior when the SourceDefId was updated when the frame type was set to SetValue.
-					var valueFrame = rootFrame.GetNonPassthroughChildFrames().FirstOrDefault(child => child.ActivityType == TraceActivityType.ChildRead);
+					var valueFrame = rootFrame.GetNonPassthroughChildFrames().FirstOrDefault(child => child.ActivityType == TraceActivityType.ValueSet);
 					if (valueFrame != null)
 					{
 						var info = ((IInfoResolver)this).ResolveInfo(valueFrame.StateValueId) as IValueInfo;

@@ -28,7 +28,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 		protected override Expression BuildExpression(IInfo info, FunctionCompileContext compileContext)
 		{
 			var actionInfo = (IExecuteSqlQueryActionInfo)info;
-			var sqlQueryCondtainer = Expression.Convert(ExpressionBuilder.BuildFunctionArgument(compileContext, actionInfo.SourceSqlQueryContainerEvalInfo, LogicInfoArgument.ContainerEvalInfo),
+			Expression sqlQueryCondtainer = Expression.Convert(ExpressionBuilder.BuildFunctionArgument(compileContext, actionInfo.SourceSqlQueryContainerEvalInfo, LogicInfoArgument.ContainerEvalInfo),
 														typeof(IQueryDataContainer));
 
 			var queryProvider = actionInfo.SourceSqlQuery;

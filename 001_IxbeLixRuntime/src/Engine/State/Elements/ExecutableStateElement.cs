@@ -200,9 +200,9 @@ namespace IxbeLix.Runtime.Engine.State.Elements
         }
 
         /// <summary>
-        /// Returns false for a current dependency owner, for an iterative element that has used up
+        /// Returns false for a current dependency owner, for a finite element that has used up
         /// its limit (a limit of 0 blocks every run), and for an inactive rule set. Other elements
-        /// run only when their activation is OnExecute or Manual.
+        /// run only when their activation is ActiveByDefault or AlwaysActive.
         /// </summary>
         public bool CanExecute(DependencyScope scope)
         {
@@ -212,7 +212,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             var hasExecutionLimiter = false;
             var maxAllowableExecutions = -1;
 
-            if (_elementInfo.ExecutionModel == ExecutionModel.Iterative)
+            if (_elementInfo.ExecutionModel == ExecutionModel.Finite)
             {
                 hasExecutionLimiter = true;
                 maxAllowableExecutions = _elementInfo.MaxExecutionCount;
@@ -223,7 +223,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
 
             // If it's not a ruleset, then we are executing because it needs to be.
             if (!(_elementInfo is IRuleSetInfo))
-                return _elementInfo.ActivationSetting == ActivationSetting.OnExecute || _elementInfo.ActivationSetting == ActivationSetting.Manual;
+                return _elementInfo.ActivationSetting == ActivationSetting.ActiveByDefault || _elementInfo.ActivationSetting == ActivationSetting.AlwaysActive;
 
             // if it is a ruleset -- if we're not active then we DQ
             return scope.Engine.SessionState.IsRuleSetActive(Container, (IRuleSetInfo) _elementInfo);
@@ -341,16 +341,16 @@ namespace IxbeLix.Runtime.Engine.State.Elements
         }
 
         /// <summary>
-        /// With Default behaviour the element is queued on the agenda and its dependents are
-        /// returned for the cascade. Any other behaviour defers to conditional re-evaluation and
-        /// returns no dependents.
+        /// With MarkDependentsAndAgenda behaviour the element is queued on the agenda and its
+        /// dependents are returned for the cascade. Any other behaviour defers to conditional
+        /// re-evaluation and returns no dependents.
         /// </summary>
         public override IEnumerable<IStateElement> SetDirty(bool stopIfAlreadyNotCurrent, Dependents collectedDependents, DependencyScope scope, long frameId)
         {
             if (this.IsAlive == false || (stopIfAlreadyNotCurrent == true && this.IsNotCurrent == true))
                 return new IStateElement[0];
 
-            if (this._elementInfo.MarkDirtyBehavior == MarkDirtyBehavior.Default)
+            if (this._elementInfo.MarkDirtyBehavior == MarkDirtyBehavior.MarkDependentsAndAgenda)
             {
                 scope.Engine.Instrument_ValueDirty(this, frameId);
                 this.IsDirty = true;

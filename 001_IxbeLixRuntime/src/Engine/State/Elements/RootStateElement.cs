@@ -112,16 +112,16 @@ namespace IxbeLix.Runtime.Engine.State.Elements
             var executableInfo = (IExecutableInfo)containerInfo;
             bool hasMaxExecutionLimit = false;
             int maxExecutionLimit = -1;
-            // A cap applies only under the Checkpoint model; for example, with MaxExecutionCount
+            // A cap applies only under the Finite model; for example, with MaxExecutionCount
             // 3, runs are allowed while the count is 0, 1 or 2.
-            if (executableInfo.ExecutionModel == Repository.Infos.ExecutionModel.Checkpoint)
+            if (executableInfo.ExecutionModel == Repository.Infos.ExecutionModel.Finite)
             {
                 hasMaxExecutionLimit = true;
                 maxExecutionLimit = executableInfo.MaxExecutionCount;
             }
             bool passesExecutionCountCheck = !hasMaxExecutionLimit || _executionCount < maxExecutionLimit;
-            // Any activation setting other than Manual or Auto blocks execution.
-            bool passesActivationCheck = executableInfo.ActivationSetting == ActivationSetting.Manual || executableInfo.ActivationSetting == ActivationSetting.Auto;
+            // Any activation setting other than AlwaysActive or ActiveByDefault blocks execution.
+            bool passesActivationCheck = executableInfo.ActivationSetting == ActivationSetting.AlwaysActive || executableInfo.ActivationSetting == ActivationSetting.ActiveByDefault;
             // The non-short-circuit & is harmless here, since both operands are plain bools
             // already computed.
             return passesExecutionCountCheck & passesActivationCheck;

@@ -7,7 +7,7 @@ using IxbeLix.Repository.EndPoints;
 
 namespace IxbeLix.Repository.Extensions.Salesforce.EndPoints
 {
-	[Serializable, XmlType(Namespace = "http://www.rules.example/XmlSchema/Schema")]
+	[Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public sealed class SalesforceObjectMetadata
 	{
 		#region .Ctor(s)
@@ -84,7 +84,7 @@ namespace IxbeLix.Repository.Extensions.Salesforce.EndPoints
 		#endregion Private Fields
 	}
 
-	[Serializable, XmlType(Namespace = "http://www.rules.example/XmlSchema/Schema")]
+	[Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public sealed class SalesforceFieldMetadata
 	{
 		#region .Ctor(s)
@@ -141,7 +141,7 @@ namespace IxbeLix.Repository.Extensions.Salesforce.EndPoints
 		#endregion Private Fields
 	}
 
-	[Serializable, XmlType(Namespace = "http://www.rules.example/XmlSchema/Schema")]
+	[Serializable, XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public sealed class SalesforceSchemaDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
 	{
 		#region .Ctor(s)

@@ -92,6 +92,11 @@ namespace IxbeLix.Runtime.Tracing.Frames
         ForEachAction,
         ProcessDecision,
         ExecuteDecisionAction,
+        /// <summary>
+        /// Kind of the OperationOverride instrumentation frame. Only frames carry it, so it has no
+        /// event name.
+        /// </summary>
+        OperationOverride,
     }
 
     /// <summary>
