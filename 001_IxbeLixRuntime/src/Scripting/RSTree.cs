@@ -126,9 +126,9 @@ namespace IxbeLix.Runtime.Scripting
 					{
 						var clause = tree.GetChild(i);
 						if (clause.Type == RSParser.CASE)
-							cases.Add(Build(new CaseClauseNode(Expr(clause.GetChild(0)), Statements(clause, 1)), clause));
+							cases.Add(Build(new CaseClauseNode { MatchValue = Expr(clause.GetChild(0)), Statements = Statements(clause, 1) }, clause));
 						else
-							defaultClause = Build(new DefaultClauseNode(Statements(clause, 0)), clause);
+							defaultClause = Build(new DefaultClauseNode { Statements = Statements(clause, 0) }, clause);
 					}
 					return Build(new SwitchStatementNode(Expr(tree.GetChild(0)), cases, defaultClause), tree);
 				}

@@ -183,7 +183,7 @@ namespace IxbeLix.Runtime.Scripting
                 {
                     var stateContainer = (StateContainer)argument;
 
-                    if (stateContainer.ContainerInfo.ValueClass == ValueClass.Entity)
+                    if (stateContainer.ContainerInfo.ValueClass == ValueClass.EntityContainer)
                         return (Entity)stateContainer.GetRootElement().ToSdkElement(elementTracker);
 
                     throw EngineExceptionFactory.ComplexInstancesAreNotSupportedUDFArguments();

@@ -7,13 +7,13 @@ namespace IxbeLix.Common.Utilities
 	/// <summary>
 	/// Computes a persistable hash code of a def's XML content, used to tell whether a def's
 	/// content changed. Bookkeeping that changes without a content change (identity, revisions,
-	/// the writing assembly's version) is left out. For security comparisons the authoring-only
-	/// parts (comments, notes, tree display state) are left out too, since they do not change
-	/// what a def does.
+	/// the writing assembly's version, the last validation) is left out. For security
+	/// comparisons the authoring-only parts (comments, notes, tree display state) are left out
+	/// too, since they do not change what a def does.
 	/// </summary>
 	public class ContentStringCodeGenerator
 	{
-		private static readonly string[] IgnoredAttributes = { "Guid", "Revision", "PublicRevision", "RepositoryAssemblyFileVersion" };
+		private static readonly string[] IgnoredAttributes = { "Guid", "Revision", "PublicRevision", "RepositoryAssemblyFileVersion", "LastValidateContentCode", "LastValidateDateTimeUtc" };
 		private static readonly string[] AuthoringOnlyAttributes = { "AuthoringIsExpanded", "AuthoringUseNameForElementTreeName", "IncludeInBusinessLanguage" };
 		private static readonly string[] AuthoringOnlyElements = { "Comments", "Notes", "DefNote" };
 

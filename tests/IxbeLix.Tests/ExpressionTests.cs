@@ -1,0 +1,78 @@
+using System.Linq;
+using IxbeLix.Repository;
+using IxbeLix.Repository.Expressions;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Repository.Infos.Builders;
+using IxbeLix.Repository.Platforms;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	public class ExpressionTests
+	{
+		[Fact]
+		public void FormulaParsesIntoATreeOfOperatorsFieldsAndLiterals()
+		{
+			var expression = new Expression("Price * (Quantity + 1)");
+
+			var multiply = Assert.IsType<OperatorNode>(expression.RootNode);
+			Assert.Equal("multiply", multiply.Name);
+			Assert.Equal("Price", Assert.IsType<FieldNode>(multiply.LeftNode).Name);
+			var plus = Assert.IsType<OperatorNode>(multiply.RightNode);
+			Assert.Equal("plus", plus.Name);
+			Assert.Equal("Quantity", Assert.IsType<FieldNode>(plus.LeftNode).Name);
+			Assert.Equal("1", Assert.IsAssignableFrom<LiteralNode>(plus.RightNode).LiteralStringValue);
+			Assert.Empty(expression.GetErrors());
+		}
+
+		[Theory]
+		[InlineData("1 + 2 * 3", "plus")]
+		[InlineData("2 * 3 + 1", "plus")]
+		[InlineData("A and B or C", "or")]
+		[InlineData("A or B and C", "or")]
+		[InlineData("Price + 1 > 10", "gt")]
+		public void LowestPrecedenceOperatorBecomesTheRoot(string formula, string rootOperator)
+		{
+			Assert.Equal(rootOperator, Assert.IsType<OperatorNode>(new Expression(formula).RootNode).Name);
+		}
+
+		[Fact]
+		public void UnbalancedParenthesisThrowsExpressionParseException()
+		{
+			Assert.Throws<ExpressionParseException>(() => new Expression("Price * (Quantity"));
+		}
+
+		[Fact]
+		public void CompilingReportsAnUnknownFieldInAFormula()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields["Total"].Calc.FormulaText = "Price * Missing";
+
+			var errors = CompileErrors(ruleApp);
+
+			var error = Assert.Single(errors);
+			Assert.Equal(AuthoringErrorCode.UnableToResolveNameInContext, error.AuthoringErrorCode);
+			Assert.Contains("'Missing'", error.UserMessage);
+		}
+
+		[Fact]
+		public void CompilingReportsAFormulaThatDoesNotParse()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields["Total"].Calc.FormulaText = "Price * (Quantity";
+
+			Assert.Equal(AuthoringErrorCode.UnableToParseExpression, Assert.Single(CompileErrors(ruleApp)).AuthoringErrorCode);
+		}
+
+		[Fact]
+		public void CompilingAValidRuleApplicationGivesNoErrors()
+		{
+			Assert.Empty(CompileErrors(OrderApp.Create()));
+		}
+
+		private static BuildErrorInfo[] CompileErrors(RuleApplicationDef ruleApp)
+		{
+			return BuildEngine.BuildRuleApplicationInfo(ruleApp, PlatformValidation.IxbeLix).Errors.Cast<BuildErrorInfo>().ToArray();
+		}
+	}
+}

@@ -1,0 +1,99 @@
+using System.IO;
+using System.Linq;
+using IxbeLix.Common.Exceptions;
+using IxbeLix.Repository;
+using IxbeLix.Repository.RuleElements;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	public class RuleApplicationXmlTests
+	{
+		[Fact]
+		public void SavedRuleApplicationLoadsBackWithEntityFieldsFormulaRuleAndActions()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Discount", DataType.Number));
+			var ruleSet = new RuleSetDef("CheckOrder");
+			var rule = new SimpleRuleDef("LargeOrder", "Total > 100");
+			rule.SubRules.Add(new SetValueActionDef("Discount", "Total * 0.05") { Name = "SetDiscount" });
+			rule.SubRules.Add(new FireNotificationActionDef("LargeOrderNotice") { NotificationMessageText = "Large order of {Total}" });
+			ruleSet.Rules.Add(rule);
+			order.RuleElements.Add(ruleSet);
+			string path = OrderApp.TempPath(".ruleapp");
+			try
+			{
+				ruleApp.SaveToFile(path);
+				RuleApplicationDef loaded = RuleApplicationDef.Load(path);
+
+				EntityDef loadedOrder = loaded.Entities["Order"];
+				Assert.Equal(new[] { "Price", "Quantity", "Total", "Discount" }, loadedOrder.Fields.Cast<FieldDef>().Select(f => f.Name));
+				Assert.Equal(DataType.Integer, loadedOrder.Fields["Quantity"].DataType);
+				Assert.True(loadedOrder.Fields["Total"].IsCalculated);
+				Assert.Equal("Price * Quantity", loadedOrder.Fields["Total"].Calc.FormulaText);
+				var loadedRuleSet = Assert.IsType<RuleSetDef>(loadedOrder.RuleElements["CheckOrder"]);
+				var loadedRule = Assert.IsType<SimpleRuleDef>(Assert.Single(loadedRuleSet.Rules.Cast<RuleElementDef>()));
+				Assert.Equal("LargeOrder", loadedRule.Name);
+				Assert.Equal("Total > 100", loadedRule.ConditionExpression);
+				var setValue = Assert.IsType<SetValueActionDef>(loadedRule.SubRules[0]);
+				Assert.Equal("SetDiscount", setValue.Name);
+				Assert.Equal("Discount", setValue.Element.FormulaText);
+				Assert.Equal("Total * 0.05", setValue.Value.FormulaText);
+				var notification = Assert.IsType<FireNotificationActionDef>(loadedRule.SubRules[1]);
+				Assert.Equal("LargeOrderNotice", notification.Name);
+				Assert.Equal("Large order of {Total}", notification.NotificationMessageText);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void PlainXmlFileLoadsLikeZippedOne()
+		{
+			string path = OrderApp.TempPath(".ruleapp");
+			try
+			{
+				OrderApp.Create().SaveToFile(path, true, false);
+
+				Assert.StartsWith("<", File.ReadAllText(path).TrimStart('\uFEFF'));
+				Assert.Equal("Price * Quantity", RuleApplicationDef.Load(path).Entities["Order"].Fields["Total"].Calc.FormulaText);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void SavingOverAnExistingFileReplacesIt()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			string path = OrderApp.TempPath(".ruleapp");
+			try
+			{
+				ruleApp.SaveToFile(path);
+				ruleApp.Entities["Order"].Fields["Total"].Calc.FormulaText = "Price * Quantity * 2";
+				ruleApp.SaveToFile(path);
+
+				Assert.Equal("Price * Quantity * 2", RuleApplicationDef.Load(path).Entities["Order"].Fields["Total"].Calc.FormulaText);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void LoadingAMissingFileThrowsRuleExceptionNamingThePath()
+		{
+			string path = OrderApp.TempPath(".ruleapp");
+
+			var ex = Assert.Throws<RuleException>(() => RuleApplicationDef.Load(path));
+
+			Assert.Contains(path, ex.Message);
+		}
+	}
+}

@@ -1,0 +1,64 @@
+using System.IO;
+using System.Linq;
+using IxbeLix.Repository;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	public class ValidationTests
+	{
+		[Fact]
+		public void WellFormedRuleApplicationHasNoValidationErrors()
+		{
+			Assert.Empty(OrderApp.Create().Validate());
+		}
+
+		[Fact]
+		public void DuplicateFieldNameIsReported()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Price", DataType.Number));
+
+			Assert.Contains(ruleApp.Validate(), e => e.Message.Contains("'Price' already declared"));
+		}
+
+		[Theory]
+		[InlineData("1Price")]
+		[InlineData("Unit Price")]
+		public void InvalidFieldNameIsReported(string name)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef(name, DataType.Number));
+
+			Assert.Contains(ruleApp.Validate(), e => e.Message.Contains("'" + name + "' is not a valid name"));
+		}
+
+		[Fact]
+		public void CalculatedFieldWithoutFormulaIsReported()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields["Total"].Calc.FormulaText = " ";
+
+			Assert.Contains(ruleApp.Validate(), e => e.AuthoringErrorCode == AuthoringErrorCode.CalculationIsRequired);
+		}
+
+		[Fact]
+		public void SaveToFileRefusesAnInvalidRuleApplicationAndWritesNothing()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Price", DataType.Number));
+			string path = OrderApp.TempPath(".ruleapp");
+			try
+			{
+				var ex = Assert.Throws<ValidationFailureException>(() => ruleApp.SaveToFile(path));
+
+				Assert.NotEmpty(ex.Errors);
+				Assert.False(File.Exists(path));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+	}
+}
