@@ -276,9 +276,21 @@ namespace IxbeLix.Repository
 			List.Remove(item);
 		}
 
+		/// <summary>
+		/// Returns the position of the definition, or of the one with its Guid (a def of another copy of the rule
+		/// application, as the def comparison passes), or -1 when there is none.
+		/// </summary>
 		public int IndexOf(RuleRepositoryDefBase value)
 		{
-			return List.IndexOf(value);
+			int index = List.IndexOf(value);
+			if (index >= 0 || value == null)
+				return index;
+			for (int i = 0; i < List.Count; i++)
+			{
+				if (((RuleRepositoryDefBase)List[i]).Guid == value.Guid)
+					return i;
+			}
+			return -1;
 		}
 
 		/// <summary>

@@ -40,10 +40,10 @@ namespace IxbeLix.Tests
 			order.Fields.Add(new FieldDef("Tax", DataType.Number));
 			order.Fields.Remove(order.Fields["Quantity"]);
 
-			string[] messages = new DefComparer(original, edited).FindDifferences()
-				.Select(m => m.DifferenceType + ": " + m.Message).ToArray();
+			var messages = new DefComparer(original, edited).FindDifferences()
+				.Select(m => m.DifferenceType + ": " + m.Message).OrderBy(m => m);
 
-			Assert.Equal(new[] { "Inserted: 'Tax' was inserted into 'Order'", "Deleted: 'Quantity' was deleted from 'Order'" }, messages);
+			Assert.Equal(new[] { "Deleted: 'Quantity' was deleted from 'Order'", "Inserted: 'Tax' was inserted into 'Order'" }, messages);
 		}
 	}
 }

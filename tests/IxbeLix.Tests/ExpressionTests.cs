@@ -37,6 +37,28 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void FunctionCallParsesWithItsArguments()
+		{
+			var max = Assert.IsType<FunctionNode>(new Expression("Max(Price, 3)").RootNode);
+
+			Assert.Equal("Max", max.Name);
+			Assert.Equal(2, max.Arguments.Count);
+			Assert.Equal("Price", Assert.IsType<FieldNode>(max.Arguments[0]).Name);
+		}
+
+		[Theory]
+		[InlineData("Price * (Quantity + 1)")]
+		[InlineData("Max(Price, 3)")]
+		[InlineData("Order.Price > 10")]
+		[InlineData("\"Order \" & Name")]
+		[InlineData("-Price >= 1.5")]
+		[InlineData("A and B or C")]
+		public void ParsedFormulaIsWrittenBackUnchanged(string formula)
+		{
+			Assert.Equal(formula, new Expression(formula).RootNode.BuildNodeExpression());
+		}
+
+		[Fact]
 		public void UnbalancedParenthesisThrowsExpressionParseException()
 		{
 			Assert.Throws<ExpressionParseException>(() => new Expression("Price * (Quantity"));

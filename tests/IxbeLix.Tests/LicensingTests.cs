@@ -20,7 +20,7 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
-		public void OnlyServerProductsAreExemptInsideAServerProcess()
+		public void NonServerProductIsRefusedEvenInsideAServerProcess()
 		{
 			string thisProcess = Process.GetCurrentProcess().ProcessName;
 			var validator = new LicenseValidator(null, new Computer(), new EventLogWriter(), new[] { thisProcess });

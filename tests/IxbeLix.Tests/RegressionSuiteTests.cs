@@ -42,9 +42,30 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
-		public void LoadingAMissingSuiteFileThrowsInvalidTestSuiteException()
+		public void LoadingAMissingSuiteFileThrowsRuleExceptionAboutAnInvalidSuite()
 		{
-			Assert.Throws<InvalidTestSuiteException>(() => TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(OrderApp.TempPath(".testsuite"))));
+			var ex = Assert.Throws<RuleException>(() => TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(OrderApp.TempPath(".testsuite"))));
+
+			Assert.IsType<InvalidTestSuiteException>(ex.InnerException);
+		}
+
+		[Fact]
+		public void SuiteBelowVersion5IsRefusedOnLoad()
+		{
+			TestSuiteDef suite = TestSuiteDef.Create();
+			suite.Settings.Version = 4;
+			string location = OrderApp.TempPath(".testsuite");
+			try
+			{
+				suite.SaveAs(new ZipFileTestSuitePersistenceProvider(location));
+
+				var ex = Assert.Throws<TestSuiteInvalidVersionException>(() => TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(location)));
+				Assert.Contains("version 4", ex.Message);
+			}
+			finally
+			{
+				File.Delete(location);
+			}
 		}
 
 		[Fact]

@@ -87,6 +87,26 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void LoadedRuleApplicationIsUnmodifiedUntilItChanges()
+		{
+			string path = OrderApp.TempPath(".ruleapp");
+			try
+			{
+				OrderApp.Create().SaveToFile(path);
+				RuleApplicationDef loaded = RuleApplicationDef.Load(path);
+				Assert.False(loaded.IsModified());
+
+				loaded.Entities["Order"].Fields.Add(new FieldDef("Discount", DataType.Number));
+
+				Assert.True(loaded.IsModified());
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void LoadingAMissingFileThrowsRuleExceptionNamingThePath()
 		{
 			string path = OrderApp.TempPath(".ruleapp");

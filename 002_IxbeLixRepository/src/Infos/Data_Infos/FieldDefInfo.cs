@@ -40,9 +40,10 @@ namespace IxbeLix.Repository
 		}
 
 		/// <summary>
-		/// Whether the field is taken over into the rule application on synchronization.
+		/// Whether the field is taken over into the rule application on synchronization; an imported field is
+		/// selected until it is turned off.
 		/// </summary>
-		public bool IsSelected { get; set; }
+		public bool IsSelected { get; set; } = true;
 
 		/// <summary>
 		/// The name of the element, attribute or column the field was imported from.

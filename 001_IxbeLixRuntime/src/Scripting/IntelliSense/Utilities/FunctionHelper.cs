@@ -26,9 +26,9 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
 
         public static Type GetFunctionReturnType(UdfDef udf)
         {
-			// Any maps to null here, unlike ConvertReposToType which maps it to object, so an
+			// None maps to null here, unlike ConvertReposToType which maps it to object, so an
 			// untyped return reports no type.
-			if (udf.ReturnTypeInfo.DataType == DataType.Any)
+			if (udf.ReturnTypeInfo.DataType == DataType.None)
 				return null;
 			return ConvertReposToType(udf.ReturnTypeInfo.DataType);
         }
@@ -62,7 +62,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
         }
 
         /// <summary>
-        /// Date and DateTime both map to DateTime; Simple and Complex both map to EntityDef;
+        /// Date and DateTime both map to DateTime; Entity and Complex both map to EntityDef;
         /// unknown values return null.
         /// </summary>
         internal static Type ConvertReposToType(DataType dataType)
@@ -71,7 +71,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
             {
                 case DataType.Boolean:
                     return typeof(bool);
-                case DataType.Currency:
+                case DataType.Number:
                     return typeof(decimal);
                 case DataType.Integer:
                     return typeof(int);
@@ -80,12 +80,12 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Utilities
                 case DataType.Date:
                 case DataType.DateTime:
                     return typeof(DateTime);
-                case DataType.Any:
+                case DataType.None:
                     return typeof(object);
-                case DataType.Simple:
+                case DataType.Entity:
                 case DataType.Complex:
                     return typeof(EntityDef);
-				case DataType.InlineValueList:
+				case DataType.valueList:
 					return typeof(InlineValueListDef);
                 default:
                     return null;
