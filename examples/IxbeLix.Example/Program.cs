@@ -20,7 +20,7 @@ namespace IxbeLix.Example
 			int quantity = args.Length > 1 ? int.Parse(args[1], CultureInfo.InvariantCulture) : 10;
 
 			// 1. A rule application with one entity: two fields, a calculated field and a rule set whose rule
-			// sets a value and fires a notification.
+			// sets a value and fires a notification. Every rule element, actions too, is named.
 			var ruleApp = new RuleApplicationDef("OrderApp");
 			var order = new EntityDef("Order");
 			order.Fields.Add(new FieldDef("Price", DataType.Number));
@@ -29,7 +29,7 @@ namespace IxbeLix.Example
 			order.Fields.Add(new FieldDef("Discount", DataType.Number));
 			var ruleSet = new RuleSetDef("CheckOrder");
 			var rule = new SimpleRuleDef("LargeOrder", "Total > 100");
-			rule.SubRules.Add(new SetValueActionDef("Discount", "Total * 0.05"));
+			rule.SubRules.Add(new SetValueActionDef("Discount", "Total * 0.05") { Name = "SetDiscount" });
 			rule.SubRules.Add(new FireNotificationActionDef("LargeOrderNotice") { NotificationMessageText = "Large order of {Total}" });
 			ruleSet.Rules.Add(rule);
 			order.RuleElements.Add(ruleSet);
