@@ -72,7 +72,7 @@ namespace IxbeLix.Repository.RuleElements
 		[ModelProperty]
 		public CalcDef NotificationMessage
 		{
-			get { return _notificationMessage ?? (_notificationMessage = new CalcDef(this)); }
+			get { return _notificationMessage ?? (_notificationMessage = new CalcDef(this, FormulaParseFormat.Token)); }
 			set
 			{
 				if (ReferenceEquals(_notificationMessage, value))

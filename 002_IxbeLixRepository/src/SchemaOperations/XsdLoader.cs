@@ -310,7 +310,7 @@ namespace IxbeLix.Repository.SchemaOperations
 				var simpleType = element.TypeDefinition.Type == XsdDirectiveType.SimpleType ? (XsdSimpleType)element.TypeDefinition : null;
 				var complexType = element.TypeDefinition.Type == XsdDirectiveType.ComplexType ?
 						(XsdComplexType)element.TypeDefinition : null;
-				var fieldDataType = simpleType == null ? DataType.Complex : simpleType.DataType;
+				var fieldDataType = simpleType == null ? DataType.Entity : simpleType.DataType;
 				var field = new FieldDefInfo(container.Name, GetValidName(element.QualifiedName.Name, container.Name, peerNames), fieldDataType, element.QualifiedName.Name);
 
 				if(simpleType != null && !simpleType.QualifiedName.IsEmpty)

@@ -27,13 +27,13 @@ namespace IxbeLix.Runtime.Engine.Compiler
         [DebuggerStepThrough]
         private static Dictionary<Guid, Function> CreateDictionaryViaAssemblyWalk()
         {
-            // Assembly.ReflectionOnlyLoad uses metadata in the assembly to generate information about the types
-            //   in the assembly.
+            // The assembly is already loaded for execution; a reflection-only load of it would need each of its
+            //   dependencies preloaded into the reflection-only context as well (Mono refuses the types otherwise).
 
             // |\ Load Type information from our assembly
             IEnumerable<Type> types;
             // |\ Get the current assembly
-            var runtimeAssembly = Assembly.ReflectionOnlyLoad(typeof(FunctionCache).GetTypeInfo().Assembly.FullName);
+            var runtimeAssembly = typeof(FunctionCache).GetTypeInfo().Assembly;
             // GetTypes can fail partway through; the types that did load still form a usable set.
             try
             {
