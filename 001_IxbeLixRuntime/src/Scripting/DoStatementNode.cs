@@ -68,8 +68,7 @@ namespace IxbeLix.Runtime.Scripting
 			ParameterExpression enter = Expression.Variable(typeof(bool));
 			Expression initializeEnter = Expression.Assign(enter, Function.TrueExpression);
 			// The condition is converted to bool after each pass through the body; a continue
-			// jumps to the loop's ContinueLabel at the top and skips this step, so enter keeps its
-			// previous value.
+			// jumps to the ContinueLabel just before this step, so the condition is still tested.
 			Expression assignEnter = Expression.Assign(enter, Expression.Convert(_condition.GetExpression(compiler), typeof(bool)));
 			Expression loop =
 				Expression.Loop(
@@ -77,10 +76,10 @@ namespace IxbeLix.Runtime.Scripting
 						enter,
 						Expression.Block(
 							body,
+							Expression.Label(context.ContinueLabel),
 							assignEnter),
 						Expression.Goto(context.BreakLabel)),
-					context.BreakLabel,
-					context.ContinueLabel);
+					context.BreakLabel);
 			// enter is scoped to this block only, so nested loops each get their own flag.
 			return Expression.Block(new[] { enter }, new[] { initializeEnter, loop });
 		}

@@ -109,17 +109,18 @@ namespace IxbeLix.Runtime.Scripting
 				Expression suffix = forLoop.Suffix != null
 					? forLoop.Suffix.GetExpression(compiler)
 					: Expression.Empty();
-				// continue jumps to the loop top, so the suffix is skipped on a continue.
+				// continue jumps to just before the suffix, so the suffix still runs on a continue.
 				loop =
 					Expression.Loop(
 						Expression.IfThenElse(
 							condition,
 							Expression.Block(
 								body,
+								Expression.Label(fcc.ContinueLabel),
 								suffix,
 								Expression.Empty()),
 							Expression.Goto(fcc.BreakLabel)),
-						fcc.BreakLabel, fcc.ContinueLabel);
+						fcc.BreakLabel);
 				loop = Expression.Block(declExpr, loop);
 			}
 

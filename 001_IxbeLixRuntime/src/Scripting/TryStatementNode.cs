@@ -27,7 +27,7 @@ namespace IxbeLix.Runtime.Scripting
 
 		public override bool HasReturnValue
 		{
-			get { return _stmt.HasReturnValue; }
+			get { return _stmt.HasReturnValue || (_catchClause != null && _catchClause.Statement.HasReturnValue); }
 		}
 
 		public BlockStatementNode Stmt

@@ -9,10 +9,6 @@ namespace IxbeLix.Repository.Infos
         Explicit,
         Finite,
         Infinite,
-        ContainerWalkByRing,
-        /// <summary>
-        /// Like Explicit logic, held logic is placed in a ring instead of running on its own.
-        /// </summary>
-        HoldQueue
+        ContainerWalkByRing
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Xml.Serialization;
 using IxbeLix.Common.Utilities;
+using IxbeLix.Repository.Infos;
+using IxbeLix.Repository.Platforms;
 
 namespace IxbeLix.Repository.UDFs
 {
@@ -10,7 +12,7 @@ namespace IxbeLix.Repository.UDFs
 	/// </summary>
 	[Serializable]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
-	public class UdfLibraryDef : RuleRepositoryDefBase
+	public class UdfLibraryDef : RuleRepositoryDefBase, IPlatformSupport
 	{
 		private UdfDefCollection _userDefinedFunctions;
 
@@ -63,6 +65,21 @@ namespace IxbeLix.Repository.UDFs
 		{
 			foreach (UdfDef udf in UserDefinedFunctions)
 				udf.HandleRuleRefactor(e);
+		}
+
+		/// <summary>
+		/// Rule script functions run in the engine only, so a library is refused when the build is for another
+		/// platform (JavaScript).
+		/// </summary>
+		bool IPlatformSupport.SupportsPlatform(PlatformValidation platform, out BuildErrorMessage error)
+		{
+			if (platform == PlatformValidation.IxbeLix || platform == PlatformValidation.None)
+			{
+				error = null;
+				return true;
+			}
+			error = AuthoringErrorMessages.Factory.PlatformNotSupportedUdf(Name, PlatformValidation.JavaScript.ToString());
+			return false;
 		}
 	}
 }

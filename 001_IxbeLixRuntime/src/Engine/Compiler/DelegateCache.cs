@@ -21,6 +21,10 @@ using IxbeLix.Runtime.Engine.State.Providers;
 using IxbeLix.Runtime.Engine.State.Providers.Collections;
 using IxbeLix.Runtime.Scripting;
 
+// The dynamic methods assembly (see CreateDynamicAssembly) is signed with the embedded
+// IxbeLixDynamicMethodsAssembly.snk; its compiled rule methods call the engine's internal members.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("IxbeLix.DynamicMethods, PublicKey=00240000048000009400000006020000002400005253413100040000010001008f841abed0969f06c7728a392e564ac9c4f60ce8773d6666657fa6a32ac2ec02e3a230df283b32c1707550c23191eead387c9e5b2700a86813489a1372974b24bf61922204b6d7a4a3eecec18be87a4779fa7bdf900d279f1bbec1830c5e1174fde116be501ba497971c975a7c36d7bf7e47ea6cc711a4d6c310941a659c5fc9")]
+
 namespace IxbeLix.Runtime.Engine.Compiler
 {
 	/// <summary>

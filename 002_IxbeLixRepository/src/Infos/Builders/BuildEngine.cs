@@ -2192,7 +2192,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		/// Fields that are calculated and not just-in-time go to the execute list of their own ring
 		/// number. Just-in-time fields, including the partial fields made in
 		/// EnsurePartialValueForEvalInfo, are left out because they are computed on demand. Only
-		/// HoldQueue and Explicit logic is placed in a ring.
+		/// logic that runs automatically (Finite and Infinite) is placed in a ring.
 		/// </summary>
 		internal static void PopulateContainerExecutionRings(BuildTaskFrame parentTaskFrame, BuildEngine engine, ContainerInfo containerInfo)
 		{
@@ -2215,8 +2215,8 @@ namespace IxbeLix.Repository.Infos.Builders
 				{
 					switch (logicInfo.ExecutionModel)
 					{
-						case ExecutionModel.HoldQueue:
-						case ExecutionModel.Explicit:
+						case ExecutionModel.Finite:
+						case ExecutionModel.Infinite:
 						{
 							// Logic with ring number 4 is not executed in ring 4. It goes on the
 							// agenda list of ring 2, and every other ring number executes in its
