@@ -30,7 +30,7 @@ namespace IxbeLix.Example
 			var ruleSet = new RuleSetDef("CheckOrder");
 			var rule = new SimpleRuleDef("LargeOrder", "Total > 100");
 			rule.SubRules.Add(new SetValueActionDef("Discount", "Total * 0.05") { Name = "SetDiscount" });
-			rule.SubRules.Add(new FireNotificationActionDef("LargeOrderNotice") { NotificationMessageText = "Large order of {Total}" });
+			rule.SubRules.Add(new FireNotificationActionDef("LargeOrderNotice") { NotificationMessageText = "Large order of <%Total%>" });
 			ruleSet.Rules.Add(rule);
 			order.RuleElements.Add(ruleSet);
 			ruleApp.Entities.Add(order);
