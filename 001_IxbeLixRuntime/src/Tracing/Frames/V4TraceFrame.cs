@@ -26,15 +26,23 @@ namespace IxbeLix.Runtime.Tracing.Frames
 			= new Dictionary<string, TraceActivityType>
 			{
 				[InstrumentationType.Action.ToString()] = TraceActivityType.ExecuteAction,
-				[InstrumentationType.Expression.ToString()] = TraceActivityType.EvaluateFunction,
+				[InstrumentationType.FunctionExecution.ToString()] = TraceActivityType.EvaluateFunction,
 				[InstrumentationType.ExternalInvokeMethod.ToString()] = TraceActivityType.ExecuteMethodAction,
 				[InstrumentationType.Evaluate.ToString()] = TraceActivityType.EvaluateRule,
-				[InstrumentationType.Execute.ToString()] = TraceActivityType.ProcessElement,
+				[InstrumentationType.ExecutableElement.ToString()] = TraceActivityType.ProcessElement,
 				[InstrumentationType.ModifyValue.ToString()] = TraceActivityType.ValueChanged,
-				[InstrumentationType.ApplyValue.ToString()] = TraceActivityType.ValueSet,
+				[InstrumentationType.ValueWrite.ToString()] = TraceActivityType.ValueSet,
 				[InstrumentationType.TableDrivenOperation.ToString()] = TraceActivityType.DecisionTable,
 				[InstrumentationType.OperationOverride.ToString()] = TraceActivityType.OperationOverride,
-				[InstrumentationType.DependentRuleSets.ToString()] = TraceActivityType.ExecuteMethodAction
+				[InstrumentationType.DependentRuleSets.ToString()] = TraceActivityType.ExecuteMethodAction,
+				[InstrumentationType.Session.ToString()] = TraceActivityType.EngineRequest,
+				[InstrumentationType.AgendaCycle.ToString()] = TraceActivityType.ProcessAgenda,
+				[InstrumentationType.ExclusiveRuleCondition.ToString()] = TraceActivityType.ProcessElement,
+				[InstrumentationType.FunctionArgument.ToString()] = TraceActivityType.EvaluateFunctionArgument,
+				[InstrumentationType.ValueRead.ToString()] = TraceActivityType.GetValue,
+				[InstrumentationType.CollectionMemberAdd.ToString()] = TraceActivityType.MemberAdded,
+				[InstrumentationType.CollectionMemberRemove.ToString()] = TraceActivityType.MemberRemoved,
+				[InstrumentationType.VertexException.ToString()] = TraceActivityType.Error
 			};
 		private ITraceAspectCollection _aspects;
 
@@ -142,7 +150,7 @@ namespace IxbeLix.Runtime.Tracing.Frames
 
 		public TraceActivityType ActivityType => GetActivityType(FrameType);
 
-		public string Name => Aspects.GetAspectValue(nameof(Name));
+		public string Name => Aspects.GetAspectValue(InstrumentationPayloadNames.ExecutableName.ToString());
 
 		public string GetAspectValue(string name)
 		{

@@ -5,7 +5,8 @@ namespace IxbeLix.Common.Instrumentation
 	/// <summary>
 	/// The kinds of instrumented activity. A session asks for a set of them (the values are
 	/// flags); a trace frame records the one kind it stands for. Traces store the names, not the
-	/// numbers.
+	/// numbers. The kinds the engine tests for (ExecuteElement, EvaluateFunction, ...) share the
+	/// bits of the kinds a session requests for a rule trace.
 	/// </summary>
 	[Flags]
 	public enum InstrumentationType : long
@@ -16,21 +17,21 @@ namespace IxbeLix.Common.Instrumentation
 		Session = 1L << 2,
 		AgendaCycle = 1L << 3,
 		ExecutableElement = 1L << 4,
-		ExecuteElement = 1L << 5,
+		ExecuteElement = Receive,
 		ExclusiveRuleCondition = 1L << 6,
-		EvaluateExclusiveRuleCondition = 1L << 7,
+		EvaluateExclusiveRuleCondition = Send,
 		FunctionExecution = 1L << 8,
 		FunctionArgument = 1L << 9,
-		EvaluateFunction = 1L << 10,
-		EvaluateFunctionArgument = 1L << 11,
+		EvaluateFunction = LogicBegin,
+		EvaluateFunctionArgument = LogicEnd,
 		Expression = 1L << 12,
 		ValueRead = 1L << 13,
 		ValueWrite = 1L << 14,
 		E_WRITE = 1L << 15,
 		CollectionMemberAdd = 1L << 16,
 		CollectionMemberRemove = 1L << 17,
-		CollectionMemberAdded = 1L << 18,
-		CollectionMemberRemoved = 1L << 19,
+		CollectionMemberAdded = RecalcCalculatedFields,
+		CollectionMemberRemoved = ValidateMandatoryField,
 		VertexException = 1L << 20,
 		LogicBegin = 1L << 21,
 		LogicEnd = 1L << 22,

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using IxbeLix.Repository;
+using IxbeLix.Repository.Licensing;
+using IxbeLix.Repository.RuleElements;
+using IxbeLix.Runtime;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	/// <summary>
+	/// Rule elements whose executable functions the engine finds by their function id: exclusive rules and
+	/// versioned rules, run in optimized and sequential rule sets. Each test starts behind the licence check:
+	/// it marks the Server product as validated in LicenseValidator.Instance itself.
+	/// </summary>
+	[Collection(SharedLicenseValidatorCollection.Name)]
+	public class RuleElementExecutionTests : IDisposable
+	{
+		private readonly string _path = OrderApp.TempPath(".ruleapp");
+
+		public RuleElementExecutionTests()
+		{
+			var validator = LicenseValidator.Instance;
+			var validated = (List<LicenseKeyType>)typeof(LicenseValidator)
+				.GetField("_validatedProducts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(validator);
+			typeof(LicenseValidator).GetField("_cacheExpirationDateTime", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(validator, (DateTime?)DateTime.Now.AddHours(1));
+			lock (validated)
+				validated.Add(LicenseKeyType.irServer);
+		}
+
+		public void Dispose()
+		{
+			File.Delete(_path);
+		}
+
+		/// <summary>
+		/// An exclusive rule (if / else if / otherwise) over Order.Size, in a rule set of the given run mode.
+		/// </summary>
+		private void SaveSizeRuleApp(RuleSetRunMode mode)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Size", DataType.String));
+			var ruleSet = new RuleSetDef("Classify") { RunMode = mode };
+			var exclusive = new ExclusiveRuleDef("BySize");
+			var large = new SimpleRuleDef("IsLarge", "Total > 100");
+			large.SubRules.Add(new SetValueActionDef("Size", "\"Large\"") { Name = "SetLarge" });
+			var medium = new SimpleRuleDef("IsMedium", "Total > 10");
+			medium.SubRules.Add(new SetValueActionDef("Size", "\"Medium\"") { Name = "SetMedium" });
+			exclusive.Conditions.Add(large);
+			exclusive.Conditions.Add(medium);
+			exclusive.DefaultSubRules.Add(new SetValueActionDef("Size", "\"Small\"") { Name = "SetSmall" });
+			ruleSet.Rules.Add(exclusive);
+			order.RuleElements.Add(ruleSet);
+			ruleApp.SaveToFile(_path);
+		}
+
+		[Theory]
+		[InlineData(RuleSetRunMode.Optimized)]
+		[InlineData(RuleSetRunMode.Sequential)]
+		public void ExclusiveRuleRunsOnlyTheFirstMatchingBranchAndFollowsChanges(RuleSetRunMode mode)
+		{
+			SaveSizeRuleApp(mode);
+
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Price"].SetValue(1m);
+				foreach (var step in new[] { Tuple.Create(500, "Large"), Tuple.Create(50, "Medium"), Tuple.Create(5, "Small") })
+				{
+					entity.Fields["Quantity"].SetValue(step.Item1);
+					session.ApplyRules();
+					Assert.Equal(step.Item2, entity.Fields["Size"].Value.ToObject());
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData(RuleSetRunMode.Optimized)]
+		[InlineData(RuleSetRunMode.Sequential)]
+		public void VersionedRuleRunsTheVersionInEffectOnTheOrderDate(RuleSetRunMode mode)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.UseRuleVersions = true;
+			ruleApp.VersionEffectiveDateFieldName = "OrderDate";
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("OrderDate", DataType.Date));
+			order.Fields.Add(new FieldDef("Rate", DataType.Integer));
+			var ruleSet = new RuleSetDef("Rates") { RunMode = mode };
+			var rate = new LanguageRuleDef("PickRate") { RuleElement = new SetValueActionDef("Rate", "1") { Name = "SetRate1" } };
+			rate.Versions.Add(new RuleElementVersion
+			{
+				Name = "Rate2020",
+				EffectiveDate = new DateTime(2020, 1, 1),
+				RuleElement = new LanguageRuleDef("PickRate") { RuleElement = new SetValueActionDef("Rate", "2") { Name = "SetRate2" } }
+			});
+			ruleSet.Rules.Add(rate);
+			order.RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(new DefReference(ruleApp)))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["OrderDate"].SetValue(new DateTime(2019, 6, 1));
+				session.ApplyRules();
+				Assert.Equal(1, Convert.ToInt32(entity.Fields["Rate"].Value.ToObject()));
+
+				entity.Fields["OrderDate"].SetValue(new DateTime(2021, 6, 1));
+				session.ApplyRules();
+				Assert.Equal(2, Convert.ToInt32(entity.Fields["Rate"].Value.ToObject()));
+			}
+		}
+
+		/// <summary>
+		/// Hands the def to the session as it is: Mono's XmlSerializer cannot write a LanguageRuleDef,
+		/// which the file and in-memory references both do (to save it or to hash its content).
+		/// </summary>
+		private sealed class DefReference : RuleApplicationReference
+		{
+			private readonly RuleApplicationDef _def;
+			private readonly string _id = Guid.NewGuid().ToString("N");
+			public DefReference(RuleApplicationDef def) { _def = def; }
+			public override RuleApplicationDef GetRuleApplicationDef() { return _def; }
+			public override string Id { get { return _id; } }
+			public override bool Equals(RuleApplicationReference other) { return other != null && other.Id == _id; }
+			public override int GetHashCode() { return _id.GetHashCode(); }
+			protected override bool SourceHasChanges() { return false; }
+			protected override bool CanCheckSourceHasChanged { get { return true; } }
+		}
+	}
+}
