@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using IxbeLix.Repository;
+using IxbeLix.Repository.RuleElements;
 
 namespace IxbeLix.Tests
 {
@@ -18,6 +19,24 @@ namespace IxbeLix.Tests
 			order.Fields.Add(new FieldDef("Quantity", DataType.Integer));
 			order.Fields.Add(new FieldDef("Total", "Price * Quantity", DataType.Number));
 			ruleApp.Entities.Add(order);
+			return ruleApp;
+		}
+
+		/// <summary>
+		/// The Order app with a Discount field and rule set CheckOrder, whose rule LargeOrder (Total > 100) sets
+		/// Discount to Total * 0.05 and fires LargeOrderNotice "Large order of <%Total%>".
+		/// </summary>
+		public static RuleApplicationDef CreateWithDiscountRule()
+		{
+			RuleApplicationDef ruleApp = Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Discount", DataType.Number));
+			var ruleSet = new RuleSetDef("CheckOrder");
+			var rule = new SimpleRuleDef("LargeOrder", "Total > 100");
+			rule.SubRules.Add(new SetValueActionDef("Discount", "Total * 0.05") { Name = "SetDiscount" });
+			rule.SubRules.Add(new FireNotificationActionDef("LargeOrderNotice") { NotificationMessageText = "Large order of <%Total%>" });
+			ruleSet.Rules.Add(rule);
+			order.RuleElements.Add(ruleSet);
 			return ruleApp;
 		}
 

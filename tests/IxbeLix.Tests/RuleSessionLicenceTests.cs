@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using IxbeLix.Common.Exceptions;
@@ -17,6 +18,31 @@ namespace IxbeLix.Tests
 		public const string Name = "LicenseValidator.Instance";
 	}
 
+	/// <summary>
+	/// Starts a test behind the licence check, as no product code does: marks the Server product as validated in
+	/// LicenseValidator.Instance, or forgets what earlier tests marked.
+	/// </summary>
+	internal static class ServerLicence
+	{
+		private static List<LicenseKeyType> Validated => (List<LicenseKeyType>)typeof(LicenseValidator)
+			.GetField("_validatedProducts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LicenseValidator.Instance);
+
+		public static void MarkValidated()
+		{
+			// The cache is cleared on the first check unless its expiry lies ahead.
+			typeof(LicenseValidator).GetField("_cacheExpirationDateTime", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(LicenseValidator.Instance, (DateTime?)DateTime.Now.AddHours(1));
+			lock (Validated)
+				Validated.Add(LicenseKeyType.irServer);
+		}
+
+		public static void Forget()
+		{
+			lock (Validated)
+				Validated.Clear();
+		}
+	}
+
 	[Collection(SharedLicenseValidatorCollection.Name)]
 	public class RuleSessionLicenceTests
 	{
@@ -24,11 +50,7 @@ namespace IxbeLix.Tests
 		public void RuleSessionWithoutALicenceIsRefused()
 		{
 			// Products that earlier tests marked as validated are forgotten, so the check runs.
-			var validated = (List<LicenseKeyType>)typeof(LicenseValidator)
-				.GetField("_validatedProducts", BindingFlags.Instance | BindingFlags.NonPublic)
-				.GetValue(LicenseValidator.Instance);
-			lock (validated)
-				validated.Clear();
+			ServerLicence.Forget();
 
 			Assert.Throws<IxbeLixLicenseException>(() => new RuleSession(OrderApp.Create()));
 		}

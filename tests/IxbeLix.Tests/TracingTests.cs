@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Licensing;
-using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing;
 using IxbeLix.Runtime.Tracing.Frames;
@@ -24,24 +21,8 @@ namespace IxbeLix.Tests
 
 		public TracingTests()
 		{
-			var validator = LicenseValidator.Instance;
-			var validated = (List<LicenseKeyType>)typeof(LicenseValidator)
-				.GetField("_validatedProducts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(validator);
-			typeof(LicenseValidator).GetField("_cacheExpirationDateTime", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(validator, (DateTime?)DateTime.Now.AddHours(1));
-			lock (validated)
-				validated.Add(LicenseKeyType.irServer);
-
-			RuleApplicationDef ruleApp = OrderApp.Create();
-			EntityDef order = ruleApp.Entities["Order"];
-			order.Fields.Add(new FieldDef("Discount", DataType.Number));
-			var ruleSet = new RuleSetDef("CheckOrder");
-			var rule = new SimpleRuleDef("LargeOrder", "Total > 100");
-			rule.SubRules.Add(new SetValueActionDef("Discount", "Total * 0.05") { Name = "SetDiscount" });
-			rule.SubRules.Add(new FireNotificationActionDef("LargeOrderNotice") { NotificationMessageText = "Large order of <%Total%>" });
-			ruleSet.Rules.Add(rule);
-			order.RuleElements.Add(ruleSet);
-			ruleApp.SaveToFile(_path);
+			ServerLicence.MarkValidated();
+			OrderApp.CreateWithDiscountRule().SaveToFile(_path);
 		}
 
 		public void Dispose()
