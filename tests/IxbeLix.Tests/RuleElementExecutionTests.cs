@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using IxbeLix.Repository;
-using IxbeLix.Repository.Licensing;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using Xunit;
@@ -22,13 +19,7 @@ namespace IxbeLix.Tests
 
 		public RuleElementExecutionTests()
 		{
-			var validator = LicenseValidator.Instance;
-			var validated = (List<LicenseKeyType>)typeof(LicenseValidator)
-				.GetField("_validatedProducts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(validator);
-			typeof(LicenseValidator).GetField("_cacheExpirationDateTime", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(validator, (DateTime?)DateTime.Now.AddHours(1));
-			lock (validated)
-				validated.Add(LicenseKeyType.irServer);
+			ServerLicence.MarkValidated();
 		}
 
 		public void Dispose()
@@ -70,6 +61,35 @@ namespace IxbeLix.Tests
 				Entity entity = session.CreateEntity("Order");
 				entity.Fields["Price"].SetValue(1m);
 				foreach (var step in new[] { Tuple.Create(500, "Large"), Tuple.Create(50, "Medium"), Tuple.Create(5, "Small") })
+				{
+					entity.Fields["Quantity"].SetValue(step.Item1);
+					session.ApplyRules();
+					Assert.Equal(step.Item2, entity.Fields["Size"].Value.ToObject());
+				}
+			}
+		}
+
+		[Fact]
+		public void OptimizedRuleRunsItsActionsAgainWhenItsConditionTurnsTrueAgain()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Size", DataType.String));
+			var ruleSet = new RuleSetDef("Classify") { RunMode = RuleSetRunMode.Optimized };
+			var large = new SimpleRuleDef("IsLarge", "Total > 100");
+			large.SubRules.Add(new SetValueActionDef("Size", "\"Large\"") { Name = "SetLarge" });
+			var small = new SimpleRuleDef("IsSmall", "Total <= 100");
+			small.SubRules.Add(new SetValueActionDef("Size", "\"Small\"") { Name = "SetSmall" });
+			ruleSet.Rules.Add(large);
+			ruleSet.Rules.Add(small);
+			order.RuleElements.Add(ruleSet);
+			ruleApp.SaveToFile(_path);
+
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Price"].SetValue(1m);
+				foreach (var step in new[] { Tuple.Create(150, "Large"), Tuple.Create(50, "Small"), Tuple.Create(150, "Large") })
 				{
 					entity.Fields["Quantity"].SetValue(step.Item1);
 					session.ApplyRules();

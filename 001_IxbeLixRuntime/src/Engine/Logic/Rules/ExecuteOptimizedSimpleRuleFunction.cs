@@ -197,6 +197,9 @@ namespace IxbeLix.Runtime.Engine.Logic.Rules
             // changed.
             container.GetElement(logicInfo).SetValue(null, noDepsScope, frameId, stack);
             ((IExecutableElement) logicInfoStateElement.Value).PersistDependencies(new List<IStateElement>(), false, scope, frameId, stack);
+            // Persisting marks the element current; it is marked dirty again so it runs when its
+            // branch is taken again (a current dependency owner is skipped by CanExecute).
+            logicInfoStateElement.Value.IsDirty = true;
 
             scope.Engine.SessionState.RemoveFromAgenda((IExecutableElement) logicInfoStateElement.Value);
         }
