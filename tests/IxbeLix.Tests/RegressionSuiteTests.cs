@@ -1,8 +1,10 @@
+using System;
 using System.IO;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Regression;
 using IxbeLix.Repository.Regression.Exceptions;
+using IxbeLix.Runtime;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -99,6 +101,62 @@ namespace IxbeLix.Tests
 			return storage == "directory"
 				? new DirectoryTestSuitePersistenceProvider(location)
 				: (TestSuitePersistenceProvider)new ZipFileTestSuitePersistenceProvider(location);
+		}
+	}
+
+	/// <summary>
+	/// The data-state half of running a test: the project holds no suite runner, so this goes the way a tester
+	/// joins a data state to a session (session state kept as the data state's test scenario, loaded into a new session).
+	/// </summary>
+	[Collection(SharedLicenseValidatorCollection.Name)]
+	public class RegressionDataStateTests : IDisposable
+	{
+		private readonly string _path = OrderApp.TempPath(".ruleapp");
+		private readonly string _suitePath = OrderApp.TempPath(".testsuite");
+
+		public RegressionDataStateTests()
+		{
+			ServerLicence.MarkValidated();
+			OrderApp.CreateWithDiscountRule().SaveToFile(_path);
+		}
+
+		public void Dispose()
+		{
+			File.Delete(_path);
+			File.Delete(_suitePath);
+		}
+
+		[Fact]
+		public void DataStateScenarioSavedInASuiteLoadsIntoANewSessionAsItsRootEntity()
+		{
+			TestSuiteDef suite = TestSuiteDef.Create();
+			suite.Settings.Name = "Orders";
+			var dataState = new DataStateDef { DisplayName = "Five at 30", RootEntityName = "Order" };
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			using (var scenario = new MemoryStream())
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.SaveState(scenario, false, order);
+				scenario.Position = 0;
+				dataState.LoadTestScenario(scenario);
+			}
+			suite.RootDataFolder.Members.Add(dataState);
+			suite.SaveAs(new ZipFileTestSuitePersistenceProvider(_suitePath));
+
+			DataStateDef loaded = TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(_suitePath)).GetDataState(dataState.Guid);
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			using (var scenario = new MemoryStream())
+			{
+				loaded.SaveTestScenario(scenario);
+				scenario.Position = 0;
+				var order = Assert.IsType<Entity>(session.LoadState(scenario));
+				session.ApplyRules();
+
+				Assert.Equal(150m, Convert.ToDecimal(order.Fields["Total"].Value.ToObject()));
+				Assert.Equal("Large order of 150", Assert.Single(session.GetNotifications()).Message);
+			}
 		}
 	}
 }

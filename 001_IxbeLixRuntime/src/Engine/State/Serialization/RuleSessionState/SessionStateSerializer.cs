@@ -27,10 +27,10 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
         }
 
         private static bool ReadTestScenarioVersion(Stream stream, out Stream xmlStream, out uint version) {
-            // The total is 1 key byte, 1 length byte and 18 bytes of TestScenarioHeader. This
-            // relies on the header staying 18 characters long, so that its length fits in a single
+            // The total is 1 key byte, 1 length byte and 19 bytes of TestScenarioHeader. This
+            // relies on the header staying 19 characters long, so that its length fits in a single
             // varint byte.
-            const int headerLength = 20;
+            const int headerLength = 21;
             // reading based on test scenario header serialized memory stream write
             // (1 << 3) | 2 ==> fieldnumber 1, wiretype string
             // TestScenarioHeader string value length, TestScenarioHeader
@@ -40,7 +40,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState {
             // here, header length was hard coded to the expected length of the header:
             // 1 key
             // 1 header length
-            // 18 header string
+            // 19 header string
             byte[] headerBytes = new byte[headerLength];
             var firstStream = new MemoryStream(headerBytes.Length);
             int read = stream.Read(headerBytes, 0, headerLength);

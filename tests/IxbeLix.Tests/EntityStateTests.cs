@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using IxbeLix.Repository;
+using IxbeLix.Runtime;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	/// <summary>
+	/// An entity's state read out of one session and an entity created from it in another, as a caller passes
+	/// state between sessions. Each test starts behind the licence check.
+	/// </summary>
+	[Collection(SharedLicenseValidatorCollection.Name)]
+	public class EntityStateTests : IDisposable
+	{
+		private readonly string _path = OrderApp.TempPath(".ruleapp");
+
+		public EntityStateTests()
+		{
+			ServerLicence.MarkValidated();
+			OrderApp.CreateWithDiscountRule().SaveToFile(_path);
+		}
+
+		public void Dispose()
+		{
+			File.Delete(_path);
+		}
+
+		[Theory]
+		[InlineData(EntityStateType.Xml)]
+		[InlineData(EntityStateType.Json)]
+		public void EntityCreatedFromStateKeepsFieldValuesAndRulesApplyAgain(EntityStateType stateType)
+		{
+			string state;
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.ApplyRules();
+				state = stateType == EntityStateType.Xml ? order.GetXml() : order.GetJson();
+			}
+
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity order = session.CreateEntity("Order", state, stateType);
+				Assert.Equal(30m, Convert.ToDecimal(order.Fields["Price"].Value.ToObject()));
+				Assert.Equal(5, Convert.ToInt32(order.Fields["Quantity"].Value.ToObject()));
+				order.Fields["Quantity"].SetValue(4);
+				session.ApplyRules();
+
+				Assert.Equal(120m, Convert.ToDecimal(order.Fields["Total"].Value.ToObject()));
+				Assert.Equal(6m, Convert.ToDecimal(order.Fields["Discount"].Value.ToObject()));
+				Assert.Equal("Large order of 120", session.GetNotifications().Single().Message);
+			}
+		}
+
+		[Fact]
+		public void EntityStateCarriesCollectionMembersWithTheirFieldValues()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			line.Fields.Add(new FieldDef("Doubled", "Amount * 2", DataType.Number));
+			ruleApp.Entities.Add(line);
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+
+			string state;
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				var lines = (EntityCollection)order.Collections["Lines"];
+				foreach (decimal amount in new[] { 3m, 4m })
+				{
+					Entity member = session.CreateEntity("Line");
+					member.Fields["Amount"].SetValue(amount);
+					lines.Add(member);
+				}
+				state = order.GetXml();
+			}
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order", state);
+				session.ApplyRules();
+				Collection lines = order.Collections["Lines"];
+
+				Assert.Equal(new[] { 3m, 4m }, lines.Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
+				Assert.Equal(new[] { 6m, 8m }, lines.Select(m => Convert.ToDecimal(m.Fields["Doubled"].Value.ToObject())));
+			}
+		}
+	}
+}
