@@ -74,6 +74,14 @@ namespace IxbeLix.Runtime.Scripting
                 // conversion used for the other comparisons.
                 case ExpressionType.Equal:
                     return MetaObjectBase.BindBinary(binder, this, arg);
+                // Adding text joins the value's ToString with the text, e.g. true + "a" gives "Truea".
+                case ExpressionType.Add:
+                    if (arg.LimitType != typeof(string))
+                        return base.BindBinaryOperation(binder, arg);
+                    result = StringMetaObject.Expressions.ConcatExpression(
+                        Expression.Call(BindingUtils.GetLimitExpression(this), typeof(object).GetMethod("ToString")),
+                        StringMetaObject.Expressions.ToStringExpression(arg.Expression));
+                    break;
                 case ExpressionType.NotEqual:
                     // Both sides are converted to decimal, so comparisons such as true > false
                     // hold whenever the numeric forms of the values differ that way.

@@ -139,7 +139,7 @@ namespace IxbeLix.Runtime.Scripting
                 var concatMethod = typeof(string).GetMethod("Concat", new[] { typeof(string), typeof(string) });
                 var thisAsObjCall = BindingUtils.GetLimitExpression(this);
                 var thisToString = ExpressionFactory.Call(thisAsObjCall, typeof(object).GetMethod("ToString"));
-                var concatExpression = ExpressionFactory.Call(concatMethod, thisToString, rhs.Expression);
+                var concatExpression = ExpressionFactory.Call(concatMethod, thisToString, StringMetaObject.Expressions.ToStringExpression(rhs.Expression));
                 return new DynamicMetaObject(
                     concatExpression,
                     Restrictions.Merge(BindingUtils.GetTypeRestriction(rhs)));

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 using IxbeLix.Common.Utilities;
+using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.RuleElements;
 
 namespace IxbeLix.Repository.DecisionTables
@@ -94,7 +96,8 @@ namespace IxbeLix.Repository.DecisionTables
 		/// <summary>
 		/// Builds the rule the decision stands for: a rule whose condition joins the conditions of
 		/// the decision's condition values with "and" ("true" when there are none), and whose sub
-		/// rules are its actions.
+		/// rules are its actions. Cells are read as the decision table loader reads them: a condition
+		/// cell is a value of its column's field type, an action cell a value or an expression token.
 		/// </summary>
 		public RuleElementDef CreateRepositoryRule()
 		{
@@ -114,7 +117,8 @@ namespace IxbeLix.Repository.DecisionTables
 				if (index < 0)
 					continue;
 
-				string condition = BuildCondition(column.TargetExpression, column.ConditionValues[index], listSeparator);
+				bool targetIsString = table.ThisEntity?.Fields[column.TargetExpression]?.DataType == DataType.String;
+				string condition = BuildCondition(column.TargetExpression, targetIsString, column.ConditionValues[index], listSeparator);
 				if (!string.IsNullOrEmpty(condition))
 					conditions.Add("(" + condition + ")");
 			}
@@ -139,29 +143,30 @@ namespace IxbeLix.Repository.DecisionTables
 			return rule;
 		}
 
-		private static string BuildCondition(string target, ConditionValueDef value, string listSeparator)
+		private static string BuildCondition(string target, bool targetIsString, ConditionValueDef value, string listSeparator)
 		{
 			string operand = DecisionTableDef.GetExpressionStringFromInvariantCulture(value.Tokens[Literals.Value]);
+			Func<string, string> literal = text => DecisionTableConditionInfo.ParseLiteralExpressionForTypedComparison(targetIsString, text).BuildNodeExpression();
 			switch (value.ConditionType)
 			{
 				case ConditionTypes.EqualTo:
-					return target + " = " + operand;
+					return target + " = " + literal(operand);
 				case ConditionTypes.NotEqualTo:
-					return target + " <> " + operand;
+					return target + " <> " + literal(operand);
 				case ConditionTypes.GreaterThan:
-					return target + " > " + operand;
+					return target + " > " + literal(operand);
 				case ConditionTypes.EqualToOrGreaterThan:
-					return target + " >= " + operand;
+					return target + " >= " + literal(operand);
 				case ConditionTypes.LessThan:
-					return target + " < " + operand;
+					return target + " < " + literal(operand);
 				case ConditionTypes.EqualToOrLessThan:
-					return target + " <= " + operand;
+					return target + " <= " + literal(operand);
 				case ConditionTypes.Between:
 					return "IsBetween(" + target + listSeparator
-						+ DecisionTableDef.GetExpressionStringFromInvariantCulture(value.Tokens[Literals.Value1]) + listSeparator
-						+ DecisionTableDef.GetExpressionStringFromInvariantCulture(value.Tokens[Literals.Value2]) + ")";
+						+ literal(DecisionTableDef.GetExpressionStringFromInvariantCulture(value.Tokens[Literals.Value1])) + listSeparator
+						+ literal(DecisionTableDef.GetExpressionStringFromInvariantCulture(value.Tokens[Literals.Value2])) + ")";
 				case ConditionTypes.Among:
-					return "IsMatch(" + target + listSeparator + operand + ")";
+					return "IsMatch(" + target + listSeparator + string.Join(listSeparator, operand.Split(listSeparator[0]).Select(literal)) + ")";
 				case ConditionTypes.Expression:
 					return operand;
 				default:
@@ -178,7 +183,7 @@ namespace IxbeLix.Repository.DecisionTables
 			switch (value.ActionType)
 			{
 				case ActionTypes.SetValue:
-					return new SetValueActionDef(column.FieldName, text);
+					return new SetValueActionDef(column.FieldName, null) { Value = DecisionTableActionInfo.Loader.CreateSetValueSourceValueCalcDef(text) };
 				case ActionTypes.Notification:
 					var notification = new FireNotificationActionDef(column.FieldName);
 					notification.NotificationMessage.FormulaParseFormat = FormulaParseFormat.Token;

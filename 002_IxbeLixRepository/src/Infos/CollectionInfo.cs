@@ -88,5 +88,12 @@ namespace IxbeLix.Repository.Infos
         {
             return this.MemberDataType.SupportsAssignmentFrom(info);
         }
+
+        protected override bool TryGetIxbeLixDataType(out IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState.IxbeLixDataType ixbeLixDataType)
+        {
+            // Saved state holds a collection as the load sequences of its members.
+            ixbeLixDataType = IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState.IxbeLixDataType.CONTAINER;
+            return true;
+        }
     }
 }

@@ -590,6 +590,13 @@ namespace IxbeLix.Repository.Infos
       return false;
     }
 
+    protected override bool TryGetIxbeLixDataType(out IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState.IxbeLixDataType ixbeLixDataType)
+    {
+      // Saved state holds an entity field as the load sequence of its container.
+      ixbeLixDataType = IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState.IxbeLixDataType.CONTAINER;
+      return true;
+    }
+
     public virtual bool TryBuildEvalToLogicalParent(BuildEngine engine, out EvalInfo evalInfo)
     {
       if (HasParentContainerField)

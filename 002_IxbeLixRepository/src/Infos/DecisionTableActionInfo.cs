@@ -222,7 +222,7 @@ namespace IxbeLix.Repository.Infos
                 return actionInfo;
             }
 
-            private static CalcDef CreateSetValueSourceValueCalcDef(string value)
+            internal static CalcDef CreateSetValueSourceValueCalcDef(string value)
             {
                 CalcDef sourceValueCalcDef = new CalcDef
                 {

@@ -147,7 +147,7 @@ namespace IxbeLix.Repository.Infos
 				case ConditionTypes.EqualToOrLessThan:
 				case ConditionTypes.EqualToOrGreaterThan:
 				{
-					LiteralNode rhsExpressionNode = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType, this.ComparisonValueExpression);
+					LiteralNode rhsExpressionNode = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, this.ComparisonValueExpression);
 					this.RhsArgumentEval = engine.BuildEvalInfo(taskFrame, schemaContext, rhsExpressionNode);
 					engine.EnsureEvalTypesSupportScalarComparison(linkedFieldEval, this.RhsArgumentEval);
 
@@ -180,8 +180,8 @@ namespace IxbeLix.Repository.Infos
 				}
 				case ConditionTypes.Between:
 				{
-					LiteralNode lower = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType, this.ComparisonValueExpression);
-					LiteralNode upper = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType, this.ComparisonBetweenRhsExpression);
+					LiteralNode lower = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, this.ComparisonValueExpression);
+					LiteralNode upper = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, this.ComparisonBetweenRhsExpression);
 
 					// String bounds are wrapped in quotes so they parse as string literals. Other
 					// values are inserted as their literal text.
@@ -206,7 +206,7 @@ namespace IxbeLix.Repository.Infos
 					string[] values = this.ComparisonValueExpression.Split(listSeparator[0]);
 					for(int i = 0; i < values.Length; ++i)
 					{
-						LiteralNode literal = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType, values[i]);
+						LiteralNode literal = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, values[i]);
 						// BUG:  This writes the actual string literal rather than the string decoded value
 						// and will not work if the string value includes special characters like quote or list separator
 						values[i] = literal.DataType == DataType.String ? ("\"" + literal.LiteralStringValue + "\"") : literal.LiteralStringValue;
@@ -268,9 +268,9 @@ namespace IxbeLix.Repository.Infos
 		/// integer, then decimal, then bool, then date. For example, "5" becomes an integer and
 		/// "5.0" a decimal. Text that matches none of these falls back to a string.
 		/// </summary>
-		static LiteralNode ParseLiteralExpressionForTypedComparison(DataTypeInfo lhsDataType, string rhsExpression)
+		internal static LiteralNode ParseLiteralExpressionForTypedComparison(bool lhsIsString, string rhsExpression)
 		{
-			if (lhsDataType.IsString)
+			if (lhsIsString)
 			{
 				return new LiteralString(rhsExpression);
 			}

@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.Xml.Serialization;
+using IxbeLix.Shared;
 
 namespace IxbeLix.Repository.UDFs
 {
@@ -23,7 +25,26 @@ namespace IxbeLix.Repository.UDFs
 		[XmlAttribute]
 		public string AssemblyName { get; set; }
 
+		private string _fullTypeName;
+
+		/// <summary>
+		/// The CLR type's full name; with no assembly type named, the CLR type of the rule data type.
+		/// </summary>
 		[XmlAttribute]
-		public string FullTypeName { get; set; }
+		public string FullTypeName
+		{
+			get { return _fullTypeName ?? (string.IsNullOrEmpty(AssemblyName) ? TypeUtils.GetTypeFromEnumTypeEquivalent(DataType)?.FullName : null); }
+			set { _fullTypeName = value; }
+		}
+
+		/// <summary>
+		/// Only a named type is written; the data type's own CLR type follows from DataType.
+		/// </summary>
+		[XmlIgnore, EditorBrowsable(EditorBrowsableState.Never)]
+		public bool FullTypeNameSpecified
+		{
+			get { return _fullTypeName != null; }
+			set { }
+		}
 	}
 }

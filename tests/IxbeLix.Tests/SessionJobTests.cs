@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.Linq;
+using IxbeLix.Repository;
+using IxbeLix.Repository.DecisionTables;
+using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.UDFs;
+using IxbeLix.Runtime;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	/// <summary>
+	/// Rule session jobs of issue 9, run as a caller runs them. Each test starts behind the licence check:
+	/// it marks the Server product as validated in LicenseValidator.Instance itself.
+	/// </summary>
+	[Collection(SharedLicenseValidatorCollection.Name)]
+	public class SessionJobTests
+	{
+		public SessionJobTests()
+		{
+			ServerLicence.MarkValidated();
+		}
+
+		[Fact]
+		public void SavedStateWithEntityFieldAndCollectionLoadsIntoANewSession()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var customer = new EntityDef("Customer");
+			customer.Fields.Add(new FieldDef("Name", DataType.String));
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(customer);
+			ruleApp.Entities.Add(line);
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Customer", DataType.Entity, "Customer"));
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			var state = new MemoryStream();
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				((EntityField)order.Fields["Customer"]).InitializeWithNewEntity().Fields["Name"].SetValue("Ann");
+				var lines = (EntityCollection)order.Collections["Lines"];
+				foreach (decimal amount in new[] { 3m, 4m })
+				{
+					Entity member = session.CreateEntity("Line");
+					member.Fields["Amount"].SetValue(amount);
+					lines.Add(member);
+				}
+				session.SaveState(state, false, order);
+			}
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				state.Position = 0;
+				var order = (Entity)session.LoadState(state);
+				session.ApplyRules();
+
+				Assert.Equal(150m, Convert.ToDecimal(order.Fields["Total"].Value.ToObject()));
+				Assert.Equal("Ann", order.Fields["Customer"].Value.ToEntity().Fields["Name"].Value.ToString());
+				Assert.Equal(new[] { 3m, 4m }, order.Collections["Lines"].Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
+			}
+		}
+
+		[Fact]
+		public void UdfTypedByRuleDataTypesIsCalledFromAFormula()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var udf = new UdfDef("Discount") { ReturnTypeInfo = new UdfTypeInfo { DataType = DataType.Number } };
+			udf.FunctionBody.FormulaText = "if (quantity > 3)\n\treturn price * quantity * 0.1;\nreturn 0;";
+			udf.FunctionArguments.Add(new UdfArgumentDef("price") { ArgumentTypeInfo = new UdfTypeInfo { DataType = DataType.Number } });
+			udf.FunctionArguments.Add(new UdfArgumentDef("quantity") { ArgumentTypeInfo = new UdfTypeInfo { DataType = DataType.Integer } });
+			AddLibrary(ruleApp, udf);
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Discount", "Lib.Discount(Price, Quantity)", DataType.Number));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.ApplyRules();
+				Assert.Equal(15m, Convert.ToDecimal(order.Fields["Discount"].Value.ToObject()));
+				order.Fields["Quantity"].SetValue(2);
+				session.ApplyRules();
+				Assert.Equal(0m, Convert.ToDecimal(order.Fields["Discount"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void ScriptAddsTextToIntegersAndBooleansAsText()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var udf = new UdfDef("Label") { ReturnTypeInfo = new UdfTypeInfo { DataType = DataType.String } };
+			udf.FunctionBody.FormulaText = "return 1 + 'a' + ',' + (true + 'b');";
+			AddLibrary(ruleApp, udf);
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Label", "Lib.Label()", DataType.String));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				session.ApplyRules();
+				Assert.Equal("1a,Trueb", order.Fields["Label"].Value.ToString());
+			}
+		}
+
+		private static void AddLibrary(RuleApplicationDef ruleApp, UdfDef udf)
+		{
+			var library = new UdfLibraryDef("Lib");
+			library.UserDefinedFunctions.Add(udf);
+			ruleApp.UdfLibraries.Add(library);
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void DecisionTableReadsItsCellsAsValuesInBothModes(bool useCompatibilityMode)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Grade", DataType.String));
+			order.Fields.Add(new FieldDef("Discount", DataType.Number));
+			var table = new DecisionTableDef { Name = "Discounts", UseCompatibilityMode = useCompatibilityMode };
+			var grade = new ConditionDimensionDef { Name = "Grade", TargetExpression = "Grade" };
+			var quantity = new ConditionDimensionDef { Name = "Quantity", TargetExpression = "Quantity" };
+			var discount = new ActionDimensionDef { FieldName = "Discount", ActionValues = new ActionValueDefCollection() };
+			table.Conditions.Add(grade);
+			table.Conditions.Add(quantity);
+			table.Actions.Add(discount);
+			AddRow(table, "<%Total * 0.1%>", ConditionTypes.GreaterThan);
+			AddRow(table, "5", ConditionTypes.EqualToOrLessThan);
+			var ruleSet = new RuleSetDef("SetDiscount");
+			ruleSet.Rules.Add(table);
+			order.RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Grade"].SetValue("N");
+				entity.Fields["Price"].SetValue(30m);
+				entity.Fields["Quantity"].SetValue(5);
+				session.ApplyRules();
+				Assert.Equal(15m, Convert.ToDecimal(entity.Fields["Discount"].Value.ToObject()));
+				entity.Fields["Quantity"].SetValue(2);
+				session.ApplyRules();
+				Assert.Equal(5m, Convert.ToDecimal(entity.Fields["Discount"].Value.ToObject()));
+			}
+		}
+
+		/// <summary>
+		/// A row: Grade equal to N, Quantity compared with 3, Discount set to the action cell.
+		/// </summary>
+		private static void AddRow(DecisionTableDef table, string action, ConditionTypes quantityComparison)
+		{
+			var row = new DecisionDef();
+			var gradeValue = new ConditionValueDef { ConditionType = ConditionTypes.EqualTo };
+			gradeValue.Tokens[Literals.Value] = "N";
+			var quantityValue = new ConditionValueDef { ConditionType = quantityComparison };
+			quantityValue.Tokens[Literals.Value] = "3";
+			var actionValue = new ActionValueDef();
+			actionValue.Tokens[Literals.Value] = action;
+			table.Conditions[0].ConditionValues.Add(gradeValue);
+			table.Conditions[1].ConditionValues.Add(quantityValue);
+			table.Actions[0].ActionValues.Add(actionValue);
+			row.ConditionNodes.Add(new ConditionNodeDef(table.Conditions[0].DimensionID, gradeValue.ValueID));
+			row.ConditionNodes.Add(new ConditionNodeDef(table.Conditions[1].DimensionID, quantityValue.ValueID));
+			row.ActionNodes.Add(new ActionNodeDef(table.Actions[0].DimensionID, actionValue.ValueID));
+			table.Decisions.Add(row);
+		}
+
+		[Fact]
+		public void InvokeEntityMethodCallsTheMethodOfTheBoundObject()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var item = new EntityDef("Item");
+			item.Fields.Add(new FieldDef("Name", DataType.String));
+			ruleApp.Entities.Add(item);
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Item", DataType.Entity, "Item"));
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Description", "InvokeEntityMethod(Item, \"Describe\", \"big\")", DataType.String));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				var orders = new[] { "lamp", "desk" }.Select(name =>
+				{
+					Entity order = session.CreateEntity("Order");
+					((EntityField)order.Fields["Item"]).InitializeWithNewEntity(new Product { Name = name });
+					return order;
+				}).ToArray();
+				session.ApplyRules();
+
+				Assert.Equal(new[] { "big lamp", "big desk" }, orders.Select(order => order.Fields["Description"].Value.ToString()));
+			}
+		}
+
+		public class Product
+		{
+			public string Name { get; set; }
+
+			public string Describe(string size)
+			{
+				return size + " " + Name;
+			}
+		}
+	}
+}
