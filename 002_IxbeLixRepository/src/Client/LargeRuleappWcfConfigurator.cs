@@ -9,10 +9,11 @@ namespace IxbeLix.Repository.Client
         {
             foreach (var operation in endpoint.Contract.Operations)
             {
-                // Find returns null if an operation lacks the serializer behavior, and the next
-                // line would then throw.
+                // Find returns null if an operation lacks the serializer behavior (Mono's contract
+                // description carries none); such an operation keeps its default limit.
                 var dcsOperationBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
-                dcsOperationBehavior.MaxItemsInObjectGraph = maxItemsInObjectGraph;
+                if (dcsOperationBehavior != null)
+                    dcsOperationBehavior.MaxItemsInObjectGraph = maxItemsInObjectGraph;
             }
         }
 

@@ -1,0 +1,35 @@
+// Stand-in for the rule catalog server (see README): opens the catalog service on a WCF ServiceHost.
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using IxbeLix.Repository.Client;
+using IxbeLix.Repository.Service;
+
+namespace IxbeLix.CatalogServer
+{
+	/// <summary>
+	/// Hosts ICatalogServiceContract at an http address with the binding the client itself uses
+	/// for it, over an empty catalog with one administrator.
+	/// </summary>
+	public static class CatalogHost
+	{
+		/// <summary>
+		/// The object graph limit the host sets on its serializers and tells clients through
+		/// GetMaxItemsInObjectGraph.
+		/// </summary>
+		public const int MaxItemsInObjectGraph = int.MaxValue;
+
+		/// <summary>
+		/// Disposing the returned host closes it.
+		/// </summary>
+		public static IDisposable Open(Uri address, string adminName, string adminPassword)
+		{
+			var service = new CatalogService(new CatalogStore(adminName, adminPassword));
+			var host = new ServiceHost(service, address);
+			ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(ICatalogServiceContract), CatalogProxyFactory.GetWcfEndpointBinding(address), "");
+			LargeRuleappWcfConfigurator.Configure(endpoint, MaxItemsInObjectGraph);
+			host.Open();
+			return host;
+		}
+	}
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using IxbeLix.CatalogServer;
+using IxbeLix.Common.Exceptions;
+using IxbeLix.Repository;
+using IxbeLix.Repository.Client;
+using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.Service;
+using IxbeLix.Runtime;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	/// <summary>
+	/// The stand-in catalog server, opened in-process on a free localhost port with one administrator.
+	/// </summary>
+	public sealed class CatalogFixture : IDisposable
+	{
+		public const string Admin = "admin";
+		public const string Password = "s3cret";
+		public readonly Uri Uri;
+		private readonly IDisposable _host;
+
+		public CatalogFixture()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			Uri = new Uri("http://localhost:" + port + "/catalog/");
+			_host = CatalogHost.Open(Uri, Admin, Password);
+		}
+
+		public RuleCatalogConnection Connect(string password = Password)
+		{
+			return new RuleCatalogConnection(Uri, TimeSpan.FromSeconds(30), Admin, password, RuleCatalogAuthenticationType.BuiltIn);
+		}
+
+		public void Dispose()
+		{
+			_host.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// The catalog client's jobs, run against the stand-in catalog server as a caller runs them.
+	/// </summary>
+	public class CatalogTests : IClassFixture<CatalogFixture>
+	{
+		private readonly CatalogFixture _catalog;
+
+		public CatalogTests(CatalogFixture catalog)
+		{
+			_catalog = catalog;
+		}
+
+		[Fact]
+		public void LogInWithTheRightPasswordServesTheUser()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				Assert.Equal(CatalogFixture.Admin, connection.GetUserByName(CatalogFixture.Admin).Name);
+			}
+		}
+
+		[Fact]
+		public void LogInWithAWrongPasswordIsRefused()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect("wrong"))
+			{
+				Assert.Throws<AuthenticationException>(() => connection.GetUserByName(CatalogFixture.Admin));
+			}
+		}
+
+		[Fact]
+		public void CheckedInRevisionsAreServedByRevisionAndLabel()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				RuleApplicationDef ruleApp = OrderApp.Create();
+				ruleApp.Name = "Revisions";
+				ruleApp = connection.CreateRuleApplication(ruleApp, "Order");
+				connection.CheckoutRuleApplication(ruleApp, true, "Discount");
+				ruleApp.Entities["Order"].Fields.Add(new FieldDef("Discount", DataType.Number));
+				ruleApp = connection.Checkin(connection.Save(ruleApp), "Discount added");
+				connection.CreateLabel("Released", "");
+				connection.ApplyLabel(connection.GetSpecificRuleAppRevision(ruleApp.Guid, 1), "Released");
+
+				Assert.Equal(2, ruleApp.PublicRevision);
+				Assert.Equal(4, connection.GetLatestRuleAppRevision("Revisions").Entities["Order"].Fields.Count);
+				Assert.Equal(3, connection.GetSpecificRuleAppRevision(ruleApp.Guid, 1).Entities["Order"].Fields.Count);
+				RuleApplicationDef released = connection.GetRuleAppByLabel(ruleApp.Guid, "Released");
+				Assert.Equal(1, released.PublicRevision);
+				Assert.Equal(3, released.Entities["Order"].Fields.Count);
+			}
+		}
+
+		[Fact]
+		public void AnUnknownRuleApplicationIsRefused()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				Assert.ThrowsAny<RuleException>(() => connection.GetRuleAppRef("NoSuchApp"));
+				Assert.ThrowsAny<RuleException>(() => connection.GetLatestRuleAppRevision(Guid.NewGuid()));
+			}
+		}
+	}
+
+	/// <summary>
+	/// Rule sessions over rule applications in the stand-in catalog; each test starts behind the licence check.
+	/// </summary>
+	[Collection(SharedLicenseValidatorCollection.Name)]
+	public class CatalogRuleSessionTests : IClassFixture<CatalogFixture>
+	{
+		private readonly CatalogFixture _catalog;
+
+		public CatalogRuleSessionTests(CatalogFixture catalog)
+		{
+			_catalog = catalog;
+			ServerLicence.MarkValidated();
+		}
+
+		/// <summary>
+		/// Revision 1 (labelled Tested) gives a 5% discount, revision 2 a 10% one.
+		/// </summary>
+		[Fact]
+		public void RuleSessionsRunTheLatestAGivenAndALabelledRevision()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+				ruleApp.Name = "Discounts";
+				ruleApp = connection.CreateRuleApplication(ruleApp, "5%");
+				connection.CreateLabel("Tested", "");
+				connection.ApplyLabel(ruleApp, "Tested");
+				connection.CheckoutRuleApplication(ruleApp, true, "10%");
+				((SetValueActionDef)ruleApp.LookupItemByFullName("Discounts.Order.CheckOrder.LargeOrder.SetDiscount")).Value.FormulaText = "Total * 0.1";
+				connection.Checkin(ruleApp, "10%");
+			}
+
+			string uri = _catalog.Uri.ToString();
+			Assert.Equal(15m, Discount(new CatalogRuleApplicationReference(uri, "Discounts", CatalogFixture.Admin, CatalogFixture.Password)));
+			Assert.Equal(7.5m, Discount(new CatalogRuleApplicationReference(uri, "Discounts", CatalogFixture.Admin, CatalogFixture.Password, 1)));
+			Assert.Equal(7.5m, Discount(new CatalogRuleApplicationReference(uri, "Discounts", CatalogFixture.Admin, CatalogFixture.Password, "Tested")));
+		}
+
+		private static decimal Discount(CatalogRuleApplicationReference reference)
+		{
+			using (var session = new RuleSession(reference))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.ApplyRules();
+				return Convert.ToDecimal(order.Fields["Discount"].Value.ToObject());
+			}
+		}
+	}
+}
