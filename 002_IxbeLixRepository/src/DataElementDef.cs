@@ -10,6 +10,7 @@ namespace IxbeLix.Repository
 	/// Base class for the data elements of a rule application: tables, value lists, queries, XML
 	/// documents and data folders.
 	/// </summary>
+	[XmlInclude(typeof(TableDef)), XmlInclude(typeof(ValueLists.InlineValueListDef)), XmlInclude(typeof(ValueLists.SqlValueListDef)), XmlInclude(typeof(SqlQueryDef)), XmlInclude(typeof(XmlDocumentDef)), XmlInclude(typeof(XPathQueryDef)), XmlInclude(typeof(RestOperationDef)), XmlInclude(typeof(DataFolderDef)), XmlInclude(typeof(ListDef))]
 	[Serializable]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public abstract class DataElementDef : RuleRepositoryDefBase, IPlatformSupport

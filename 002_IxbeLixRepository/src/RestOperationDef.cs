@@ -112,7 +112,7 @@ namespace IxbeLix.Repository
 		{
 			if (IxbeLix.Common.Utilities.ReflectionUtils.IsOrIsSubclassOf(typeof(RestOperationInputParameterDef), collectionMemberType))
 				return Inputs;
-			throw new ApplicationException("Unsupported type: " + collectionMemberType.Name);
+			return base.GetChildCollection(collectionMemberType);
 		}
 
 		public override RuleRepositoryDefCollection[] GetAllChildCollections()

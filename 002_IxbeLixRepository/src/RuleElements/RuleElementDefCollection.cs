@@ -1,17 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Xml;
+using System.Xml.Schema;
 using System.Xml.Serialization;
 using IxbeLix.Common.Utilities;
+using IxbeLix.Repository.Serialization;
 
 namespace IxbeLix.Repository.RuleElements
 {
 	/// <summary>
-	/// A collection of rule elements, see <see cref="RuleElementDef"/>.
+	/// A collection of rule elements, see <see cref="RuleElementDef"/>. It writes and reads its items through the
+	/// rule XML writer and reader, which (unlike the XmlSerializer) take the rule elements that write their own XML.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
-	public class RuleElementDefCollection : RuleRepositoryDefCollection, IEnumerable<RuleElementDef>
+	public class RuleElementDefCollection : RuleRepositoryDefCollection, IEnumerable<RuleElementDef>, IXmlSerializable
 	{
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public RuleElementDefCollection() { }
@@ -44,6 +47,22 @@ namespace IxbeLix.Repository.RuleElements
 		IEnumerator<RuleElementDef> IEnumerable<RuleElementDef>.GetEnumerator()
 		{
 			return new GenericEnumerator<RuleElementDef>(this);
+		}
+
+		XmlSchema IXmlSerializable.GetSchema()
+		{
+			return null;
+		}
+
+		void IXmlSerializable.ReadXml(XmlReader reader)
+		{
+			var rs = new RuleXmlReader(reader);
+			AddRange(this is RuleSetDefBaseCollection ? rs.Read_RuleSetDefBaseCollection() : rs.Read_RuleElementDefCollection());
+		}
+
+		void IXmlSerializable.WriteXml(XmlWriter writer)
+		{
+			new RuleXmlWriter(writer).Write_RuleElementDefCollectionItems(this);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Xml.Serialization;
 
 namespace IxbeLix.Repository.RuleElements
 {
@@ -8,7 +7,6 @@ namespace IxbeLix.Repository.RuleElements
 	/// A collection of rule sets and rule set folders, see <see cref="RuleSetDefBase"/>.
 	/// </summary>
 	[Serializable]
-	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public class RuleSetDefBaseCollection : RuleElementDefCollection
 	{
 		[EditorBrowsable(EditorBrowsableState.Never)]

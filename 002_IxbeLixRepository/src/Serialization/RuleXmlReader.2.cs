@@ -155,7 +155,7 @@ namespace IxbeLix.Repository.Serialization {
     /// Reads a wrapper element whose children are RuleElementDef items. An empty element gives an
     /// empty list, never null. A nil item is added to the list as a null entry.
     /// </summary>
-    private IxbeLix.Repository.RuleElements.RuleElementDefCollection Read_RuleElementDefCollection() {
+    internal IxbeLix.Repository.RuleElements.RuleElementDefCollection Read_RuleElementDefCollection() {
       IxbeLix.Repository.RuleElements.RuleElementDefCollection list = new IxbeLix.Repository.RuleElements.RuleElementDefCollection();
       // A self-closing wrapper has no end tag, so it is skipped whole. Calling ReadStartElement
       // here would leave the reader out of step with the caller.
@@ -194,7 +194,7 @@ namespace IxbeLix.Repository.Serialization {
     /// Same wrapper pattern for RuleSetDefBase items: an empty element gives an empty list, and nil
     /// items become null entries.
     /// </summary>
-    private IxbeLix.Repository.RuleElements.RuleSetDefBaseCollection Read_RuleSetDefBaseCollection() {
+    internal IxbeLix.Repository.RuleElements.RuleSetDefBaseCollection Read_RuleSetDefBaseCollection() {
       IxbeLix.Repository.RuleElements.RuleSetDefBaseCollection list = new IxbeLix.Repository.RuleElements.RuleSetDefBaseCollection();
       if (_reader.IsEmptyElement) {
         _reader.Skip();

@@ -609,6 +609,20 @@ namespace IxbeLix.Repository.Serialization {
             _writer.WriteEndElement();
         }
         /// <summary>
+        /// Writes the items alone, inside the wrapper element the caller has written: the items of
+        /// a rule set collection as RuleSetDefBase, as Write_RuleSetDefBaseCollection does, others
+        /// as RuleElementDef.
+        /// </summary>
+        internal void Write_RuleElementDefCollectionItems(global::IxbeLix.Repository.RuleElements.RuleElementDefCollection rules) {
+            var ruleSets = rules as global::IxbeLix.Repository.RuleElements.RuleSetDefBaseCollection;
+            for (int i = 0; (i < rules.Count); i = (i + 1)) {
+                if (ruleSets != null)
+                    Write_RuleSetDefBase("RuleSetDefBase", Ns, ruleSets[i], true, false);
+                else
+                    Write_RuleElementDef("RuleElementDef", Ns, rules[i], true, false);
+            }
+        }
+        /// <summary>
         /// Same contract as the rule collection. The collection must be non-null, and each entry
         /// goes through Write_RuleSetDefBase.
         /// </summary>

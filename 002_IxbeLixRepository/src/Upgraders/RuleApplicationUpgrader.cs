@@ -1417,12 +1417,14 @@ namespace IxbeLix.Repository.Upgraders
 
         /// <summary>
         /// Copies the input to the writer with every element that has no namespace moved into the
-        /// XmlRoot or XmlType namespace of destType. RuleException is raised when destType declares
+        /// XmlRoot or XmlType namespace of destType; the root element moves only into an XmlRoot
+        /// namespace, as the serializer reads it. RuleException is raised when destType declares
         /// neither.
         /// </summary>
         static void GetRenamespacedXmlToWriter(XmlReader xmlIn, XmlWriter xmlout, Type destType)
         {
             string destNamespace = null;
+            string rootNamespace = null;
 
             // get destination namespace from XML attrib
             foreach (var attrib in destType.GetCustomAttributes(true))
@@ -1432,7 +1434,7 @@ namespace IxbeLix.Repository.Upgraders
                     var att = (XmlRootAttribute)attrib;
                     if (att.Namespace != null && att.Namespace.Length > 0)
                     {
-                        destNamespace = att.Namespace;
+                        destNamespace = rootNamespace = att.Namespace;
                         break;
                     }
                 }
@@ -1478,10 +1480,10 @@ namespace IxbeLix.Repository.Upgraders
 
             // The root and descendants are renamed only when they carry no explicit xmlns
             // attribute. Elements that already have a namespace keep it.
-            if( xdoc.Root != null && xdoc.Root.Attribute("xmlns") == null )
-                xdoc.Root.Name = XName.Get(xdoc.Root.Name.LocalName, destNamespace);
+            if( rootNamespace != null && xdoc.Root != null && xdoc.Root.Attribute("xmlns") == null )
+                xdoc.Root.Name = XName.Get(xdoc.Root.Name.LocalName, rootNamespace);
 
-            foreach( var elm in xdoc.Descendants() )
+            foreach( var elm in xdoc.Root.Descendants() )
             {
                 if ( elm.Attribute("xmlns") == null && String.IsNullOrEmpty(elm.Name.NamespaceName) )
                     elm.Name = XName.Get(elm.Name.LocalName, destNamespace);

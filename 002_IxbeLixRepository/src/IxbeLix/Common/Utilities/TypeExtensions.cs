@@ -8,11 +8,11 @@ namespace IxbeLix.Common.Utilities
 	public static class TypeExtensions
 	{
 		/// <summary>
-		/// True when the type is the other type or derives from it.
+		/// True when the other type is this (base) type or derives from it, as <see cref="ReflectionUtils.IsOrIsSubclassOf"/>.
 		/// </summary>
-		public static bool IsOrIsSubclassOf(this Type type, Type other)
+		public static bool IsOrIsSubclassOf(this Type baseType, Type type)
 		{
-			return type == other || type.IsSubclassOf(other);
+			return ReflectionUtils.IsOrIsSubclassOf(baseType, type);
 		}
 	}
 }

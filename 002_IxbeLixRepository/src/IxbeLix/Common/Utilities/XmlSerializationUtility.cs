@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using IxbeLix.Common.Exceptions;
 
@@ -90,11 +91,13 @@ namespace IxbeLix.Common.Utilities
 		}
 
 		/// <summary>
-		/// Writes the XML text to the file as UTF-8, replacing any existing file.
+		/// Writes the XML text to the file as UTF-8, replacing any existing file; the declaration names
+		/// UTF-8 too, whatever encoding the text's own declaration names.
 		/// </summary>
 		public static void SaveXmlStringToFile(string fileName, string xml)
 		{
-			File.WriteAllText(fileName, xml, Encoding.UTF8);
+			using (var writer = XmlWriter.Create(fileName, new XmlWriterSettings { Encoding = Encoding.UTF8 }))
+				XDocument.Parse(xml, LoadOptions.PreserveWhitespace).Save(writer);
 		}
 
 		/// <summary>
