@@ -197,13 +197,16 @@ namespace IxbeLix.Repository
 		public void ReadXml(XmlReader reader)
 		{
 			reader.MoveToContent();
-			if (reader.IsEmptyElement)
+			// The rule XML reader has read the wrapper's start tag already (wrappedAny) and reads its end tag.
+			bool atWrapper = reader.NodeType == XmlNodeType.Element && reader.LocalName != ItemElementName;
+			if (atWrapper && reader.IsEmptyElement)
 			{
 				reader.Read();
 				return;
 			}
 
-			reader.ReadStartElement();
+			if (atWrapper)
+				reader.ReadStartElement();
 			reader.MoveToContent();
 			while (reader.NodeType != XmlNodeType.EndElement && reader.NodeType != XmlNodeType.None)
 			{
@@ -221,7 +224,8 @@ namespace IxbeLix.Repository
 				}
 				reader.MoveToContent();
 			}
-			reader.ReadEndElement();
+			if (atWrapper)
+				reader.ReadEndElement();
 		}
 
 		XmlSchema IXmlSerializable.GetSchema()
