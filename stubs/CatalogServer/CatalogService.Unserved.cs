@@ -34,32 +34,7 @@ namespace IxbeLix.CatalogServer
 			throw Unserved();
 		}
 
-		public RuleUserRoleResponse AddRole(AddRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleUserResponse AddUser(AddUserRequest request)
-		{
-			throw Unserved();
-		}
-
 		public RuleUserResponse AddHashedUser(AddUserRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleGroupResponse AddGroup(AddGroupRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse AddUserToRole(AddUserToRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse AddGroupToRole(AddGroupToRoleRequest request)
 		{
 			throw Unserved();
 		}
@@ -84,11 +59,6 @@ namespace IxbeLix.CatalogServer
 			throw Unserved();
 		}
 
-		public BooleanResponse DoesUserHavePermissions(DoesUserHavePermissionsRequest request)
-		{
-			throw Unserved();
-		}
-
 		public BooleanResponse DoesUserNameExist(DoesUserNameExistRequest request)
 		{
 			throw Unserved();
@@ -99,42 +69,7 @@ namespace IxbeLix.CatalogServer
 			throw Unserved();
 		}
 
-		public RuleUserRolesResponse GetAllRoles(GetAllRolesRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleUsersResponse GetAllUsers(GetAllUsersRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleGroupsResponse GetAllGroups(GetAllGroupsRequest request)
-		{
-			throw Unserved();
-		}
-
 		public RuleUserRoleResponse GetRole(GetRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleUserRoleResponse GetRoleByName(GetRoleByNameRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleUserRolesResponse GetRolesForUser(GetRolesForUserRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleUserRolesResponse GetExplicitRolesForUser(GetRolesForUserRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleGroupRolesResponse GetRolesForGroup(GetRolesForGroupRequest request)
 		{
 			throw Unserved();
 		}
@@ -145,16 +80,6 @@ namespace IxbeLix.CatalogServer
 		}
 
 		public RuleGroupResponse GetGroup(GetGroupRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleUserResponse GetUserByEmail(GetUserByEmailRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RuleGroupResponse GetGroupByName(GetGroupByNameRequest request)
 		{
 			throw Unserved();
 		}
@@ -180,56 +105,6 @@ namespace IxbeLix.CatalogServer
 		}
 
 		public BooleanResponse IsUserInRole(IsUserInRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse RemoveRole(RemoveRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse RemoveUser(RemoveUserRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse RemoveGroup(RemoveGroupRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse RemoveUserFromRole(RemoveUserFromRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse RemoveGroupFromRole(RemoveGroupFromRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse SetUserPassword(SetUserPasswordRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse UpdateRole(UpdateRoleRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse UpdateUser(UpdateUserRequest request)
-		{
-			throw Unserved();
-		}
-
-		public BooleanResponse UpdateGroup(UpdateGroupRequest request)
-		{
-			throw Unserved();
-		}
-
-		public ValidationErrorsResponse ValidatePermissions(ValidatePermissionsRequest request)
 		{
 			throw Unserved();
 		}

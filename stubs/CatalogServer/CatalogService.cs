@@ -116,11 +116,7 @@ namespace IxbeLix.CatalogServer
 
 		public RuleUserResponse GetUserByName(GetUserByNameRequest request)
 		{
-			return Serve(request, _ =>
-			{
-				StoredUser user = _store.FindUser(request.Username);
-				return new RuleUserResponse(user == null ? null : new RuleUser(user.Name, user.Id) { IsActive = user.IsActive });
-			});
+			return Serve(request, _ => new RuleUserResponse(ToRuleUser(_store.FindUser(request.Username))));
 		}
 	}
 }

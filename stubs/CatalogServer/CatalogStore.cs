@@ -9,7 +9,7 @@ namespace IxbeLix.CatalogServer
 	/// <summary>
 	/// Everything the catalog holds. Callers take <see cref="Sync"/> while they read or change it.
 	/// </summary>
-	internal sealed class CatalogStore
+	internal sealed partial class CatalogStore
 	{
 		public readonly object Sync = new object();
 		public readonly List<StoredUser> Users = new List<StoredUser>();
@@ -57,6 +57,7 @@ namespace IxbeLix.CatalogServer
 		public string Name;
 		public string Password;
 		public bool IsActive;
+		public string EmailAddress;
 	}
 
 	/// <summary>
