@@ -11,6 +11,7 @@ namespace IxbeLix.Repository
 	/// documents and data folders.
 	/// </summary>
 	[Serializable]
+	[XmlInclude(typeof(SqlQueryDef))]
 	[XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	public abstract class DataElementDef : RuleRepositoryDefBase, IPlatformSupport
 	{

@@ -201,12 +201,16 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
     }
 
     /// <summary>
-    /// The classes of the assembly.
+    /// The classes of the assembly. Setting them recalculates the entity infos derived from them.
     /// </summary>
     public ClassInfoCollection ClassInfos
     {
         get { return _classInfos ?? (_classInfos = new ClassInfoCollection()); }
-        set { _classInfos = value; }
+        set
+        {
+            _classInfos = value;
+            SetEntityDefInfosFromClassInfos();
+        }
     }
 
     public bool BindEnumerationFieldsToValueLists { get; set; }
@@ -272,6 +276,37 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
             }
         }
         return names;
+    }
+
+    /// <summary>
+    /// Describes each class as an entity info, selected when the class is an entity: its included
+    /// fields and properties become fields named by their alias, a member of a class type becomes
+    /// an entity field (a collection for a collection type) of the entity named by that class's alias.
+    /// </summary>
+    private void SetEntityDefInfosFromClassInfos()
+    {
+        EntityDefsInfo.EntityDefInfos.Clear();
+        foreach (ClassInfo classInfo in ClassInfos)
+        {
+            var entityInfo = new EntityDefInfo(classInfo.Alias, classInfo.FullName, null, classInfo.IsEntity);
+            var members = new StateCollection(classInfo.Fields);
+            members.AddRange(classInfo.Properties);
+            foreach (StateBase member in members)
+            {
+                DataType dataType = ClassInfo.GetDataType(member);
+                var fieldInfo = new FieldDefInfo(entityInfo.Name, member.Alias, dataType, member.Name);
+                fieldInfo.IsSelected = member.Include;
+                fieldInfo.IsCollection = member.IsCollectionType();
+                fieldInfo.ReadOnly = member is ClassPropertyInfo && ((ClassPropertyInfo)member).IsReadOnly;
+                if (dataType == DataType.Entity)
+                {
+                    ClassInfo memberClass = ClassInfos.GetByFullName(member.ElementTypeName);
+                    fieldInfo.DataTypeEntityName = memberClass == null ? member.ElementTypeName : memberClass.Alias;
+                }
+                entityInfo.Fields.Add(fieldInfo);
+            }
+            EntityDefsInfo.EntityDefInfos.Add(entityInfo);
+        }
     }
 
     public override RuleRepositoryDefCollection[] GetAllChildCollections()

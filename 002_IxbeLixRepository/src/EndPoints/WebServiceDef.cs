@@ -21,7 +21,7 @@ public class WebServiceDef : EndPointDef, IWebServiceDef
     private string _portName;
     private string _serviceUriOverride;
     private string _x509Certificate;
-    private int _timeoutMs;
+    private int _timeoutMs = 60000;
     private int _retry;
     private bool _useEmbeddedWsdl;
     private EmbeddedXmlSchema[] _embeddedWsdl;

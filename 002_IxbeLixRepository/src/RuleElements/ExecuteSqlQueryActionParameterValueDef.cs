@@ -24,7 +24,7 @@ namespace IxbeLix.Repository.RuleElements
 
 		public ExecuteSqlQueryActionParameterValueDef(string argName, string argExpression, DataType paramType, SqlQueryParmDef.ParameterDirection parameterDirection)
 		{
-			_argName = argName;
+			ArgName = argName;
 			_paramType = paramType;
 			_parameterDirection = parameterDirection;
 			ArgValue.FormulaText = argExpression;
@@ -49,6 +49,8 @@ namespace IxbeLix.Repository.RuleElements
 				if (_argName == value)
 					return;
 				_argName = value;
+				// Name mirrors ArgName: the loader matches the query's parameters on Name.
+				Name = value;
 				OnPropertyChanged("ArgName");
 			}
 		}		[ModelProperty]

@@ -77,10 +77,14 @@ namespace IxbeLix.Repository.Utilities
 				{
 					// swallow this, we'll try again
 				}
+				catch (DllNotFoundException)
+				{
+					// The GAC cannot be asked (no fusion.dll, as under Mono): go on to the next step.
+				}
 				catch (Exception e)
 				{
-					// Only a missing file lets the search continue; any other load failure (bad
-					// image, security) stops the whole search.
+					// Only a missing file or a GAC that cannot be asked lets the search continue; any
+					// other load failure (bad image, security) stops the whole search.
 					throw new RuleException("Could not load assembly '" + assemblyName + "' from bin-search-path / GAC: " + e.Message, e);
 				}
 			}

@@ -61,7 +61,7 @@ namespace IxbeLix.Repository.ViewsAndControllers
         public virtual string[] Apply()
         {
             // Assigning the collection to itself goes through the setter, which recalculates the
-            // derived class properties before the checks below read them.
+            // entity infos derived from the classes as they are now selected.
             Model.ClassInfos = Model.ClassInfos;
 
             // Any selected function library class skips the common apply step below; it also stops

@@ -29,6 +29,8 @@ namespace IxbeLix.Runtime.Tracing.Readers
     {
         private const string TraceXmlNamespaceUri = "http://schemas.vendor.example/XmlSchema/Schema";
         private const string QueryVersion = "SELECT Version FROM CONFIG;";
+        private const string QueryEventStateIds = "SELECT F.ContainerId, F.InfoId, E.StateIdentifier FROM [EVENT] E JOIN FRAME F ON F.FrameId = E.EventFrameId WHERE E.StateIdentifier IS NOT NULL;";
+        private const string QueryElementIds = "SELECT F.ContainerId, F.InfoId, A.AspectValue FROM ASPECT A JOIN FRAME F ON F.FrameId = A.FrameId WHERE A.AspectName = @0 AND A.AspectValue IS NOT NULL;";
 
         private static readonly TraceEventAttribute[] EmptyAttributeArray = new TraceEventAttribute[0];
         private static readonly TraceEventEvaluation[] EmptyEvaluationArray = new TraceEventEvaluation[0];
@@ -38,12 +40,14 @@ namespace IxbeLix.Runtime.Tracing.Readers
         private readonly Lazy<IInfoResolver> _resolver;
         private readonly Lazy<RuleApplicationDef> _ruleAppDef;
         private readonly Lazy<Dictionary<int, InstrumentationType>> _instrumentationTypes;
+        private readonly Lazy<Dictionary<Tuple<Guid, int>, string>> _storedStateIds;
         private SQLiteConnection _connection;
 
         /// <summary>
         /// Reads a trace file saved on its own. The rule application def stored in the file is
         /// compiled when the frames first need a resolver; no session state exists for a saved
-        /// trace, so state container names resolve to empty strings.
+        /// trace, so state container names resolve to empty strings, and state ids are those the
+        /// file stores.
         /// </summary>
         public SqliteTraceReader(FileInfo traceFile, bool deleteFileOnDispose)
             : this(GetConnectionString(traceFile), null, deleteFileOnDispose)
@@ -78,6 +82,7 @@ namespace IxbeLix.Runtime.Tracing.Readers
                 ? new Lazy<IInfoResolver>(() => resolver)
                 : new Lazy<IInfoResolver>(CreateResolver);
             _instrumentationTypes = new Lazy<Dictionary<int, InstrumentationType>>(ReadInstrumentationTypes);
+            _storedStateIds = new Lazy<Dictionary<Tuple<Guid, int>, string>>(ReadStoredStateIds);
         }
 
         private static string GetConnectionString(FileInfo traceFile)
@@ -175,6 +180,33 @@ namespace IxbeLix.Runtime.Tracing.Readers
             return ReadRows(reader => new KeyValuePair<int, string>(reader.GetInt32(0), reader.GetString(1)),
                     SqliteTraceWriter.Tables.INSTRUMENTATION_TYPE.QueryGetAllTypes)
                 .ToDictionary(pair => pair.Key, pair => (InstrumentationType)Enum.Parse(typeof(InstrumentationType), pair.Value));
+        }
+
+        /// <summary>
+        /// The state ids the writer stored, keyed by container and info: the state identifier of
+        /// each event on its event frame, and the element id aspect of each value frame.
+        /// </summary>
+        private Dictionary<Tuple<Guid, int>, string> ReadStoredStateIds()
+        {
+            Func<SQLiteDataReader, KeyValuePair<Tuple<Guid, int>, string>> readRow =
+                reader => new KeyValuePair<Tuple<Guid, int>, string>(Tuple.Create(reader.GetGuid(0), reader.GetInt32(1)), reader.GetString(2));
+            var stateIds = new Dictionary<Tuple<Guid, int>, string>();
+            foreach (var pair in ReadRows(readRow, QueryEventStateIds).Concat(ReadRows(readRow, QueryElementIds, InstrumentationPayloadNames.ElementId.ToString())))
+            {
+                stateIds[pair.Key] = pair.Value;
+            }
+            return stateIds;
+        }
+
+        /// <summary>
+        /// The state id the file stores for the frame's container and info; else the resolver's.
+        /// </summary>
+        private string ResolveStateId(ITraceFrame frame)
+        {
+            string stateId;
+            return _storedStateIds.Value.TryGetValue(Tuple.Create(frame.StateContainerId, frame.StateValueId), out stateId)
+                ? stateId
+                : _resolver.Value.ResolveStateId(frame.StateContainerId, frame.StateValueId);
         }
 
         private V4TraceFrame ReadFrame(SQLiteDataReader reader)
@@ -347,7 +379,7 @@ namespace IxbeLix.Runtime.Tracing.Readers
                 writer.WriteAttributeString("defId", XmlConvert.ToString(_resolver.Value.ResolveSourceDefId(frame.StateValueId)));
 
             if (settings.IncludeStateId && frame.StateContainerId != Guid.Empty && frame.StateValueKey != null)
-                writer.WriteAttributeString("stateId", _resolver.Value.ResolveStateId(frame.StateContainerId, frame.StateValueId));
+                writer.WriteAttributeString("stateId", ResolveStateId(frame));
 
             foreach (var aspect in ((ITraceFrameNavigator)this).GetAspects(frame))
             {

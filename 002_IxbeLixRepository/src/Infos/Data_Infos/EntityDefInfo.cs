@@ -81,6 +81,15 @@ namespace IxbeLix.Repository
 		public bool SchemaSupportsCircularReferences { get; set; }
 
 		/// <summary>
+		/// The class this entity was imported from, when its endpoint is an assembly; else null.
+		/// </summary>
+		[XmlIgnore]
+		public new AssemblyDef.ClassInfo BoundEntityTypeInfo
+		{
+			get { return (Parent as AssemblyDef)?.ClassInfos.GetByFullName(MappedSourceEntityName); }
+		}
+
+		/// <summary>
 		/// Gives the entity and everything in it new identities.
 		/// </summary>
 		public void ReGuid()

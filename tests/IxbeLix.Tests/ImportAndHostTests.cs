@@ -1,0 +1,284 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using IxbeLix.Common.Exceptions;
+using IxbeLix.Repository;
+using IxbeLix.Repository.EndPoints;
+using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.ViewsAndControllers;
+using IxbeLix.Runtime;
+using IxbeLix.Runtime.Tracing;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace IxbeLix.Tests
+{
+	/// <summary>
+	/// Imports from outside sources (assemblies, web services) and rules that reach outside hosts
+	/// (databases, assemblies beside the program). The assemblies are compiled by the tests themselves.
+	/// </summary>
+	[Collection(SharedLicenseValidatorCollection.Name)]
+	public class ImportAndHostTests : IDisposable
+	{
+		private readonly string _dir = OrderApp.TempPath("");
+
+		public ImportAndHostTests()
+		{
+			ServerLicence.MarkValidated();
+			Directory.CreateDirectory(_dir);
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(_dir, true); }
+			catch (IOException) { }
+		}
+
+		/// <summary>
+		/// Compiles C# source into the given path and returns the path.
+		/// </summary>
+		private static string Compile(string path, string source)
+		{
+			var parameters = new CompilerParameters(new[] { "System.dll", "System.Core.dll" }, path);
+			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
+			Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+			return path;
+		}
+
+		[Fact]
+		public void ImportedAssemblyClassesBecomeEntitiesOnApply()
+		{
+			string path = Compile(Path.Combine(_dir, "Shop.dll"),
+				"namespace Shop { using System.Collections.Generic;" +
+				"public class Address { public string Street { get; set; } public string City; }" +
+				"public class OrderLine { public string Product { get; set; } public int Quantity { get; set; } }" +
+				"public class Customer { public string Name { get; set; } public decimal Credit { get; set; }" +
+				" public Address Address { get; set; } public List<OrderLine> Lines { get; set; } } }");
+			var ruleApp = new RuleApplicationDef("Shop");
+			var assemblyDef = new AssemblyDef("ShopSchema", true);
+			ruleApp.EndPoints.Add(assemblyDef);
+			var controller = new AssemblyDefController(assemblyDef);
+			controller.Import(path);
+			controller.DeSelectAllClasses();
+			controller.CheckAllSelectedDependentEntities(assemblyDef.ClassInfos.GetByFullName("Shop.Customer"));
+			controller.Apply();
+
+			EntityDef customer = ruleApp.Entities["Customer"];
+			Assert.NotNull(customer);
+			Assert.Equal(new[] { "Name", "Credit", "Address", "Lines" }, customer.Fields.Cast<FieldDef>().Select(f => f.Name));
+			Assert.Equal(DataType.Number, customer.Fields["Credit"].DataType);
+			Assert.Equal("Address", customer.Fields["Address"].DataTypeEntityName);
+			Assert.False(customer.Fields["Address"].IsCollection);
+			Assert.True(customer.Fields["Lines"].IsCollection);
+			Assert.Equal("OrderLine", customer.Fields["Lines"].DataTypeEntityName);
+			Assert.Equal(new[] { "City", "Street" }, ruleApp.Entities["Address"].Fields.Cast<FieldDef>().Select(f => f.Name).OrderBy(n => n));
+			Assert.Equal(DataType.Integer, ruleApp.Entities["OrderLine"].Fields["Quantity"].DataType);
+			Assert.Equal("Shop.Customer", customer.BoundEntityTypeInfo.FullName);
+		}
+
+		private const string QuoteWsdl =
+			"<definitions xmlns='http://schemas.xmlsoap.org/wsdl/' xmlns:soap='http://schemas.xmlsoap.org/wsdl/soap/'" +
+			" xmlns:xs='http://www.w3.org/2001/XMLSchema' xmlns:tns='urn:quotes' targetNamespace='urn:quotes'>" +
+			"<types><xs:schema targetNamespace='urn:quotes' elementFormDefault='qualified'>" +
+			"<xs:element name='GetQuote'><xs:complexType><xs:sequence><xs:element name='Code' type='xs:string'/></xs:sequence></xs:complexType></xs:element>" +
+			"<xs:element name='GetQuoteResponse'><xs:complexType><xs:sequence><xs:element name='Price' type='xs:decimal'/></xs:sequence></xs:complexType></xs:element>" +
+			"</xs:schema></types>" +
+			"<message name='GetQuoteIn'><part name='parameters' element='tns:GetQuote'/></message>" +
+			"<message name='GetQuoteOut'><part name='parameters' element='tns:GetQuoteResponse'/></message>" +
+			"<portType name='QuotePort'><operation name='GetQuote'><input message='tns:GetQuoteIn'/><output message='tns:GetQuoteOut'/></operation></portType>" +
+			"<binding name='QuoteBinding' type='tns:QuotePort'><soap:binding transport='http://schemas.xmlsoap.org/soap/http'/>" +
+			"<operation name='GetQuote'><soap:operation soapAction='urn:quotes/GetQuote'/><input><soap:body use='literal'/></input><output><soap:body use='literal'/></output></operation></binding>" +
+			"<service name='QuoteService'><port name='QuotePort' binding='tns:QuoteBinding'><soap:address location='http://localhost/quotes'/></port></service>" +
+			"</definitions>";
+
+		[Fact]
+		public void WebServiceImportDownloadsTheWsdlWithTheDefaultTimeout()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			var http = new HttpListener();
+			http.Prefixes.Add("http://localhost:" + port + "/");
+			http.Start();
+			int served = 0;
+			var server = new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext context = http.GetContext();
+						byte[] body = Encoding.UTF8.GetBytes(QuoteWsdl);
+						context.Response.ContentType = "text/xml";
+						context.Response.OutputStream.Write(body, 0, body.Length);
+						context.Response.Close();
+						Interlocked.Increment(ref served);
+					}
+				}
+				catch (HttpListenerException) { }
+				catch (ObjectDisposedException) { }
+			}) { IsBackground = true };
+			server.Start();
+			try
+			{
+				var webServiceDef = new WebServiceDef("Quotes") { WsdlUri = "http://localhost:" + port + "/quotes?wsdl" };
+				new RuleApplicationDef("Quotes").EndPoints.Add(webServiceDef);
+				try
+				{
+					new WebServiceDefController(webServiceDef).Import();
+					Assert.Equal("QuoteService", webServiceDef.ServiceName);
+				}
+				catch (RuleException e)
+				{
+					// Mono's System.ServiceModel cannot generate the proxy (README: What Mono cannot run).
+					Assert.DoesNotContain("Timeout", e.Message);
+				}
+				Assert.True(served > 0, "the WSDL was not downloaded");
+			}
+			finally
+			{
+				http.Close();
+			}
+		}
+
+		private static SqlQueryDef Query(string name, CommandType commandType, string sql, params string[] parameters)
+		{
+			var query = new SqlQueryDef(name);
+			query.SqlQuerySettings.DatabaseEndPointName = "Shop";
+			query.SqlQuerySettings.CommandType = commandType;
+			query.SqlQuerySettings.QueryText = sql;
+			query.SqlQuerySettings.ReturnDataType = DataType.Number;
+			foreach (string parameter in parameters)
+				query.SqlQuerySettings.Parameters.Add(new SqlQueryParmDef(parameter, DataType.String));
+			return query;
+		}
+
+		private static ExecuteSqlQueryActionDef Execute(string name, string query, string assignTo, params string[] parameters)
+		{
+			var action = new ExecuteSqlQueryActionDef(name) { SqlQuery = query, QueryReturnAssignTo = assignTo };
+			foreach (string parameter in parameters)
+				action.ParameterValues.Add(new ExecuteSqlQueryActionParameterValueDef(parameter, "Code", DataType.String, SqlQueryParmDef.ParameterDirection.Input));
+			return action;
+		}
+
+		[Fact]
+		public void SqlQueryActionsWithParametersRunOnACustomAdoNetConnection()
+		{
+			string connectionString = "Data Source=" + Path.Combine(_dir, "shop.db");
+			using (var connection = new SQLiteConnection(connectionString))
+			{
+				connection.Open();
+				using (SQLiteCommand command = connection.CreateCommand())
+				{
+					command.CommandText = "create table Product (Code text, Price numeric); create table Line (Code text, Item text, Qty integer);" +
+						" create table Log (Code text); insert into Product values ('A1', 12.5), ('B2', 3);" +
+						" insert into Line values ('A1', 'Bolt', 4), ('A1', 'Nut', 6), ('B2', 'Pin', 1);";
+					command.ExecuteNonQuery();
+				}
+			}
+			var ruleApp = new RuleApplicationDef("Shop");
+			ruleApp.EndPoints.Add(new DatabaseConnection("Shop", connectionString) { DbConnectionTypeName = typeof(SQLiteConnection).FullName + ", System.Data.SQLite" });
+			ruleApp.DataElements.Add(Query("PriceOf", CommandType.SelectValue, "select Price from Product where Code = @code", "@code"));
+			ruleApp.DataElements.Add(Query("LinesOf", CommandType.Select, "select Item, Qty from Line where Code = @code order by Item", "@code"));
+			ruleApp.DataElements.Add(Query("LogOrder", CommandType.Execute, "insert into Log (Code) values (@code)", "@code"));
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Item", DataType.String));
+			line.Fields.Add(new FieldDef("Qty", DataType.Integer));
+			ruleApp.Entities.Add(line);
+			var order = new EntityDef("Order");
+			order.Fields.Add(new FieldDef("Code", DataType.String));
+			order.Fields.Add(new FieldDef("Price", DataType.Number));
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			var ruleSet = new RuleSetDef("Load");
+			ruleSet.Rules.Add(Execute("GetPrice", "PriceOf", "Price", "@code"));
+			ruleSet.Rules.Add(Execute("GetLines", "LinesOf", "Lines", "@code"));
+			ruleSet.Rules.Add(Execute("Log", "LogOrder", null, "@code"));
+			order.RuleElements.Add(ruleSet);
+			ruleApp.Entities.Add(order);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Code"].SetValue("A1");
+				session.ApplyRules();
+
+				Assert.Equal(12.5m, Convert.ToDecimal(entity.Fields["Price"].Value.ToObject()));
+				Assert.Equal(new[] { "Bolt 4", "Nut 6" }, entity.Collections["Lines"].Select(m => m.Fields["Item"].Value.ToObject() + " " + m.Fields["Qty"].Value.ToObject()));
+			}
+			using (var connection = new SQLiteConnection(connectionString))
+			{
+				connection.Open();
+				using (SQLiteCommand command = connection.CreateCommand())
+				{
+					command.CommandText = "select group_concat(Code) from Log";
+					Assert.Equal("A1", command.ExecuteScalar());
+				}
+			}
+		}
+
+		[Fact]
+		public void MethodCallActionLoadsAnAssemblyFromTheProgramFolder()
+		{
+			// A library beside the program that nothing has loaded: the import inspects it in its own app domain.
+			string path = Compile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CalcLib.dll"),
+				"namespace CalcLib { public static class Calc { public static decimal Twice(decimal x) { return x * 2; } } }");
+			try
+			{
+				RuleApplicationDef ruleApp = OrderApp.Create();
+				var library = new AssemblyDef("CalcLib", false);
+				ruleApp.EndPoints.Add(library);
+				new AssemblyDefController(library).Import(path);
+				EntityDef order = ruleApp.Entities["Order"];
+				order.Fields.Add(new FieldDef("Doubled", DataType.Number));
+				var action = new ExecuteMethodActionDef("CallTwice") { AliasName = "Calc", MethodName = "Twice", MethodReturnAssignTo = "Doubled" };
+				action.ParameterValues.Add(new ExecuteMethodActionParamDef("Total", "x", typeof(decimal).FullName, "mscorlib"));
+				var ruleSet = new RuleSetDef("Double");
+				ruleSet.Rules.Add(action);
+				order.RuleElements.Add(ruleSet);
+				Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "CalcLib");
+
+				using (var session = new RuleSession(ruleApp))
+				{
+					Entity entity = session.CreateEntity("Order");
+					entity.Fields["Price"].SetValue(2.5m);
+					entity.Fields["Quantity"].SetValue(3);
+					session.ApplyRules();
+					Assert.Equal(15m, Convert.ToDecimal(entity.Fields["Doubled"].Value.ToObject()));
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void LoadedTraceResolvesTheStateIdsOfTheLiveTrace()
+		{
+			string package = Path.Combine(_dir, "order.irtrace");
+			using (var session = new RuleSession(OrderApp.CreateWithDiscountRule()))
+			{
+				session.Settings.LogOptions = EngineLogOptions.RuleTrace;
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				using (IExecutionTrace trace = session.ApplyRules().GetExecutionTrace())
+				{
+					trace.WriteExportPackage(package);
+					using (IExecutionTrace loaded = ExecutionTrace.Load(package))
+					{
+						Assert.Contains("stateId=\"Order:1/CheckOrder/LargeOrder\"", trace.GetXml());
+						Assert.Equal(trace.GetXml(), loaded.GetXml());
+					}
+				}
+			}
+		}
+	}
+}
