@@ -28,6 +28,9 @@ namespace IxbeLix.CatalogServer
 			var host = new ServiceHost(service, address);
 			ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(ICatalogServiceContract), CatalogProxyFactory.GetWcfEndpointBinding(address), "");
 			LargeRuleappWcfConfigurator.Configure(endpoint, MaxItemsInObjectGraph);
+			// No help page: Mono serves it on a binding whose transaction flow element leaves a completed
+			// TransactionScope on the thread that opens the host.
+			host.Description.Behaviors.Find<ServiceDebugBehavior>().HttpHelpPageEnabled = false;
 			host.Open();
 			return host;
 		}

@@ -99,7 +99,8 @@ namespace IxbeLix.CatalogServer
 		/// <summary>
 		/// Makes a new checked-in revision of the rule application from the given content. The rule
 		/// application gets a new revision, and so does each def that is new or that
-		/// <paramref name="changed"/> names; the others keep theirs. The revisions go into the XML.
+		/// <paramref name="changed"/> names; the others keep theirs (a def shared from another rule
+		/// application keeps its latest). The revisions go into the XML.
 		/// </summary>
 		private StoredRevision AddRevision(StoredRuleApp app, RuleApplicationDef ruleApp, StoredUser user, string comment, Predicate<Guid> changed)
 		{
@@ -110,7 +111,8 @@ namespace IxbeLix.CatalogServer
 				StoredDef def;
 				if(!app.Defs.TryGetValue(managed.Guid, out def))
 				{
-					def = new StoredDef { Id = _store.NextId(), Guid = managed.Guid, Type = managed.Type };
+					// A def another rule application holds is shared, not made anew.
+					def = _store.FindDef(managed.Guid) ?? new StoredDef { Id = _store.NextId(), Guid = managed.Guid, Type = managed.Type, IsShareable = app.NewDefsShareable };
 					app.Defs.Add(def.Guid, def);
 				}
 				def.Name = managed.Name;
@@ -181,6 +183,8 @@ namespace IxbeLix.CatalogServer
 				PublicRevision = publicRevision,
 				LatestPublicRevision = def.PublicRevision,
 				Name = def.Name,
+				IsShareable = def.IsShareable,
+				IsDeprecated = def.IsDeprecated,
 				MasterRuleappName = app.Name,
 				MasterRuleappGuid = app.Guid,
 				CheckedOutTo = app.CheckedOutTo(def.Guid)
@@ -202,7 +206,7 @@ namespace IxbeLix.CatalogServer
 
 				var app = new StoredRuleApp { Guid = ruleApp.Guid, Name = ruleApp.Name };
 				_store.RuleApps.Add(app.Guid, app);
-				StoredRevision revision = AddRevision(app, ruleApp, user, request.Comments, _ => true);
+				StoredRevision revision = AddRevision(app, ruleApp, user, request.Comments, _ => false);
 				if(request.Checkin)
 					return new CreateRuleAppResponse { AppXml = ToDefXml(revision.Xml) };
 

@@ -19,16 +19,6 @@ namespace IxbeLix.CatalogServer
 			return new FaultException<ServiceFault>(new ServiceFault(ex), ex.Message);
 		}
 
-		public CatalogInfoResponse UpdateCatalogInformation(UpdateCatalogInformationRequest request)
-		{
-			throw Unserved();
-		}
-
-		public StringResponse GetConfigParam(GetConfigParamRequest request)
-		{
-			throw Unserved();
-		}
-
 		public BooleanResponse SetConfigParam(SetConfigParamRequest request)
 		{
 			throw Unserved();
@@ -234,52 +224,7 @@ namespace IxbeLix.CatalogServer
 			throw Unserved();
 		}
 
-		public ProviderPropertiesResponse GetProviderProperties(GetProviderPropertiesRequest request)
-		{
-			throw Unserved();
-		}
-
-		public UpgradeCatalogRuleAppSchemaVersionResponse UpgradeCatalogRuleAppSchemaVersion(UpgradeCatalogRuleAppSchemaVersionRequest request)
-		{
-			throw Unserved();
-		}
-
-		public UpgradeStatusResponse GetUpgradeStatus(GetUpgradeStatusRequest request)
-		{
-			throw Unserved();
-		}
-
 		public DeleteWorkspaceResponse DeleteWorkspace(DeleteWorkspaceRequest request)
-		{
-			throw Unserved();
-		}
-
-		public UpdateRuleAppResponse UpdateRuleApp(UpdateRuleAppRequest request)
-		{
-			throw Unserved();
-		}
-
-		public UpdateDefResponse UpdateDef(UpdateDefRequest request)
-		{
-			throw Unserved();
-		}
-
-		public GetDefResponse GetDef(GetDefRequest request)
-		{
-			throw Unserved();
-		}
-
-		public GetDefInfosResponse GetDefInfos(GetDefInfosRequest request)
-		{
-			throw Unserved();
-		}
-
-		public GetDefsForSchemaResponse GetDefsForSchema(GetDefsForSchemaRequest request)
-		{
-			throw Unserved();
-		}
-
-		public GetStaleDefsForRuleAppResponse GetStaleDefsForRuleApp(GetStaleDefsForRuleAppRequest request)
 		{
 			throw Unserved();
 		}
@@ -289,42 +234,7 @@ namespace IxbeLix.CatalogServer
 			throw Unserved();
 		}
 
-		public UpdateStaleDefsResponse UpdateStaleDefs(UpdateStaleDefsRequest request)
-		{
-			throw Unserved();
-		}
-
-		public GetShareableDefsResponse GetAllShareableDefs(GetShareableDefsRequest request)
-		{
-			throw Unserved();
-		}
-
-		public SearchResponse Search(SearchRequest request)
-		{
-			throw Unserved();
-		}
-
-		public GetSchemaSharingInfoResponse GetSchemaSharingInfo(GetSchemaSharingInfoRequest request)
-		{
-			throw Unserved();
-		}
-
-		public ADSearchResponse SearchActiveDirectory(ADSearchRequest request)
-		{
-			throw Unserved();
-		}
-
 		public GetRuleAppRefreshInfoResponse GetRuleAppRefreshInfo(GetRuleAppRefreshInfoRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RunDiagnosticsResponse RunDiagnostics(RunDiagnosticsRequest request)
-		{
-			throw Unserved();
-		}
-
-		public RepairCatalogResponse RepairCatalog(RepairCatalogRequest request)
 		{
 			throw Unserved();
 		}

@@ -83,7 +83,7 @@ namespace IxbeLix.CatalogServer
 		{
 			return Serve(() => new CatalogInfoResponse(new CatalogInfo
 			{
-				Name = "IxbeLix stand-in catalog",
+				Name = _store.ConfigParams[CatalogStore.CatalogNameParam],
 				AuthenticationProvider = "BuiltIn",
 				SupportsIntegratedSecurity = false,
 				DbSchemaVersion = (int)RuleCatalogConnection.DbSchemaVersion,

@@ -9,7 +9,7 @@ namespace IxbeLix.CatalogServer
 	/// <summary>
 	/// Everything the catalog holds. Callers take <see cref="Sync"/> while they read or change it.
 	/// </summary>
-	internal sealed class CatalogStore
+	internal sealed partial class CatalogStore
 	{
 		public readonly object Sync = new object();
 		public readonly List<StoredUser> Users = new List<StoredUser>();
@@ -70,6 +70,7 @@ namespace IxbeLix.CatalogServer
 		public string Name;
 		public string Description = "";
 		public bool IsActive = true;
+		public bool NewDefsShareable;
 		public string LastModifiedBy;
 		public DateTime LastModified;
 		public readonly List<StoredRevision> Revisions = new List<StoredRevision>();
@@ -118,7 +119,9 @@ namespace IxbeLix.CatalogServer
 	/// <summary>
 	/// A def the catalog manages (the rule application itself, its schema, entities, rule sets ...):
 	/// its latest checked-in revision and the check-in that made each of its revisions. A checked-out
-	/// def carries the revision it will get at check-in, one above its latest.
+	/// def carries the revision it will get at check-in, one above its latest. A def rule applications
+	/// share is one StoredDef in each's Defs; it may be shareable, deprecated, and have a master rule
+	/// application.
 	/// </summary>
 	internal sealed class StoredDef
 	{
@@ -127,6 +130,9 @@ namespace IxbeLix.CatalogServer
 		public Type Type;
 		public string Name;
 		public int PublicRevision;
+		public bool IsShareable;
+		public bool IsDeprecated;
+		public Guid? MasterRuleAppGuid;
 		public readonly Dictionary<int, CheckinInfo> History = new Dictionary<int, CheckinInfo>();
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using IxbeLix.Common.Exceptions;
@@ -70,7 +71,14 @@ namespace IxbeLix.Repository.Client
 				    throw new RuleException("Unsupported URI scheme '" + destination.Scheme + "'");
             }
 
-            return b;
+            // With TransactionFlow off no transaction flows; Mono's WSHttpBinding adds its transaction flow
+            // element all the same, whose channel factory and listener leave a completed TransactionScope
+            // on the thread that opens them, so the binding is built without it.
+            var elements = new List<BindingElement>();
+            foreach (BindingElement element in b.CreateBindingElements())
+                if (!(element is TransactionFlowBindingElement))
+                    elements.Add(element);
+            return new CustomBinding(elements) { Name = b.Name };
         }
     }
 }
