@@ -71,6 +71,7 @@ namespace IxbeLix.CatalogServer
 		public string Name;
 		public string Description = "";
 		public bool IsActive = true;
+		public bool NewDefsShareable;
 		public string LastModifiedBy;
 		public DateTime LastModified;
 		public readonly List<StoredRevision> Revisions = new List<StoredRevision>();
@@ -119,7 +120,9 @@ namespace IxbeLix.CatalogServer
 	/// <summary>
 	/// A def the catalog manages (the rule application itself, its schema, entities, rule sets ...):
 	/// its latest checked-in revision and the check-in that made each of its revisions. A checked-out
-	/// def carries the revision it will get at check-in, one above its latest.
+	/// def carries the revision it will get at check-in, one above its latest. A def rule applications
+	/// share is one StoredDef in each's Defs; it may be shareable, deprecated, and have a master rule
+	/// application.
 	/// </summary>
 	internal sealed class StoredDef
 	{
@@ -128,6 +131,9 @@ namespace IxbeLix.CatalogServer
 		public Type Type;
 		public string Name;
 		public int PublicRevision;
+		public bool IsShareable;
+		public bool IsDeprecated;
+		public Guid? MasterRuleAppGuid;
 		public readonly Dictionary<int, CheckinInfo> History = new Dictionary<int, CheckinInfo>();
 	}
 
