@@ -224,6 +224,33 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void XPathQueryActionUsesItsDefaultAndTheFirstRow()
+		{
+			var ruleApp = new RuleApplicationDef("Catalog");
+			ruleApp.DataElements.Add(new XmlDocumentDef("Products", new XmlDocumentSettings(XmlDocumentSourceType.Inline,
+				"<products><product code='A1'><price>1.5</price></product><product code='B2'><price>2.25</price></product></products>")));
+			ruleApp.DataElements.Add(new XPathQueryDef("None") { XPathQuerySettings = { DataElementName = "Products", QueryText = "/products/product[@code='ZZ']/price" } });
+			ruleApp.DataElements.Add(new XPathQueryDef("All") { XPathQuerySettings = { DataElementName = "Products", QueryText = "/products/product/price" } });
+			var order = new EntityDef("Order");
+			order.Fields.Add(new FieldDef("Price", DataType.Number));
+			order.Fields.Add(new FieldDef("First", DataType.Number));
+			var ruleSet = new RuleSetDef("Load");
+			ruleSet.Rules.Add(new ExecuteXPathQueryActionDef("Missing") { XPathQuery = "None", QueryReturnAssignTo = "Price", DefaultReturnValue = "-1" });
+			ruleSet.Rules.Add(new ExecuteXPathQueryActionDef("Two") { XPathQuery = "All", QueryReturnAssignTo = "First", ReturnFirstRow = true });
+			order.RuleElements.Add(ruleSet);
+			ruleApp.Entities.Add(order);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				session.ApplyRules();
+
+				Assert.Equal(-1m, (decimal)entity.Fields["Price"].Value);
+				Assert.Equal(1.5m, (decimal)entity.Fields["First"].Value);
+			}
+		}
+
+		[Fact]
 		public void MethodCallActionLoadsAnAssemblyFromTheProgramFolder()
 		{
 			// A library beside the program that nothing has loaded: the import inspects it in its own app domain.

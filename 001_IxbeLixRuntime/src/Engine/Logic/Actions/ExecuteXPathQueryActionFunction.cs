@@ -79,15 +79,21 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             // Holds the result set so that its rows can be read after ExecuteRows has run once,
             // without running the query a second time.
             ParameterExpression tempResult = Expression.Variable(typeof(DataQueryResultSet));
-            Expression executeRowsExpression = DataContainerExpressions.QueryDataContainer_ExecuteRows(compileContext, dataContainerExpr, paramArgumentsExpression, Expression.Constant(false));
+            Expression returnFirstRowExpr = ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfo, LogicInfoArgument.UseFirstMatchingRow, Expression.Constant(targetInfo.ReturnFirstRow));
+            Expression executeRowsExpression = DataContainerExpressions.QueryDataContainer_ExecuteRows(compileContext, dataContainerExpr, paramArgumentsExpression, returnFirstRowExpr);
 
-            // Executes the rows, maps them onto the result mapping with a default object as the
+            // With no default configured, the default is null, as for the SQL query action.
+            Expression defaultValueExpr = (targetInfo.DefaultValueEvalInfo == null)
+                ? Expression.Default(typeof(Object))
+                : BindingUtils.EnsureObjectResult(ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfo.DefaultValueEvalInfo, LogicInfoArgument.Default));
+
+            // Executes the rows, maps them onto the result mapping with the default value as the
             // extra argument, and then yields true, as every action here does.
             var expressions = new List<Expression> { 
                 Expression.Assign(tempResult, executeRowsExpression),
                 ValueMappingHelpers.MapInboundQueryResult(
        compileContext, DataQueryResultSet_Rows(tempResult),
-                    Expression.Default(typeof(Object)),
+                    defaultValueExpr,
                     targetInfo.ResultMapping),
                 TrueExpression};
 
