@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Runtime;
 using Xunit;
@@ -45,6 +47,72 @@ namespace IxbeLix.Tests
 				Assert.True((bool)orderEntity.Fields["FirstTwoHaveTen"].Value.ToObject());
 				Assert.False((bool)orderEntity.Fields["FirstTwoHaveThirty"].Value.ToObject());
 			}
+		}
+
+		/// <summary>
+		/// Evaluates each expression as a calculated field of the given type on a new Order with lines of the
+		/// given amounts (collection Lines of Line, and an empty collection Empties), and returns the values.
+		/// </summary>
+		private static object[] Evaluate(DataType type, decimal[] lineAmounts, params string[] expressions)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			order.Fields.Add(new FieldDef("Empties", DataType.Entity, "Line") { IsCollection = true });
+			for (int i = 0; i < expressions.Length; i++)
+				order.Fields.Add(new FieldDef("F" + i, expressions[i], type));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				foreach (decimal amount in lineAmounts)
+				{
+					Entity member = session.CreateEntity("Line");
+					member.Fields["Amount"].SetValue(amount);
+					((EntityCollection)orderEntity.Collections["Lines"]).Add(member);
+				}
+				session.ApplyRules();
+				return expressions.Select((e, i) => orderEntity.Fields["F" + i].Value.ToObject()).ToArray();
+			}
+		}
+
+		[Fact]
+		public void IsWildcardMatchLetsTheStarTakeMoreCharacters()
+		{
+			Assert.Equal(new object[] { true, true, true, true, false },
+				Evaluate(DataType.Boolean, new decimal[0], "IsWildcardMatch(\"aaab\", \"*aab\")", "IsWildcardMatch(\"banana\", \"*na\")",
+					"IsWildcardMatch(\"aba\", \"*a\")", "IsWildcardMatch(\"BANANA\", \"*na\")", "IsWildcardMatch(\"abc\", \"*b\")"));
+		}
+
+		[Fact]
+		public void ChildEntityExistsOverMembersOfTheTargetEntityTestsTheMembers()
+		{
+			Assert.Equal(new object[] { false, false, true },
+				Evaluate(DataType.Boolean, new[] { 10m, 30m, 20m }, "ChildEntityExists(Line, Lines, Amount > 100)", "ChildEntityExists(Line, Empties)",
+					"ChildEntityExists(Line, Lines, Amount > 15)"));
+		}
+
+		[Fact]
+		public void RoundDownAndRoundUpKeepValuesThatAreAlreadyRound()
+		{
+			Assert.Equal(new object[] { 0.29m, 4.35m, 0.07m, -1.24m },
+				Evaluate(DataType.Number, new decimal[0], "RoundDown(0.29, 2)", "RoundDown(4.35, 2)", "RoundUp(0.07, 2)", "RoundDown(-1.231, 2)")
+					.Select(Convert.ToDecimal).Cast<object>().ToArray());
+		}
+
+		[Fact]
+		public void ToDateWithYearAndMonthTakesTheFirstDay()
+		{
+			Assert.Equal(new DateTime(2024, 3, 1), Evaluate(DataType.Date, new decimal[0], "ToDate(2024, 3)")[0]);
+		}
+
+		[Fact]
+		public void BankRoundWithOneArgumentRoundsToEvenWholeNumbers()
+		{
+			Assert.Equal(2m, Convert.ToDecimal(Evaluate(DataType.Number, new decimal[0], "BankRound(2.5)")[0]));
 		}
 	}
 }

@@ -5,7 +5,7 @@ using IxbeLix.Repository.Platforms;
 namespace IxbeLix.Repository.Infos.Builders
 {
 	/// <summary>
-	/// Builds BankRound from exactly two arguments. They are kept in source order, and the result
+	/// Builds BankRound from one or two arguments. They are kept in source order, and the result
 	/// is always typed Decimal.
 	/// </summary>
 	internal sealed class BankRoundFunctionBuilder : IFunctionBuilder
@@ -16,11 +16,12 @@ namespace IxbeLix.Repository.Infos.Builders
 
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, Repository.Expressions.ExpressionNode sourceNode)
 		{
-			var functionNode = sourceNode.Assert_FunctionNode(engine, this, 2, 2);
+			var functionNode = sourceNode.Assert_FunctionNode(engine, this, 1, 2);
 
 			var evalInfo = engine.NewInfo<FunctionEvalInfo>();
 			evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));
-			evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[1]));
+			if (functionNode.Arguments.Count > 1)
+				evalInfo.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[1]));
 			evalInfo.FunctionId = FunctionId;
 			evalInfo.FunctionSyntax = functionNode.Name;
 			evalInfo.ResultDataType = engine.DataTypes.Decimal;

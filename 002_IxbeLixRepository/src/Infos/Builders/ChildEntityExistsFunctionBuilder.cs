@@ -61,8 +61,6 @@ namespace IxbeLix.Repository.Infos.Builders
                     var containerInfo = collectionInfo.MemberDataType.ToContainerInfo();
                     if (GetRecursiveLogic(engine, containerRecursionStack, containerInfo, targetEntity, hasFilter, filterEvalInfo, out var evalInfo, out targetContainerIsCurrent))
                     {
-                        if (targetContainerIsCurrent)
-                            return LiteralBooleanFunctionBuilder.BuildEvalToLiteralBooleanTrue(engine);
                         return BuildEvalToReturnTrueIfMemberMatchesCriteria(engine, childContext, new CheckedEvalToCollection(collectionEvalInfo), evalInfo, targetEntity, hasFilter);
                     }
                     return LiteralBooleanFunctionBuilder.BuildEvalToLiteralBooleanFalse(engine);

@@ -29,7 +29,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Conversion
 			{
 				return ImplicitCastExtensions.EnsureCastToDate(args[0]);
 			}
-			return Expressions.Date(Expressions.NewDateTime(args[0], args[1], args[2]));
+			return Expressions.Date(Expressions.NewDateTime(args[0], args[1], args.Length > 2 ? args[2] : Int32Caster.One));
 		}
 	}
 }

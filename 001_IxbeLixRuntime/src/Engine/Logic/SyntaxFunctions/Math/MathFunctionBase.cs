@@ -69,8 +69,8 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Math
             private static readonly MethodInfo _enumerableDecimalMaxMethodInfo = ((Func<IEnumerable<decimal>, decimal>)System.Linq.Enumerable.Max).Method;
             private static readonly MethodInfo _ieeeRemainderMethodInfo = ((Func<decimal, decimal, decimal>)MathFunctionBase.IEEERemainder).Method;
             private static readonly MethodInfo _nextRandomMethodInfo = ((Func<int, int, int>)MathFunctionBase.NextRandom).Method;
-            private static readonly MethodInfo _roundDownMethodInfo = ((Func<double, int ,double>)MathFunctionBase.GetRoundDown).Method; 
-            private static readonly MethodInfo _roundUpMethodInfo = ((Func<double, int, double>)MathFunctionBase.GetRoundUp).Method;
+            private static readonly MethodInfo _roundDownMethodInfo = ((Func<decimal, int, decimal>)MathFunctionBase.GetRoundDown).Method; 
+            private static readonly MethodInfo _roundUpMethodInfo = ((Func<decimal, int, decimal>)MathFunctionBase.GetRoundUp).Method;
 
             #endregion
 
@@ -213,14 +213,14 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Math
             public static Expression RoundDown(Expression value, Expression digits)
             {
                 // Rounds toward negative infinity at the given number of decimal places, computed
-                // in double.
-                return ExpressionFactory.Call(_roundDownMethodInfo, value.EnsureCastToDouble(), digits.EnsureCastToInt32());
+                // in decimal.
+                return ExpressionFactory.Call(_roundDownMethodInfo, value.EnsureCastToDecimal(), digits.EnsureCastToInt32());
             }
 
             // Rturns a value round up to specified range
             public static Expression RoundUp(Expression value, Expression digits)
             {
-                return ExpressionFactory.Call(_roundUpMethodInfo, value.EnsureCastToDouble(), digits.EnsureCastToInt32());
+                return ExpressionFactory.Call(_roundUpMethodInfo, value.EnsureCastToDecimal(), digits.EnsureCastToInt32());
             }
         }
 
@@ -508,19 +508,18 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Math
             return _random.Next(min <= max ? min : max, min <= max ? max : min);
         }
 
-        public static double GetRoundDown(double value, int digits)
+        public static decimal GetRoundDown(decimal value, int digits)
         {
             // 10^digits scales the value; a negative digits count rounds to tens, hundreds and so
             // on. Floor(1.239*100)/100 gives 1.23.
-            var rn = System.Math.Pow(10, digits);
+            var rn = (decimal)System.Math.Pow(10, digits);
             return System.Math.Floor(value * rn) / rn;
         }
 
-        public static double GetRoundUp(double value, int digits)
+        public static decimal GetRoundUp(decimal value, int digits)
         {
-            // Rounds toward positive infinity: Ceiling(1.231*100)/100 gives 1.24. Binary doubles
-            // can shift a value that looks exact.
-            var rn = System.Math.Pow(10, digits);
+            // Rounds toward positive infinity: Ceiling(1.231*100)/100 gives 1.24.
+            var rn = (decimal)System.Math.Pow(10, digits);
             return System.Math.Ceiling(value * rn) / rn;
         }
         #endregion

@@ -29,20 +29,23 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 			int valueIndex = 0;
 			int patternIndex = 0;
 			int starIndex = 0;
+			int starValueIndex = 0;
 			bool isInRun = false;
 
 			// Greedy wildcard walk: '?' matches any one character, '*' any run including none.
 			// isInRun means the value is being skipped until it lines up with the character after
 			// the last star.
-			while (patternIndex < pattern.Length && valueIndex < value.Length) {
-				if (pattern[patternIndex] == value[valueIndex] || pattern[patternIndex] == '?') {
+			while (valueIndex < value.Length) {
+				if (patternIndex < pattern.Length && (pattern[patternIndex] == value[valueIndex] || pattern[patternIndex] == '?')) {
+					if (isInRun)
+						starValueIndex = valueIndex;
 					++valueIndex;
 					++patternIndex;
 					isInRun = false;
 				}
 				else if (isInRun)
 					++valueIndex;
-				else if (pattern[patternIndex] == '*') {
+				else if (patternIndex < pattern.Length && pattern[patternIndex] == '*') {
 					// Collapses consecutive stars; a trailing star run matches whatever value is
 					// left, so the match succeeds early.
 					while (++patternIndex < pattern.Length) {
@@ -59,16 +62,15 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 					starIndex = patternIndex;
 				}
 				else if (starIndex > 0) {
+					// A literal failed, or the pattern ran out, after a star: the star takes one
+					// more character than in the failed attempt.
 					patternIndex = starIndex;
+					valueIndex = starValueIndex + 1;
 					isInRun = true;
 				}
 				else
 					return false;
 			}
-
-			// Pattern ran out before the value did, so unmatched value characters remain.
-			if (valueIndex < value.Length)
-				return false;
 
 			// Value is used up; any pattern left over may only be stars.
 			while (patternIndex < pattern.Length) {
@@ -93,21 +95,24 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 			int valueIndex = 0;
 			int patternIndex = 0;
 			int starIndex = 0;
+			int starValueIndex = 0;
 			bool isInRun = false;
 
-			while (patternIndex < pattern.Length && valueIndex < value.Length) {
+			while (valueIndex < value.Length) {
 				// Characters are compared after upper-casing with the current culture, so the
 				// result can differ between cultures.
-				if (CultureInfo.CurrentCulture.TextInfo.ToUpper(pattern[patternIndex]) == CultureInfo.CurrentCulture.TextInfo.ToUpper(value[valueIndex])
-					|| pattern[patternIndex] == '?'
+				if (patternIndex < pattern.Length && (CultureInfo.CurrentCulture.TextInfo.ToUpper(pattern[patternIndex]) == CultureInfo.CurrentCulture.TextInfo.ToUpper(value[valueIndex])
+					|| pattern[patternIndex] == '?')
 				) {
+					if (isInRun)
+						starValueIndex = valueIndex;
 					++valueIndex;
 					++patternIndex;
 					isInRun = false;
 				}
 				else if (isInRun)
 					++valueIndex;
-				else if (pattern[patternIndex] == '*') {
+				else if (patternIndex < pattern.Length && pattern[patternIndex] == '*') {
 					while (++patternIndex < pattern.Length) {
 						if (pattern[patternIndex] != '*')
 							break;
@@ -119,15 +124,15 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.String {
 					starIndex = patternIndex;
 				}
 				else if (starIndex > 0) {
+					// A literal failed, or the pattern ran out, after a star: the star takes one
+					// more character than in the failed attempt.
 					patternIndex = starIndex;
+					valueIndex = starValueIndex + 1;
 					isInRun = true;
 				}
 				else
 					return false;
 			}
-
-			if (valueIndex < value.Length)
-				return false;
 
 			while (patternIndex < pattern.Length) {
 				if (pattern[patternIndex] != '*')
