@@ -168,6 +168,69 @@ namespace IxbeLix.Tests
 			table.Decisions.Add(row);
 		}
 
+		/// <summary>
+		/// Runs a decision table in a default (Sequential) rule set: one condition column on the field, rows of
+		/// (condition type, value, upper value) setting Rate to 1, 2, ... in row order; returns Rate for each input.
+		/// </summary>
+		private static object[] RateByTable(FieldDef field, object[] inputs, params Tuple<ConditionTypes, string, string>[] rows)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(field);
+			order.Fields.Add(new FieldDef("Rate", DataType.Number));
+			var table = new DecisionTableDef { Name = "Rates" };
+			table.Conditions.Add(new ConditionDimensionDef { Name = field.Name, TargetExpression = field.Name });
+			table.Actions.Add(new ActionDimensionDef { FieldName = "Rate", ActionValues = new ActionValueDefCollection() });
+			for (int i = 0; i < rows.Length; i++)
+			{
+				var conditionValue = new ConditionValueDef { ConditionType = rows[i].Item1 };
+				conditionValue.Tokens[rows[i].Item3 == null ? Literals.Value : Literals.Value1] = rows[i].Item2;
+				if (rows[i].Item3 != null)
+					conditionValue.Tokens[Literals.Value2] = rows[i].Item3;
+				var actionValue = new ActionValueDef();
+				actionValue.Tokens[Literals.Value] = (i + 1).ToString();
+				table.Conditions[0].ConditionValues.Add(conditionValue);
+				table.Actions[0].ActionValues.Add(actionValue);
+				var row = new DecisionDef();
+				row.ConditionNodes.Add(new ConditionNodeDef(table.Conditions[0].DimensionID, conditionValue.ValueID));
+				row.ActionNodes.Add(new ActionNodeDef(table.Actions[0].DimensionID, actionValue.ValueID));
+				table.Decisions.Add(row);
+			}
+			var ruleSet = new RuleSetDef("SetRate");
+			ruleSet.Rules.Add(table);
+			order.RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				return inputs.Select(input =>
+				{
+					Entity entity = session.CreateEntity("Order");
+					entity.Fields[field.Name].SetValue(input);
+					session.ApplyRules();
+					return entity.Fields["Rate"].IsNull ? null : (object)Convert.ToDecimal(entity.Fields["Rate"].Value.ToObject());
+				}).ToArray();
+			}
+		}
+
+		[Fact]
+		public void DecisionTableComparesADateColumnInADefaultRuleSet()
+		{
+			Assert.Equal(new object[] { 1m, 2m, 3m },
+				RateByTable(new FieldDef("Start", DataType.Date), new object[] { new DateTime(2031, 6, 1), new DateTime(2023, 6, 1), new DateTime(2024, 6, 1) },
+					Tuple.Create(ConditionTypes.GreaterThan, "2030-12-31", (string)null),
+					Tuple.Create(ConditionTypes.LessThan, "2024-01-01", (string)null),
+					Tuple.Create(ConditionTypes.Between, "2024-01-01", "2030-12-31")));
+		}
+
+		[Fact]
+		public void DecisionTableNoneCellHoldsWhateverTheValueInADefaultRuleSet()
+		{
+			Assert.Equal(new object[] { 1m, 2m },
+				RateByTable(new FieldDef("Age", DataType.Integer), new object[] { 20, 50 },
+					Tuple.Create(ConditionTypes.LessThan, "25", (string)null),
+					Tuple.Create(ConditionTypes.None, "", (string)null)));
+		}
+
 		[Fact]
 		public void InvokeEntityMethodCallsTheMethodOfTheBoundObject()
 		{

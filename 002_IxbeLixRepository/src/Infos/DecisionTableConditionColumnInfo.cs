@@ -281,9 +281,9 @@ namespace IxbeLix.Repository.Infos
 							break;
 						default:
 							// Every other comparison type shares one evaluation per data type. The
-							// first time a type is seen, it adds Boolean, Integer, Decimal and
-							// String variants with a "comparand" parameter, so a literal of any of
-							// those parsed types finds an entry in the column's lookup.
+							// first time a type is seen, it adds Boolean, Integer, Decimal, String
+							// and DateTime variants with a "comparand" parameter, so a literal of
+							// any of those parsed types finds an entry in the column's lookup.
 							if (!conditionTypesProcessed[ord])
 							{
 								conditionTypesProcessed[ord] = true;
@@ -291,6 +291,7 @@ namespace IxbeLix.Repository.Infos
 								conditionColumnInfo.ConditionEvaluations.Add(DecisionTableConditionEvaluationInfo.Loader.LoadFieldComparisonCondition(currentTaskFrame, loadContext, conditionInfo.ComparisonType, loadContext.InfoLoadEngine.DataTypes.Integer, "comparand"));
 								conditionColumnInfo.ConditionEvaluations.Add(DecisionTableConditionEvaluationInfo.Loader.LoadFieldComparisonCondition(currentTaskFrame, loadContext, conditionInfo.ComparisonType, loadContext.InfoLoadEngine.DataTypes.Decimal, "comparand"));
 								conditionColumnInfo.ConditionEvaluations.Add(DecisionTableConditionEvaluationInfo.Loader.LoadFieldComparisonCondition(currentTaskFrame, loadContext, conditionInfo.ComparisonType, loadContext.InfoLoadEngine.DataTypes.String, "comparand"));
+								conditionColumnInfo.ConditionEvaluations.Add(DecisionTableConditionEvaluationInfo.Loader.LoadFieldComparisonCondition(currentTaskFrame, loadContext, conditionInfo.ComparisonType, loadContext.InfoLoadEngine.DataTypes.DateTime, "comparand"));
 							}
 							break;
 					}

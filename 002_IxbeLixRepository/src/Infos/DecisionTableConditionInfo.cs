@@ -183,10 +183,10 @@ namespace IxbeLix.Repository.Infos
 					LiteralNode lower = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, this.ComparisonValueExpression);
 					LiteralNode upper = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, this.ComparisonBetweenRhsExpression);
 
-					// String bounds are wrapped in quotes so they parse as string literals. Other
-					// values are inserted as their literal text.
-					string lowerSyntax = lower.DataType == DataType.String ? ("\"" + lower.LiteralStringValue + "\"") : lower.LiteralStringValue;
-					string upperSyntax = upper.DataType == DataType.String ? ("\"" + upper.LiteralStringValue + "\"") : upper.LiteralStringValue;
+					// String bounds are wrapped in quotes so they parse as string literals, dates are
+					// written as date literals. Other values are inserted as their literal text.
+					string lowerSyntax = lower.DataType == DataType.String ? ("\"" + lower.LiteralStringValue + "\"") : lower.DataType == DataType.DateTime ? lower.BuildNodeExpression() : lower.LiteralStringValue;
+					string upperSyntax = upper.DataType == DataType.String ? ("\"" + upper.LiteralStringValue + "\"") : upper.DataType == DataType.DateTime ? upper.BuildNodeExpression() : upper.LiteralStringValue;
 					// Uses the culture's list separator, because the generated expression is
 					// parsed as an authored expression. For example, with "," the result is
 					// IsBetween(Field,1,10).
@@ -209,7 +209,7 @@ namespace IxbeLix.Repository.Infos
 						LiteralNode literal = ParseLiteralExpressionForTypedComparison(linkedFieldEval.ResultDataType.IsString, values[i]);
 						// BUG:  This writes the actual string literal rather than the string decoded value
 						// and will not work if the string value includes special characters like quote or list separator
-						values[i] = literal.DataType == DataType.String ? ("\"" + literal.LiteralStringValue + "\"") : literal.LiteralStringValue;
+						values[i] = literal.DataType == DataType.String ? ("\"" + literal.LiteralStringValue + "\"") : literal.DataType == DataType.DateTime ? literal.BuildNodeExpression() : literal.LiteralStringValue;
 					}
 					// Produces, for example, IsMatch(Field,"a","b") when the separator is ",".
 					string comparisonExpression = "IsMatch(" + columnInfo.LinkedFieldExpression + listSeparator + string.Join(listSeparator, values) + ")";

@@ -149,6 +149,9 @@ namespace IxbeLix.Repository.Infos
 						ConditionValueDef conditionValueDef;
 						if (column.ConditionValues.TryGetValue(conditionNodeDef.SourceValueID, out conditionValueDef))
 						{
+							// A None cell tests nothing, so it adds no condition to its row.
+							if (conditionValueDef.ConditionType == ConditionTypes.None)
+								return null;
 							conditionInfo = DecisionTableConditionInfo.Loader.Load(currentTaskFrame, loadContext, conditionValueDef, column.ConditionColumnInfo, conditionOrdinal++);
 							column.ConditionColumnInfo.Conditions.Add(conditionInfo);
 							column.ConditionInfos[conditionNodeDef.SourceValueID] = conditionInfo;

@@ -580,11 +580,12 @@ namespace IxbeLix.Runtime.Engine.Compiler
             if (!_lambdaParameters.TryGetValue(((Info)parameterReferenceInfo).InfoId, out parm))
             {
                 var dataType = parameterReferenceInfo.DataType;
-                // Decimal, integer and boolean types get matching CLR types; every other data type
-                // is carried as a string.
+                // Decimal, integer, boolean and date-time types get matching CLR types; every other
+                // data type is carried as a string.
                 parm = dataType.IsDecimal ? Expression.Parameter(typeof(decimal), parameterReferenceInfo.ParameterName)
                                  : dataType.IsInteger ? Expression.Parameter(typeof(long), parameterReferenceInfo.ParameterName)
                                  : dataType.IsBoolean ? Expression.Parameter(typeof(bool), parameterReferenceInfo.ParameterName)
+                                 : dataType.IsDateTime ? Expression.Parameter(typeof(DateTime), parameterReferenceInfo.ParameterName)
                                  : Expression.Parameter(typeof(string), parameterReferenceInfo.ParameterName);
                 _lambdaParameters[((Info)parameterReferenceInfo).InfoId] = parm;
             }

@@ -157,6 +157,9 @@ namespace IxbeLix.Runtime.Engine.Logic.Rules.DecisionTables
 
         var boolType = typeof(bool);
         _typedConstructorInfos[boolType] = typeof(DecisionTableCondition<bool>).GetConstructor(new[] { typeof(EvaluationDelegate<bool, bool>), typeof(bool) });
+
+        var dateTimeType = typeof(DateTime);
+        _typedConstructorInfos[dateTimeType] = typeof(DecisionTableCondition<DateTime>).GetConstructor(new[] { typeof(EvaluationDelegate<DateTime, bool>), typeof(DateTime) });
       }
 
       public static Expression New(Expression evaluateCondition)
@@ -166,7 +169,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Rules.DecisionTables
 
       public static Expression New(Expression evaluateCondition, Expression conditionArgument)
       {
-        // conditionArgument.Type must be string, decimal, long or bool. Any other type throws
+        // conditionArgument.Type must be string, decimal, long, bool or DateTime. Any other type throws
         // KeyNotFoundException from the lookup.
         return Expression.New(_typedConstructorInfos[conditionArgument.Type], new[] { evaluateCondition, conditionArgument });
       }
