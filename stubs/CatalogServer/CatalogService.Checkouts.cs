@@ -1,5 +1,6 @@
-// Stand-in for the rule catalog server (see README): checking defs out and in, undoing a rule
-// application's check-out, the check-outs in the catalog and the check-in history of a def.
+// Stand-in for the rule catalog server (see README): checking defs out and in, undoing the check-out
+// of a rule application, of single defs or of one check-out set, deleting a user's workspace, the
+// check-outs in the catalog and the check-in history of a def.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,7 @@ using IxbeLix.Repository.Service;
 using IxbeLix.Repository.Service.Data;
 using IxbeLix.Repository.Service.Data.Requests;
 using IxbeLix.Repository.Service.Data.Responses;
+using IxbeLix.Security;
 
 namespace IxbeLix.CatalogServer
 {
@@ -74,19 +76,20 @@ namespace IxbeLix.CatalogServer
 		}
 
 		/// <summary>
-		/// Ends the user's check-outs on the rule application (any user's, where the request allows)
-		/// and answers its latest checked-in revision, or none where nothing was checked out. Undoing
-		/// the check-out of single defs or of one check-out set is not served.
+		/// Ends the user's check-outs on the rule application (any user's, where the request allows):
+		/// all of them, answering its latest checked-in revision (none where nothing was checked out);
+		/// or those of the given defs, or the one check-out set with the given id, answering the rule
+		/// application as it then stands for the user.
 		/// </summary>
 		public UndoCheckoutResponse UndoCheckout(UndoCheckoutRequest request)
 		{
 			return Serve(request, user =>
 			{
-				if(request.CheckoutType != UndoCheckoutRequest.UndoCheckoutType.ForRuleApp)
-					throw new NotSupportedException("The stand-in catalog undoes the check-out of a whole rule application only.");
-
 				StoredRuleApp app = FindApp(request.AppDef.Guid);
-				List<StoredCheckout> undone = app.Checkouts.FindAll(c => request.AllowAnyUser || IsUser(c.Username, user));
+				bool forSet = request.CheckoutType == UndoCheckoutRequest.UndoCheckoutType.ForCheckoutId;
+				List<StoredCheckout> undone = app.Checkouts.FindAll(c => (request.AllowAnyUser || IsUser(c.Username, user)) && (!forSet || c.Id == request.CheckoutId));
+				if(request.CheckoutType != UndoCheckoutRequest.UndoCheckoutType.ForRuleApp)
+					return new UndoCheckoutResponse { RuleAppXml = ToDefXml(UndoDefCheckouts(app, undone, guid => forSet || request.Defs.Exists(d => d.Guid == guid), user)) };
 				if(undone.Count == 0)
 					return new UndoCheckoutResponse();
 
@@ -96,6 +99,65 @@ namespace IxbeLix.CatalogServer
 					app.WorkingXml.Remove(checkout.Username);
 				}
 				return new UndoCheckoutResponse { RuleAppXml = ToDefXml(app.Latest.Xml) };
+			});
+		}
+
+		/// <summary>
+		/// Ends the check-out of the defs <paramref name="undo"/> names in the check-out sets; a set
+		/// left empty goes. In each owner's working copy those defs go back to their latest checked-in
+		/// revision, while the defs the owner still has checked out, also within a def undone, keep
+		/// their saved edits; an owner left with no check-out loses the working copy. Answers the rule
+		/// application as it then stands for the user.
+		/// </summary>
+		private string UndoDefCheckouts(StoredRuleApp app, List<StoredCheckout> checkouts, Predicate<Guid> undo, StoredUser user)
+		{
+			foreach(IGrouping<string, StoredCheckout> owned in checkouts.GroupBy(c => c.Username))
+			{
+				List<Guid> undone = owned.SelectMany(c => c.DefGuids.FindAll(undo)).ToList();
+				foreach(StoredCheckout checkout in owned)
+					checkout.DefGuids.RemoveAll(undo);
+				app.Checkouts.RemoveAll(c => c.DefGuids.Count == 0);
+
+				StoredUser owner = _store.FindUser(owned.Key);
+				List<Guid> kept = app.Checkouts.Where(c => IsUser(c.Username, owner)).SelectMany(c => c.DefGuids).ToList();
+				string workingXml;
+				if(kept.Count == 0 || !app.WorkingXml.TryGetValue(owner.Name, out workingXml))
+				{
+					app.WorkingXml.Remove(owner.Name);
+					continue;
+				}
+
+				RuleApplicationDef saved = RuleApplicationDef.LoadXml(workingXml);
+				RuleApplicationDef ruleApp = RuleApplicationDef.LoadXml(workingXml);
+				foreach(Guid guid in undone)
+					ruleApp = ReplaceByLatest(ruleApp, app.Defs[guid]);
+				// ReplaceSchema marks the schema shared; its sharing state stays as saved.
+				ruleApp.SchemaCatalogSharingState = saved.SchemaCatalogSharingState;
+				// A def still checked out gets its saved edits back, unless it holds a def undone.
+				foreach(RuleRepositoryDefBase def in kept.Where(guid => guid != app.Guid).Select(saved.LookupItemReturnNull).Where(d => d != null))
+				{
+					var within = new List<Guid>();
+					def.VisitDefs(d => { within.Add(d.Guid); return true; });
+					RuleRepositoryDefBase replaced = ruleApp.LookupItemReturnNull(def.Guid);
+					if(replaced != null && !within.Intersect(undone).Any())
+						ReplaceDef(replaced, DefXml.ToDef(DefXml.FromDef(def)));
+				}
+				SetWorkingCopy(app, ruleApp, owner);
+			}
+			string xml;
+			return app.WorkingXml.TryGetValue(user.Name, out xml) ? xml : app.Latest.Xml;
+		}
+
+		/// <summary>
+		/// Deletes the user's workspace on the rule application: the user's check-outs on it and the
+		/// working copy.
+		/// </summary>
+		public DeleteWorkspaceResponse DeleteWorkspace(DeleteWorkspaceRequest request)
+		{
+			return Serve(request, user =>
+			{
+				DropCheckouts(FindApp(request.AppGuid), FindUser(new Identifier(request.UserId)));
+				return new DeleteWorkspaceResponse();
 			});
 		}
 

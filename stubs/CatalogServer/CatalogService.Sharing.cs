@@ -225,6 +225,28 @@ namespace IxbeLix.CatalogServer
 			});
 		}
 
+		private static void ReplaceDef(RuleRepositoryDefBase local, RuleRepositoryDefBase replacement)
+		{
+			RuleRepositoryDefCollection collection = local.ParentCollection;
+			int index = collection.IndexOf(local);
+			collection.Remove(local);
+			collection.Insert(index, replacement);
+		}
+
+		/// <summary>
+		/// The rule application with the def replaced by its latest revision (a schema by the latest
+		/// of the schema it shares), loaded again: its guid lookup still finds the def replaced;
+		/// loaded again, it finds the new one.
+		/// </summary>
+		private RuleApplicationDef ReplaceByLatest(RuleApplicationDef ruleApp, StoredDef def)
+		{
+			if(def.Type == typeof(RuleApplicationSchemaDef))
+				RuleAppSchema.ReplaceSchema(ruleApp, ToSchemaSharingInfo(def));
+			else if(def.Guid != ruleApp.Guid)
+				ReplaceDef(ruleApp.LookupItemReturnNull(def.Guid), DefXml.ToDef(DefXmlAt(def.Guid, def.PublicRevision)));
+			return RuleApplicationDef.LoadXml(ruleApp.GetXml());
+		}
+
 		/// <summary>
 		/// Answers the rule application the client sends with the given defs replaced by their latest
 		/// revisions (a schema by the latest of the schema it shares).
@@ -235,24 +257,7 @@ namespace IxbeLix.CatalogServer
 			{
 				RuleApplicationDef ruleApp = LoadRuleApp(request.Metadata, request.AppDef.Guid);
 				foreach(Def stale in request.StaleDefs ?? new List<Def>())
-				{
-					StoredDef def = FindDef(stale.Guid);
-					if(stale.DefType == typeof(RuleApplicationSchemaDef))
-					{
-						RuleAppSchema.ReplaceSchema(ruleApp, ToSchemaSharingInfo(def));
-					}
-					else if(def.Guid != ruleApp.Guid)
-					{
-						RuleRepositoryDefBase local = ruleApp.LookupItemReturnNull(def.Guid);
-						RuleRepositoryDefCollection collection = local.ParentCollection;
-						int index = collection.IndexOf(local);
-						collection.Remove(local);
-						collection.Insert(index, DefXml.ToDef(DefXmlAt(def.Guid, def.PublicRevision)));
-					}
-					// The rule application's guid lookup still finds the defs replaced; loaded again,
-					// it finds the new ones.
-					ruleApp = RuleApplicationDef.LoadXml(ruleApp.GetXml());
-				}
+					ruleApp = ReplaceByLatest(ruleApp, FindDef(stale.Guid));
 				return new UpdateStaleDefsResponse { AppXml = ToDefXml(ruleApp.GetXml()) };
 			});
 		}

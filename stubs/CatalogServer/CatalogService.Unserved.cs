@@ -99,11 +99,6 @@ namespace IxbeLix.CatalogServer
 			throw Unserved();
 		}
 
-		public DeleteWorkspaceResponse DeleteWorkspace(DeleteWorkspaceRequest request)
-		{
-			throw Unserved();
-		}
-
 		public GetRefreshedDefsForRuleAppResponse GetRefreshedDefsForRuleApp(GetRefreshedDefsForRuleAppRequest request)
 		{
 			throw Unserved();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using IxbeLix.CatalogServer;
@@ -93,6 +94,70 @@ namespace IxbeLix.Tests
 				RuleApplicationDef released = connection.GetRuleAppByLabel(ruleApp.Guid, "Released");
 				Assert.Equal(1, released.PublicRevision);
 				Assert.Equal(3, released.Entities["Order"].Fields.Count);
+			}
+		}
+
+		[Fact]
+		public void UndoingOneRuleSetsCheckoutRevertsItAndKeepsAnotherCheckedOutRuleSetsSavedEdit()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				RuleApplicationDef ruleApp = OrderApp.Create();
+				ruleApp.Name = "UndoDefs";
+				foreach (string name in new[] { "First", "Second" })
+				{
+					var ruleSet = new RuleSetDef(name);
+					ruleSet.Rules.Add(new SimpleRuleDef("Large", "Total > 100"));
+					ruleApp.RuleSets.Add(ruleSet);
+				}
+				ruleApp = connection.CreateRuleApplication(ruleApp, "");
+				Func<RuleApplicationDef, string, SimpleRuleDef> rule = (app, name) => (SimpleRuleDef)app.LookupItemByFullName("UndoDefs." + name + ".Large");
+				connection.CheckoutDef(ruleApp, ruleApp.RuleSets["First"], "");
+				connection.CheckoutDef(ruleApp, ruleApp.RuleSets["Second"], "");
+				rule(ruleApp, "First").Condition.FormulaText = "Total > 200";
+				rule(ruleApp, "Second").Condition.FormulaText = "Total > 300";
+				ruleApp = connection.UndoDefCheckout(connection.Save(ruleApp), ruleApp.RuleSets["First"], false);
+
+				Assert.Equal("Total > 100", rule(ruleApp, "First").Condition.FormulaText);
+				Assert.Equal("Total > 300", rule(ruleApp, "Second").Condition.FormulaText);
+				Assert.Equal("Second", connection.GetCheckoutSets(ruleApp).Single().Defs.Single().Name);
+				Assert.Equal("Total > 100", rule(connection.GetLatestRuleAppRevision(ruleApp.Guid), "First").Condition.FormulaText);
+			}
+		}
+
+		[Fact]
+		public void UndoingACheckoutSetGivesTheLatestCheckedInRevision()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				RuleApplicationDef ruleApp = OrderApp.Create();
+				ruleApp.Name = "UndoSet";
+				ruleApp = connection.CreateRuleApplication(ruleApp, "");
+				connection.CheckoutRuleApplication(ruleApp, true, "Discount");
+				ruleApp.Entities["Order"].Fields.Add(new FieldDef("Discount", DataType.Number));
+				ruleApp = connection.UndoCheckoutSet(connection.Save(ruleApp), connection.GetCheckoutSets(ruleApp).Single(), false);
+
+				Assert.Equal(3, ruleApp.Entities["Order"].Fields.Count);
+				Assert.Empty(connection.GetCheckoutSets(ruleApp));
+			}
+		}
+
+		[Fact]
+		public void DeletingAUsersWorkspaceDropsTheCheckoutsAndTheSavedWorkingCopy()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				var controller = new RuleCatalogController(connection, RuleCatalogControllerMode.irAuthor);
+				RuleApplicationDef ruleApp = OrderApp.Create();
+				ruleApp.Name = "Workspace";
+				ruleApp = connection.CreateRuleApplication(ruleApp, "");
+				connection.CheckoutRuleApplication(ruleApp, true, "Discount");
+				ruleApp.Entities["Order"].Fields.Add(new FieldDef("Discount", DataType.Number));
+				connection.Save(ruleApp);
+				controller.DeleteWorkspace(controller.GetRuleAppInfoByGuid(ruleApp.Guid), connection.User);
+
+				Assert.Equal(3, connection.GetLatestRuleAppRevision(ruleApp.Guid).Entities["Order"].Fields.Count);
+				Assert.Empty(connection.GetCheckoutSets(ruleApp));
 			}
 		}
 
