@@ -56,6 +56,35 @@ namespace IxbeLix.Tests
 			Assert.Equal(expected, Run(script));
 		}
 
+		[Theory]
+		[InlineData("var o = null; return (o != null && o.a) == false && (o == null || o.a);", true)]
+		[InlineData("return ~5 + ~0;", -7L)]
+		[InlineData("var o = {a: 1}, a = [5]; var r = o.a++; ++o.a; a[0]--; return r * 100 + o.a * 10 + a[0];", 134L)]
+		[InlineData("var o = {a: 1}; return o instanceof typeof {b: 2};", true)]
+		[InlineData("var l = [1]; l.AddRange(2, 3); l.InsertRange(1, 9); return l[1] * 100 + l[3];", 903L)]
+		[InlineData("var r = 0; for (var v = [1, 3, 2].OrderBy(function(x) { return x; }, function(a, b) { return b - a; })) r = r * 10 + v; for (var w = [1, 2].Union([3, 4], function(x) { return x % 2; })) r = r * 10 + w; return r;", 32112L)]
+		[InlineData("var o = {a: 1, b: 2}; return o.HasMember('a') && o.RemoveMember('b') && !o.HasMember('b');", true)]
+		[InlineData("return {'it\\'s': 3}['it\\'s'];", 3L)]
+		[InlineData("function f(a) { if (a) return; return 1; } return f(true) == null && f(false) == 1;", true)]
+		[InlineData("var s = 0; for (var i = 0; i < 4; i++) { switch (i) { case 1: continue; } s += i; } return s;", 5L)]
+		[InlineData("try { throw 'x'; } catch (e) { return e.FromScript; }", true)]
+		public void LanguageConstructsGiveTheirResult(string script, object expected)
+		{
+			Assert.Equal(expected, Run(script));
+		}
+
+		[Theory]
+		[InlineData("var x = 7.5; return !x;")]
+		[InlineData("var x = 7.5; return ~x;")]
+		[InlineData("return !'abc';")]
+		[InlineData("return !#2024-01-31#;")]
+		public void NotOnNumberTextOrDateIsNotSupported(string script)
+		{
+			var ex = Assert.Throws<EngineException>(() => Run(script));
+
+			Assert.Contains("is not supported in this context", ex.Message);
+		}
+
 		[Fact]
 		public void ScriptFunctionCanCallItself()
 		{

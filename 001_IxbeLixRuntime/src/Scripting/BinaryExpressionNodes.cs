@@ -10,7 +10,8 @@ using System.Diagnostics.CodeAnalysis;
 namespace IxbeLix.Runtime.Scripting
 {
     /// <summary>
-    /// Logical AND. It compiles through the compiler's Operator with ExpressionType.And.
+    /// Logical AND. It compiles through the compiler's Operator with ExpressionType.And; a left side
+    /// of false is the result without evaluating the right side.
     /// </summary>
     internal class LogicalAndExpressionNode : ExpressionNode
     {
@@ -44,7 +45,10 @@ namespace IxbeLix.Runtime.Scripting
 
         protected override Expression _GetExpression(ScriptCompiler compiler)
         {
-            return compiler.Operator(ExpressionType.And, _lhs.GetExpression(compiler), _rhs.GetExpression(compiler));
+            var lhs = Expression.Variable(typeof(object));
+            return Expression.Block(new[] { lhs }, Expression.Assign(lhs, BindingUtils.EnsureObjectResult(_lhs.GetExpression(compiler))),
+                Expression.Condition(Expression.Call(typeof(object).GetMethod("Equals", new[] { typeof(object), typeof(object) }), lhs, Expression.Constant(false, typeof(object))),
+                    lhs, compiler.Operator(ExpressionType.And, lhs, _rhs.GetExpression(compiler))));
         }
 
         public override void _ToTScript(Buffer buffer, TScriptWriterContext context)
@@ -136,8 +140,11 @@ namespace IxbeLix.Runtime.Scripting
         protected override Expression _GetExpression(ScriptCompiler compiler)
         {
             // The left operand is compiled before the right one. Any compile-time side effects
-            // follow that order.
-            return compiler.Operator(ExpressionType.Or, _lhs.GetExpression(compiler), _rhs.GetExpression(compiler));
+            // follow that order. A left side of true is the result without evaluating the right side.
+            var lhs = Expression.Variable(typeof(object));
+            return Expression.Block(new[] { lhs }, Expression.Assign(lhs, BindingUtils.EnsureObjectResult(_lhs.GetExpression(compiler))),
+                Expression.Condition(Expression.Call(typeof(object).GetMethod("Equals", new[] { typeof(object), typeof(object) }), lhs, Expression.Constant(true, typeof(object))),
+                    lhs, compiler.Operator(ExpressionType.Or, lhs, _rhs.GetExpression(compiler))));
         }
 
         public override void _ToTScript(Buffer buffer, TScriptWriterContext context)
@@ -673,7 +680,7 @@ namespace IxbeLix.Runtime.Scripting
         {
             // Compiles as Equal(lhs.GetType(), rhs), so it matches only when the runtime type
             // equals the right-hand value exactly. A subclass is not matched.
-            return compiler.Operator(ExpressionType.Equal, compiler.InvokeMember("GetType", _lhs.GetExpression(compiler)), _rhs.GetExpression(compiler));
+            return compiler.Operator(ExpressionType.Equal, Expression.Call(BindingUtils.EnsureObjectResult(_lhs.GetExpression(compiler)), typeof(object).GetMethod("GetType")), _rhs.GetExpression(compiler));
         }
 
         public override void _ToTScript(Buffer buffer, TScriptWriterContext context)

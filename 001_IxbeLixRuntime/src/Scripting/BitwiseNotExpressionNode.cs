@@ -32,9 +32,9 @@ namespace IxbeLix.Runtime.Scripting
 
 		protected override Expression _GetExpression( ScriptCompiler compiler )
 		{
-			// ExpressionType.Not is bitwise for integers and logical for booleans; the compiler's
-			// Operator receives the operand as it is.
-			return compiler.Operator( ExpressionType.Not, _operand.GetExpression( compiler ) );
+			// ExpressionType.OnesComplement is bitwise for integers and logical for booleans; the
+			// compiler's Operator receives the operand as it is.
+			return compiler.Operator( ExpressionType.OnesComplement, _operand.GetExpression( compiler ) );
 		}
 
 		[ ExcludeFromCodeCoverage ]

@@ -42,7 +42,7 @@ namespace IxbeLix.Runtime.Scripting
         {
             Expression result = null;
 
-            if (binder.Operation == ExpressionType.Not)
+            if (binder.Operation == ExpressionType.Not || binder.Operation == ExpressionType.OnesComplement)
                 result = Expression.Not(Expression.EnsureCastToBool());
             else
                 return base.BindUnaryOperation(binder);

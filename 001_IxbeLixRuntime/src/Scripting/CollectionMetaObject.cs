@@ -65,11 +65,15 @@ namespace IxbeLix.Runtime.Scripting
 				case "Enqueue":
 				case "Dequeue":
 					// These bind to the public static helpers below. Each helper takes the list as
-					// its first parameter, so script argument i is cast to helper parameter i + 1.
+					// its first parameter, so script argument i is cast to helper parameter i + 1; a
+					// params object[] parameter (AddRange, InsertRange) takes the remaining arguments.
 					MethodInfo methodInfo = typeof(CollectionMetaObject).GetMethod(binder.Name, BindingFlags.Public | BindingFlags.Static);
+					bool isParams = methodInfo.GetParameters().Last().IsDefined(typeof(ParamArrayAttribute), false);
+					int fixedCount = isParams ? methodInfo.GetParameters().Length - 2 : args.Length;
 					bodyExpression = ExpressionFactory.Call(
 						methodInfo,
-						new[] { list}.Concat(args.Select((arg, i) => arg.Expression.EnsureCastTo(methodInfo.GetParameters()[i + 1].ParameterType))));
+						new[] { list}.Concat(args.Take(fixedCount).Select((arg, i) => arg.Expression.EnsureCastTo(methodInfo.GetParameters()[i + 1].ParameterType)))
+							.Concat(isParams ? new Expression[] { Expression.NewArrayInit(typeof(object), args.Skip(fixedCount).Select(arg => arg.Expression.EnsureCastTo(typeof(object)))) } : new Expression[0]));
 					break;
 				default:
 					return base.BindInvokeMember(binder, args);

@@ -759,8 +759,8 @@ namespace IxbeLix.Runtime.Scripting
 
 		/// <summary>
 		/// Equality here is decided only by the generated hash: two items are equal when their hash
-		/// values match. The ScriptFunction form casts each result to int, so a script returning
-		/// any other type fails when the comparer is used.
+		/// values match. The ScriptFunction form converts each result (a script integer is a long)
+		/// to int.
 		/// </summary>
 		private class _EqualityComparer : IEqualityComparer<object>
 		{
@@ -768,7 +768,7 @@ namespace IxbeLix.Runtime.Scripting
 
 			public _EqualityComparer( ScriptFunction hashGenerator )
 			{
-				_generator = ( obj => (int)hashGenerator.Invoke( null, obj ) );
+				_generator = ( obj => Convert.ToInt32( hashGenerator.Invoke( null, obj ) ) );
 			}
 
 			public _EqualityComparer( Func<object, int> hashGenerator )
@@ -789,7 +789,7 @@ namespace IxbeLix.Runtime.Scripting
 
 		/// <summary>
 		/// This adapts a two-argument compare function to IComparer. The ScriptFunction result is
-		/// cast to int and read as less than, equal to or greater than zero.
+		/// converted to int and read as less than, equal to or greater than zero.
 		/// </summary>
 		private class _Comparer : IComparer<object>
 		{
@@ -797,7 +797,7 @@ namespace IxbeLix.Runtime.Scripting
 
 			public _Comparer( ScriptFunction comparer )
 			{
-				_comparer = ( ( lhs, rhs ) => (int)comparer.Invoke( null, lhs, rhs ) );
+				_comparer = ( ( lhs, rhs ) => Convert.ToInt32( comparer.Invoke( null, lhs, rhs ) ) );
 			}
 
 			public _Comparer( Func<object, object, int> comparer )

@@ -116,11 +116,15 @@ namespace IxbeLix.Runtime.Scripting
         {
             var unaryOperandExpression = (Expression)null;
 
-            // Only logical not is handled here: the value is first converted to bool, then
-            // negated.
+            // Logical not converts the value to bool first, then negates it; ones complement is
+            // bitwise.
             if (binder.Operation == ExpressionType.Not)
             {
                 unaryOperandExpression = Expression.Not(Expression.EnsureCastToBool());
+            }
+            else if (binder.Operation == ExpressionType.OnesComplement)
+            {
+                unaryOperandExpression = Expression.OnesComplement(BindingUtils.GetLimitExpression(this));
             }
             else
             {

@@ -216,7 +216,7 @@ namespace IxbeLix.Runtime.Scripting
 					{
 						var property = tree.GetChild(i);
 						var key = property.GetChild(0);
-						var name = key.Type == RSParser.STRING_LITERAL ? key.Text.Substring(1, key.Text.Length - 2) : key.Text;
+						var name = key.Type == RSParser.STRING_LITERAL ? key.Text.Substring(1, key.Text.Length - 2).Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\\\", "\\") : key.Text;
 						members[name] = Expr(property.GetChild(1));
 					}
 					return new ObjectLiteralExpressionNode(members);

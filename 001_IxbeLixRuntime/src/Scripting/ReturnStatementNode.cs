@@ -23,8 +23,9 @@ namespace IxbeLix.Runtime.Scripting
 		{
 			if (_expr == null)
 			{
-				// A bare return jumps to the function label without a value.
-				return Expression.Return(compiler.FunctionReturnLabel);
+				// A bare return jumps to the function label with the default of its type (null for
+				// a function that returns a value elsewhere).
+				return Expression.Return(compiler.FunctionReturnLabel, Expression.Default(compiler.FunctionReturnLabel.Type));
 			}
 			// The value is boxed to object to match the function's return label.
 			return Expression.Return(compiler.FunctionReturnLabel, BindingUtils.EnsureObjectResult(_expr.GetExpression(compiler)));

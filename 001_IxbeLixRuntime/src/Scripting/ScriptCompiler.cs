@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Dynamic;
 using System.Linq;
 using Microsoft.Scripting;
 using System.Linq.Expressions;
@@ -50,6 +51,10 @@ namespace IxbeLix.Runtime.Scripting
 		public void PushFlowControlContext(FlowControlContext context)
 		{
 			if (_flowControlContexts == null) _flowControlContexts = new Stack<FlowControlContext>();
+			// A context without a continue label (a switch) takes the enclosing loop's, so a
+			// continue inside it goes to that loop.
+			if (context.ContinueLabel == null && _flowControlContexts.Count > 0)
+				context = new FlowControlContext(context.BreakLabel, _flowControlContexts.Peek().ContinueLabel);
 			_flowControlContexts.Push(context);
 		}
 
@@ -238,9 +243,15 @@ namespace IxbeLix.Runtime.Scripting
 			// after storing.
 			rhs = Expression.Convert(rhs, typeof(object));
 			Expression varAssign;
+			var dynamicLhs = lhs as DynamicExpression;
 
 			if (lhs is GlobalVariableExpression)
 				varAssign = ((GlobalVariableExpression)lhs).GetAssignmentExpression(rhs);
+			// A member or index read (as in o.a++ or a[0]--) is written back through its setter.
+			else if (dynamicLhs != null && dynamicLhs.Binder is GetMemberBinder)
+				varAssign = SetMember(((GetMemberBinder)dynamicLhs.Binder).Name, dynamicLhs.Arguments[0], rhs);
+			else if (dynamicLhs != null && dynamicLhs.Binder is GetIndexBinder)
+				varAssign = SetIndex(dynamicLhs.Arguments[1], dynamicLhs.Arguments[0], rhs);
 			else
 				varAssign = Expression.Assign(lhs, rhs);
 

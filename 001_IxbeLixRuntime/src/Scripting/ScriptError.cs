@@ -40,7 +40,7 @@ namespace IxbeLix.Runtime.Scripting
             public override DynamicMetaObject BindGetMember(GetMemberBinder binder)
             {
                 if (binder.Name == "FromScript")
-                    return new DynamicMetaObject(BindingUtils.GetLimitExpression(this).Property("FromScript"), this.Restrictions);
+                    return new DynamicMetaObject(BindingUtils.EnsureObjectResult(BindingUtils.GetLimitExpression(this).Property("FromScript")), this.Restrictions);
                 else if (binder.Name == "Value")
                 {
                     // Value returns the value the script raised when FromScript is true, and

@@ -196,6 +196,15 @@ namespace IxbeLix.Runtime.Scripting
             return new DynamicMetaObject(BindingUtils.EnsureObjectResult(ExpressionFactory.Call(BindingUtils.GetLimitExpression(this), method, value.Expression.EnsureCastTo(method.GetParameters()[0].ParameterType))), restrictions);
         }
 
+        /// <summary>
+        /// Unary operators an interop value does not bind itself give the same not-supported
+        /// error as MetaObjectBase.
+        /// </summary>
+        public override DynamicMetaObject BindUnaryOperation(UnaryOperationBinder binder)
+        {
+            return new DynamicMetaObject(BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.ValuesOperationIsNotSupportedInThisContext(string.Format("{0}", binder.Operation))))), Restrictions);
+        }
+
         protected virtual Expression CastImplicitlyToNumeric(Expression operand)
         {
             return operand;

@@ -124,8 +124,8 @@ namespace IxbeLix.Runtime.Scripting
                 case "HasMember":
                 case "RemoveMember":
                 case "Copy":
-                    result = limit.Call(typeof (ScriptObject).GetMethod(binder.Name),
-                                        args.Select(arg => BindingUtils.GetLimitExpression(arg)).ToArray());
+                    result = BindingUtils.EnsureObjectResult(limit.Call(typeof (ScriptObject).GetMethod(binder.Name),
+                                        args.Select(arg => BindingUtils.GetLimitExpression(arg)).ToArray()));
                     break;
                 default:
                     var getMember = ScriptObject.Expressions.Get(limit, binder.Name);

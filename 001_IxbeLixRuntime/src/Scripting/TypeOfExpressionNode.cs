@@ -30,9 +30,9 @@ namespace IxbeLix.Runtime.Scripting
 
 		protected override Expression _GetExpression(ScriptCompiler compiler)
 		{
-			// The result is the runtime GetType of the operand's value, resolved dynamically
-			// through the compiler's member invocation, and not a static type lookup.
-			return compiler.InvokeMember("GetType", _operand.GetExpression(compiler));
+			// The result is the runtime GetType of the operand's value, called on it as an object,
+			// so a script object's own members are not searched for it.
+			return BindingUtils.EnsureObjectResult(Expression.Call(BindingUtils.EnsureObjectResult(_operand.GetExpression(compiler)), typeof(object).GetMethod("GetType")));
 		}
 
 		public override void _ToTScript(Buffer buffer, TScriptWriterContext context)
