@@ -157,11 +157,11 @@ namespace IxbeLix.Repository
                     if (node.Context == null)
                     {
                       // A bare name that does not resolve from the refactor point may still name
-                      // an entity or a category of the rule app itself.
+                      // an entity, a category or an independent rule set of the rule app itself.
                       matchThis = ruleAppDef.Entities[args.OldName];
                       if (matchThis == null)
                       {
-                        matchThis = ruleAppDef.Categories[args.OldName];
+                        matchThis = ruleAppDef.Categories[args.OldName] ?? (RuleRepositoryDefBase)ruleAppDef.GetRuleSet(args.OldName);
                       }
                     }
                     else if (fullName.StartsWith(parentName + associationDot)) // associations need to refer relative to <top>
@@ -178,9 +178,9 @@ namespace IxbeLix.Repository
                   //CAL-278 If the function is a child of another function, we need to see if the matching collection is in this entity
                   if (matchThis == null)
                   {
-                    // When the field sits inside a function, such as a collection function, its
-                    // path is resolved against the entity type of the collection whose lowercased
-                    // name equals the function's SimpleMatchKey.
+                    // When the field's context is a function, such as the indexed collection in
+                    // Lines(1).Amount, its path is resolved against the entity type of the
+                    // collection whose lowercased name equals the function's SimpleMatchKey.
                     if (node.Context is FunctionNode)
                     {
                       string matchKey = ((FunctionNode)node.Context).SimpleMatchKey;
@@ -204,6 +204,19 @@ namespace IxbeLix.Repository
                         }  // ParentNodeMatch
                       }    // ParentNodeMatch
                     }      //CAL-278 if contetx is a function
+                  }
+                  //CAL-278 A field in a function argument after a collection of this entity names a member of that collection, as Amount in Sum(Lines, Amount)
+                  for (ExpressionNode argNode = node; argNode.Parent != null && refactorPoint.ThisEntity != null; argNode = argNode.Parent)
+                  {
+                    ArgumentListNode arguments = argNode.Parent as ArgumentListNode;
+                    FieldDef collection = null;
+                    for (int j = 0; arguments != null && j < arguments.Count && !ReferenceEquals(arguments[j], argNode); j++)
+                      collection = GetEntityCollections(refactorPoint.ThisEntity).FirstOrDefault(f => arguments[j] is FieldNode && ((FieldNode)arguments[j]).Name == f.Name) ?? collection;
+                    if (collection != null)
+                    {
+                      matchThis = refactorPoint.ThisRuleApp.Entities[collection.DataTypeEntityName].FindDef(fullName) ?? matchThis;
+                      break;
+                    }
                   }
 
                   // size matched up -- at this point, we know the full name should exist, and string path is stripped to a name that exists
@@ -280,7 +293,7 @@ namespace IxbeLix.Repository
                     if (!IsUdfFunction(refactorPoint.ThisRuleApp, funcNode))
                     {
                       ArgumentListNode newArguments = new ArgumentListNode();
-                      UserFunctionExpression exp = new UserFunctionExpression(funcNode);
+                      UserFunctionExpression exp = new UserFunctionExpression(funcNode, args.TemplateDef.Placeholders);
                       if (args.SupportsFunctionSyntax)
                       {
                         funcNode.Name = args.TemplateDef.FunctionName;
@@ -344,7 +357,7 @@ namespace IxbeLix.Repository
               {
                 if (!IsUdfFunction(refactorPoint.ThisRuleApp, funcNode))
                 {
-                  UserFunctionExpression oldUsr = new UserFunctionExpression(funcNode);
+                  UserFunctionExpression oldUsr = new UserFunctionExpression(funcNode, args.Def.Placeholders);
                   // The removed function's call is expanded into its expression prototype, with
                   // the placeholders filled from the call's existing arguments.
                   PlaceholderExpression pe = new PlaceholderExpression(args.Def.ExpressionPrototype);
@@ -746,13 +759,11 @@ namespace IxbeLix.Repository
         {
           FieldNode funcContextNode = (FieldNode)func.Context;
 
-          // The break stops the scan after the first library qualifier is renamed. Later calls in
-          // the same expression are not visited.
           if (StringCompare.AreEqual(funcContextNode.Name, e.OldName, true))
           {
             funcContextNode.Name = e.NewName;
             changed = true;
-            break;
+            continue;
           }
         }
         // This also covers renaming a single UDF by its function name.

@@ -283,19 +283,22 @@ namespace IxbeLix.Repository
         }
 
         /// <summary>
-        /// Subscribers are notified before the refactor. A rename of the application itself, and
-        /// renames raised during serialization, skip the refactor.
+        /// Subscribers are notified before the refactor. A cancelled rename, a rename of the
+        /// application itself, and renames raised during serialization, skip the refactor.
         /// </summary>
         internal void OnDefRenaming(RuleRepositoryDefRenameEventArgs e, DefNameRefactorEventArgs refactorArgs)
         {
             _defRenaming?.Invoke(this, e);
-            if (e.Def is RuleApplicationDef)
+            if (e.Cancel || e.Def is RuleApplicationDef)
                 return;
             if (SerializeInProgress)
                 return;
             try
             {
                 HandleRuleRefactor(refactorArgs);
+                if (e.Def is CategoryDef)
+                    foreach (RuleRepositoryDefBase def in GetRulesMatchingCategory((CategoryDef)e.Def))
+                        def.AssignedCategories[def.AssignedCategories.IndexOf(e.OldName)] = e.NewName;
             }
             catch (Exception ex)
             {

@@ -922,6 +922,8 @@ namespace IxbeLix.Repository
 					e = new RuleRepositoryDefRenameEventArgs(this, _name, value);
 					refactorArgs = new DefNameRefactorEventArgs(e.Def, e.NewName);
 					OnRenaming(e, refactorArgs);
+					if (e.Cancel)
+						return;
                 }
 
 				// set the property

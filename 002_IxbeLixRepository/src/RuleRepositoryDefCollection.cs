@@ -415,7 +415,10 @@ namespace IxbeLix.Repository
 		{
 			var def = (RuleRepositoryDefBase)value;
 			if (_setParentOfItems && def.GetParent() == this)
+			{
+				def.GetRuleApp()?.RemoveItemFromLookup(def);
 				def.SetParent(null);
+			}
 		}
 
 		public void RemoveAt(int index)

@@ -107,6 +107,45 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void CancelledRenameKeepsTheNameAndTheFormulasUsingIt()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields["Price"].Renaming += (sender, e) => e.Cancel = true;
+			ruleApp.DefRenaming += (sender, e) => e.Cancel |= e.Def.Name == "Quantity";
+
+			order.Fields["Price"].Name = "UnitPrice";
+			order.Fields["Quantity"].Name = "Count";
+
+			Assert.Equal(new[] { "Price", "Quantity" }, order.Fields.Cast<FieldDef>().Take(2).Select(f => f.Name));
+			Assert.Equal("Price * Quantity", order.Fields["Total"].Calc.FormulaText);
+		}
+
+		[Fact]
+		public void DefsRemovedFromALoadedRuleApplicationAreNoLongerFoundByGuid()
+		{
+			string path = OrderApp.TempPath(".ruleapp");
+			try
+			{
+				OrderApp.CreateWithDiscountRule().SaveToFile(path);
+				RuleApplicationDef loaded = RuleApplicationDef.Load(path);
+				EntityDef order = loaded.Entities["Order"];
+				var ruleSet = (RuleSetDef)order.RuleElements["CheckOrder"];
+				RuleRepositoryDefBase[] removed = { order.Fields["Discount"], ruleSet.Rules[0], order };
+
+				order.Fields.Remove(removed[0]);
+				ruleSet.Rules.Clear();
+				loaded.Entities.Remove(order);
+
+				Assert.All(removed, def => Assert.Null(loaded.LookupItem(def.Guid)));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void LoadingAMissingFileThrowsRuleExceptionNamingThePath()
 		{
 			string path = OrderApp.TempPath(".ruleapp");

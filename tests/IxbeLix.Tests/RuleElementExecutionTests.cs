@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.UDFs;
+using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -130,6 +133,147 @@ namespace IxbeLix.Tests
 				entity.Fields["OrderDate"].SetValue(new DateTime(2021, 6, 1));
 				session.ApplyRules();
 				Assert.Equal(2, Convert.ToInt32(entity.Fields["Rate"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void RenamedIndependentRuleSetIsStillExecutedByItsExecuteAction()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var score = new RuleSetDef("Score");
+			score.Rules.Add(new FireNotificationActionDef("Scored") { NotificationMessageText = "scored" });
+			ruleApp.RuleSets.Add(score);
+			var run = new RuleSetDef("Run");
+			run.Rules.Add(new ExecuteActionDef("RunScore", "Score"));
+			ruleApp.Entities["Order"].RuleElements.Add(run);
+
+			score.Name = "Score2";
+
+			Assert.Equal("Score2", ((ExecuteActionDef)run.Rules[0]).TargetName);
+			using (var session = new RuleSession(ruleApp))
+			{
+				session.CreateEntity("Order");
+				session.ApplyRules();
+				Assert.Equal("scored", session.GetNotifications().Single().Message);
+			}
+		}
+
+		[Fact]
+		public void RenamedUdfLibraryIsRenamedInEveryCallOfAFormula()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var udf = new UdfDef("Twice") { ReturnTypeInfo = new UdfTypeInfo { DataType = DataType.Number } };
+			udf.FunctionBody.FormulaText = "return x * 2;";
+			udf.FunctionArguments.Add(new UdfArgumentDef("x") { ArgumentTypeInfo = new UdfTypeInfo { DataType = DataType.Number } });
+			var library = new UdfLibraryDef("Lib");
+			library.UserDefinedFunctions.Add(udf);
+			ruleApp.UdfLibraries.Add(library);
+			FieldDef both = ruleApp.Entities["Order"].Fields.Add(new FieldDef("Both", "Lib.Twice(Price) + Lib.Twice(Quantity)", DataType.Number));
+
+			library.Name = "Lib2";
+
+			Assert.Equal("Lib2.Twice(Price) + Lib2.Twice(Quantity)", both.Calc.FormulaText);
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(1m);
+				order.Fields["Quantity"].SetValue(2);
+				session.ApplyRules();
+				Assert.Equal(6m, Convert.ToDecimal(order.Fields["Both"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void RenamedCategoryIsRenamedInTheRuleSetsAssignedToIt()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var pricing = new CategoryDef("Pricing");
+			ruleApp.Categories.Add(pricing);
+			RuleRepositoryDefBase checkOrder = ruleApp.Entities["Order"].RuleElements["CheckOrder"];
+			checkOrder.AssignedCategories.Add("Pricing");
+
+			pricing.Name = "Prices";
+
+			Assert.Equal(new[] { "Prices" }, checkOrder.AssignedCategories.Cast<string>());
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.ApplyRules();
+				Assert.Equal(7.5m, Convert.ToDecimal(order.Fields["Discount"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void FieldRenameFollowsTheCollectionMemberInAnAggregate()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Amount", DataType.Number));
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			FieldDef lineSum = order.Fields.Add(new FieldDef("LineSum", "Sum(Lines, Amount)", DataType.Number));
+
+			order.Fields["Amount"].Name = "OrderAmount";
+			line.Fields["Amount"].Name = "LineAmount";
+
+			Assert.Equal("Sum(Lines, LineAmount)", lineSum.Calc.FormulaText);
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				orderEntity.Fields["OrderAmount"].SetValue(5m);
+				var lines = (EntityCollection)orderEntity.Collections["Lines"];
+				foreach (decimal amount in new[] { 1m, 2m })
+				{
+					Entity member = session.CreateEntity("Line");
+					member.Fields["LineAmount"].SetValue(amount);
+					lines.Add(member);
+				}
+				session.ApplyRules();
+				Assert.Equal(3m, Convert.ToDecimal(orderEntity.Fields["LineSum"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void RemovedExpressionTemplateCalledWithPositionalArgumentsIsExpandedInPlace()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var dbl = new ExpressionTemplateDef { Name = "Dbl", ExpressionPrototype = "$a$ * 2" };
+			dbl.Placeholders.Add(new TemplatePlaceholderDef("a"));
+			ruleApp.Vocabulary = new VocabularyDef();
+			ruleApp.Vocabulary.Templates.Add(dbl);
+			FieldDef doubled = ruleApp.Entities["Order"].Fields.Add(new FieldDef("Doubled", "Dbl(Price)", DataType.Number));
+
+			ruleApp.Vocabulary.Templates.Remove(dbl);
+
+			Assert.Equal("Price * 2", doubled.Calc.FormulaText.Trim());
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(3m);
+				session.ApplyRules();
+				Assert.Equal(6m, Convert.ToDecimal(order.Fields["Doubled"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void RuleSetsAreDeactivatedByCategoryNameInAnyCase()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			ruleApp.Categories.Add(new CategoryDef("Pricing"));
+			ruleApp.Entities["Order"].RuleElements["CheckOrder"].AssignedCategories.Add("Pricing");
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.DeactivateRuleSetsByCategory("pricing");
+				session.ApplyRules();
+				Assert.Empty(session.GetNotifications());
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using IxbeLix.Repository.Vocabulary;
 
 namespace IxbeLix.Repository.Expressions
 {
@@ -11,7 +12,7 @@ namespace IxbeLix.Repository.Expressions
 	{
 		private readonly Dictionary<string, string> _argumentsByName = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-		public UserFunctionExpression(FunctionNode functionNode)
+		public UserFunctionExpression(FunctionNode functionNode, TemplatePlaceholderDefCollection placeholders)
 		{
 			if (functionNode == null)
 				throw new ArgumentNullException(nameof(functionNode));
@@ -23,8 +24,8 @@ namespace IxbeLix.Repository.Expressions
 
 			for (int i = 0; i < arguments.Count; i++)
 			{
-				string name = names[i];
-				// positional arguments have no name to be found by
+				// positional arguments are found by the name of the placeholder at their index
+				string name = arguments.HasNamedArgs || i >= placeholders.Count ? names[i] : placeholders[i].Name;
 				if (string.IsNullOrEmpty(name) || _argumentsByName.ContainsKey(name))
 					continue;
 				_argumentsByName.Add(name, arguments[i].BuildNodeExpression());

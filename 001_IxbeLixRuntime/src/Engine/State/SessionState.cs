@@ -481,7 +481,7 @@ namespace IxbeLix.Runtime.Engine.State
 
         public void ActivateCategory(string category, bool active, DependencyScope scope, long frameId)
         {
-            var categoryInfo = scope.Engine.RuleApplicationInfo.GetCategory(category);
+            var categoryInfo = scope.Engine.RuleApplicationInfo.Categories.FirstOrDefault(item => string.Equals(item.CategoryName, category, StringComparison.OrdinalIgnoreCase));
             // An unknown category name throws instead of being ignored.
             if (categoryInfo == null)
                 throw IntegrationExceptionFactory.SDKUnableToFindCategory(category);
