@@ -244,11 +244,9 @@ namespace IxbeLix.Runtime
 					throw new InvalidOperationException("This element is no longer valid in the session.");
 					}
 				// The container info can hold classifications for other owners. Only those whose
-				// owner id equals this entity's state InfoId are kept. The name matcher lowercases
-				// the classification name invariantly before comparing, so it only matches names
-				// already given in lower case.
+				// owner id equals this entity's state InfoId are kept. Names match ignoring case.
 				return GetElements<IClassificationInfo, Classification>(Container.ContainerInfo.Classifications.Where(info => info.ClassificationOwnerInfoId == StateElement.InfoId),
-				                                                        (info, name) => info.ClassificationName.ToLowerInvariant() == name,
+				                                                        (info, name) => info.ClassificationName.Equals(name, StringComparison.OrdinalIgnoreCase),
 				                                                        info => Container.GetElement(info));
 				}
 			}

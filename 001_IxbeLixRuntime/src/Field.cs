@@ -107,13 +107,11 @@ namespace IxbeLix.Runtime
         }
 
 		/// <summary>
-		/// Classifications owned by this field's state element, looked up by name. The match
-		/// lowercases only the info's name, so a name argument is found only if it is already
-		/// lowercase.
+		/// Classifications owned by this field's state element, looked up by name ignoring case.
 		/// </summary>
 		public Collection<Classification> Classifications => GetElements<IClassificationInfo, Classification>(
 					StateElement.Container.ContainerInfo.Classifications.Where((info => info.ClassificationOwnerInfoId == StateElement.InfoId)),
-					(info, name) => info.ClassificationName.ToLowerInvariant() == name, 
+					(info, name) => info.ClassificationName.Equals(name, StringComparison.OrdinalIgnoreCase), 
 					info => StateElement.Container.GetElement(info));
 
 		/// <summary>

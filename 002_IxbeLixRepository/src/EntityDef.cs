@@ -1565,7 +1565,7 @@ namespace IxbeLix.Repository
 		#endregion
 
 		/// <summary>
-		/// Overload of RuleRepositoryDefBase ContainsText to search display name as well
+		/// Overload of RuleRepositoryDefBase ContainsText to search display name and, when recursing, the children as well
 		/// </summary>
 		/// <param name="searchMode"></param>
 		/// <param name="searchText"></param>
@@ -1578,6 +1578,12 @@ namespace IxbeLix.Repository
 				&& this.DisplayName.ToLower().IndexOf(searchText) > -1)
 			{
 				rtsc |= RuleTextSearchContext.DisplayName;
+			}
+			if (recurseIntoChildren)
+			{
+				foreach (RuleRepositoryDefCollection coll in GetAllChildCollections())
+					foreach (RuleRepositoryDefBase child in coll)
+						rtsc |= child.ContainsText(searchMode, searchText, true);
 			}
 
 			return rtsc;

@@ -931,9 +931,10 @@ namespace IxbeLix.Repository
 		}
 
 		[TypeMemberDiscriminator(MemberDiscriminator.DisallowedForUdfs)]
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static RuleApplicationDef LoadXml(string xml)
 		{
-			return new LoadXmlUpgrader(xml).Load();
+			return new LoadXmlUpgrader(xml, Assembly.GetCallingAssembly()).Load();
 		}
 
         /// <summary>
@@ -958,9 +959,10 @@ namespace IxbeLix.Repository
 		}
 
 		[TypeMemberDiscriminator(MemberDiscriminator.DisallowedForUdfs)]
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static RuleApplicationDef Load(string filename)
 		{
-            return new LoadFileUpgrader(filename).Load();
+            return new LoadFileUpgrader(filename, Assembly.GetCallingAssembly()).Load();
 		}
 
 	    [Obfuscation]
@@ -1039,6 +1041,10 @@ namespace IxbeLix.Repository
         [TypeMemberDiscriminator(MemberDiscriminator.DisallowedForUdfs)]
 		public RuleApplicationValidationErrorCollection Validate(bool useOriginalContentCode) {
 			RuleApplicationValidationErrorCollection retErrorCollection = new RuleApplicationValidationErrorCollection(RuleAppValidation.ValidateRuleApp(this));
+			// A build for another target platform than the engine reports the features that platform does not support.
+			if (AuthoringSettings.TargetPlatform != Platforms.TargetPlatform.IxbeLix)
+				retErrorCollection.AddRange(new RuleApplicationValidationErrorCollection(Infos.Builders.BuildEngine.BuildRuleApplicationInfo(this, Infos.Builders.BuildEngine.GetPlatformValidation(this, true))
+					.Errors.Where(error => error.IsUnsupportedFeatureError).Select(error => error.ToCompileError())));
 			if (retErrorCollection.Count > 0)
 				return retErrorCollection;
 			_lastValidateDateTimeUtc = DateTime.Now.ToUniversalTime();
@@ -1490,6 +1496,18 @@ namespace IxbeLix.Repository
 			}
             return new RuleRepositoryDefCollection[] { Entities, DataElements, EndPoints, RuleSets, Categories, UdfLibraries, this.Decisions };
         }
+
+		public override RuleTextSearchContext ContainsText(RuleTextSearchContext searchMode, string searchText, bool recurseIntoChildren)
+		{
+			RuleTextSearchContext result = base.ContainsText(searchMode, searchText, recurseIntoChildren);
+			if (recurseIntoChildren)
+			{
+				foreach (RuleRepositoryDefCollection coll in GetAllChildCollections())
+					foreach (RuleRepositoryDefBase child in coll)
+						result |= child.ContainsText(searchMode, searchText, true);
+			}
+			return result;
+		}
 
         [XmlIgnore]
         public override string AuthoringElementTypeName

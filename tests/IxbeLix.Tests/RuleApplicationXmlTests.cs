@@ -1,7 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using IxbeLix.Common.Exceptions;
+using IxbeLix.Common.Logging;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Logging.Loggers;
 using IxbeLix.Repository.RuleElements;
 using Xunit;
 
@@ -114,6 +118,48 @@ namespace IxbeLix.Tests
 			var ex = Assert.Throws<RuleException>(() => RuleApplicationDef.Load(path));
 
 			Assert.Contains(path, ex.Message);
+		}
+
+		[Fact]
+		public void RuleSetEntityAndRuleAppMatchTheTextOfTheirRulesWhenAskedToRecurse()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			EntityDef order = ruleApp.Entities["Order"];
+
+			foreach (RuleRepositoryDefBase def in new RuleRepositoryDefBase[] { order.RuleElements["CheckOrder"], order, ruleApp })
+			{
+				Assert.Equal(RuleTextSearchContext.Expressions, def.ContainsText(RuleTextSearchContext.Expressions, "total", true));
+				Assert.Equal(RuleTextSearchContext.Name, def.ContainsText(RuleTextSearchContext.Name, "largeorder", true));
+				Assert.Equal(RuleTextSearchContext.None, def.ContainsText(RuleTextSearchContext.Name, "largeorder", false));
+			}
+		}
+
+		[Fact]
+		public void LoadingFromOutsideTheLibraryWritesTheLoadLineToTheRepositoryLog()
+		{
+			string path = OrderApp.TempPath(".ruleapp");
+			FieldInfo loggers = typeof(Log).GetField("_loggers", BindingFlags.Instance | BindingFlags.NonPublic);
+			object configuredLoggers = loggers.GetValue(Global.Log);
+			TextWriter console = Console.Out;
+			var output = new StringWriter();
+			try
+			{
+				OrderApp.Create().SaveToFile(path);
+				loggers.SetValue(Global.Log, new Lazy<LoggerBase[]>(() => new LoggerBase[] { new ConsoleLogger { Level = LogLevel.Info } }));
+				Console.SetOut(output);
+				// Array.ConvertAll and Select make the calls from outside the library; this assembly's name counts as the library's.
+				Array.ConvertAll(new[] { path }, RuleApplicationDef.Load);
+				new[] { OrderApp.Create().GetXml() }.Select(RuleApplicationDef.LoadXml).Single();
+			}
+			finally
+			{
+				Console.SetOut(console);
+				loggers.SetValue(Global.Log, configuredLoggers);
+				File.Delete(path);
+			}
+
+			Assert.Contains("RuleApplicationDef.Load: Successfully loaded ruleapp 'OrderApp'", output.ToString());
+			Assert.Contains("RuleApplicationDef.LoadXml: Successfully loaded ruleapp 'OrderApp'", output.ToString());
 		}
 	}
 }

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Classifications;
 using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.RuleFlow;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -131,6 +134,62 @@ namespace IxbeLix.Tests
 				session.ApplyRules();
 				Assert.Equal(2, Convert.ToInt32(entity.Fields["Rate"].Value.ToObject()));
 			}
+		}
+
+		[Fact]
+		public void OneArgumentGetAttributeFallsBackToTheRuleApplicationsAttribute()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Attributes.Default["Region"] = "EU";
+			ruleApp.Attributes.Default["Currency"] = "EUR";
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Attributes.Default["Currency"] = "USD";
+			order.Fields.Add(new FieldDef("Region", "GetAttribute(\"Region\")", DataType.String));
+			order.Fields.Add(new FieldDef("Currency", "GetAttribute(\"Currency\")", DataType.String));
+			order.Fields.Add(new FieldDef("RuleSetRegion", DataType.String));
+			var ruleSet = new RuleSetDef("SetRegion");
+			ruleSet.Parameters.Add(new RuleSetParameterDef("Order") { DataType = DataType.Entity, DataTypeEntityName = "Order" });
+			ruleSet.Rules.Add(new SetValueActionDef("Order.RuleSetRegion", "GetAttribute(\"Region\")") { Name = "SetRuleSetRegion" });
+			ruleApp.RuleSets.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				session.ExecuteIndependentRuleSet("SetRegion", entity);
+				Assert.Equal(new object[] { "EU", "USD", "EU" }, new[] { "Region", "Currency", "RuleSetRegion" }.Select(f => entity.Fields[f].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void ClassificationsOfEntityAndFieldAreFoundByTheirNameAsAuthored()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Classifications.Add(new ClassificationDef { DisplayName = "Big Order", Expression = "Total > 100" });
+			order.Fields["Total"].Classifications.Add(new ClassificationDef { DisplayName = "High", Expression = "Total > 100" });
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				Assert.Equal("BigOrder", entity.Classifications["BigOrder"].DisplayName);
+				Assert.Equal("High", entity.Fields["Total"].Classifications["High"].DisplayName);
+			}
+		}
+
+		[Fact]
+		public void PromotedRuleFlowConnectsStartToItsFirstShape()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var flow = new RuleSetDef("Flow") { FireMode = RuleSetFireMode.Explicit, RunMode = RuleSetRunMode.SequentialRunOnce };
+			flow.Rules.Add(new ExecuteActionDef("RunCheckOrder", "CheckOrder"));
+			ruleApp.Entities["Order"].RuleElements.Add(flow);
+
+			RuleFlowDesignerLayout layout = RuleFlowDef.Promote(flow, false).DesignerLayout;
+
+			var shapes = layout.ItemLayouts.Cast<RuleFlowDesignerItemLayout>().ToList();
+			Guid start = shapes.Single(s => s.ShapeType == RuleFlowShapeType.Start).ID;
+			Guid first = shapes.Single(s => s.ShapeType == RuleFlowShapeType.RuleSet).ID;
+			Assert.Contains(layout.ConnectionLayouts, c => c.SourceID == start && c.SinkID == first);
 		}
 
 		/// <summary>

@@ -1,6 +1,9 @@
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Classifications;
+using IxbeLix.Repository.Platforms;
+using IxbeLix.Repository.UDFs;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -40,6 +43,17 @@ namespace IxbeLix.Tests
 			ruleApp.Entities["Order"].Fields["Total"].Calc.FormulaText = " ";
 
 			Assert.Contains(ruleApp.Validate(), e => e.AuthoringErrorCode == AuthoringErrorCode.CalculationIsRequired);
+		}
+
+		[Fact]
+		public void FeaturesTheTargetPlatformDoesNotSupportAreReported()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Classifications.Add(new ClassificationDef { DisplayName = "Big Order", Expression = "Total > 100" });
+			ruleApp.UdfLibraries.Add(new UdfLibraryDef("Helpers"));
+			ruleApp.AuthoringSettings.TargetPlatform = TargetPlatform.JavaScript;
+
+			Assert.Equal(new[] { "PlatformNotSupportedClassification", "PlatformNotSupportedUdf" }, ruleApp.Validate().Select(e => e.AuthoringErrorCode.ToString()).OrderBy(c => c));
 		}
 
 		[Fact]

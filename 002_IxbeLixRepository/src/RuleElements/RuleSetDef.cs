@@ -484,6 +484,18 @@ namespace IxbeLix.Repository.RuleElements
 			    : new RuleRepositoryDefCollection[] { Vocabulary.GetAllChildren(), Rules, Parameters };
 	    }
 
+		public override RuleTextSearchContext ContainsText(RuleTextSearchContext searchMode, string searchText, bool recurseIntoChildren)
+		{
+			RuleTextSearchContext result = base.ContainsText(searchMode, searchText, recurseIntoChildren);
+			if (recurseIntoChildren)
+			{
+				foreach (RuleRepositoryDefCollection coll in GetAllChildCollections())
+					foreach (RuleRepositoryDefBase child in coll)
+						result |= child.ContainsText(searchMode, searchText, true);
+			}
+			return result;
+		}
+
 	    [XmlIgnore]
 		public override RuleRepositoryDefCollection ParentCollection
 		{

@@ -112,7 +112,7 @@ namespace IxbeLix.Repository.RuleFlow
 			_layoutCursor.X = left;
 			_layoutCursor.Y = top;
 
-			PlaceShape(RuleFlowShapeType.Start, RuleFlowDef.StartShapeID);
+			_openPorts.Add(new OpenPort(PlaceShape(RuleFlowShapeType.Start, RuleFlowDef.StartShapeID).ID, TruePort));
 		}
 
 		/// <summary>

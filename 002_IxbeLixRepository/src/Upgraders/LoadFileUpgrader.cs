@@ -17,19 +17,21 @@ namespace IxbeLix.Repository.Upgraders
     internal sealed class LoadFileUpgrader : RuleApplicationUpgrader
     {
         private readonly string _originalFileName;
+        private readonly Assembly _caller;
 
-        public LoadFileUpgrader(string filename)
+        public LoadFileUpgrader(string filename, Assembly caller)
         {
             _originalFileName = filename;
+            _caller = caller;
         }
 
         public override RuleApplicationDef Load()
         {
             DateTime startTime = DateTime.MinValue;
 
-            // Timing and the load log line apply only when the calling assembly is outside the
-            // SDK.
-            if (ReflectionUtils.IsNonSdkAssemblyCaller(Assembly.GetCallingAssembly()))
+            // Timing and the load log line apply only when the caller of RuleApplicationDef.Load is
+            // outside the SDK.
+            if (ReflectionUtils.IsNonSdkAssemblyCaller(_caller))
             {
                 startTime = HighResolutionTimer.Instance.UtcNow;
             }

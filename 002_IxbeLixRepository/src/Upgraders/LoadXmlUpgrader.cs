@@ -19,6 +19,12 @@ namespace IxbeLix.Repository.Upgraders
     internal sealed class LoadXmlUpgrader : RuleApplicationUpgrader, IUpgraderState
     {
         private string _xml;
+        private readonly Assembly _caller = typeof(LoadXmlUpgrader).Assembly;
+
+        public LoadXmlUpgrader(string xml, Assembly caller) : this(xml)
+        {
+            _caller = caller;
+        }
 
         public LoadXmlUpgrader(string xml)
         {
@@ -35,9 +41,9 @@ namespace IxbeLix.Repository.Upgraders
             stopwatch.Start();
 
             DateTime start = DateTime.MinValue;
-            // Timing is logged only for callers outside the SDK; start stays at MinValue otherwise
-            // and skips the log below.
-            if (ReflectionUtils.IsNonSdkAssemblyCaller(Assembly.GetCallingAssembly()))
+            // Timing is logged only when the caller of RuleApplicationDef.LoadXml is outside the
+            // SDK; start stays at MinValue otherwise and skips the log below.
+            if (ReflectionUtils.IsNonSdkAssemblyCaller(_caller))
             {
                 start = HighResolutionTimer.Instance.UtcNow;
             }

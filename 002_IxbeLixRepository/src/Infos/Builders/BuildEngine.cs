@@ -603,6 +603,11 @@ namespace IxbeLix.Repository.Infos.Builders
 			{
 				return BuildEvalToUserAttribute_ValueInfo(checkList, containerInfo.ParentContainerFieldInfo, attributeName);
 			}
+			// A top-level container falls back to the rule application's attribute.
+			if (TryGetAttributeOnDefInfo(RuleAppInfo, attributeName, out evalToAttributeValue))
+			{
+				return evalToAttributeValue;
+			}
 			return LiteralStringFunctionBuilder.BuildEvalToEmptyLiteralString(this);
 		}
 

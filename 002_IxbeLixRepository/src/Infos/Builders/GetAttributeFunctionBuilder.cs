@@ -66,7 +66,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		internal static EvalInfo BuildEvalToGetAttribute(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, string attributeName, ExpressionNode contextExpression)
 		{
 			// With no context argument the attribute is read from the current schema context
-			// instead.
+			// instead, falling back to the rule application's.
 			EvalInfo targetContext;
 			if (contextExpression != null)
 				targetContext = engine.BuildEvalInfo_SkipCheckForAuthoredAccess(taskFrame, schemaContext, contextExpression);
