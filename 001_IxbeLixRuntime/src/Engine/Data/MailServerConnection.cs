@@ -75,8 +75,8 @@ namespace IxbeLix.Runtime.Engine.Data
 				var mailMessage = new MailMessage();
 				mailMessage.From = new MailAddress(fromAddress, fromName);
 				// Recipients may be separated by commas or semicolons; a blank entry, such as from
-				// a trailing comma, makes the MailAddress constructor throw.
-				foreach (string toAddress in toAddresses.Split(',', ';').Select(addr=>addr.Trim()))
+				// a trailing comma, is skipped.
+				foreach (string toAddress in toAddresses.Split(',', ';').Select(addr=>addr.Trim()).Where(addr=>addr.Length > 0))
 				{
 					mailMessage.To.Add(new MailAddress(toAddress));
 				}

@@ -267,11 +267,11 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                 {
                     var token = "$" + item.Name + "$";
                     var value = item.Value;
-                    //REST URLs cannot contain Url Encoded Spaces % sign needs to be encoded. Other symbols - '();+,-.,&,?;@$/" may need Escape
-                    relativeUriSB = relativeUriSB.Replace(token, WebUtility.UrlEncode(value));
-                    // Body values are inserted without encoding; escaping for JSON, XML or form
-                    // content is left to whatever built the value.
-                    requestBodySB = requestBodySB.Replace(token, value);
+                    // A value in the URI is escaped as data, e.g. a space as %20 and '/' as %2F.
+                    relativeUriSB = relativeUriSB.Replace(token, Uri.EscapeDataString(value));
+                    // Body values are escaped for form content only; escaping for JSON or XML is
+                    // left to whatever built the value.
+                    requestBodySB = requestBodySB.Replace(token, restOperationSettings.BodyFormat == RestOperationBodyFormat.FormEncoded ? Uri.EscapeDataString(value) : value);
                     for (int i = 0; i < headers.Length; i++)
                     {
                         var header = headers[i];

@@ -63,12 +63,9 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                 restServiceInfo = restOperationInfo.RestService;
             }
 
-            // Service and operation infos are registered as constants typed to their interfaces,
-            // while the action path passes settings objects from the session data provider
-            // instead.
-            var restServiceSettingsExpr = compileContext.RegisterConstant(restServiceInfo, typeof(IRestServiceInfo));
-            var restOperationSettingsExpr = compileContext.RegisterConstant(restOperationInfo, typeof(IRestOperationInfo));
-            var waitForResponseExpression = compileContext.RegisterConstant(callInfo.WaitForResponse, typeof(bool));
+            var restServiceSettingsExpr = RuleSessionDataProvider.Expressions.GetRestServiceSettings(compileContext, restServiceInfo);
+            var restOperationSettingsExpr = RuleSessionDataProvider.Expressions.GetRestOperationSettings(compileContext, restOperationInfo);
+            var waitForResponseExpression = compileContext.RegisterConstant(restOperationInfo.WaitForResponse, typeof(bool));
 
             var callExpr = ExecuteRestServiceActionFunction.Expressions.CallInvokeRestService(restServiceSettingsExpr, restOperationSettingsExpr, varExpr_tokenValues, waitForResponseExpression, compileContext.DataProviderExpr);
 

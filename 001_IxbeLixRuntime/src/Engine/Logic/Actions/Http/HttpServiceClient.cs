@@ -75,6 +75,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions.Http
 						}
 
 						response = await responseTask.ConfigureAwait(false);
+						exception = null;
 					}
 					catch (HttpRequestException ex)
 					{
@@ -317,8 +318,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions.Http
 
 		/// <summary>
 		/// Re-encodes "a=b&amp;c" pairs, escaping keys and values separately, e.g. "x y=1&amp;z"
-		/// becomes "x%20y=1&amp;z=". An empty pair still adds an '&amp;', so "a&amp;&amp;b" gives
-		/// "a=&amp;&amp;b=".
+		/// becomes "x%20y=1&amp;z=", and "a%26b=1" stays as it is. An empty pair still adds an
+		/// '&amp;', so "a&amp;&amp;b" gives "a=&amp;&amp;b=".
 		/// </summary>
 		private static HttpContent EncodeParameters(string content)
 		{
@@ -336,11 +337,11 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions.Http
 						var idx = pair.IndexOf('=');
 						if (idx > -1)
 						{
-							sb.Append(Uri.EscapeDataString(pair.Substring(0, idx))).Append("=").Append(Uri.EscapeDataString(pair.Substring(idx + 1)));
+							sb.Append(Uri.EscapeDataString(Uri.UnescapeDataString(pair.Substring(0, idx)))).Append("=").Append(Uri.EscapeDataString(Uri.UnescapeDataString(pair.Substring(idx + 1))));
 						}
 						else
 						{
-							sb.Append(Uri.EscapeDataString(pair)).Append("=").Append(string.Empty);
+							sb.Append(Uri.EscapeDataString(Uri.UnescapeDataString(pair))).Append("=").Append(string.Empty);
 						}
 					}
 				}

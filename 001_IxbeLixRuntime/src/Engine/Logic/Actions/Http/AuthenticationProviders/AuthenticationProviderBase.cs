@@ -11,12 +11,12 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions.Http.AuthenticationProviders
     {
         public abstract HttpClient BuildHttpClient(HttpServiceRequest request);
 
-        protected static HttpClient GetOrAddHttpClient(RestServiceSettings restServiceSettings, Func<HttpClient> getClient)
+        protected static HttpClient GetOrAddHttpClient(RestServiceSettings restServiceSettings, int timeout, Func<HttpClient> getClient)
         {
             if (restServiceSettings != null)
             {
                 var cache = DataQueryCacheFactory.GetCache();
-                var client = cache.GetOrAdd(CreateCacheKey(restServiceSettings), getClient, TimeSpan.FromDays(365));
+                var client = cache.GetOrAdd(CreateCacheKey(restServiceSettings) + ":" + timeout, getClient, TimeSpan.FromDays(365));
                 return client;
             }
 

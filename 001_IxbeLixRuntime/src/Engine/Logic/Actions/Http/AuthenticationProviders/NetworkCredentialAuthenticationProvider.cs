@@ -51,7 +51,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions.Http.AuthenticationProviders
                 return client;
             };
 
-            return GetOrAddHttpClient(request.ServiceSettings, buildClient);
+            return GetOrAddHttpClient(request.ServiceSettings, request.Timeout, buildClient);
         }
     }
 }
