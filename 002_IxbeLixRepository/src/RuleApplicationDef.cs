@@ -43,7 +43,7 @@ namespace IxbeLix.Repository
 	[Serializable]
     [XmlType(Namespace = "http://www.ixbelix.com/XmlSchema/Schema")]
 	[Category("SGenCustomCategoryAttrib")]
-    public class RuleApplicationDef : RuleRepositoryDefBase, INamedGuid, IChild, IParent, IDisposable, IContainsEntities, IContainsDataElements, IContainsEndPoints, IContainsRuleSets, IContainsRuleElements, INameResolver, IContainsContextVersionSettings, IContainsVocabulary, IContainCategories
+    public class RuleApplicationDef : RuleRepositoryDefBase, INamedGuid, IChild, IParent, IDisposable, IContainsEntities, IContainsDataElements, IContainsEndPoints, IContainsRuleSets, IContainsRuleElements, INameResolver, IContainsContextVersionSettings, IContainsVocabulary, IContainCategories, IContainsUdfs, IContainsDecisions
 	{
 	    internal List<string> _upgraderMessageList = new List<string>();
 		/// <summary>

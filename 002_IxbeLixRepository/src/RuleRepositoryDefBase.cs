@@ -26,6 +26,7 @@ using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Lexicon;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.UDFs;
+using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Security;
 using IxbeLix.Shared;
@@ -2336,12 +2337,15 @@ namespace IxbeLix.Repository
 			if (newDef.Parent == null && editedDef.Parent != null)
 				newDef.SetParent(editedDef.Parent.Copy());
 
-			// clear all child collections
+			// clear all child collections but an inline value list's items, whose insertions no
+			// collection check finds
 			foreach (RuleRepositoryDefCollection childCollection in thisDef.GetAllChildCollections())
-				childCollection.Clear();
+				if (!(childCollection is ValueListItemDefCollection))
+					childCollection.Clear();
 
 			foreach (RuleRepositoryDefCollection childCollection in newDef.GetAllChildCollections())
-				childCollection.Clear();
+				if (!(childCollection is ValueListItemDefCollection))
+					childCollection.Clear();
 
 			return thisDef.GetContentStringCode(forSecurity) != newDef.GetContentStringCode(forSecurity);
 		}
@@ -2430,7 +2434,9 @@ namespace IxbeLix.Repository
             typeof (IContainsFieldDefInfos),
             typeof (IContainsRuleElements),
             typeof (IContainsRuleSetParameters),
-            typeof (IContainCategories)
+            typeof (IContainCategories),
+            typeof (IContainsUdfs),
+            typeof (IContainsDecisions)
         };
 
 		private static PropertyInfo[] FindPropertiesOfTypeDefinedByInterface(Type thisType, Type collectionType)

@@ -1,6 +1,10 @@
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Decisions;
 using IxbeLix.Repository.Differences;
+using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.UDFs;
+using IxbeLix.Repository.ValueLists;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -44,6 +48,52 @@ namespace IxbeLix.Tests
 				.Select(m => m.DifferenceType + ": " + m.Message).OrderBy(m => m);
 
 			Assert.Equal(new[] { "Deleted: 'Quantity' was deleted from 'Order'", "Inserted: 'Tax' was inserted into 'Order'" }, messages);
+		}
+
+		[Fact]
+		public void AddedAndChangedInlineValueListItemsAreReported()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			var sizes = new InlineValueListDef("Sizes");
+			sizes.Items.Add(new ValueListItemDef("S"));
+			original.DataElements.Add(sizes);
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			var editedSizes = (InlineValueListDef)edited.DataElements["Sizes"];
+			editedSizes.Items[0].DisplayText = "Small";
+			editedSizes.Items.Add(new ValueListItemDef("M"));
+
+			var guids = new DefComparer(original, edited).FindDifferences().Select(m => m.Guid).ToList();
+
+			Assert.Contains(sizes.Guid, guids);
+			Assert.Contains(sizes.Items[0].Guid, guids);
+		}
+
+		[Fact]
+		public void ChangedFireAndRunModesOfAnEntityRuleSetAreReported()
+		{
+			RuleApplicationDef original = OrderApp.CreateWithDiscountRule();
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			var ruleSet = (RuleSetDef)edited.Entities["Order"].RuleElements["CheckOrder"];
+			ruleSet.FireMode = RuleSetFireMode.Explicit;
+			ruleSet.RunMode = RuleSetRunMode.Optimized;
+
+			var messages = new DefComparer(original, edited).FindDifferences().Select(m => m.Message).OrderBy(m => m);
+
+			Assert.Equal(new[] { "fire mode changed from 'Auto' to 'Explicit'", "run mode changed from 'Sequential' to 'Optimized'" }, messages);
+		}
+
+		[Fact]
+		public void AddedUdfLibraryAndDecisionAreReportedOnTheApplication()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			edited.UdfLibraries.Add(new UdfLibraryDef("Helpers"));
+			edited.Decisions.Add(new DecisionDef("Approve"));
+
+			var messages = new DefComparer(original, edited).FindDifferences()
+				.Select(m => m.DifferenceType + ": " + m.Message).OrderBy(m => m);
+
+			Assert.Equal(new[] { "Inserted: 'Approve' was inserted into 'OrderApp'", "Inserted: 'Helpers' was inserted into 'OrderApp'" }, messages);
 		}
 	}
 }

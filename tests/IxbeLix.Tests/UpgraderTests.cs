@@ -70,6 +70,28 @@ namespace IxbeLix.Tests
 			Assert.IsType(expectedException, ex);
 		}
 
+		[Fact]
+		public void EachVersion76WebServiceActionGetsItsOwnTimeoutAndRetry()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var ruleSet = new RuleSetDef("CallServices");
+			foreach (string name in new[] { "A", "B", "C" })
+				ruleSet.Rules.Add(new ExecuteWebServiceOperationActionDef(name));
+			ruleApp.Entities["Order"].RuleElements.Add(ruleSet);
+			XDocument xml = AsFeatureVersion(ruleApp, 76);
+			var actions = xml.Descendants(XName.Get("RuleElementDef", Ns)).Where(e => e.Element(XName.Get("TimeoutMs", Ns)) != null).ToList();
+			for (int i = 0; i < actions.Count; i++)
+			{
+				actions[i].Elements().Where(e => e.Name.LocalName == "TimeoutMs" || e.Name.LocalName == "Retry").Remove();
+				if (i < 2)
+					actions[i].Add(XElement.Parse($"<Attributes xmlns='{Ns}'><anyType Kind='Legacy'><Collection><anyType Key='Timeout' Value='{(i + 1) * 1000}' /><anyType Key='Retry' Value='{i + 1}' /></Collection></anyType></Attributes>"));
+			}
+
+			var loaded = (RuleSetDef)RuleApplicationDef.LoadXml(xml.ToString()).Entities["Order"].RuleElements["CallServices"];
+
+			Assert.Equal(new[] { "1000/1", "2000/2", "60000/0" }, loaded.Rules.Cast<ExecuteWebServiceOperationActionDef>().Select(a => a.TimeoutMs + "/" + a.Retry));
+		}
+
 		private static XDocument AsFeatureVersion(RuleApplicationDef ruleApp, int featureVersion)
 		{
 			XDocument xml = XDocument.Parse(ruleApp.GetXml());

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.UDFs;
+using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.Vocabulary;
 
 namespace IxbeLix.Repository.Extensions
@@ -64,6 +65,8 @@ namespace IxbeLix.Repository.Extensions
 					((IContainsEntities)def).CollectEntities(defs, includeLanguageRuleBodies);
 				if (def is IContainsDataElements)
 					((IContainsDataElements)def).CollectDataElements(defs, includeLanguageRuleBodies);
+				if (def is InlineValueListDef)
+					defs.AddRange(((InlineValueListDef)def).Items);
 				if (def is IContainsFields)
 					((IContainsFields)def).CollectFields(defs, includeLanguageRuleBodies);
 				if (def is IContainsEndPoints)

@@ -608,11 +608,14 @@ namespace IxbeLix.Repository.RuleElements
 		{
 			// The comparison runs on shallow clones with the parent, permissions and rules
 			// removed, so that only the rule set's own settings are compared and the originals
-			// stay untouched.
+			// stay untouched; each clone keeps the independence of its original, so the fire and
+			// run modes of an entity's rule set are compared as stored.
 			RuleSetDef baseCopy = (RuleSetDef)MemberwiseClone();
 			RuleSetDef editDefCopy = (RuleSetDef)((RuleSetDef)editedDef).MemberwiseClone();
 			baseCopy.SetParent(null);
 			editDefCopy.SetParent(null);
+			baseCopy.SetIndependentOverride(IsIndependent);
+			editDefCopy.SetIndependentOverride(((RuleSetDef)editedDef).IsIndependent);
             baseCopy.SecurityPermissions = EmptySecurityPermissionCollection;
             editDefCopy.SecurityPermissions = EmptySecurityPermissionCollection;
             baseCopy._rules = EmptyRuleElementDefCollection;

@@ -363,9 +363,8 @@ namespace IxbeLix.Repository.Upgraders
         static void UpgradeWebServiceAttributesToXml(IUpgraderState upgraderState)
         {
             XNamespace ns = (XNamespace)UpgraderState.NamespaceUri;
-            // These two template elements are shared across every action. Adding an element that
-            // already has a parent copies it, so each action receives its own elements, and the
-            // later Value assignment changes only the template.
+            // These two template elements are shared across every action; each action receives
+            // its own copies of them, so a later Value assignment changes only the template.
             var timeoutElementTemplate = new XElement(ns + nameof(WebServiceDef.TimeoutMs));
             var retryElementTemplate = new XElement(ns + nameof(WebServiceDef.Retry));
 
@@ -444,7 +443,7 @@ namespace IxbeLix.Repository.Upgraders
                 }
 
                 if(modifiedXmlElements.Count > 0)
-                    element.AddFirst(modifiedXmlElements);
+                    element.AddFirst(modifiedXmlElements.Select(modifiedXmlElement => new XElement(modifiedXmlElement)));
             }
 
             upgraderState.UpdateWorkingXml(xDoc.ToString(SaveOptions.DisableFormatting));
