@@ -374,9 +374,9 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public Collection<Validation> GetValidations(bool activeOnly)
 			{
-			// The session's validations are filtered to those whose target field equals this
-			// entity's state element.
-			return new Collection<Validation>(RuleSession.GetValidations(activeOnly).Where(v => v.TargetField.Equals(StateElement)));
+			// The session's validations are filtered to those whose target is this entity's state
+			// element or one of its fields.
+			return new Collection<Validation>(RuleSession.GetValidations(activeOnly).Where(v => v.TargetField.ContainerId == ContainerId));
 			}
 
 		/// <summary>

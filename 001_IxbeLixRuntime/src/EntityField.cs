@@ -240,7 +240,7 @@ namespace IxbeLix.Runtime
 
                 // Names are compared in lower case, so rule set lookup by name is
                 // case-insensitive.
-                return this.GetElements<Tuple<StateContainer, IValueInfo>, RuleSet>(ruleSetInfos, (tuple, name) => ((IExecutableInfo)tuple.Item2).Name.ToLowerInvariant() == name, tuple => tuple.Item1.GetElement(tuple.Item2));
+                return this.GetElements<Tuple<StateContainer, IValueInfo>, RuleSet>(ruleSetInfos, (tuple, name) => ((IExecutableInfo)tuple.Item2).Name.ToLowerInvariant() == name.ToLowerInvariant(), tuple => tuple.Item1.GetElement(tuple.Item2));
             }
         }
 

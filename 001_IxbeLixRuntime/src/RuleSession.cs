@@ -612,6 +612,11 @@ namespace IxbeLix.Runtime
             {
                 return _elementContext.GetElement(elementIdentifier);
             }
+            // An id that resolves to nothing gives null, as in GetEntity.
+            catch (IntegrationException exc) when (exc.RuntimeErrorCode == RuntimeErrorCode.SDKUnableToResolvePath)
+            {
+                return null;
+            }
             catch (CompileException exc)
             {
                 LogException(this, exc);

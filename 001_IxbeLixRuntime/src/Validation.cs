@@ -10,8 +10,8 @@ namespace IxbeLix.Runtime
 	public class Validation
 	{
 		/// <summary>
-		/// A validation is active while it has at least one reason; its timestamp is the earliest
-		/// reason timestamp.
+		/// A validation is active while it has at least one active reason; its timestamp is the
+		/// earliest reason timestamp.
 		/// </summary>
 		private readonly string _message;
 		private readonly Collection<ValidationReason> _reasons;
@@ -57,7 +57,7 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public bool IsActive
 		{
-			get { return _reasons.Any(); }
+			get { return _reasons.Any(reason => reason.IsActive); }
 		}
 
 		/// <summary>

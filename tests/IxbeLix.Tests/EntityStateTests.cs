@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -88,6 +89,46 @@ namespace IxbeLix.Tests
 
 				Assert.Equal(new[] { 3m, 4m }, lines.Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
 				Assert.Equal(new[] { 6m, 8m }, lines.Select(m => Convert.ToDecimal(m.Fields["Doubled"].Value.ToObject())));
+			}
+		}
+
+		[Fact]
+		public void ComplexFieldOfANewEntityTakesValuesFromTheSdkARuleAndXml()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			var addr = new FieldDef("Addr", DataType.Complex);
+			addr.Fields.Add(new FieldDef("City", DataType.String));
+			addr.Fields.Add(new FieldDef("Zip", DataType.Integer));
+			order.Fields.Add(addr);
+			order.Fields.Add(new FieldDef("Where", "Addr.City & \"-\" & Addr.Zip", DataType.String));
+			var setCity = new RuleSetDef("SetCity") { FireMode = RuleSetFireMode.Explicit, RunMode = RuleSetRunMode.SequentialRunOnce };
+			setCity.Rules.Add(new SetValueActionDef("Addr.City", "\"Rule city\"") { Name = "SetIt" });
+			order.RuleElements.Add(setCity);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity o = session.CreateEntity("Order");
+				o.Fields["Addr"].Fields["City"].SetValue("Oslo");
+				o.Fields["Addr"].Fields["Zip"].SetValue(150);
+				session.ApplyRules();
+				Assert.Equal("Oslo-150", o.Fields["Where"].Value.ToObject());
+				o.ExecuteRuleSet("SetCity");
+				Assert.Equal("Rule city-150", o.Fields["Where"].Value.ToObject());
+
+				Entity x = session.CreateEntity("Order", "<Order><Addr><City>Bergen</City><Zip>5003</Zip></Addr></Order>", EntityStateType.Xml);
+				session.ApplyRules();
+				Assert.Equal("Bergen-5003", x.Fields["Where"].Value.ToObject());
+			}
+		}
+
+		[Fact]
+		public void EmptyNumberFieldReadsAsZeroDouble()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				double price = session.CreateEntity("Order").Fields["Price"];
+				Assert.Equal(0d, price);
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
@@ -148,6 +149,54 @@ namespace IxbeLix.Tests
 			public override int GetHashCode() { return _id.GetHashCode(); }
 			protected override bool SourceHasChanges() { return false; }
 			protected override bool CanCheckSourceHasChanged { get { return true; } }
+		}
+
+		[Fact]
+		public void EntityValidationsHoldItsFieldValidationsAndWithdrawnOnesAreInactive()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Code", DataType.String));
+			var ruleSet = new RuleSetDef("Check");
+			var large = new SimpleRuleDef("IsLarge", "Total > 100");
+			large.SubRules.Add(new SetFieldInvalidActionDef("Price", "\"Too dear\"") { Name = "BadPrice" });
+			large.SubRules.Add(new SetFieldInvalidActionDef("Code", "\"Needs a code\"") { Name = "BadCode" });
+			ruleSet.Rules.Add(large);
+			order.RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Price"].SetValue(50m);
+				entity.Fields["Quantity"].SetValue(3);
+				session.ApplyRules();
+				Assert.Equal(new[] { "Order:1/Code", "Order:1/Price" }, entity.GetValidations().Select(v => v.Target).OrderBy(t => t));
+
+				entity.Fields["Quantity"].SetValue(1);
+				session.ApplyRules();
+				Assert.Empty(entity.GetValidations());
+				Assert.Equal(2, entity.GetValidations(false).Count(v => !v.IsActive));
+			}
+		}
+
+		[Fact]
+		public void ContextRuleSetOfAnEntityFieldIsFoundByNameInAnyCase()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var customer = new EntityDef("Customer");
+			customer.Fields.Add(new FieldDef("Name", DataType.String));
+			ruleApp.Entities.Add(customer);
+			var field = new FieldDef("Customer", DataType.Entity, "Customer");
+			field.RuleElements.Add(new RuleSetDef("Shout") { FireMode = RuleSetFireMode.Explicit, RunMode = RuleSetRunMode.SequentialRunOnce });
+			ruleApp.Entities["Order"].Fields.Add(field);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Customer"].SetValue(session.CreateEntity("Customer"));
+				foreach (var name in new[] { "Shout", "SHOUT", "shout" })
+					Assert.Equal("Shout", order.Fields["Customer"].RuleSets[name].Name);
+			}
 		}
 	}
 }

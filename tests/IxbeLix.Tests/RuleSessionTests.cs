@@ -61,5 +61,30 @@ namespace IxbeLix.Tests
 				Assert.Single(session.GetNotifications());
 			}
 		}
+
+		[Fact]
+		public void GetElementWithAnUnknownEntityIdReturnsNull()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				session.CreateEntity("Order");
+				Assert.NotNull(session.GetElement("Order:1/Total"));
+				Assert.Null(session.GetElement("Order:9/Total"));
+			}
+		}
+
+		[Fact]
+		public void NotificationGivesTheValuesOfTheFieldsInItsMessage()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				session.ApplyRules();
+
+				Assert.Equal(150m, Convert.ToDecimal(session.GetNotifications().Single()["Total"]));
+			}
+		}
 	}
 }

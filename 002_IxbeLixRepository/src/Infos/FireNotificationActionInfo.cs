@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Text.RegularExpressions;
+using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Infos.Loaders;
 using IxbeLix.Repository.RuleElements;
@@ -166,6 +168,8 @@ namespace IxbeLix.Repository.Infos
 
 			var evalSchemaContext = EvalSchemaContext.NewFromSource(this);
 			this.MessageEvalInfo = engine.BuildEvalInfoWithErrorCheck(taskFrame, this, "Message", evalSchemaContext, this.MessageSourceExpression);
+			foreach (var pair in this.UserValuePairs)
+				pair.ValueEvalInfo = engine.BuildEvalInfoWithErrorCheck(taskFrame, this, "Message", evalSchemaContext, pair.Name);
 
 			// Multi-fire is only rejected when the parent container lets children own
 			// dependencies. Elsewhere it builds normally.
@@ -262,6 +266,14 @@ namespace IxbeLix.Repository.Infos
 				if (!string.IsNullOrWhiteSpace(noteDef.FieldName))
 				{
 					info.AssociatedFieldSourceExpression = noteDef.FieldName;
+				}
+
+				// Each distinct <% %> expression of a tokenized message becomes a value pair named
+				// by its text; Build gives it its evaluation.
+				if (noteDef.NotificationMessage.FormulaParseFormat == FormulaParseFormat.Token)
+				{
+					foreach (var expression in ExpressionParser.TokenizedExpressionPattern.Matches(noteDef.NotificationMessage.FormulaText).Cast<Match>().Select(token => token.Groups[1].Value).Distinct())
+						info.UserValuePairs.AddNew().Name = expression;
 				}
 
 				// For multifire rules auto-retract is not supported

@@ -25,8 +25,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 
         public override object Null
         {
-            // This is a boxed Int32 zero, not a boxed double.
-            get { return 0; }
+            get { return 0d; }
         }
 
         public override Type Type

@@ -62,6 +62,6 @@ namespace IxbeLix.Runtime.Engine.State
 
         public int Count => _containers.Count;
 
-        public StateContainer this[int sequence] => _containers[sequence];
+        public StateContainer this[int sequence] => _containers.TryGetValue(sequence, out StateContainer result) ? result : null;
     }
 }

@@ -53,7 +53,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                         targetInfoAs.UserValuePairs.Select(pair => Expression.Constant(pair.Name)).Cast<Expression>()),
                     Expression.NewArrayInit(
                         typeof(object),
-                        targetInfoAs.UserValuePairs.Select(pair => ExpressionBuilder.BuildFunctionArgument(compileContext, pair.ValueEvalInfo)).Cast<Expression>()));
+                        targetInfoAs.UserValuePairs.Select(pair => ExpressionBuilder.BuildFunctionArgument(compileContext, pair.ValueEvalInfo).EnsureObjectResult())));
             }
             else
             {

@@ -49,6 +49,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
         /// <summary>
         /// A container held in a bound parent is built on the first read from the bound object
         /// the parent holds, and linked to this element, while the parent is in session state.
+        /// Any other complex field gets its own container on the first read, so it is always there.
         /// </summary>
         public override StateContainer GetTypedValue(DependencyScope scope, long frameId, IValueStack valueStack)
         {
@@ -58,6 +59,8 @@ namespace IxbeLix.Runtime.Engine.State.Elements
                 if (boundObject != null)
                     ReplaceHeldContainer(CreateContainerForBoundObject(boundObject, scope, frameId), scope, frameId);
             }
+            else if (_cachedValue == null && IsAlive && IsComplex && !_isParentField)
+                ReplaceHeldContainer(_container.CreateChildContainer(_elementInfo, null, scope, frameId), scope, frameId);
 
             OnValueRead(_cachedValue, scope, frameId);
 
