@@ -69,7 +69,7 @@ namespace IxbeLix.Runtime
 			// logging so they get written.
 			if (_logListenerCount > 0)
 			{
-				foreach (var message in log.AllMessages)
+				foreach (var message in log.GetAllMessages())
 				{
 					if (message is ValueChangeLogMessage valueMessage)
 					{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
@@ -59,6 +60,31 @@ namespace IxbeLix.Tests
 				session.ApplyRules();
 				Assert.Equal(200m, Convert.ToDecimal(order.Fields["Total"].Value.ToObject()));
 				Assert.Single(session.GetNotifications());
+			}
+		}
+
+		[Fact]
+		public void EventsReportRuleValueChangesAndANotificationFiredAgainWithItsNewMessage()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				session.Settings.LogOptions = EngineLogOptions.RuleValues;
+				var ruleChanges = new List<string>();
+				var notifications = new List<string>();
+				session.Events.RuleValueChanged += (sender, e) => ruleChanges.Add(e.Message.ElementId);
+				session.Events.NotificationChanged += (sender, e) => notifications.Add(e.Message.Notification.Message);
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(1m);
+				foreach (int quantity in new[] { 120, 50, 200 })
+				{
+					order.Fields["Quantity"].SetValue(quantity);
+					session.ApplyRules();
+				}
+
+				Assert.Equal("Large order of 200", session.GetNotifications().Single().Message);
+				Assert.Equal(new[] { "Large order of 120", "Large order of 120", "Large order of 200" }, notifications);
+				Assert.Contains("Large order of 200", session.LastRuleExecutionLog.NotificationChanges.Single().Description);
+				Assert.Equal(Enumerable.Repeat("Order:1/CheckOrder/LargeOrder", 3), ruleChanges);
 			}
 		}
 	}

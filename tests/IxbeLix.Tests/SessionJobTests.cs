@@ -150,7 +150,7 @@ namespace IxbeLix.Tests
 		/// <summary>
 		/// A row: Grade equal to N, Quantity compared with 3, Discount set to the action cell.
 		/// </summary>
-		private static void AddRow(DecisionTableDef table, string action, ConditionTypes quantityComparison)
+		internal static void AddRow(DecisionTableDef table, string action, ConditionTypes quantityComparison)
 		{
 			var row = new DecisionDef();
 			var gradeValue = new ConditionValueDef { ConditionType = ConditionTypes.EqualTo };

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.DecisionTables;
+using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing;
 using IxbeLix.Runtime.Tracing.Frames;
@@ -56,7 +58,7 @@ namespace IxbeLix.Tests
 				string[] events = Events(trace);
 				Assert.Contains("EvaluateRule LargeOrder = true", events);
 				Assert.Contains("SetValueAction SetDiscount = 7.50", events);
-				Assert.Contains("FireNotificationAction LargeOrderNotice = ", events);
+				Assert.Contains("FireNotificationAction LargeOrderNotice = Large order of 150", events);
 
 				ITraceFrame root = trace.GetRootFrame();
 				Assert.Equal(TraceActivityType.EngineRequest, root.ActivityType);
@@ -66,8 +68,80 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void ValidationRunsUnderTheRuleTraceAndTheEventsWriteAsXmlAndText()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var tooMany = new SimpleRuleDef("TooMany", "Quantity > 4");
+			tooMany.SubRules.Add(new SetFieldInvalidActionDef("Quantity", "\"At most 4\"") { Name = "LimitQuantity" });
+			var validate = new RuleSetDef("Validate");
+			validate.Rules.Add(tooMany);
+			ruleApp.Entities["Order"].RuleElements.Add(validate);
+
+			using (var session = new RuleSession(ruleApp))
+			using (IExecutionTrace trace = TraceLargeOrder(session))
+			{
+				Assert.Contains("SetFieldInvalidAction LimitQuantity = At most 4", Events(trace));
+				var text = new StringWriter();
+				trace.EventReader.GetAllEvents().WriteTabDelimited(text);
+				Assert.Contains("\tProcess Container\t", text.ToString());
+				Assert.Contains("activity=\"Process Container\"", trace.EventReader.GetAllEvents().GetXml());
+			}
+		}
+
+		[Fact]
+		public void ActionAndDecisionRowEventsCarryTheirArgumentsAndARemovedMemberIsTracedAsRemoved()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Grade", DataType.String));
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			var table = new DecisionTableDef { Name = "Discounts" };
+			table.Conditions.Add(new ConditionDimensionDef { Name = "Grade", TargetExpression = "Grade" });
+			table.Conditions.Add(new ConditionDimensionDef { Name = "Quantity", TargetExpression = "Quantity" });
+			table.Actions.Add(new ActionDimensionDef { FieldName = "Discount", ActionValues = new ActionValueDefCollection() });
+			SessionJobTests.AddRow(table, "5", ConditionTypes.GreaterThan);
+			var forEach = new ForEachActionDef("EachLine") { DeclaredIteratorVariable = new DeclareVariableActionDef("line", DataType.Entity, "Line") };
+			forEach.Collection.FormulaText = "Lines";
+			forEach.RuleElements.Add(new SetValueActionDef("line.Amount", "Total") { Name = "SetAmount" });
+			var halt = new HaltRuleSetActionDef("Stop");
+			halt.MessageText.FormulaText = "Tidied";
+			var tidy = new RuleSetDef("Tidy") { RunMode = RuleSetRunMode.SequentialRunOnce };
+			foreach (RuleElementDef element in new RuleElementDef[] { new AddCollectionMemberActionDef("Lines") { Name = "AddLine" }, new AddCollectionMemberActionDef("Lines") { Name = "AddAnother" }, new RemoveCollectionMemberActionDef("Lines", "1") { Name = "RemoveFirst" }, forEach, table, halt })
+			{
+				tidy.Rules.Add(element);
+			}
+			order.RuleElements.Add(tidy);
+
+			using (var session = new RuleSession(ruleApp))
+			using (IExecutionTrace trace = TraceLargeOrder(session))
+			{
+				ITraceEventReader reader = trace.EventReader;
+				string[] events = reader.GetAllEvents().Select(e => e.ActivityType + " " + e.DisplayName + " = " + e.Result + " ["
+					+ string.Join(", ", reader.GetAttributes(e).Select(a => a.Name + "=" + a.Value).Concat(reader.GetEvaluations(e).Select(v => v.DisplayName))) + "]").ToArray();
+				Assert.Contains("FireNotificationAction LargeOrderNotice = Large order of 150 [Notification Mode=Single, Element=ExecutableBooleanElement: Order:1/CheckOrder/LargeOrder/LargeOrderNotice, Notification Type=Informational, Message]", events);
+				Assert.Contains("SetValueAction SetAmount = 150 [Target, Value]", events);
+				Assert.Contains("RemoveCollectionMemberAction RemoveFirst =  [Collection, Member Index]", events);
+				Assert.Contains("ForEachAction EachLine =  [Collection, Iterator Variable]", events);
+				Assert.Contains("DecisionTableRow Discounts (Row1) = false []", events);
+				Assert.Contains("HaltRuleSetAction Stop = Tidied [Halt All=false, Message]", events);
+				Assert.Equal("Removed", All(trace.GetRootFrame()).Single(f => f.ActivityType == TraceActivityType.MemberRemoved).GetAspectValue("Action"));
+			}
+		}
+
+		[Fact]
 		public void ExportedTraceLoadsBackWithTheSameFramesAndEvents()
 		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var exclusive = new ExclusiveRuleDef("BySize");
+			exclusive.Conditions.Add(new SimpleRuleDef("IsHuge", "Total > 1000"));
+			exclusive.DefaultSubRules.Add(new FireNotificationActionDef("SmallNotice") { NotificationMessageText = "Small order" });
+			var classify = new RuleSetDef("Classify");
+			classify.Rules.Add(exclusive);
+			ruleApp.Entities["Order"].RuleElements.Add(classify);
+			ruleApp.SaveToFile(_path);
 			string package = OrderApp.TempPath(".irtrace");
 			try
 			{
@@ -79,6 +153,7 @@ namespace IxbeLix.Tests
 					{
 						Assert.Equal(trace.FrameCount, loaded.FrameCount);
 						Assert.Equal(Events(trace), Events(loaded));
+						Assert.Equal(All(trace.GetRootFrame()).Select(f => f.SourceDefId), All(loaded.GetRootFrame()).Select(f => f.SourceDefId));
 					}
 				}
 			}

@@ -443,7 +443,7 @@ namespace IxbeLix.Repository.Infos
 			foreach (var childFrame in frame.GetNonPassthroughChildFrames())
 			{
 				if (childFrame.ActivityType == TraceActivityType.ProcessElement &&
-					LogicInfoArgument.DecisionTableRow.EqualsName(childFrame.Name))
+					LogicInfoArgument.WhenCondition.EqualsName(childFrame.Name))
 				{
 					nonPassthroughLogicChildFrames.Add(childFrame);
 				}

@@ -171,7 +171,7 @@ namespace IxbeLix.Repository.Infos
 		{
 			// Row label comes from the run-time row ID in the frame, not from RowIndex, so it
 			// shows as "(Row" followed directly by that ID.
-			var valueIndex = frame.GetAspectValue(Common.Instrumentation.InstrumentationPayloadNames.DecisionTableProcessRowCurrentRowId.ToString());
+			var valueIndex = frame.GetAspectValue(Common.Instrumentation.InstrumentationPayloadNames.DecisionTableRowNumber.ToString());
 			var ruleElementEvent = new TraceEvent(parentEventId, frame, TraceActivityType.DecisionTableRow, false, frame.Result)
 			{
 				DisplayName = infoResolver.ResolveDefName(DecisionTableInfo) + " (Row" + valueIndex + ")",

@@ -390,11 +390,9 @@ namespace IxbeLix.Repository.Serialization
                     if (!Read_RuleRepositoryDefBaseElement(ob) &&
                         !Read_Versions(ob))
                     {
-                        // Both DefaultSubRulesRoot and DefaultSubRules fill the DefaultSubRules
-                        // property. If both appear, the one read later wins.
                         if (_reader.LocalName == "DefaultSubRulesRoot" && _reader.NamespaceURI == Ns)
                         {
-                            if (!ReadNull()) ob.DefaultSubRules = Read_RuleElementDefCollection();
+                            ob.DefaultSubRulesRoot = Read_ExclusiveRuleDefaultRootDef(false, true);
                         }
                         else if (_reader.LocalName == "Conditions" && _reader.NamespaceURI == Ns)
                         {

@@ -393,7 +393,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.MemberContainerId.ToString(), FormatValue(elementPath, out TraceDataType type), type);
 			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.CollectionPath.ToString(), FormatValue(collection.ElementId, out type), type);
 			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.MemberIndex.ToString(), FormatValue(memberIndex, out type), type);
-			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.Action.ToString(), FormatValue(CollectionChangeType.Added, out type), type);
+			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.Action.ToString(), FormatValue(CollectionChangeType.Removed, out type), type);
 			_writer.RecordAspect(now, frameId, InstrumentationPayloadNames.CollectionSize.ToString(), FormatValue(collectionSize, out type), type);
 			_writer.EndFrame(now, InstrumentationType.CollectionMemberRemove, frameId, parentFrameId);
 		}

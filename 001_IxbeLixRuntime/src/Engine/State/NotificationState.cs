@@ -52,6 +52,7 @@ namespace IxbeLix.Runtime.Engine.State
             else if(!notification.IsActive)
             {
                 notification.IsActive = true;
+                notification.Message = message;
                 engine.Instrument_NotificationChanged(notification.Copy(), frameId);
             }
             notification.IsMarkedForRemoval = false;

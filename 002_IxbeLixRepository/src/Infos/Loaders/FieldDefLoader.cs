@@ -799,6 +799,7 @@ namespace IxbeLix.Repository.Infos.Loaders
             var isInvalidField = AppendNewFieldInfo(field.ParentContainer, field.Name + "__isInvalid", engine.DataTypes.Boolean);
             isInvalidField.SystemFieldType = SystemFieldType.ValueValidityField;
             isInvalidField.IsSystemField = true;
+            isInvalidField.EnsureCachedRightHandElementId();
 
             field.HasIsInvalidFieldInfo = true;
             field.IsInvalidFieldInfo = isInvalidField;
@@ -814,6 +815,7 @@ namespace IxbeLix.Repository.Infos.Loaders
             var isInvalidField = AppendNewFieldInfo(container, container.Name + "__isInvalid", engine.DataTypes.Boolean);
             isInvalidField.SystemFieldType = SystemFieldType.ValueValidityField;
             isInvalidField.IsSystemField = true;
+            isInvalidField.EnsureCachedRightHandElementId();
 
             container.HasIsInvalidFieldInfo = true;
             container.IsInvalidFieldInfo = isInvalidField;

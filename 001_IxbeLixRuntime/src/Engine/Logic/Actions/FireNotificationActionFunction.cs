@@ -28,9 +28,9 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
         protected override Expression BuildExpression(IInfo targetInfo, FunctionCompileContext compileContext)
         {
             var targetInfoAs = (IFireNotificationActionInfo)targetInfo;
-            Expression container = ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfo, LogicInfoArgument.FireNotificationAction_SourceContainer, (cc) => GetElement(cc.ContextExpr, ((IValueInfo)targetInfo).ElementOrdinal));
-            Expression message = ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfoAs.MessageEvalInfo, LogicInfoArgument.FireNotificationAction_MessageEvalInfo).EnsureCastToString();
-            Expression notificationTypeExpr = ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfoAs, LogicInfoArgument.FireNotificationAction_NotificationType, Expression.Constant(targetInfoAs.NotificationType));
+            Expression container = ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfo, LogicInfoArgument.Element, (cc) => GetElement(cc.ContextExpr, ((IValueInfo)targetInfo).ElementOrdinal));
+            Expression message = ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfoAs.MessageEvalInfo, LogicInfoArgument.Message).EnsureCastToString();
+            Expression notificationTypeExpr = ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfoAs, LogicInfoArgument.NotificationType, Expression.Constant(targetInfoAs.NotificationType));
             Expression contextNameExpr = Expression.Constant(targetInfoAs.Name);
             // When no associated field is configured this stays a null IStateElement.
             Expression associatedFieldExpr = Expression.Default(typeof(IStateElement));
@@ -68,7 +68,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
             // The "Multiple" or "Single" label is instrumented before the notification is added.
             result = Expression.Block(
-                ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfoAs, LogicInfoArgument.FireNotificationAction_IsMultiFire, Expression.Constant(targetInfoAs.IsMultiFire ? "Multiple" : "Single")),
+                ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfoAs, LogicInfoArgument.NotificationMode, Expression.Constant(targetInfoAs.IsMultiFire ? "Multiple" : "Single")),
                 result);
 
             return Expression.Block(result, TrueExpression);

@@ -27,8 +27,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
         protected override Expression BuildExpression(IInfo info, FunctionCompileContext compileContext)
         {
             var forEachInfo = (IForEachActionInfo)info;
-            Expression iteratorVariableElement = ExpressionBuilder.BuildFunctionArgumentAssignmentTarget(compileContext, forEachInfo.IteratorVariableEval, LogicInfoArgument.ForEachAction_IteratorExpression);
-            Expression sourceCollection = ExpressionBuilder.BuildFunctionArgument(compileContext, forEachInfo.SourceCollectionEval, LogicInfoArgument.ForEachAction_SourceCollectionEval);
+            Expression iteratorVariableElement = ExpressionBuilder.BuildFunctionArgumentAssignmentTarget(compileContext, forEachInfo.IteratorVariableEval, LogicInfoArgument.IteratorVariable);
+            Expression sourceCollection = ExpressionBuilder.BuildFunctionArgument(compileContext, forEachInfo.SourceCollectionEval, LogicInfoArgument.SourceCollection);
             Expression memberFilter;
             if (forEachInfo.MemberFilterEval != null)
             {

@@ -24,10 +24,10 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
         {
             var targetInfoAs = (IHaltExecutionActionInfo)targetInfo;
 
-            Expression message = ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfoAs.MessageEvalInfo, LogicInfoArgument.HaltExecutionAction_MessageEvalInfo).EnsureCastToString();
+            Expression message = ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfoAs.MessageEvalInfo, LogicInfoArgument.Message).EnsureCastToString();
 
             Expression actionReference = GetElement(compileContext.ContextExpr, ((IValueInfo)targetInfo).ElementOrdinal);
-            return Expression.Block(ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfo, LogicInfoArgument.HaltExecutionAction_HaltAllExecution, Expression.Constant(targetInfoAs.HaltAllExecution)), Expressions.HaltExecution(actionReference, targetInfoAs.HaltAllExecution, message, compileContext.EngineExpr, compileContext.FrameIdExpr), TrueExpression);
+            return Expression.Block(ExpressionBuilder.InstrumentFunctionArgument(compileContext, targetInfo, LogicInfoArgument.HaltAll, Expression.Constant(targetInfoAs.HaltAllExecution)), Expressions.HaltExecution(actionReference, targetInfoAs.HaltAllExecution, message, compileContext.EngineExpr, compileContext.FrameIdExpr), TrueExpression);
         }
 
         /// <summary>

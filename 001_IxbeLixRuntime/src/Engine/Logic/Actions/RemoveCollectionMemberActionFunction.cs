@@ -25,8 +25,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
             // The collection argument is built without dependency tracking, so this removal does
             // not register a dependency on the collection it changes.
-            Expression collectionExpr = ExpressionBuilder.BuildFunctionArgumentWithNoDependencyTracking(compileContext, targetInfoAs.TargetCollectionEvalInfo, LogicInfoArgument.RemoveCollectionMemberAction_TargetCollection);
-            Expression memberIndexExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfoAs.RemoveMemberIndexEvalInfo, LogicInfoArgument.RemoveCollectionMemberAction_RemoveIndex);
+            Expression collectionExpr = ExpressionBuilder.BuildFunctionArgumentWithNoDependencyTracking(compileContext, targetInfoAs.TargetCollectionEvalInfo, LogicInfoArgument.TargetCollection);
+            Expression memberIndexExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, targetInfoAs.RemoveMemberIndexEvalInfo, LogicInfoArgument.MemberIndex);
 
             return Expression.Block(Remove(compileContext, collectionExpr, memberIndexExpr), TrueExpression);
         }

@@ -66,7 +66,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                     ExpressionBuilder.BuildFunctionArgumentAssignmentTarget(
                         compileContext,
                         targetEvalInfo,
-                        LogicInfoArgument.TargetElement),
+                        LogicInfoArgument.Target),
                     typeof(IAssignableElement)));
 
             var beginAssignmentDependencyExpr = AssignableElementExpressions.BeginAssignmentDependency(

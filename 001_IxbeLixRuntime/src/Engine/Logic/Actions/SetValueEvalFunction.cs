@@ -40,7 +40,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				ExpressionBuilder.BuildFunctionArgumentAssignmentTarget(
 					compileContext,
 					evalInfo.TargetEvalInfo,
-					LogicInfoArgument.TargetElement),
+					LogicInfoArgument.Target),
 				typeof (IStateElement));
 
 			var valueExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, evalInfo.ValueEvalInfo, LogicInfoArgument.Value);

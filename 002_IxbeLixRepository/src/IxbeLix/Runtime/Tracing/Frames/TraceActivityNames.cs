@@ -63,6 +63,7 @@ namespace IxbeLix.Runtime.Tracing.Frames
             _activityNameLookup[TraceActivityType.ProcessCalculation] = "Calculate Field";
             _activityNameLookup[TraceActivityType.ProcessCollection] = "Process Collection";
             _activityNameLookup[TraceActivityType.ProcessCollectionMember] = "Process Member";
+            _activityNameLookup[TraceActivityType.ProcessContainer] = "Process Container";
             _activityNameLookup[TraceActivityType.ProcessEntity] = "Process Entity";
             _activityNameLookup[TraceActivityType.ProcessField] = "Process Field";
             _activityNameLookup[TraceActivityType.RaiseEventAction] = "Raise Event";
