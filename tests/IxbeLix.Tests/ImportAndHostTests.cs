@@ -5,12 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.ViewsAndControllers;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Tracing;
@@ -80,6 +82,86 @@ namespace IxbeLix.Tests
 			Assert.Equal(new[] { "City", "Street" }, ruleApp.Entities["Address"].Fields.Cast<FieldDef>().Select(f => f.Name).OrderBy(n => n));
 			Assert.Equal(DataType.Integer, ruleApp.Entities["OrderLine"].Fields["Quantity"].DataType);
 			Assert.Equal("Shop.Customer", customer.BoundEntityTypeInfo.FullName);
+		}
+
+		private const string ZooSource =
+			"namespace Zoo { using System; using System.Collections.Generic; public enum Diet { Meat, Fish }" +
+			"public class Keeper { public string Name { get; set; } public string Id { get { return \"K\" + Name; } } }" +
+			"public class Cub { public int? Age; public decimal? Weight; public DateTime? Born; public bool? Tame; }" +
+			"public class Lion { public string Name { get; set; } public Diet Diet { get; set; } }" +
+			"public class Pride { public List<Diet> Diets = new List<Diet>(); public List<string> Names = new List<string>(); } }";
+
+		/// <summary>
+		/// Compiles the Zoo assembly, imports it and applies the class <paramref name="className"/>
+		/// as an entity; returns the rule app.
+		/// </summary>
+		private RuleApplicationDef ImportZoo(string className, bool bindEnumerationFieldsToValueLists = false)
+		{
+			var ruleApp = new RuleApplicationDef("Zoo");
+			var assemblyDef = new AssemblyDef("ZooSchema", true) { BindEnumerationFieldsToValueLists = bindEnumerationFieldsToValueLists };
+			ruleApp.EndPoints.Add(assemblyDef);
+			var controller = new AssemblyDefController(assemblyDef);
+			controller.Import(Compile(Path.Combine(_dir, "Zoo.dll"), ZooSource));
+			controller.DeSelectAllClasses();
+			controller.CheckAllSelectedDependentEntities(assemblyDef.ClassInfos.GetByFullName("Zoo." + className));
+			controller.Apply();
+			return ruleApp;
+		}
+
+		[Fact]
+		public void ReadOnlyPropertyIsReadOnlyAfterTheFirstApplyAndRulesRun()
+		{
+			RuleApplicationDef ruleApp = ImportZoo("Keeper");
+			var ruleSet = new RuleSetDef("Greet");
+			ruleSet.Rules.Add(new FireNotificationActionDef("Hello") { NotificationMessageText = "Keeper <%Id%>" });
+			ruleApp.Entities["Keeper"].RuleElements.Add(ruleSet);
+
+			Assert.True(ruleApp.Entities["Keeper"].Fields["Id"].ReadOnly);
+			Assert.Empty(ruleApp.Validate());
+			using (var session = new RuleSession(ruleApp))
+			{
+				object keeper = Assembly.LoadFrom(Path.Combine(_dir, "Zoo.dll")).CreateInstance("Zoo.Keeper");
+				session.CreateEntity("Keeper", keeper).Fields["Name"].SetValue("Ann");
+				session.ApplyRules();
+				Assert.Equal("Keeper KAnn", session.GetNotifications().Single().Message);
+			}
+		}
+
+		[Fact]
+		public void NullableMembersTakeTheirUnderlyingType()
+		{
+			FieldDefCollection fields = ImportZoo("Cub").Entities["Cub"].Fields;
+
+			Assert.Equal(new[] { "Integer", "Number", "DateTime", "Boolean" }, new[] { "Age", "Weight", "Born", "Tame" }.Select(name => fields[name].DataType.ToString()));
+		}
+
+		[Fact]
+		public void EnumMemberIsBoundToAValueListOfItsNames()
+		{
+			RuleApplicationDef ruleApp = ImportZoo("Lion", true);
+
+			var valueList = (InlineValueListDef)ruleApp.DataElements[ruleApp.Entities["Lion"].Fields["Diet"].ValueList.SourceValueListName];
+			Assert.Equal(new[] { "Meat", "Fish" }, valueList.Items.Cast<ValueListItemDef>().Select(item => item.Value));
+			Assert.Empty(ruleApp.Validate());
+		}
+
+		[Fact]
+		public void ListsOfPlainValuesBecomeComplexCollectionsWithAValueField()
+		{
+			RuleApplicationDef ruleApp = ImportZoo("Pride");
+			FieldDefCollection fields = ruleApp.Entities["Pride"].Fields;
+
+			Assert.All(new[] { fields["Diets"], fields["Names"] }, field => Assert.True(field.IsCollection && field.DataType == DataType.Complex));
+			Assert.Equal(DataType.String, fields["Names"].Fields["Value"].DataType);
+			Assert.Empty(ruleApp.Validate());
+			using (var session = new RuleSession(ruleApp))
+			{
+				dynamic pride = Assembly.LoadFrom(Path.Combine(_dir, "Zoo.dll")).CreateInstance("Zoo.Pride");
+				pride.Names.Add("Ann");
+				pride.Names.Add("Bo");
+				Entity entity = session.CreateEntity("Pride", (object)pride);
+				Assert.Equal(new[] { "Ann", "Bo" }, entity.Collections["Names"].Select(member => member.Fields["Value"].Value.ToString()));
+			}
 		}
 
 		private const string QuoteWsdl =

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Constraints;
 using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.ViewsAndControllers;
 using Xunit;
@@ -76,6 +77,87 @@ namespace IxbeLix.Tests
 			controller.CheckAllSelectedDependentEntities(infos.Single(e => e.Name == "OrderType"));
 
 			Assert.True(infos.Single(e => e.Name == "CustomerType").IsSelected);
+		}
+
+		/// <summary>
+		/// Imports the XSD into the schema def, selects every entity it describes and applies it.
+		/// </summary>
+		private static void ImportAndApply(XmlSchemaDef schemaDef, string xsd)
+		{
+			var controller = new XmlSchemaDefController(schemaDef);
+			string path = OrderApp.TempPath(".xsd");
+			try
+			{
+				File.WriteAllText(path, xsd);
+				controller.Import(path);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+			foreach (EntityDefInfo info in schemaDef.EntityDefsInfo.EntityDefInfos)
+				controller.CheckAllSelectedDependentEntities(info);
+			controller.Apply();
+		}
+
+		private const string ItemXsd =
+			"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' elementFormDefault='qualified'>" +
+			"<xs:simpleType name='SizeType'><xs:restriction base='xs:string'><xs:enumeration value='S'/><xs:enumeration value='L'/></xs:restriction></xs:simpleType>" +
+			"<xs:element name='Item'><xs:complexType><xs:sequence>" +
+			"<xs:element name='Code'><xs:simpleType><xs:restriction base='xs:string'><xs:maxLength value='5'/><xs:pattern value='[A-Z]+'/></xs:restriction></xs:simpleType></xs:element>" +
+			"<xs:element name='Pin'><xs:simpleType><xs:restriction base='xs:string'><xs:length value='4'/></xs:restriction></xs:simpleType></xs:element>" +
+			"<xs:element name='Qty'><xs:simpleType><xs:restriction base='xs:int'><xs:minInclusive value='1'/><xs:maxInclusive value='9'/></xs:restriction></xs:simpleType></xs:element>" +
+			"<xs:element name='Size' type='SizeType'/>" +
+			"<xs:element name='Sizes' type='SizeType' maxOccurs='unbounded'/>" +
+			"</xs:sequence></xs:complexType></xs:element>" +
+			"</xs:schema>";
+
+		[Fact]
+		public void FacetsBecomeConstraintsOnePerKindAndTheAppValidatesAndSaves()
+		{
+			var ruleApp = new RuleApplicationDef("Imported");
+			var schemaDef = new XmlSchemaDef("ItemSchema") { CreateConstraintsForEnumerationFields = true };
+			ruleApp.EndPoints.Add(schemaDef);
+			ImportAndApply(schemaDef, ItemXsd);
+
+			FieldDefCollection fields = ruleApp.Entities["Item"].Fields;
+			Assert.Equal(new[] { "MaximumLengthDef", "PatternMaskDef" }, fields["Code"].Constraints.Cast<FieldConstraintDef>().Select(c => c.GetType().Name));
+			Assert.Equal(new[] { "MinimumLengthDef", "MaximumLengthDef" }, fields["Pin"].Constraints.Cast<FieldConstraintDef>().Select(c => c.GetType().Name));
+			Assert.Equal(new[] { "Qty >= 1", "Qty <= 9" }, fields["Qty"].Constraints.Cast<FieldConstraintDef>().Select(c => c.GetExpression()));
+			Assert.IsType<LimitToValueListDef>(Assert.Single(fields["Size"].Constraints.Cast<FieldConstraintDef>()));
+			Assert.Empty(ruleApp.Validate());
+			string path = OrderApp.TempPath(".ruleapp");
+			ruleApp.SaveToFile(path);
+			File.Delete(path);
+		}
+
+		[Fact]
+		public void RepeatedEnumeratedElementGetsItsValueListOnTheFirstApply()
+		{
+			var ruleApp = new RuleApplicationDef("Imported");
+			var schemaDef = new XmlSchemaDef("ItemSchema");
+			ruleApp.EndPoints.Add(schemaDef);
+			ImportAndApply(schemaDef, ItemXsd);
+
+			Assert.NotNull(ruleApp.Entities["Item"].Fields["Sizes"].Fields["Value"].ValueList);
+			Assert.Empty(ruleApp.Validate());
+		}
+
+		[Fact]
+		public void RemovingOrphansRemovesOnlyEntitiesThisSchemaMadeAndNoLongerHas()
+		{
+			const string box = "<xs:element name='Box'><xs:complexType><xs:sequence><xs:element name='Size' type='xs:int'/></xs:sequence></xs:complexType></xs:element>";
+			var ruleApp = new RuleApplicationDef("Imported") { RemoveOrphanedSchemaEntities = true };
+			var orderSchema = new XmlSchemaDef("OrderSchema");
+			var alphaSchema = new XmlSchemaDef("AlphaSchema");
+			ruleApp.EndPoints.Add(orderSchema);
+			ruleApp.EndPoints.Add(alphaSchema);
+			ImportAndApply(orderSchema, OrderXsd.Replace("</xs:schema>", box + "</xs:schema>"));
+			ruleApp.Entities.Add(new EntityDef("Memo"));
+			ImportAndApply(alphaSchema, OrderXsd.Replace("'Order'", "'Alpha'"));
+			ImportAndApply(orderSchema, OrderXsd);
+
+			Assert.Equal(new[] { "Alpha", "Memo", "Order" }, ruleApp.Entities.Cast<EntityDef>().Select(e => e.Name).OrderBy(n => n));
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
@@ -190,6 +191,50 @@ namespace IxbeLix.Tests
 
 				Assert.Equal(new[] { "big lamp", "big desk" }, orders.Select(order => order.Fields["Description"].Value.ToString()));
 			}
+		}
+
+		[Fact]
+		public void RefreshedBoundStateShowsChangedListsAndChildObjectsToTheNextRun()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var item = new EntityDef("Item");
+			item.Fields.Add(new FieldDef("Name", DataType.String));
+			ruleApp.Entities.Add(item);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Item", DataType.Entity, "Item"));
+			order.Fields.Add(new FieldDef("Items", DataType.Entity, "Item") { IsCollection = true });
+			order.Fields.Add(new FieldDef("Label", "Concat(Item.Name, \" \", Count(Items), \" \", ToList(Items, Name))", DataType.String));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				var basket = new Basket { Item = new Product { Name = "lamp" }, Items = new List<Product> { new Product { Name = "desk" } } };
+				Entity entity = session.CreateEntity("Order", basket);
+				session.ApplyRules();
+				Assert.Equal("lamp 1 \"desk\"", entity.Fields["Label"].Value.ToString());
+
+				basket.Item.Name = "sofa";
+				basket.Items[0].Name = "bed";
+				basket.Items.Add(new Product { Name = "rug" });
+				entity.RefreshBoundState();
+				session.ApplyRules();
+				Assert.Equal("sofa 2 \"bed\",\"rug\"", entity.Fields["Label"].Value.ToString());
+
+				basket.Items.RemoveAt(0);
+				basket.Items[0].Name = "mat";
+				session.RefreshBoundState();
+				session.ApplyRules();
+				Assert.Equal("sofa 1 \"mat\"", entity.Fields["Label"].Value.ToString());
+			}
+		}
+
+		public class Basket
+		{
+			public decimal Price { get; set; }
+			public int Quantity { get; set; }
+			public decimal Total { get; set; }
+			public string Label { get; set; }
+			public Product Item { get; set; }
+			public List<Product> Items { get; set; }
 		}
 
 		public class Product

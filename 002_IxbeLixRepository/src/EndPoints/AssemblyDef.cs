@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Schema;
 using System.Xml.Serialization;
 using IxbeLix.Repository.Attributes;
 using IxbeLix.Repository.Configuration;
@@ -281,7 +282,9 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
     /// <summary>
     /// Describes each class as an entity info, selected when the class is an entity: its included
     /// fields and properties become fields named by their alias, a member of a class type becomes
-    /// an entity field (a collection for a collection type) of the entity named by that class's alias.
+    /// an entity field (a collection for a collection type) of the entity named by that class's alias,
+    /// a collection of plain values a complex collection with a Value field, as the XSD import makes
+    /// it. The names of an enum restrict the values as an XSD enumeration does.
     /// </summary>
     private void SetEntityDefInfosFromClassInfos()
     {
@@ -303,6 +306,15 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
                     ClassInfo memberClass = ClassInfos.GetByFullName(member.ElementTypeName);
                     fieldInfo.DataTypeEntityName = memberClass == null ? member.ElementTypeName : memberClass.Alias;
                 }
+                FieldDefInfo valueInfo = fieldInfo;
+                if (fieldInfo.IsCollection && dataType != DataType.Entity)
+                {
+                    valueInfo = new FieldDefInfo(entityInfo.Name, "Value", dataType, "ValueFieldReservedMappedName");
+                    fieldInfo.DataType = DataType.Complex;
+                    fieldInfo.Fields.Add(valueInfo);
+                }
+                if (member.EnumNames != null)
+                    valueInfo.Restrictions = member.EnumNames.Select(name => new RestrictionInfo(typeof(XmlSchemaEnumerationFacet).Name, name)).ToArray();
                 entityInfo.Fields.Add(fieldInfo);
             }
             EntityDefsInfo.EntityDefInfos.Add(entityInfo);
@@ -436,6 +448,7 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         private string _assemblyName;
         private string _collectionMemberTypeName;
         private bool _isTypeEnum;
+        private string[] _enumNames;
 
         /// <summary>
         /// The name of the type, e.g. "Int32".
@@ -500,6 +513,15 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
         }
 
         /// <summary>
+        /// The names of the values of the enum (or of the member type of a collection); null for other types.
+        /// </summary>
+        public string[] EnumNames
+        {
+            get { return _enumNames; }
+            set { _enumNames = value; }
+        }
+
+        /// <summary>
         /// Gets whether the type is a collection type.
         /// </summary>
         public bool IsCollectionType()
@@ -561,6 +583,7 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
             Type enumCandidate = elementType ?? type;
             enumCandidate = Nullable.GetUnderlyingType(enumCandidate) ?? enumCandidate;
             _isTypeEnum = enumCandidate.IsEnum;
+            _enumNames = _isTypeEnum ? Enum.GetNames(enumCandidate) : null;
         }
 
         /// <summary>
@@ -1064,16 +1087,22 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
             }
         }
 
+        /// <summary>
+        /// The data type of the type, or of the member type of a collection; Nullable&lt;T&gt; maps as T.
+        /// </summary>
         internal static DataType GetDataType(InfoWithTypeBase member)
         {
-            if (member.IsCollectionType())
-                return DataType.Entity;
             if (member.IsTypeEnum)
                 return DataType.String;
             if (member.IsDataEntityType)
                 return DataType.Entity;
 
-            switch (member.FullTypeName)
+            // Nullable<T> is written as System.Nullable`1[[T, ...]]
+            const string nullablePrefix = "System.Nullable`1[[";
+            string typeName = member.ElementTypeName ?? string.Empty;
+            if (typeName.StartsWith(nullablePrefix, StringComparison.Ordinal))
+                typeName = typeName.Substring(nullablePrefix.Length, typeName.IndexOf(',') - nullablePrefix.Length);
+            switch (typeName)
             {
                 case "System.Boolean":
                     return DataType.Boolean;

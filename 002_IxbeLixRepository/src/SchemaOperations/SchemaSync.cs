@@ -219,10 +219,6 @@ namespace IxbeLix.Repository.SchemaOperations
 				if (prevField != null)
 				{
 					SyncDataTypeEtc(log, prevField, newField);
-					// Complex fields are merged recursively with the same binding and constraint
-					// flags.
-					if (prevField.DataType == DataType.Complex)
-						MergeNewAndExistingFields(prevField, newField, schemaEndPoint, generatedValueLists, log, bindEnumerationFieldsToValueLists, createConstraintsForEnumerationFields);
 				}
 				else
 				{
@@ -235,6 +231,11 @@ namespace IxbeLix.Repository.SchemaOperations
 					prevField = newField.ConvertToFieldDef();
 					prevContainer.Fields.Insert(i, prevField);
 				}
+
+				// Complex fields, new or existing, are merged recursively with the same binding and
+				// constraint flags, so their child fields get their validations too.
+				if (prevField.DataType == DataType.Complex)
+					MergeNewAndExistingFields(prevField, newField, schemaEndPoint, generatedValueLists, log, bindEnumerationFieldsToValueLists, createConstraintsForEnumerationFields);
 
 				// Create the validations/constraints
 				SyncValidations(prevField, newField, schemaEndPoint, generatedValueLists, bindEnumerationFieldsToValueLists, createConstraintsForEnumerationFields);
@@ -266,19 +267,12 @@ namespace IxbeLix.Repository.SchemaOperations
 				{
 					prevEntity = newEntityInfo.ConvertToEntityDef();
 					// The converted entity starts without fields so that only selected fields,
-					// each with its validations synced, are added below.
+					// each with its validations and those of its child fields synced, are added below.
 					prevEntity.Fields.Clear();
 					ra.Entities.Add(prevEntity);
 
-					foreach (var newField in newEntityInfo.Fields.Cast<FieldDefInfo>().Where(field => field.IsSelected))
-					{
-						var field = newField.ConvertToFieldDef();
-
-						SyncValidations(field, newField, schemaEndPoint, generatedValueLists, 
-							schemaEndPoint.BindEnumerationFieldsToValueLists, schemaEndPoint.CreateConstraintsForEnumerationFields);
-						
-						prevEntity.Fields.Add(field);
-					}
+					MergeNewAndExistingFields(prevEntity, newEntityInfo, schemaEndPoint, generatedValueLists, 
+						log, schemaEndPoint.BindEnumerationFieldsToValueLists, schemaEndPoint.CreateConstraintsForEnumerationFields);
 				}
 
 				// Marks every selected entity, whether new or existing, as coming from the

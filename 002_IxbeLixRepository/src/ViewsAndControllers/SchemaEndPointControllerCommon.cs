@@ -19,7 +19,7 @@ namespace IxbeLix.Repository.ViewsAndControllers
 			RuleApplicationDef ruleAppDef = ((EndPointDef)model).GetRuleApp();
 			
 			if (ruleAppDef.RemoveOrphanedSchemaEntities)
-				actionsTaken.AddRange(RemoveOrphanedEntities(model.EntityDefsInfo.EntityDefInfos, ruleAppDef));
+				actionsTaken.AddRange(RemoveOrphanedEntities(controller.OnEntryEntityDefsInfo.EntityDefInfos, model.EntityDefsInfo.EntityDefInfos, ruleAppDef));
 			return actionsTaken;
 		}
 		private static void SyncUpNameChanges(ISchemaEndPoint model, ISchemaEndpointControllerInternal controller)
@@ -64,10 +64,13 @@ namespace IxbeLix.Repository.ViewsAndControllers
 			aJustSelectedEntity.IsSelected = true;
 			SchemaUtils.CheckAllSelectedDependentEntities(model.EntityDefsInfo, aJustSelectedEntity);
 		}
-		private static IEnumerable<string> RemoveOrphanedEntities(EntityDefInfoCollection newEntities, IContainsEntities ruleAppDef)
+		/// <summary>
+		/// Removes the entities this schema made (selected on entry) that are no longer in it.
+		/// </summary>
+		private static IEnumerable<string> RemoveOrphanedEntities(EntityDefInfoCollection priorEntities, EntityDefInfoCollection newEntities, IContainsEntities ruleAppDef)
 		{
 			List<string> messages=new List<string>();
-			foreach (EntityDef entity in ruleAppDef.Entities.Cast<EntityDef>().Where(entity=>!newEntities.Contains(entity.Name)).ToArray())
+			foreach (EntityDef entity in ruleAppDef.Entities.Cast<EntityDef>().Where(entity=>priorEntities[entity.Name]?.IsSelected == true && !newEntities.Contains(entity.Name)).ToArray())
 			{
 				ruleAppDef.Entities.Remove(entity);
 				messages.Add(string.Format("Entity '{0}' was orphaned and removed from the schema.", entity.Name));

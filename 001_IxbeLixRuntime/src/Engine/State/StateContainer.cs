@@ -909,15 +909,13 @@ namespace IxbeLix.Runtime.Engine.State
 					continue;
 
 				var element = _childElements[fieldInfo.ElementOrdinal];
-				if (element == null || element.IsDependencyStateUnknown)
+				if (element == null)
 					continue;
 
-				// refresh the state on this level. If no state changed and we
-				// are recursive, then we can continue recursing. If there was
-				// a bound state change, and we would normally recurse but don't
-				// then this indicates that we are breaking the refresh chain.
-				var result = element.TryRefreshBoundValue(scope, frameId, stack);
-				if (!recursive | result)
+				// refresh the state on this level, then, when recursive, the members and the
+				// child container too, whether or not this level changed.
+				element.TryRefreshBoundValue(scope, frameId, stack);
+				if (!recursive)
 					continue;
 
 				if ((fieldInfo).DataType.IsContainer)

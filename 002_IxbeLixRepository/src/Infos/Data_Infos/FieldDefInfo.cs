@@ -81,13 +81,14 @@ namespace IxbeLix.Repository
 		}
 
 		/// <summary>
-		/// Returns a plain field def with this field's name, types and collection setting, and its
-		/// child fields converted the same way.
+		/// Returns a plain field def with this field's name, types, collection and read-only settings,
+		/// and its child fields converted the same way.
 		/// </summary>
 		public FieldDef ConvertToFieldDef()
 		{
 			var fieldDef = new FieldDef(Name, DataType, DataTypeEntityName);
 			fieldDef.IsCollection = IsCollection;
+			fieldDef.ReadOnly = ReadOnly;
 			foreach (FieldDefInfo childField in Fields)
 			{
 				fieldDef.Fields.Add(childField.ConvertToFieldDef());
@@ -111,13 +112,15 @@ namespace IxbeLix.Repository
 
 		/// <summary>
 		/// Adds to <paramref name="fieldDef"/> the constraints this field's facets call for, leaving
-		/// out those it already has. Enumerations become a limit-to-value-list constraint only when
+		/// out those it already has. Enumerations become one limit-to-value-list constraint only when
 		/// the endpoint creates constraints for enumeration fields.
 		/// </summary>
 		public void CreateConstraintsFromRestrictions(FieldDef fieldDef, ISchemaEndPoint schemaEndPoint)
 		{
 			foreach (FieldConstraintDef constraint in GetRestrictionConstraints(schemaEndPoint))
 			{
+				// The expression names the field, so the constraint is parented before it is compared.
+				constraint.SetParent(fieldDef.Constraints);
 				if (!fieldDef.Constraints.Cast<FieldConstraintDef>().Any(existing => existing.GetType() == constraint.GetType() && existing.TypeAndExpressionAreEqual(constraint)))
 					fieldDef.Constraints.Add(constraint);
 			}
@@ -185,6 +188,8 @@ namespace IxbeLix.Repository
 		{
 			foreach (FieldConstraintDef constraint in GetRestrictionConstraints(schemaEndPoint))
 			{
+				// The expression names the field, so the constraint is parented before it is compared.
+				constraint.SetParent(fieldDef.Constraints);
 				if (!fieldDef.Constraints.Cast<FieldConstraintDef>().Any(existing => existing.GetType() == constraint.GetType() && existing.TypeAndExpressionAreEqual(constraint)))
 					yield return string.Format("Field '{0}' is missing the schema restriction '{1}'.", fieldDef.Name, constraint.GetType().Name);
 			}
