@@ -1,9 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Runtime;
-using System.Collections.Generic;
 using Xunit;
 
 namespace IxbeLix.Tests
