@@ -1112,7 +1112,7 @@ namespace IxbeLix.Repository
 		{
 			// The override formula takes the field's current data type; Calc must be non-null, so
 			// this works only on calculated fields.
-			CalcDef calcDef = new CalcDef(this, DataType, formula);
+			CalcDef calcDef = new CalcDef(null, DataType, formula);
 			RuleOverride ruleOverride = new RuleOverride(overrideWhen, calcDef);
 			Calc.Overrides.Add(ruleOverride);
 			return ruleOverride;
@@ -1121,7 +1121,7 @@ namespace IxbeLix.Repository
 		[TypeMemberDiscriminator(MemberDiscriminator.DisallowedForUdfs)]
 		public RuleVersion AddVersion(string name, DateTime createdDate, DateTime effectiveDate, string createdDateFormula, string effectiveDateFormula, string formula)
 		{
-			CalcDef calcDef = new CalcDef(this, DataType, formula);
+			CalcDef calcDef = new CalcDef(null, DataType, formula);
 			RuleVersion ruleVersion = new RuleVersion(name, createdDate, effectiveDate, createdDateFormula, effectiveDateFormula, calcDef);
 			Calc.Versions.Add(ruleVersion);
 			return ruleVersion;

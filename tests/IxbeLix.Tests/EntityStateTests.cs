@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Constraints;
+using IxbeLix.Repository.ValueLists;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -88,6 +90,54 @@ namespace IxbeLix.Tests
 
 				Assert.Equal(new[] { 3m, 4m }, lines.Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
 				Assert.Equal(new[] { 6m, 8m }, lines.Select(m => Convert.ToDecimal(m.Fields["Doubled"].Value.ToObject())));
+			}
+		}
+
+		[Fact]
+		public void JsonRefusesAnEntityHeldTwiceAsXmlDoes()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef orderDef = ruleApp.Entities["Order"];
+			orderDef.Fields.Add(new FieldDef("Child", DataType.Entity, "Order"));
+			orderDef.Fields.Add(new FieldDef("Kids", DataType.Entity, "Order") { IsCollection = true });
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order");
+				Entity kid = session.CreateEntity("Order");
+				order.Fields["Child"].SetValue(kid);
+				((EntityCollection)order.Collections["Kids"]).Add(kid);
+				Assert.Contains("referenced more than once", Assert.ThrowsAny<Exception>(() => order.GetXml()).Message);
+				Assert.Contains("referenced more than once", Assert.ThrowsAny<Exception>(() => order.GetJson()).Message);
+
+				((EntityCollection)kid.Collections["Kids"]).Add(kid);
+				Assert.Contains("referenced more than once", Assert.ThrowsAny<Exception>(() => kid.GetJson()).Message);
+			}
+		}
+
+		[Fact]
+		public void NumberWithTrailingZerosIsInItsFieldValueList()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var rates = new InlineValueListDef("Rates");
+			rates.Items.Add(new ValueListItemDef("1.5"));
+			rates.Items.Add(new ValueListItemDef("2"));
+			ruleApp.DataElements.Add(rates);
+			FieldDef price = ruleApp.Entities["Order"].Fields["Price"];
+			price.ValueList = new ValueListReferenceDef("Rates");
+			price.Constraints.Add(new LimitToValueListDef());
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity order = session.CreateEntity("Order", "<Order><Price>1.50</Price></Order>");
+				session.ApplyRules();
+				Assert.True(order.Fields["Price"].IsValid);
+				foreach (decimal value in new[] { 2.0m, 3m })
+				{
+					order.Fields["Price"].SetValue(value);
+					session.ApplyRules();
+					Assert.Equal(value == 2.0m, order.Fields["Price"].IsValid);
+				}
 			}
 		}
 	}

@@ -137,6 +137,30 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void FieldVersionFromAddVersionIsPickedByTheOrderDateAndAddOverrideAdds()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.UseRuleVersions = true;
+			ruleApp.VersionEffectiveDateFieldName = "OrderDate";
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("OrderDate", DataType.Date));
+			FieldDef rate = order.Fields.Add(new FieldDef("Rate", "1", DataType.Integer));
+			rate.AddVersion("Rate2020", new DateTime(2000, 1, 1), new DateTime(2020, 1, 1), null, null, "2");
+			Assert.Same(rate.AddOverride("Quantity > 10", "3"), rate.Calc.Overrides[0]);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				foreach (var step in new[] { Tuple.Create(2019, 1), Tuple.Create(2021, 2) })
+				{
+					entity.Fields["OrderDate"].SetValue(new DateTime(step.Item1, 6, 1));
+					session.ApplyRules();
+					Assert.Equal(step.Item2, Convert.ToInt32(entity.Fields["Rate"].Value.ToObject()));
+				}
+			}
+		}
+
+		[Fact]
 		public void RenamedIndependentRuleSetIsStillExecutedByItsExecuteAction()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();

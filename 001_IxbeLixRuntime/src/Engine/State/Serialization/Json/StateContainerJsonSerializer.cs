@@ -120,6 +120,8 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Json
 			{
 				var item = collection.GetMember(i);
 
+				_validator.ValidateField(fieldInfo, item);
+
 				WriteJsonImpl(writer, item, scope, frameId, stack, selector, stackDepth);
 			}
 
