@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
@@ -130,6 +131,102 @@ namespace IxbeLix.Tests
 				entity.Fields["OrderDate"].SetValue(new DateTime(2021, 6, 1));
 				session.ApplyRules();
 				Assert.Equal(2, Convert.ToInt32(entity.Fields["Rate"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void AddCollectionMemberUnderARuleAddsTheMemberOnceInADefaultRuleSet()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			var ruleSet = new RuleSetDef("Adds");
+			order.RuleElements.Add(ruleSet);
+			var rule = new SimpleRuleDef("HasQuantity", "Quantity > 0");
+			var add = new AddCollectionMemberActionDef("Lines") { Name = "AddLine" };
+			add.MemberValues.Add(new NameExpressionPairDef("Amount", "Quantity * 2"));
+			rule.SubRules.Add(add);
+			ruleSet.Rules.Add(rule);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				session.Settings.ExecutionTimeout = TimeSpan.FromSeconds(5);
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Quantity"].SetValue(3);
+				session.ApplyRules();
+
+				Assert.Equal(new[] { 6m }, entity.Collections["Lines"].Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
+			}
+		}
+
+		[Theory]
+		[InlineData(SourceDocumentDataType.JSON, "{\"Name\":\"Bread\",\"Tags\":[{\"Tag\":\"fresh\"},{\"Tag\":\"baked\"}]}")]
+		[InlineData(SourceDocumentDataType.XML, "<Item><Name>Bread</Name><Tags><TagE><Tag>fresh</Tag></TagE><TagE><Tag>baked</Tag></TagE></Tags></Item>")]
+		public void MapDataOfADocumentWithAListMapsItOnceInADefaultRuleSet(SourceDocumentDataType dataType, string raw)
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var tag = new EntityDef("TagE");
+			tag.Fields.Add(new FieldDef("Tag", DataType.String));
+			var item = new EntityDef("Item");
+			item.Fields.Add(new FieldDef("Name", DataType.String));
+			item.Fields.Add(new FieldDef("Tags", DataType.Entity, "TagE") { IsCollection = true });
+			ruleApp.Entities.Add(tag);
+			ruleApp.Entities.Add(item);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Raw", DataType.String));
+			order.Fields.Add(new FieldDef("Item", DataType.Entity, "Item"));
+			var ruleSet = new RuleSetDef("Map");
+			ruleSet.Rules.Add(new MapDataActionDef("MapItem") { SourceDocumentDataType = dataType, SourceFieldName = "Raw", TargetFieldName = "Item" });
+			order.RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				session.Settings.ExecutionTimeout = TimeSpan.FromSeconds(5);
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Raw"].SetValue(raw);
+				session.ApplyRules();
+
+				Entity mapped = entity.Fields["Item"].Value.ToEntity();
+				Assert.Equal("Bread", mapped.Fields["Name"].Value.ToString());
+				Assert.Equal(new[] { "fresh", "baked" }, mapped.Collections["Tags"].Select(m => m.Fields["Tag"].Value.ToString()));
+			}
+		}
+
+		[Fact]
+		public void CopyCollectionInItsDefaultByReferenceModeCopiesTheFilteredSortedMembers()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			var ruleSet = new RuleSetDef("Adds");
+			order.RuleElements.Add(ruleSet);
+			order.Fields.Add(new FieldDef("Backup", DataType.Entity, "Line") { IsCollection = true });
+			var copy = new CopyCollectionActionDef("CopyLines", "Lines", "Backup");
+			copy.CopyFromCollectionMemberFilter.FormulaText = "Amount > 10";
+			copy.SortFields.Add(new NameSortOrderDef("Amount", SortOrder.Descending));
+			var rule = new SimpleRuleDef("Always", "true");
+			rule.SubRules.Add(copy);
+			ruleSet.Rules.Add(rule);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				var lines = (EntityCollection)entity.Collections["Lines"];
+				foreach (decimal amount in new[] { 5m, 30m, 20m })
+				{
+					Entity member = session.CreateEntity("Line");
+					member.Fields["Amount"].SetValue(amount);
+					lines.Add(member);
+				}
+				session.ApplyRules();
+
+				Assert.Equal(new[] { 30m, 20m }, entity.Collections["Backup"].Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
 			}
 		}
 

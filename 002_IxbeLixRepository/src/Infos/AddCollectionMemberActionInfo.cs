@@ -134,7 +134,7 @@ namespace IxbeLix.Repository.Infos
                 {
                     actionInfo.SourceContainerExpression = actionDef.FromEntityFieldName.BuildFormattedRuleFormula();
 
-                    if (!actionDef.CopyMode.IsValid())
+                    if (!actionDef.CopyMode.IsValid(CopyMode.ByReference))
                     {
                         loadContext.InfoLoadEngine.RecordAuthoringError(actionDef, "CopyMode", AuthoringErrorMessages.Factory.CopyModeInvalid(actionDef.CopyMode.ToString()));
                         return;

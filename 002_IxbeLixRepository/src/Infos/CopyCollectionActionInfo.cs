@@ -238,7 +238,7 @@ namespace IxbeLix.Repository.Infos
 				}
 				// An invalid copy mode is recorded but still assigned, so the info is created and
 				// built regardless.
-				if (!actionDef.CopyMode.IsValid())
+				if (!actionDef.CopyMode.IsValid(CopyMode.ByReference))
 				{
 					loadContext.InfoLoadEngine.RecordAuthoringError(actionDef, "CopyMode", AuthoringErrorMessages.Factory.CopyModeInvalid(actionDef.CopyMode.ToString()));
 				}

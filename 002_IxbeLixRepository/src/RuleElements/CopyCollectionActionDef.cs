@@ -368,7 +368,7 @@ namespace IxbeLix.Repository.RuleElements
 
             // Guards against values outside the known modes, which can arrive through
             // deserialization or a cast.
-            if (!CopyMode.IsValid())
+            if (!CopyMode.IsValid(CopyMode.ByReference))
                 errors.Add(RepositoryValidationErrors.CopyModeInvalid(this, CopyMode.ToString()));
         }
 

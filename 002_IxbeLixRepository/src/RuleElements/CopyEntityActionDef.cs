@@ -367,10 +367,11 @@ namespace IxbeLix.Repository.RuleElements {
     #region CopyModeExtensions
 
     internal static class CopyModeExtensions {
-        public static bool IsValid(this CopyMode copyMode) {
-            // The range check depends on the enum order declaring ShallowCopy first and DeepCopy
-            // last; a value cast from an out-of-range integer fails validation.
-            return copyMode >= CopyMode.ShallowCopy && copyMode <= CopyMode.DeepCopy;
+        public static bool IsValid(this CopyMode copyMode, CopyMode lowest = CopyMode.ShallowCopy) {
+            // The range check depends on the enum order ByReference, ShallowCopy, DeepCopy: copy entity
+            // starts at ShallowCopy, the collection actions at ByReference, their default; a value
+            // cast from an out-of-range integer fails validation.
+            return copyMode >= lowest && copyMode <= CopyMode.DeepCopy;
             }
         }
     #endregion

@@ -21,7 +21,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions {
     protected override Expression BuildExpression(IInfo targetInfo, FunctionCompileContext compileContext) {
       var evalInfo = (IAddCollectionMemberEvalInfo)targetInfo;
 
-      var collectionExpr = ExpressionBuilder.BuildFunctionArgument(compileContext, evalInfo.TargetCollectionEvalInfo, LogicInfoArgument.TargetCollection).EnsureCastTo(typeof(StateCollection));
+      var collectionExpr = ExpressionBuilder.BuildFunctionArgumentWithNoDependencyTracking(compileContext, evalInfo.TargetCollectionEvalInfo, LogicInfoArgument.TargetCollection).EnsureCastTo(typeof(StateCollection));
 
       Expression newMemberExpr;
       if (evalInfo.NewMemberSource != null) {

@@ -136,7 +136,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                             var collectionElement = element as CollectionElement;
                             if (collectionElement != null)
                             {
-                                collectionInstance = collectionElement.GetTypedValue(scope, frameId, valueStack);
+                                collectionInstance = collectionElement.GetTypedValue(scope.CreateNoDepsScope(), frameId, valueStack);
                                 // An array replaces the collection contents: the existing items
                                 // are cleared before elements are appended.
                                 collectionInstance.Clear(scope, frameId, valueStack);

@@ -13,7 +13,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
         /// </summary>
         public static void ClearChildrenFromCollectionElement( CollectionElement collectionElement, DependencyScope scope, long frameId, IValueStack stack )
         {
-            var containerCollection = collectionElement.GetTypedValue( scope, frameId, stack );
+            var containerCollection = collectionElement.GetTypedValue( scope.CreateNoDepsScope(), frameId, stack );
 
             containerCollection.Clear( scope, frameId, stack );
         }
@@ -29,7 +29,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
         /// </summary>
         public static StateContainer GetChildContainerForCollectionElement( CollectionElement collectionElement, DependencyScope scope, long frameId, IValueStack stack )
         {
-            var containerCollection = collectionElement.GetTypedValue( scope, frameId, stack );
+            var containerCollection = collectionElement.GetTypedValue( scope.CreateNoDepsScope(), frameId, stack );
 
             return containerCollection.Add( scope, frameId, stack );
         }
@@ -44,7 +44,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             return
                 // selectedEntityElement.GetTypedValue() doesn't necessarily set values onto fields by itself besides
                 // the immediate root entity. We'll return this value if it's available.
-                containerElement.GetTypedValue( scope, frameId, stack )
+                containerElement.GetTypedValue( scope.CreateNoDepsScope(), frameId, stack )
                 ?? containerElement.Container.GetOrCreateChildContainer( containerElement.ElementInfo, null, scope, frameId, stack, reInitializeValues)
                 ;
         }

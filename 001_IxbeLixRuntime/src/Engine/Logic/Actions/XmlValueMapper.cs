@@ -101,7 +101,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
 		private void PopulateCollectionContainer(XmlNodeList collectionXmlNodes, CollectionElement collectionElement, DependencyScope scope, long frameId, IValueStack valueStack)
 		{
-			var collection = collectionElement.GetTypedValue(scope, frameId, valueStack);
+			var collection = collectionElement.GetTypedValue(scope.CreateNoDepsScope(), frameId, valueStack);
 			// The collection is cleared first, so the XML replaces the items rather than appending
 			// to them.
 			collection.Clear(scope, frameId, valueStack);
