@@ -68,6 +68,9 @@ namespace IxbeLix.Tests
 		[InlineData("function f(a) { if (a) return; return 1; } return f(true) == null && f(false) == 1;", true)]
 		[InlineData("var s = 0; for (var i = 0; i < 4; i++) { switch (i) { case 1: continue; } s += i; } return s;", 5L)]
 		[InlineData("try { throw 'x'; } catch (e) { return e.FromScript; }", true)]
+		[InlineData("var l = [2, 1.6].OrderBy(function(v) { return v; }, function(a, b) { return a - b; }), s = 0; for (var v = [1, 2].Union([2, 3], function(v) { return v * 10000000000; })) s += v; return l[0] == 1.6 && s == 6;", true)]
+		[InlineData("var a = [10, 20, 30], o = {a: 5}, i = 0, n = 0; function f() { n++; return o; } a[i++]++; ++a[i++]; f().a--; --f().a; return i * 10000 + (a[0] + a[1]) * 100 + o.a * 10 + n;", 23232L)]
+		[InlineData("var o = {op_Not: function() { return 'not'; }}; return ~o;", "not")]
 		public void LanguageConstructsGiveTheirResult(string script, object expected)
 		{
 			Assert.Equal(expected, Run(script));
@@ -106,6 +109,16 @@ namespace IxbeLix.Tests
 			Assert.Equal(column, parseError.SourceColumn);
 		}
 
+		[Theory]
+		[InlineData("switch (1) { case 1: continue; } return 1;", "price", "Invalid use of break continue statement")]
+		[InlineData("return 1;", "var", "'var'")]
+		public void CompileErrorNamesItsCause(string script, string parameterName, string expected)
+		{
+			var ex = Assert.Throws<EngineException>(() => CompileUdf(script, parameterName));
+
+			Assert.Contains(expected, ex.GetBaseException().Message);
+		}
+
 		private static object Run(string script)
 		{
 			return Call(CompileUdf(script), 21m);
@@ -115,7 +128,7 @@ namespace IxbeLix.Tests
 		/// Compiles the script as function F(price) of library Lib, built as UdfDefLoader builds the
 		/// infos of a UdfLibraryDef, through the executor the engine uses for UDF libraries.
 		/// </summary>
-		private static Func<Dictionary<string, object>, RuntimeScriptInformation, object> CompileUdf(string script)
+		private static Func<Dictionary<string, object>, RuntimeScriptInformation, object> CompileUdf(string script, string parameterName = "price")
 		{
 			var provider = InMemoryRuleAppInfoProvider.CreateNew(OrderApp.Create());
 			var library = provider.NewInfo<UdfLibraryInfo>();
@@ -126,7 +139,7 @@ namespace IxbeLix.Tests
 			udf.Script = script;
 			udf.HasReturnValue = true;
 			var price = udf.Parameters.AddNew<FunctionParameterInfo>();
-			price.ParameterName = "price";
+			price.ParameterName = parameterName;
 			price.ParameterDirection = ParameterDirection.Input;
 
 			var executor = new UdfExecutor(library, new UdfBinderSet(), RuleEngineArguments.Empty);

@@ -829,11 +829,10 @@ namespace IxbeLix.Runtime.Scripting
                 operand = _operand.GetExpression(compiler);
             }
             // The operand is reduced by a constant one through the compiler's Operator, so the
-            // result type follows the operand's runtime type.
-            Expression expr = compiler.Operator(ExpressionType.Subtract, operand, Int32Caster.One);
-            // The block assigns first and then yields the operand, so for x = 5 the expression
-            // returns 4 and x holds 4.
-            return Expression.Block(compiler.Assign(operand, expr), operand);
+            // result type follows the operand's runtime type. The assignment yields the operand read
+            // back, so for x = 5 the expression returns 4 and x holds 4; its object and index are
+            // evaluated once.
+            return compiler.EvaluateOnce(operand, once => compiler.Assign(once, compiler.Operator(ExpressionType.Subtract, once, Int32Caster.One)));
         }
 
         public override void _ToTScript(Buffer buffer, TScriptWriterContext context)

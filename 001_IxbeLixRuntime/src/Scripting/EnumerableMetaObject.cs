@@ -759,37 +759,37 @@ namespace IxbeLix.Runtime.Scripting
 
 		/// <summary>
 		/// Equality here is decided only by the generated hash: two items are equal when their hash
-		/// values match. The ScriptFunction form converts each result (a script integer is a long)
-		/// to int.
+		/// values match. The ScriptFunction form reads each result (a script integer is a long) as
+		/// a decimal, so a hash of any number is kept whole.
 		/// </summary>
 		private class _EqualityComparer : IEqualityComparer<object>
 		{
-			private Func<object, int> _generator;
+			private Func<object, decimal> _generator;
 
 			public _EqualityComparer( ScriptFunction hashGenerator )
 			{
-				_generator = ( obj => Convert.ToInt32( hashGenerator.Invoke( null, obj ) ) );
+				_generator = ( obj => Convert.ToDecimal( hashGenerator.Invoke( null, obj ) ) );
 			}
 
 			public _EqualityComparer( Func<object, int> hashGenerator )
 			{
-				_generator = hashGenerator;
+				_generator = ( obj => hashGenerator( obj ) );
 			}
 
 			public int GetHashCode( object obj )
 			{
-				return _generator( obj );
+				return _generator( obj ).GetHashCode();
 			}
 
 			public bool Equals( object x, object y )
 			{
-				return GetHashCode( x ) == GetHashCode( y );
+				return _generator( x ) == _generator( y );
 			}
 		}
 
 		/// <summary>
 		/// This adapts a two-argument compare function to IComparer. The ScriptFunction result is
-		/// converted to int and read as less than, equal to or greater than zero.
+		/// read by its sign as less than, equal to or greater than zero.
 		/// </summary>
 		private class _Comparer : IComparer<object>
 		{
@@ -797,7 +797,7 @@ namespace IxbeLix.Runtime.Scripting
 
 			public _Comparer( ScriptFunction comparer )
 			{
-				_comparer = ( ( lhs, rhs ) => Convert.ToInt32( comparer.Invoke( null, lhs, rhs ) ) );
+				_comparer = ( ( lhs, rhs ) => Math.Sign( Convert.ToDecimal( comparer.Invoke( null, lhs, rhs ) ) ) );
 			}
 
 			public _Comparer( Func<object, object, int> comparer )

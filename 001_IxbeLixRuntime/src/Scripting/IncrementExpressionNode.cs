@@ -46,11 +46,8 @@ namespace IxbeLix.Runtime.Scripting
 			}
 
 			// Prefix form: the target is written first and then read back, so the block's value is
-			// the incremented value.
-			Expression sum = compiler.Operator(ExpressionType.Add, target, Int32Caster.One);
-			// The target expression appears twice, so an operand with side effects is evaluated
-			// again when it is read back.
-			return Expression.Block(compiler.Assign(target, sum), target);
+			// the incremented value. Its object and index are evaluated once.
+			return compiler.EvaluateOnce(target, once => compiler.Assign(once, compiler.Operator(ExpressionType.Add, once, Int32Caster.One)));
 		}
 
 		public override void _ToTScript(Buffer buffer, TScriptWriterContext context)

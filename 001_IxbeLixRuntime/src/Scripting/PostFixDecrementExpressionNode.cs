@@ -43,16 +43,19 @@ namespace IxbeLix.Runtime.Scripting
 				target = _operand.GetExpression(compiler);
 			}
 
-			// Temporary typed like the target that holds the pre-decrement value.
-			ParameterExpression copy = Expression.Variable(target.Type);
-			Expression assign = compiler.Assign(copy, target);
-			// The old value is saved in copy before the write, so the block yields the value from
-			// before the decrement.
-			Expression difference = compiler.Operator(ExpressionType.Subtract, target, Int32Caster.One);
-			Expression assignDifference = compiler.Assign(target, difference);
-			// Order matters here: copy must be assigned before target is overwritten, or the
-			// result would be the new value.
-			return Expression.Block(new [] {copy}, new [] { assign, assignDifference, copy });
+			return compiler.EvaluateOnce(target, once =>
+			{
+				// Temporary typed like the target that holds the pre-decrement value.
+				ParameterExpression copy = Expression.Variable(once.Type);
+				Expression assign = compiler.Assign(copy, once);
+				// The old value is saved in copy before the write, so the block yields the value from
+				// before the decrement.
+				Expression difference = compiler.Operator(ExpressionType.Subtract, copy, Int32Caster.One);
+				Expression assignDifference = compiler.Assign(once, difference);
+				// Order matters here: copy must be assigned before target is overwritten, or the
+				// result would be the new value.
+				return Expression.Block(new [] {copy}, new [] { assign, assignDifference, copy });
+			});
 		}
 
 		public override void _ToTScript(Buffer buffer, TScriptWriterContext context)

@@ -42,15 +42,18 @@ namespace IxbeLix.Runtime.Scripting
 				target = _operand.GetExpression(compiler);
 			}
 
-			ParameterExpression copy = Expression.Variable(target.Type);
-			Expression assign = compiler.Assign(copy, target);
-			// Adds the Int32 constant one through the compiler's operator binding, which is where
-			// non-Int32 targets get cast.
-			Expression sum = compiler.Operator(ExpressionType.Add, target, Int32Caster.One);
-			Expression assignSum = compiler.Assign(target, sum);
-			// Postfix semantics come from the order: save, then increment, then return the saved
-			// copy, so x++ yields x from before the step.
-			return Expression.Block(new[] {copy}, new[] {assign, assignSum, copy});
+			return compiler.EvaluateOnce(target, once =>
+			{
+				ParameterExpression copy = Expression.Variable(once.Type);
+				Expression assign = compiler.Assign(copy, once);
+				// Adds the Int32 constant one to the copy through the compiler's operator binding,
+				// which is where non-Int32 targets get cast.
+				Expression sum = compiler.Operator(ExpressionType.Add, copy, Int32Caster.One);
+				Expression assignSum = compiler.Assign(once, sum);
+				// Postfix semantics come from the order: save, then increment, then return the saved
+				// copy, so x++ yields x from before the step.
+				return Expression.Block(new[] {copy}, new[] {assign, assignSum, copy});
+			});
 		}
 
 		public override void _ToTScript(Buffer buffer, TScriptWriterContext context)

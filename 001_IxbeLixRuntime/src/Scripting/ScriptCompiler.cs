@@ -52,7 +52,7 @@ namespace IxbeLix.Runtime.Scripting
 		{
 			if (_flowControlContexts == null) _flowControlContexts = new Stack<FlowControlContext>();
 			// A context without a continue label (a switch) takes the enclosing loop's, so a
-			// continue inside it goes to that loop.
+			// continue inside it goes to that loop; with none enclosing it, it keeps no label.
 			if (context.ContinueLabel == null && _flowControlContexts.Count > 0)
 				context = new FlowControlContext(context.BreakLabel, _flowControlContexts.Peek().ContinueLabel);
 			_flowControlContexts.Push(context);
@@ -247,7 +247,8 @@ namespace IxbeLix.Runtime.Scripting
 
 			if (lhs is GlobalVariableExpression)
 				varAssign = ((GlobalVariableExpression)lhs).GetAssignmentExpression(rhs);
-			// A member or index read (as in o.a++ or a[0]--) is written back through its setter.
+			// A member or index read (as in o.a++ or a[0]--) is written back through its setter,
+			// with the read's own object and index (held once by EvaluateOnce).
 			else if (dynamicLhs != null && dynamicLhs.Binder is GetMemberBinder)
 				varAssign = SetMember(((GetMemberBinder)dynamicLhs.Binder).Name, dynamicLhs.Arguments[0], rhs);
 			else if (dynamicLhs != null && dynamicLhs.Binder is GetIndexBinder)
@@ -256,6 +257,18 @@ namespace IxbeLix.Runtime.Scripting
 				varAssign = Expression.Assign(lhs, rhs);
 
 			return Expression.Block(varAssign, lhs);
+		}
+
+		// The object and index of a member or index read (the target of ++ or --) are evaluated once
+		// into variables; update gets the read on those variables and builds the rest.
+		public Expression EvaluateOnce(Expression target, Func<Expression, Expression> update)
+		{
+			var dynamicTarget = target as DynamicExpression;
+			if (dynamicTarget == null)
+				return update(target);
+			var args = dynamicTarget.Arguments.Select(arg => Expression.Variable(arg.Type)).ToArray();
+			return Expression.Block(args, args.Select((arg, i) => (Expression)Expression.Assign(arg, dynamicTarget.Arguments[i]))
+				.Concat(new[] { update(dynamicTarget.Update(args)) }));
 		}
 
 		public Expression InvokeMember(string method, Expression target, params Expression[] arguments)

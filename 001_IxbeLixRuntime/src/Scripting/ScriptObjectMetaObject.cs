@@ -258,6 +258,7 @@ namespace IxbeLix.Runtime.Scripting
                     result = MakeDecrement();
                     break;
                 case ExpressionType.Not:
+                case ExpressionType.OnesComplement:
                     result = MakeNot();
                     break;
                 case ExpressionType.Negate:

@@ -111,7 +111,7 @@ namespace IxbeLix.Runtime.Scripting
             // Parameter names become variables in the script scope, so a name equal to a script
             // keyword could not be referenced and is rejected before parsing.
             var invalidParameters = info.Parameters.Where(parm => ScriptParser.Keywords.Contains(parm.ParameterName)).ToList();
-            var invalidParameterNames = String.Join(", ", invalidParameters.Select(name => String.Format("'{0}'", name)).ToArray());
+            var invalidParameterNames = String.Join(", ", invalidParameters.Select(parm => String.Format("'{0}'", parm.ParameterName)).ToArray());
 
             if (invalidParameters.Count > 0)
                 throw EngineExceptionFactory.UdfArgNamesConflictWithKeywords(info.Name, invalidParameterNames);
