@@ -88,7 +88,8 @@ namespace IxbeLix.Tests
 			"namespace Zoo { using System; using System.Collections.Generic; public enum Diet { Meat, Fish }" +
 			"public class Keeper { public string Name { get; set; } public string Id { get { return \"K\" + Name; } } }" +
 			"public class Cub { public int? Age; public decimal? Weight; public DateTime? Born; public bool? Tame; }" +
-			"public class Lion { public string Name { get; set; } public Diet Diet { get; set; } }" +
+			"public class Animal { public string Id { get; private set; } }" +
+			"public class Lion : Animal { public string Name { get; set; } public Diet Diet { get; set; } public Animal Prey { get; set; } }" +
 			"public class Pride { public List<Diet> Diets = new List<Diet>(); public List<string> Names = new List<string>(); } }";
 
 		/// <summary>
@@ -125,6 +126,15 @@ namespace IxbeLix.Tests
 				session.ApplyRules();
 				Assert.Equal("Keeper KAnn", session.GetNotifications().Single().Message);
 			}
+		}
+
+		[Fact]
+		public void PropertyWithAPrivateSetterIsReadOnlyOnItsClassAndOnASubclass()
+		{
+			RuleApplicationDef ruleApp = ImportZoo("Lion");
+
+			Assert.True(ruleApp.Entities["Lion"].Fields["Id"].ReadOnly);
+			Assert.True(ruleApp.Entities["Animal"].Fields["Id"].ReadOnly);
 		}
 
 		[Fact]

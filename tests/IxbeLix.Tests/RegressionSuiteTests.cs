@@ -44,6 +44,37 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void DeletedTestIsGoneFromTheSavedSuiteAndTheOneSavedAs()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			TestSuiteDef suite = TestSuiteDef.Create();
+			suite.ActiveRuleApplicationDef = ruleApp;
+			var t1 = new TestDef(TestContextDef.Create(ruleApp.Entities["Order"])) { DisplayName = "t1" };
+			var t2 = new TestDef(TestContextDef.Create(ruleApp.Entities["Order"])) { DisplayName = "t2" };
+			suite.RootTestsFolder.Members.Add(t1);
+			suite.RootTestsFolder.Members.Add(t2);
+			string location = OrderApp.TempPath(".testsuite");
+			string copy = OrderApp.TempPath(".testsuite");
+			try
+			{
+				suite.SaveAs(new ZipFileTestSuitePersistenceProvider(location));
+				suite.DeleteTest(t2);
+				suite.Save();
+				Assert.Null(TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(location)).GetTest(t2.Guid));
+
+				suite.SaveAs(new ZipFileTestSuitePersistenceProvider(copy));
+				TestSuiteDef savedAs = TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(copy));
+				Assert.Null(savedAs.GetTest(t2.Guid));
+				Assert.Equal("t1", savedAs.GetTest(t1.Guid).DisplayName);
+			}
+			finally
+			{
+				File.Delete(location);
+				File.Delete(copy);
+			}
+		}
+
+		[Fact]
 		public void LoadingAMissingSuiteFileThrowsRuleExceptionAboutAnInvalidSuite()
 		{
 			var ex = Assert.Throws<RuleException>(() => TestSuiteDef.LoadFrom(new ZipFileTestSuitePersistenceProvider(OrderApp.TempPath(".testsuite"))));

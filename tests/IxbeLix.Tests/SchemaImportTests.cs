@@ -144,6 +144,22 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void EnumerationInATargetNamespaceGetsAValueListNamedAfterItsType()
+		{
+			var ruleApp = new RuleApplicationDef("Imported");
+			var schemaDef = new XmlSchemaDef("ShopSchema");
+			ruleApp.EndPoints.Add(schemaDef);
+			ImportAndApply(schemaDef,
+				"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' xmlns='urn:shop' targetNamespace='urn:shop' elementFormDefault='qualified'>" +
+				"<xs:simpleType name='ColorType'><xs:restriction base='xs:string'><xs:enumeration value='Red'/><xs:enumeration value='Blue'/></xs:restriction></xs:simpleType>" +
+				"<xs:element name='Shirt'><xs:complexType><xs:sequence><xs:element name='Color' type='ColorType'/></xs:sequence></xs:complexType></xs:element>" +
+				"</xs:schema>");
+
+			Assert.Equal("ColorType", ruleApp.Entities["Shirt"].Fields["Color"].ValueList.SourceValueListName);
+			Assert.Empty(ruleApp.Validate());
+		}
+
+		[Fact]
 		public void RemovingOrphansRemovesOnlyEntitiesThisSchemaMadeAndNoLongerHas()
 		{
 			const string box = "<xs:element name='Box'><xs:complexType><xs:sequence><xs:element name='Size' type='xs:int'/></xs:sequence></xs:complexType></xs:element>";

@@ -727,7 +727,7 @@ public class AssemblyDef : EndPointDef, ISchemaEndPoint, ISchemaEndPointInternal
             SetType(property.PropertyType);
             Include = ClassInfo.IncludePropertiesDefault;
             Available = XmlIgnoreAvailableDefault || !property.IsDefined(typeof(XmlIgnoreAttribute), true);
-            IsReadOnly = !property.CanWrite;
+            IsReadOnly = property.GetSetMethod() == null;
         }
 
         /// <summary>

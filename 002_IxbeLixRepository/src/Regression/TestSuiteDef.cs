@@ -792,6 +792,11 @@ namespace IxbeLix.Repository.Regression
 
 			foreach (DataStateDef dataState in this.LoadedDataStateDefs)
 				this.PersistenceProvider.SaveDataStateDef(dataState);
+
+			XmlTestSuitePersistenceProvider xmlProvider = this.PersistenceProvider as XmlTestSuitePersistenceProvider;
+			if (xmlProvider != null)
+				foreach (Guid id in this._deletedDefs)
+					xmlProvider.DeleteDef(id);
 		
 			// Deletions are forgotten only after every loaded def has been written, so a provider
 			// failure part way through keeps the pending delete list intact.

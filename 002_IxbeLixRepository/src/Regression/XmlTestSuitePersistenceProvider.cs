@@ -27,6 +27,16 @@ namespace IxbeLix.Repository.Regression
 		internal abstract void DeleteItem(String itemPath);
 
 		/// <summary>
+		/// Defs are stored by Guid, so the def's file is removed from whichever kind holds it.
+		/// </summary>
+		internal void DeleteDef(Guid id)
+		{
+			DeleteItem(GetFolderDefPath(id));
+			DeleteItem(GetDataStateDefPath(id));
+			DeleteItem(GetTestDefPath(id));
+		}
+
+		/// <summary>
 		/// The schema is read once from resources and then reused for later loads.
 		/// </summary>
 		private XmlSchema RegressionXmlSchema

@@ -177,7 +177,7 @@ namespace IxbeLix.Repository
 		{
 			return string.IsNullOrEmpty(SimpleTypeFullName)
 				? ValueListReferenceDef.CreateValueListName(fieldDef)
-				: SimpleTypeFullName;
+				: SimpleTypeFullName.Substring(SimpleTypeFullName.LastIndexOf(':') + 1);
 		}
 
 		/// <summary>
