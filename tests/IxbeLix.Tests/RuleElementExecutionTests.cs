@@ -103,6 +103,25 @@ namespace IxbeLix.Tests
 			}
 		}
 
+		[Fact]
+		public void OptimizedRuleDoesNotRunItsActionOnceItsConditionTurnsFalse()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			((RuleSetDef)ruleApp.Entities["Order"].RuleElements["CheckOrder"]).RunMode = RuleSetRunMode.Optimized;
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Quantity"].SetValue(2);
+				foreach (decimal price in new[] { 60m, 10m })
+				{
+					entity.Fields["Price"].SetValue(price);
+					session.ApplyRules();
+					Assert.Equal(6m, Convert.ToDecimal(entity.Fields["Discount"].Value.ToObject()));
+				}
+			}
+		}
+
 		[Theory]
 		[InlineData(RuleSetRunMode.Optimized)]
 		[InlineData(RuleSetRunMode.Sequential)]

@@ -33,7 +33,7 @@ namespace IxbeLix.Runtime.Engine.Dependencies
 
 		/// <summary>
 		/// Re-evaluates each collected element's condition, in the order they were collected; each
-		/// one goes on the agenda only when its result changed.
+		/// one goes on the agenda only when its result changed (or, while the session is idle, always).
 		/// </summary>
 		public void Reconcile(DependencyScope scope, long frameId, IValueStack valueStack)
 		{

@@ -320,7 +320,9 @@ namespace IxbeLix.Runtime.Engine.State.Elements
 
         /// <summary>
         /// Re-evaluates an optimized condition with a scope that records no dependencies. The
-        /// element is queued only when the result differs from the cached value.
+        /// element is queued when the result differs from the cached value, and always while the
+        /// session is idle, because calculated fields are not recomputed then and the result may be
+        /// stale; queued, the rule is evaluated again before its actions.
         /// </summary>
         public void ConditionalAgenda(DependencyScope scope, long frameId, IValueStack valueStack)
         {
@@ -330,7 +332,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
 
             var newValue = scope.Engine.DelegateCache.GetOptimizedConditionEvaluationDelegate<TValue>(info, scope.Engine)(this.Container, scope.CreateNoDepsScope(), frameId, valueStack);
 
-            if (object.Equals(previousValue, newValue))
+            if (object.Equals(previousValue, newValue) && !scope.Engine.SessionState.IsIdle)
                 return;
 
             scope.Engine.Instrument_ValueDirty(this, frameId);
