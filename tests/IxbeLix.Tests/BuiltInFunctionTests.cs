@@ -114,5 +114,31 @@ namespace IxbeLix.Tests
 		{
 			Assert.Equal(2m, Convert.ToDecimal(Evaluate(DataType.Number, new decimal[0], "BankRound(2.5)")[0]));
 		}
+
+		[Fact]
+		public void GetIndexGivesTheOneBasedPositionOfEntityCollectionMembers()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Idx", "GetIndex()", DataType.Integer));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			order.Fields.Add(new FieldDef("IndexSum", "Sum(Lines, GetIndex())", DataType.Integer));
+			order.Fields.Add(new FieldDef("LastIndex", "GetIndex(GetLast(Lines))", DataType.Integer));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				var lines = (EntityCollection)orderEntity.Collections["Lines"];
+				for (int i = 0; i < 3; i++)
+					lines.Add(session.CreateEntity("Line"));
+				session.ApplyRules();
+
+				Assert.Equal(6, Convert.ToInt32(orderEntity.Fields["IndexSum"].Value.ToObject()));
+				Assert.Equal(3, Convert.ToInt32(orderEntity.Fields["LastIndex"].Value.ToObject()));
+				Assert.Equal(new[] { 1, 2, 3 }, lines.Select(member => Convert.ToInt32(member.Fields["Idx"].Value.ToObject())));
+			}
+		}
 	}
 }

@@ -69,6 +69,14 @@ namespace IxbeLix.Repository.Infos.Builders
 			{
 				return engine.BuildEvalToContextValueEvalInfo(checkedEvalToContainer.InnerEvalInfo, evalToMemberIndex);
 			}
+			// An entity container has no parent container field, so no route above reaches its
+			// collection: IndexOf gets a null array reference and looks in the collection the entity
+			// is a member of at run time; the entity itself stands in for the parent null check.
+			if (checkedEvalToContainer.ContainerInfo.ValueClass == ValueClass.EntityContainer)
+			{
+				evalToMemberIndex = BuildEvalToIndexOf(engine, engine.BuildEvalToCurrentContainer(checkedEvalToContainer.ContainerInfo), LiteralNullFunctionBuilder.BuildEvalToLiteralNull(engine), engine.BuildEvalToCurrentContainer(checkedEvalToContainer.ContainerInfo));
+				return engine.BuildEvalToContextValueEvalInfo(checkedEvalToContainer.InnerEvalInfo, evalToMemberIndex);
+			}
 			// When no route to a collection is found, the build yields the literal -1, so
 			// non-members need no error.
 			return BuildEvalToLiteralNegative1(engine);

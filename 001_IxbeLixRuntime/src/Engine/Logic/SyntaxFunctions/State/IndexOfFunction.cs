@@ -58,12 +58,12 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.State
             try
             {
                 // A member can sit in several collections or at several positions; only contexts
-                // of this element count, and the lowest one-based index wins. Positions 3 and 1
-                // give 1.
+                // of this element count (of any collection when the element is null, as for an
+                // entity), and the lowest one-based index wins. Positions 3 and 1 give 1.
                 memberContext =
                     member.GetParentContexts()
                         .OfType<CollectionMemberContext>()
-                        .Where(context => context.Element.Equals(collectionElement))
+                        .Where(context => collectionElement == null || context.Element.Equals(collectionElement))
                         .OrderBy(context => context.OneBasedMemberIndex)
                         .FirstOrDefault();
             }
@@ -74,7 +74,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.State
             if (memberContext == null) return DefaultIndex;
             // The collection value is read for its side effect on the scope and frame before the
             // index is returned; the value itself is discarded.
-            collectionElement.GetTypedValue(scope, frameId, valueStack);
+            ((CollectionElement)memberContext.Element).GetTypedValue(scope, frameId, valueStack);
             return memberContext.OneBasedMemberIndex;
         }
     }
