@@ -613,7 +613,7 @@ namespace IxbeLix.Runtime
                 return _elementContext.GetElement(elementIdentifier);
             }
             // An id that resolves to nothing gives null, as in GetEntity.
-            catch (IntegrationException exc) when (exc.RuntimeErrorCode == RuntimeErrorCode.SDKUnableToResolvePath)
+            catch (IntegrationException exc) when (exc.RuntimeErrorCode == RuntimeErrorCode.SDKUnableToResolvePath || exc.RuntimeErrorCode == RuntimeErrorCode.SDKUnableToFindElementAtIndexInCollection)
             {
                 return null;
             }

@@ -66,7 +66,7 @@ namespace IxbeLix.Runtime
 		internal void OnExecutionComplete(RuleExecutionLog log)
 		{
 			// Only messages already in the log are reported; subscribing turns on StateChanges
-			// logging so they get written.
+			// logging (and RuleValues for rule values) so they get written.
 			if (_logListenerCount > 0)
 			{
 				foreach (var message in log.GetAllMessages())
@@ -151,7 +151,7 @@ namespace IxbeLix.Runtime
 				_session.AssertSessionNotDisposedAndIdle(false);
 				if (_ruleValueChangeListeners == null) _ruleValueChangeListeners = new List<EventHandler<MessageEventArgs<ValueChangeLogMessage>>>();
 				_ruleValueChangeListeners.Add(value);
-				_session.Settings.LogOptions |= EngineLogOptions.StateChanges;
+				_session.Settings.LogOptions |= EngineLogOptions.StateChanges | EngineLogOptions.RuleValues;
 				_logListenerCount++;
 			}
 			remove

@@ -41,7 +41,7 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public Collection<ValidationReason> ActiveReasons
 		{
-			get { return _reasons; }
+			get { return new Collection<ValidationReason>(_reasons.Where(reason => reason.IsActive)); }
 		}
 
 		/// <summary>

@@ -135,6 +135,20 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void EmptyFieldsReadAsZeroShortByteUintAndFloat()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity order = session.CreateEntity("Order");
+				short s = order.Fields["Quantity"];
+				byte b = order.Fields["Quantity"];
+				uint u = order.Fields["Quantity"];
+				float f = order.Fields["Price"];
+				Assert.Equal(new object[] { (short)0, (byte)0, 0u, 0f }, new object[] { s, b, u, f });
+			}
+		}
+
+		[Fact]
 		public void JsonRefusesAnEntityHeldTwiceAsXmlDoes()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();

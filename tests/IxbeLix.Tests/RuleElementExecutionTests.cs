@@ -519,5 +519,33 @@ namespace IxbeLix.Tests
 				Assert.Equal(new[] { 30m, 20m }, entity.Collections["Backup"].Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
 			}
 		}
+
+		[Fact]
+		public void ActiveReasonsOfAValidationLeaveOutItsWithdrawnReasons()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var ruleSet = new RuleSetDef("Check");
+			var dear = new SimpleRuleDef("IsDear", "Total > 100");
+			dear.SubRules.Add(new SetFieldInvalidActionDef("Price", "\"Too dear\"") { Name = "TooDear" });
+			var many = new SimpleRuleDef("IsMany", "Quantity > 5");
+			many.SubRules.Add(new SetFieldInvalidActionDef("Price", "\"Too many\"") { Name = "TooMany" });
+			ruleSet.Rules.Add(dear);
+			ruleSet.Rules.Add(many);
+			ruleApp.Entities["Order"].RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Price"].SetValue(20m);
+				entity.Fields["Quantity"].SetValue(6);
+				session.ApplyRules();
+				entity.Fields["Price"].SetValue(10m);
+				session.ApplyRules();
+				Assert.Equal(new[] { "Too many" }, entity.GetValidations(false).Single().ActiveReasons.Select(r => r.Message));
+				entity.Fields["Quantity"].SetValue(1);
+				session.ApplyRules();
+				Assert.Empty(session.GetValidations(false).Single().ActiveReasons);
+			}
+		}
 	}
 }

@@ -112,5 +112,55 @@ namespace IxbeLix.Tests
 				Assert.Equal(Enumerable.Repeat("Order:1/CheckOrder/LargeOrder", 3), ruleChanges);
 			}
 		}
+
+		[Fact]
+		public void NotificationFiredAgainGivesItsNewValues()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(1m);
+				foreach (int quantity in new[] { 150, 50, 300, 320 })
+				{
+					order.Fields["Quantity"].SetValue(quantity);
+					session.ApplyRules();
+					if (quantity > 100) Assert.Equal(quantity, Convert.ToDecimal(session.GetNotifications().Single()["Total"]));
+				}
+			}
+		}
+
+		[Fact]
+		public void GetElementPastTheEndOfACollectionReturnsNull()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			using (var session = new RuleSession(ruleApp))
+			{
+				((EntityCollection)session.CreateEntity("Order").Collections["Lines"]).Add(session.CreateEntity("Line"));
+				Assert.NotNull(session.GetElement("Order:1/Lines[1]"));
+				Assert.Null(session.GetElement("Order:1/Lines[9]"));
+			}
+		}
+
+		[Fact]
+		public void RuleValueChangedIsRaisedOnSubscribingAlone()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				var ruleChanges = new List<string>();
+				session.Events.RuleValueChanged += (sender, e) => ruleChanges.Add(e.Message.ElementId);
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(1m);
+				foreach (int quantity in new[] { 120, 50 })
+				{
+					order.Fields["Quantity"].SetValue(quantity);
+					session.ApplyRules();
+				}
+				Assert.Equal(Enumerable.Repeat("Order:1/CheckOrder/LargeOrder", 2), ruleChanges);
+			}
+		}
 	}
 }

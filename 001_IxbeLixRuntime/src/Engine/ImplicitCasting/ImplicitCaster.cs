@@ -868,13 +868,19 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 		public static TTargetType Convert<TTargetType>(object value)
 		{
 			var targetType = typeof(TTargetType);
-			// Only direct casters are checked for a null here. An output-cast target that is a
-			// reference type or nullable receives null, not the implicit type's Null.
+			// An output-cast target whose implicit type has a non-null Null receives that Null
+			// through the output cast. One that is a reference type or nullable receives null.
 			if (value == null)
 			{
 				if (_casters.TryGetValue(targetType, out var caster))
 				{
 					return (TTargetType)caster.Null;
+				}
+				
+				if (_outputExplicitCasts.TryGetValue(targetType, out ExplicitCast nullValueOutputCast) &&
+				    _casters.TryGetValue(nullValueOutputCast.ImplicitType, out caster) && caster.Null != null)
+				{
+					return (TTargetType)nullValueOutputCast.RuntimeCast(caster.Null);
 				}
 				
 				// The only nulls we can't cast are other value types.

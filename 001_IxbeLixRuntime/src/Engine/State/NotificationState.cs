@@ -23,8 +23,8 @@ namespace IxbeLix.Runtime.Engine.State
 
         /// <summary>
         /// A repeat fire of an action that is already active only clears its removal mark and
-        /// replaces its message, and no change is reported. An inactive one is reactivated and
-        /// reported.
+        /// replaces its message and values, and no change is reported. An inactive one is
+        /// reactivated and reported.
         /// </summary>
         public void AddSingleFireNotification(IStateElement actionReference, string name,
             NotificationType type, string message, IStateElement associatedField,
@@ -53,10 +53,12 @@ namespace IxbeLix.Runtime.Engine.State
             {
                 notification.IsActive = true;
                 notification.Message = message;
+                notification.SetValuePairs(valuePairs);
                 engine.Instrument_NotificationChanged(notification.Copy(), frameId);
             }
             notification.IsMarkedForRemoval = false;
             notification.Message = message;
+            notification.SetValuePairs(valuePairs);
         }
 
 
