@@ -96,6 +96,14 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void ChildEntityExistsOverOneEntityOfTheTargetEntityTestsIt()
+		{
+			Assert.Equal(new object[] { false, false, true },
+				Evaluate(DataType.Boolean, new[] { 10m }, "ChildEntityExists(Line, GetFirst(Lines), Amount > 100)", "ChildEntityExists(Line, GetFirst(Empties))",
+					"ChildEntityExists(Line, GetFirst(Lines), Amount > 5)"));
+		}
+
+		[Fact]
 		public void RoundDownAndRoundUpKeepValuesThatAreAlreadyRound()
 		{
 			Assert.Equal(new object[] { 0.29m, 4.35m, 0.07m, -1.24m },

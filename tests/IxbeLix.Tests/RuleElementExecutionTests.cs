@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Classifications;
+using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.RuleFlow;
 using IxbeLix.Repository.UDFs;
@@ -517,6 +518,35 @@ namespace IxbeLix.Tests
 				session.ApplyRules();
 
 				Assert.Equal(new[] { 30m, 20m }, entity.Collections["Backup"].Select(m => Convert.ToDecimal(m.Fields["Amount"].Value.ToObject())));
+			}
+		}
+
+		[Fact]
+		public void DecisionTableCellsWithoutTokensKeepTheirNoneTypeAndRuleElementThroughTheFile()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Size", DataType.String));
+			var table = new DecisionTableDef { Name = "Sizes" };
+			table.Conditions.Add(new ConditionDimensionDef { Name = "Quantity", TargetExpression = "Quantity" });
+			table.Actions.Add(new ActionDimensionDef { UseLanguageRules = true, ActionValues = new ActionValueDefCollection() });
+			var anyQuantity = new ConditionValueDef { ConditionType = ConditionTypes.None };
+			var setAny = new ActionValueDef { RuleElement = new SetValueActionDef("Size", "\"Any\"") { Name = "SetAny" } };
+			table.Conditions[0].ConditionValues.Add(anyQuantity);
+			table.Actions[0].ActionValues.Add(setAny);
+			var row = new DecisionDef();
+			row.ConditionNodes.Add(new ConditionNodeDef(table.Conditions[0].DimensionID, anyQuantity.ValueID));
+			row.ActionNodes.Add(new ActionNodeDef(table.Actions[0].DimensionID, setAny.ValueID));
+			table.Decisions.Add(row);
+			order.RuleElements.Add(new RuleSetDef("SetSize") { Rules = { table } });
+			ruleApp.SaveToFile(_path);
+
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity entity = session.CreateEntity("Order");
+				entity.Fields["Quantity"].SetValue(7);
+				session.ApplyRules();
+				Assert.Equal("Any", entity.Fields["Size"].Value.ToString());
 			}
 		}
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -110,6 +111,32 @@ namespace IxbeLix.Tests
 				Assert.Equal(new[] { "Large order of 120", "Large order of 120", "Large order of 200" }, notifications);
 				Assert.Contains("Large order of 200", session.LastRuleExecutionLog.NotificationChanges.Single().Description);
 				Assert.Equal(Enumerable.Repeat("Order:1/CheckOrder/LargeOrder", 3), ruleChanges);
+			}
+		}
+
+		[Fact]
+		public void RefreshFieldsWithChildrenShowsChangedMembersOfACollectionThatAlsoGrew()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var item = new EntityDef("Item");
+			item.Fields.Add(new FieldDef("Name", DataType.String));
+			ruleApp.Entities.Add(item);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Items", DataType.Entity, "Item") { IsCollection = true });
+			order.Fields.Add(new FieldDef("Label", "Concat(\"\", ToList(Items, Name))", DataType.String));
+			var refresh = new RefreshFieldsActionDef("RefreshItems") { IncludeChildren = true };
+			refresh.FieldNames.Add("Items");
+			order.RuleElements.Add(new RuleSetDef("Refresh") { FireMode = RuleSetFireMode.Explicit, RunMode = RuleSetRunMode.SequentialRunOnce, Rules = { refresh } });
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				var basket = new SessionJobTests.Basket { Items = new List<SessionJobTests.Product> { new SessionJobTests.Product { Name = "desk" } } };
+				Entity entity = session.CreateEntity("Order", basket);
+				session.ApplyRules();
+				basket.Items[0].Name = "bed";
+				basket.Items.Add(new SessionJobTests.Product { Name = "rug" });
+				entity.ExecuteRuleSet("Refresh");
+				Assert.Equal("\"bed\",\"rug\"", entity.Fields["Label"].Value.ToString());
 			}
 		}
 	}

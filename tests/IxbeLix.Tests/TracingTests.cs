@@ -163,6 +163,21 @@ namespace IxbeLix.Tests
 			}
 		}
 
+		[Fact]
+		public void SecondRequestOfASessionHasItsOwnTrace()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				TraceLargeOrder(session).Dispose();
+				session.GetEntities().Single().Fields["Quantity"].SetValue(6);
+				using (IExecutionTrace trace = session.ApplyRules().GetExecutionTrace())
+				{
+					Assert.Equal(TraceActivityType.EngineRequest, trace.GetRootFrame().ActivityType);
+					Assert.Contains("EvaluateRule LargeOrder = true", Events(trace));
+				}
+			}
+		}
+
 		private static IEnumerable<ITraceFrame> All(ITraceFrame frame)
 		{
 			return new[] { frame }.Concat(frame.ChildFrames.SelectMany(All));

@@ -202,9 +202,9 @@ namespace IxbeLix.Repository.Serialization
     }
 
     /// <summary>
-    /// When wrappedAny is true, the reader is moved inside the wrapper element before ReadXml runs.
-    /// Afterwards the wrapper's end tag is consumed only if its name and namespace match the saved
-    /// ones.
+    /// When wrappedAny is true, the reader is moved inside the wrapper element before ReadXml runs;
+    /// an empty wrapper is only read past, so ReadXml does not take its next sibling. Afterwards the
+    /// wrapper's end tag is consumed only if its name and namespace match the saved ones.
     /// </summary>
     private IXmlSerializable ReadSerializable(IXmlSerializable serializable, bool wrappedAny)
     {
@@ -213,6 +213,11 @@ namespace IxbeLix.Repository.Serialization
 
       if (wrappedAny)
       {
+        if (_reader.IsEmptyElement)
+        {
+          _reader.Read();
+          return serializable;
+        }
         elementName = _reader.LocalName;
         elementNs = _reader.NamespaceURI;
         // The wrapper name and namespace must be captured before this Read, because the reader

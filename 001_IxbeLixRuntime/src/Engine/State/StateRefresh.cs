@@ -51,14 +51,11 @@ namespace IxbeLix.Runtime.Engine.State
 				        continue;
 			        }
 
-			        // If a bound value was produced the element is done; plain scalar fields stop
-			        // here either way.
-			        bool refreshedValue = element.TryRefreshBoundValue(scope, frameId, stack);
+			        // Plain scalar fields stop here; containers and collections are walked
+			        // recursively whether or not their bound value changed.
+			        element.TryRefreshBoundValue(scope, frameId, stack);
 
-			        // once refreshed there is nothing more to do at this level
-			        // otherwise containers and collections are walked recursively
-
-			        if (refreshedValue || (!element.ElementInfo.DataType.IsContainer && !element.ElementInfo.DataType.IsCollection))
+			        if (!element.ElementInfo.DataType.IsContainer && !element.ElementInfo.DataType.IsCollection)
 				        continue;
 			        
 			        // Collections that are not containers have each member's container walked; a

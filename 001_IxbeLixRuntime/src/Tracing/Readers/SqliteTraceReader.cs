@@ -427,13 +427,15 @@ namespace IxbeLix.Runtime.Tracing.Readers
         #region ITraceFrameNavigator Members
 
         /// <summary>
-        /// The writer leaves RootFrameId empty, and the root frame then has id 1, as in the
-        /// in-memory trace.
+        /// The writer leaves RootFrameId empty, and the root frame then is the request's frame,
+        /// written first with no parent (0); frame ids go on across the requests of a session.
         /// </summary>
         ITraceFrame ITraceFrameNavigator.GetRootFrame()
         {
             var rootFrameId = ExecuteScalar(SqliteTraceWriter.Tables.CONFIG.QueryRootFrameId);
-            return GetFrame(rootFrameId == null || rootFrameId is DBNull ? 1 : Convert.ToInt64(rootFrameId));
+            return rootFrameId == null || rootFrameId is DBNull
+                ? ReadRows(ReadFrame, SqliteTraceWriter.Tables.FRAME.QueryGetChildFrames, 0L).FirstOrDefault()
+                : GetFrame(Convert.ToInt64(rootFrameId));
         }
 
         ITraceFrame ITraceFrameNavigator.GetFrame(long frameId)

@@ -41,10 +41,10 @@ namespace IxbeLix.Repository.Infos.Builders
                 var containerInfo = collectionEvalInfo.ResultDataType.ToContainerInfo();
                 if (GetRecursiveLogic(engine, containerRecursionStack, containerInfo, targetEntity, hasFilter, filterEvalInfo, out var evalInfo, out targetContainerIsCurrent))
                 {
-                    // The starting container is itself the target entity, so the result is
-                    // constant true without any runtime check.
+                    // The starting container is itself the target entity: it must be non-null
+                    // and pass the filter.
                     if (targetContainerIsCurrent)
-                        return LiteralBooleanFunctionBuilder.BuildEvalToLiteralBooleanTrue(engine);
+                        return engine.BuildEvalToAndOperator(engine.BuildEvalToNotFunction(engine.BuildEvalToIsNullFunction(collectionEvalInfo)), engine.BuildEvalToContextValueEvalInfo(collectionEvalInfo, evalInfo));
                     return engine.BuildEvalToContextValueEvalInfo(collectionEvalInfo, evalInfo);
                 }
                 // No path from the starting container reaches the target entity, so the answer is
