@@ -2074,6 +2074,12 @@ namespace IxbeLix.Repository
 			{
 				retVal |= RuleTextSearchContext.DisplayName;
 			}
+			if (recurseIntoChildren)
+			{
+				foreach (RuleRepositoryDefCollection coll in GetAllChildCollections())
+					foreach (RuleRepositoryDefBase child in coll)
+						retVal |= child.ContainsText(searchMode, searchText, true);
+			}
 			return retVal;
 		}
 

@@ -28,6 +28,16 @@ namespace IxbeLix.Repository
     private static readonly RuleFunction _isClassificationFunction;
     private static readonly RuleFunction _isInValueListFunction;
     private static readonly RuleFunction _toValueListFunction;
+    // The arguments of aggregate functions, by position, that are evaluated once in the outer context rather than for each member
+    private static readonly Dictionary<string, int[]> _outerContextArguments = new Dictionary<string, int[]>(StringComparer.OrdinalIgnoreCase)
+    {
+      { "GetMemberByIndex", new[] { 1 } },
+      { "GetMemberValueByIndex", new[] { 1, 3 } },
+      { "GetFirstValue", new[] { 2 } },
+      { "GetLastValue", new[] { 2 } },
+      { "GetMemberValue", new[] { 3 } },
+      { "CollectionLookup", new[] { 3 } }
+    };
 
     static Refactory()
     {
@@ -205,14 +215,17 @@ namespace IxbeLix.Repository
                       }    // ParentNodeMatch
                     }      //CAL-278 if contetx is a function
                   }
-                  //CAL-278 A field in a function argument after a collection of this entity names a member of that collection, as Amount in Sum(Lines, Amount)
+                  //CAL-278 A field in an aggregate function's argument after a collection of this entity, evaluated for each member, names a member of that collection, as Amount in Sum(Lines, Amount)
                   for (ExpressionNode argNode = node; argNode.Parent != null && refactorPoint.ThisEntity != null; argNode = argNode.Parent)
                   {
                     ArgumentListNode arguments = argNode.Parent as ArgumentListNode;
+                    FunctionNode function = arguments?.Parent as FunctionNode;
                     FieldDef collection = null;
-                    for (int j = 0; arguments != null && j < arguments.Count && !ReferenceEquals(arguments[j], argNode); j++)
+                    int j = 0;
+                    for (; function != null && MasterFunctionList.IsAggregateFunction(function.Name) && j < arguments.Count && !ReferenceEquals(arguments[j], argNode); j++)
                       collection = GetEntityCollections(refactorPoint.ThisEntity).FirstOrDefault(f => arguments[j] is FieldNode && ((FieldNode)arguments[j]).Name == f.Name) ?? collection;
-                    if (collection != null)
+                    int[] outerArguments;
+                    if (collection != null && !(_outerContextArguments.TryGetValue(function.Name, out outerArguments) && outerArguments.Contains(j)))
                     {
                       matchThis = refactorPoint.ThisRuleApp.Entities[collection.DataTypeEntityName].FindDef(fullName) ?? matchThis;
                       break;

@@ -26,7 +26,6 @@ using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Lexicon;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.UDFs;
-using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Security;
 using IxbeLix.Shared;
@@ -2339,15 +2338,12 @@ namespace IxbeLix.Repository
 			if (newDef.Parent == null && editedDef.Parent != null)
 				newDef.SetParent(editedDef.Parent.Copy());
 
-			// clear all child collections but an inline value list's items, whose insertions no
-			// collection check finds
+			// clear all child collections
 			foreach (RuleRepositoryDefCollection childCollection in thisDef.GetAllChildCollections())
-				if (!(childCollection is ValueListItemDefCollection))
-					childCollection.Clear();
+				childCollection.Clear();
 
 			foreach (RuleRepositoryDefCollection childCollection in newDef.GetAllChildCollections())
-				if (!(childCollection is ValueListItemDefCollection))
-					childCollection.Clear();
+				childCollection.Clear();
 
 			return thisDef.GetContentStringCode(forSecurity) != newDef.GetContentStringCode(forSecurity);
 		}

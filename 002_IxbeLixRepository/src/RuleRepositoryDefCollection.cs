@@ -417,6 +417,8 @@ namespace IxbeLix.Repository
 			if (_setParentOfItems && def.GetParent() == this)
 			{
 				def.GetRuleApp()?.RemoveItemFromLookup(def);
+				foreach (RuleRepositoryDefBase child in def.GetChildDefsByType<RuleRepositoryDefBase>())
+					def.GetRuleApp()?.RemoveItemFromLookup(child);
 				def.SetParent(null);
 			}
 		}

@@ -69,6 +69,22 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void OneChangedInlineValueListItemIsReportedOnce()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			var regions = new InlineValueListDef("Regions");
+			regions.Items.Add(new ValueListItemDef("North"));
+			regions.Items.Add(new ValueListItemDef("South"));
+			original.DataElements.Add(regions);
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			((InlineValueListDef)edited.DataElements["Regions"]).Items[1].DisplayText = "The South";
+
+			RuleRepositoryDifferenceMessage message = Assert.Single(new DefComparer(original, edited).FindDifferences());
+
+			Assert.Equal(regions.Items[1].Guid, message.Guid);
+		}
+
+		[Fact]
 		public void ChangedFireAndRunModesOfAnEntityRuleSetAreReported()
 		{
 			RuleApplicationDef original = OrderApp.CreateWithDiscountRule();

@@ -92,6 +92,19 @@ namespace IxbeLix.Tests
 			Assert.Empty(CompileErrors(OrderApp.Create()));
 		}
 
+		[Fact]
+		public void CompilingAnAppWithAnUnknownCategoryNamesTheApp()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			ruleApp.Name = "ShopApp";
+			ruleApp.Entities["Order"].RuleElements["CheckOrder"].AssignedCategories.Add("Pricing");
+
+			RuleApplicationInfo info = BuildEngine.BuildRuleApplicationInfo(ruleApp, PlatformValidation.IxbeLix);
+
+			Assert.NotEmpty(info.Errors);
+			Assert.Equal("ShopApp", info.Name);
+		}
+
 		private static BuildErrorInfo[] CompileErrors(RuleApplicationDef ruleApp)
 		{
 			return BuildEngine.BuildRuleApplicationInfo(ruleApp, PlatformValidation.IxbeLix).Errors.Cast<BuildErrorInfo>().ToArray();

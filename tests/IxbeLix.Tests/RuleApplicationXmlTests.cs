@@ -5,6 +5,7 @@ using System.Reflection;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Common.Logging;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Decisions;
 using IxbeLix.Repository.Logging.Loggers;
 using IxbeLix.Repository.RuleElements;
 using Xunit;
@@ -150,6 +151,24 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void ARemovedEntitysFieldsAndRuleSetsAreNoLongerFoundByGuid()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var customer = new EntityDef("Customer");
+			customer.Fields.Add(new FieldDef("Name", DataType.String));
+			ruleApp.Entities.Add(customer);
+			RuleApplicationDef loaded = RuleApplicationDef.LoadXml(ruleApp.GetXml());
+			EntityDef order = loaded.Entities["Order"];
+			RuleRepositoryDefBase[] removed = { order.Fields["Price"], order.RuleElements["CheckOrder"] };
+			FieldDef name = loaded.Entities["Customer"].Fields["Name"];
+
+			loaded.Entities.Remove(order);
+
+			Assert.All(removed, def => Assert.Null(loaded.LookupItem(def.Guid)));
+			Assert.Same(name, loaded.LookupItem(name.Guid));
+		}
+
+		[Fact]
 		public void LoadingAMissingFileThrowsRuleExceptionNamingThePath()
 		{
 			string path = OrderApp.TempPath(".ruleapp");
@@ -171,6 +190,25 @@ namespace IxbeLix.Tests
 				Assert.Equal(RuleTextSearchContext.Name, def.ContainsText(RuleTextSearchContext.Name, "largeorder", true));
 				Assert.Equal(RuleTextSearchContext.None, def.ContainsText(RuleTextSearchContext.Name, "largeorder", false));
 			}
+		}
+
+		[Fact]
+		public void EntityAndRuleAppMatchTheTextOfComplexChildFieldsAndDecisionRuleSetsWhenAskedToRecurse()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			var address = new FieldDef("Address", DataType.Complex);
+			address.Fields.Add(new FieldDef("Label", "\"Ship to \" & Price", DataType.String));
+			order.Fields.Add(address);
+			var approve = new DecisionDef("Approve");
+			var decide = new RuleSetDef("Decide");
+			decide.Rules.Add(new FireNotificationActionDef("Approved") { NotificationMessageText = "approved" });
+			approve.RuleSets.Add(decide);
+			ruleApp.Decisions.Add(approve);
+
+			Assert.Equal(RuleTextSearchContext.Expressions, order.ContainsText(RuleTextSearchContext.Expressions, "ship to", true));
+			Assert.Equal(RuleTextSearchContext.Expressions, ruleApp.ContainsText(RuleTextSearchContext.Expressions, "ship to", true));
+			Assert.Equal(RuleTextSearchContext.Name, ruleApp.ContainsText(RuleTextSearchContext.Name, "approved", true));
 		}
 
 		[Fact]

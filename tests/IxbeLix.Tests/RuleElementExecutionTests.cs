@@ -264,6 +264,61 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void FieldRenameLeavesTheIndexOfGetMemberByIndexInTheOuterContext()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Idx", DataType.Integer));
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Idx", DataType.Integer));
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			FieldDef picked = order.Fields.Add(new FieldDef("Picked", "GetMemberByIndex(Lines, Idx).Amount", DataType.Number));
+
+			line.Fields["Idx"].Name = "LineIdx";
+			order.Fields["Idx"].Name = "Pick";
+
+			Assert.Equal("GetMemberByIndex(Lines, Pick).Amount", picked.Calc.FormulaText);
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				orderEntity.Fields["Pick"].SetValue(2);
+				var lines = (EntityCollection)orderEntity.Collections["Lines"];
+				foreach (decimal amount in new[] { 10m, 20m })
+				{
+					Entity member = session.CreateEntity("Line");
+					member.Fields["Amount"].SetValue(amount);
+					lines.Add(member);
+				}
+				session.ApplyRules();
+				Assert.Equal(20m, Convert.ToDecimal(orderEntity.Fields["Picked"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void FieldRenameReachesTheRulesOfARuleSetWithAParameter()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Amount", DataType.Number));
+			var ruleSet = new RuleSetDef("SetAmount");
+			ruleSet.Parameters.Add(new RuleSetParameterDef("o") { DataType = DataType.Entity, DataTypeEntityName = "Order" });
+			ruleSet.Rules.Add(new SetValueActionDef("o.Amount", "1") { Name = "SetOne" });
+			ruleApp.RuleSets.Add(ruleSet);
+
+			order.Fields["Amount"].Name = "OrderAmount";
+
+			Assert.Equal("o.OrderAmount", ((SetValueActionDef)ruleSet.Rules[0]).Element.FormulaText);
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				session.ExecuteIndependentRuleSet("SetAmount", entity);
+				Assert.Equal(1m, Convert.ToDecimal(entity.Fields["OrderAmount"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
 		public void RemovedExpressionTemplateCalledWithPositionalArgumentsIsExpandedInPlace()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();

@@ -115,6 +115,18 @@ namespace IxbeLix.Repository.Decisions
 					};
 		}
 
+		public override RuleTextSearchContext ContainsText(RuleTextSearchContext searchMode, string searchText, bool recurseIntoChildren)
+		{
+			RuleTextSearchContext result = base.ContainsText(searchMode, searchText, recurseIntoChildren);
+			if (recurseIntoChildren)
+			{
+				foreach (RuleRepositoryDefCollection coll in GetAllChildCollections())
+					foreach (RuleRepositoryDefBase child in coll)
+						result |= child.ContainsText(searchMode, searchText, true);
+			}
+			return result;
+		}
+
 		internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
 		{
 			// Process children first

@@ -580,7 +580,8 @@ namespace IxbeLix.Repository.RuleElements
 		    RuleSetParameterDef parameter = Parameters.Cast<RuleSetParameterDef>().FirstOrDefault(p => string.Equals(p.Name, name));
 		    if (parameter != null)
 		    {
-			    result = ((INameResolver)parameter).FindDef(names, startIndex);
+			    // A parameter consumes its own name; the rest of the path resolves in its entity.
+			    result = startIndex == names.Length - 1 ? parameter : ((INameResolver)ThisRuleApp?.Entities[parameter.DataTypeEntityName])?.FindDef(names, startIndex + 1);
 			    if (result != null)
 				    return result;
 		    }

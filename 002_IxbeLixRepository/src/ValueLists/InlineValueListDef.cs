@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace IxbeLix.Repository.ValueLists
@@ -40,6 +41,15 @@ namespace IxbeLix.Repository.ValueLists
 		public override RuleRepositoryDefCollection[] GetAllChildCollections()
 		{
 			return new RuleRepositoryDefCollection[] { Items };
+		}
+
+		protected internal override bool CheckForModified(RuleRepositoryDefBase editedDef, bool forSecurity)
+		{
+			// An inserted or removed item, which no collection check finds, modifies the list; a
+			// changed item is reported on its own.
+			var editedList = editedDef as InlineValueListDef;
+			return base.CheckForModified(editedDef, forSecurity)
+				|| editedList != null && !Items.Select(item => item.Guid).SequenceEqual(editedList.Items.Select(item => item.Guid));
 		}
 	}
 }

@@ -220,6 +220,8 @@ namespace IxbeLix.Repository.Infos.Loaders
 		{
 			try
 			{
+				engine.RuleAppInfo.Name = engine.RuleAppDef.Name;
+
 				// Check for validation errors. RuleAppInfo never records errors; record in engine, then check engine's construction-time error info
 				// for errors that would prevent further loading
 				using(var taskFrame = parentTaskFrame.BeginFrame("Validate Rule Application"))
@@ -234,8 +236,6 @@ namespace IxbeLix.Repository.Infos.Loaders
 					return;
 
 				var ruleAppInfo = engine.RuleAppInfo;
-
-				ruleAppInfo.Name = engine.RuleAppDef.Name;
 
 				engine.CreateSourceDefInfo(engine.RuleAppDef.InnerRuleAppDef, ruleAppInfo);
 
