@@ -187,6 +187,10 @@ namespace IxbeLix.Runtime
 					return this.GetValue(false).ToString() == elementValue.GetValue(false).ToString();
 				}
 			}
+			if (this.IsNull)
+			{
+				return false;
+			}
 			ElementValue.ValueType valueType2 = this._valueType;
 			if (valueType2 != ElementValue.ValueType.Primitive)
 			{
@@ -224,9 +228,9 @@ namespace IxbeLix.Runtime
 					// Equals; values equal as strings hash the same.
 					return this.ToString().GetHashCode();
 				case ElementValue.ValueType.Entity:
-					// Throws for a null entity, since ToEntity then returns null and GetHashCode
-					// is called on it.
-					return this.ToEntity().GetHashCode();
+					// A null entity hashes to zero, since ToEntity then returns null.
+					Entity entity = this.ToEntity();
+					return entity != null ? entity.GetHashCode() : 0;
 				default:
 					return -2147483648;
 			}
