@@ -99,9 +99,9 @@ namespace IxbeLix.Runtime.Engine.Agenda
 			// Only the lowest busy ring emptying can change LowestRingNumber.
 			if (LowestRingNumber < ringNumber)
 				return;
-			// The scan stops before MaxRingNumber, so if that ring alone still has work the result
-			// is MaxRingNumber + 1.
-			for (var i = ringNumber; i < MaxRingNumber; i++)
+			// The scan includes MaxRingNumber; the result is MaxRingNumber + 1 only when no
+			// schedulable ring still has work.
+			for (var i = ringNumber; i <= MaxRingNumber; i++)
 				if (!_rings[i].IsEmpty)
 				{
 					LowestRingNumber = i;
