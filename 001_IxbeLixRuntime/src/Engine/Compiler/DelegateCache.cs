@@ -114,9 +114,9 @@ namespace IxbeLix.Runtime.Engine.Compiler
 		public DelegateCache()
 		{
 			_boundCollectionDelegates = new Dictionary<Type, BoundCollectionDelegates>();
-			// RunAndCollect lets the dynamic assembly be unloaded once nothing references its
-			// types, so generated methods do not pin memory for the process lifetime.
-			_assembly = CreateDynamicAssembly(AssemblyBuilderAccess.RunAndCollect);
+			// RunAndSave lets the dynamic module be defined with a file name, so the assembly can
+			// also be written to disk by Save.
+			_assembly = CreateDynamicAssembly(AssemblyBuilderAccess.RunAndSave);
 			_module = _assembly.DefineDynamicModule("IxbeLix.DynamicMethods", "IxbeLix.DynamicMethods.dll");
 			CompileConstants = new CompileConstantsCache();
 			_executionDelegates = new Dictionary<int, ExecutionDelegate>();
