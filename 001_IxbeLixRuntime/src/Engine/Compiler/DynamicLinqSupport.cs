@@ -179,8 +179,8 @@ namespace IxbeLix.Runtime.Engine.Compiler {
 		}
 
 		/// <summary>
-		/// Completes the type without binding any delegates so the builder is not left open after a
-		/// compile failure; the members keep HasDelegate false.
+		/// Completes the type so the builder is not left open after a compile failure, and binds
+		/// the delegates of the members appended before it.
 		/// </summary>
 		public void CloseDynamicTypeDueToError() {
 			if(this.IsRendered) {
@@ -188,7 +188,7 @@ namespace IxbeLix.Runtime.Engine.Compiler {
 			}
 
 			_ = this._typeBuilder.CreateTypeInfo();
-			this.IsRendered = true;
+			this.RenderDynamicTypeAndMethods(1);
 		}
 
 		public bool IsRendered { get; private set; }
