@@ -183,7 +183,7 @@ namespace IxbeLix.Runtime.Engine.Compiler {
 					   Expression.Catch(typeof(StopEngineOnErrorException),
 									   Expression.Rethrow(returnType)),
 					   Expression.Catch(ex,
-									   Expression.Block(Expression.Assign(result, EngineException.Expressions.GetErrorMessage(engineEx)),
+									   Expression.Block(Expression.Assign(result, Expression.Property(ex, typeof(Exception).GetProperty("Message"))),
 													   EngineException.Expressions.ThrowNewEngineException(container, evalInfo, frameId, ex, returnType)))
 				   };
 		}
