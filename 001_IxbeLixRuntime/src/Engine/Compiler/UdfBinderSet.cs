@@ -54,21 +54,23 @@ namespace IxbeLix.Runtime.Engine.Compiler
 		}
 
 		/// <summary>
-		/// Only the lazy creation of the dictionary is under the lock; the lookup and Add after it
-		/// run unlocked, and the same applies to the two index binders.
+		/// The lazy creation of the dictionary, the lookup and the Add all run under the lock;
+		/// the two index binders are created unlocked.
 		/// </summary>
 		private TBinder GetScriptBinder<TBinderKey, TBinder>(TBinderKey key, Func<TBinderKey, TBinder> makeNewBinder, ref Dictionary<TBinderKey, TBinder> binderCache) where TBinder : DynamicMetaObjectBinder
 		{
 			lock (_lock)
+			{
 				if (binderCache == null)
 					binderCache = new Dictionary<TBinderKey, TBinder>();
-			TBinder binder;
-			if (!binderCache.TryGetValue(key, out binder))
-			{
-				binder = makeNewBinder(key);
-				binderCache.Add(key, binder);
+				TBinder binder;
+				if (!binderCache.TryGetValue(key, out binder))
+				{
+					binder = makeNewBinder(key);
+					binderCache.Add(key, binder);
+				}
+				return binder;
 			}
-			return binder;
 		}
 
 		/// <summary>
