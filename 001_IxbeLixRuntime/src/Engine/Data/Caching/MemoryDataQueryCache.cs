@@ -73,7 +73,7 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
                 value = getValue();
 
                 // When the predicate rejects a value, it is returned but not stored.
-                if (cachePredictate != null && cachePredictate(value) == false)
+                if (value == null || (cachePredictate != null && cachePredictate(value) == false))
                     return value;
 
                 var cacheItemPolicy = new CacheItemPolicy
