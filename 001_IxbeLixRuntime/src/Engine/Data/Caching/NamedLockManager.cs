@@ -6,7 +6,7 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
 {
     /// <summary>
     /// Hands out one monitor per name. Each entry is removed from the table when its lock is
-    /// released.
+    /// released and no other thread holds or waits on it.
     /// </summary>
     internal sealed class NamedLockManager
     {
@@ -30,6 +30,7 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
                     namedLock = new NamedLock(name, this);
                     _namedLocks[name] = namedLock;
                 }
+                namedLock.RefCount++;
             }
 
             // The monitor is entered outside the manager lock, so waiting on one name does not
@@ -41,7 +42,8 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
         private void AcquireManagerLockAndRemoveNamedLock(string name)
         {
             Monitor.Enter(_managerLock);
-            _namedLocks.Remove(name);
+            if (--_namedLocks[name].RefCount == 0)
+                _namedLocks.Remove(name);
         }
 
         private void ReleaseManagerLock()
@@ -53,6 +55,7 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
         {
             private readonly string _name;
             private readonly NamedLockManager _manager;
+            internal int RefCount;
 
             public NamedLock(string name, NamedLockManager manager)
             {
@@ -67,8 +70,8 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
 
                 try
                 {
-                    // The entry is removed while its monitor is still held. A thread arriving
-                    // after this gets a new lock object for the same name.
+                    // The entry is removed while its monitor is still held, once no other thread
+                    // waits on it. A thread arriving after this gets a new lock object for the same name.
                     _manager.AcquireManagerLockAndRemoveNamedLock(_name);
                     releaseManagerLock = true;
 
