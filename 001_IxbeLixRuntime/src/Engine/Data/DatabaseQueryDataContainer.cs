@@ -28,7 +28,17 @@ namespace IxbeLix.Runtime.Engine.Data
         {
             // The key includes connection, row mode, timeout and every argument value, so calls
             // that differ in any of these never share a cache entry.
-            return $"DQ:{_connectionString}:{firstOnly}:{_queryInfo.CacheTimeout}:{_queryText}:{string.Join(",", args.Select(arg => arg.ArgumentValue))}";
+            return $"DQ:{_connectionString}:{firstOnly}:{_queryInfo.CacheTimeout}:{_queryText}:{string.Concat(args.Select(arg => CreateArgumentKeyPart(arg.ArgumentValue)))}";
+        }
+
+        private static string CreateArgumentKeyPart(object value)
+        {
+            if (value == null || value is DBNull)
+            {
+                return "N;";
+            }
+            var text = value.ToString() ?? string.Empty;
+            return "V" + text.Length + ":" + text;
         }
 
         private DatabaseQueryArgument[] PrepareArguments(object[] args)
