@@ -72,22 +72,24 @@ namespace IxbeLix.Runtime.Engine.Data
 				// Attachment names are materialized once, so a null sequence throws here before
 				// any message is built.
 				string[] attachments = attachmentFileNames.ToArray();
-				var mailMessage = new MailMessage();
-				mailMessage.From = new MailAddress(fromAddress, fromName);
-				// Recipients may be separated by commas or semicolons; a blank entry, such as from
-				// a trailing comma, is skipped.
-				foreach (string toAddress in toAddresses.Split(',', ';').Select(addr=>addr.Trim()).Where(addr=>addr.Length > 0))
+				using (var mailMessage = new MailMessage())
 				{
-					mailMessage.To.Add(new MailAddress(toAddress));
+					mailMessage.From = new MailAddress(fromAddress, fromName);
+					// Recipients may be separated by commas or semicolons; a blank entry, such as from
+					// a trailing comma, is skipped.
+					foreach (string toAddress in toAddresses.Split(',', ';').Select(addr=>addr.Trim()).Where(addr=>addr.Length > 0))
+					{
+						mailMessage.To.Add(new MailAddress(toAddress));
+					}
+					mailMessage.IsBodyHtml = isHtml;
+					mailMessage.Subject = subject;
+					mailMessage.Body = message;
+					foreach (string attachmentFilename in attachments)
+					{
+						mailMessage.Attachments.Add(new Attachment(attachmentFilename));
+					}
+					client.Send(mailMessage);
 				}
-				mailMessage.IsBodyHtml = isHtml;
-				mailMessage.Subject = subject;
-				mailMessage.Body = message;
-				foreach (string attachmentFilename in attachments)
-				{
-					mailMessage.Attachments.Add(new Attachment(attachmentFilename));
-				}
-				client.Send(mailMessage);
 			}
 			// Returns true whenever Send completes; failures surface as exceptions, never as
 			// false.
