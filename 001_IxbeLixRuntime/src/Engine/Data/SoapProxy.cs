@@ -230,10 +230,9 @@ namespace IxbeLix.Runtime.Engine.Data
 
                     Action configureTransportSecurity = () =>
                     {
-                        // SSL is taken from the endpoint's declared address, not from the selected
-                        // override, so an https override over an http endpoint gets no transport
-                        // security.
-                        var useSsl = endpoint.Address.Uri.Scheme.Equals("https", StringComparison.OrdinalIgnoreCase);
+                        // SSL is taken from the selected address, so an override's scheme decides
+                        // whether transport security is used.
+                        var useSsl = selectedAddress.Uri.Scheme.Equals("https", StringComparison.OrdinalIgnoreCase);
                         if (selectedBinding is BasicHttpBinding)
                         {
                             ((BasicHttpBinding)selectedBinding).Security.Mode = useSsl
