@@ -99,10 +99,12 @@ namespace IxbeLix.Runtime.Engine.Data
 						}
 						else
 						{
-							while (nav.MoveToNextAttribute())
+							nav.MoveToFirstAttribute();
+							do
 							{
 								xpathValueAccessor.Add(nav.LocalName, nav.Value);
 							}
+							while (nav.MoveToNextAttribute());
 						}
 					}
 					else
