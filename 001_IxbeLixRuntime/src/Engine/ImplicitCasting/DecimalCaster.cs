@@ -59,7 +59,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting {
 			Zero = Expression.Constant(decimal.Zero);
 			One = Expression.Constant(decimal.One);
 			// The range limits are taken from decimal's bounds after rounding to double and float.
-			// Values outside them would throw in the decimal constructor, so the TryCast methods
+			// Values at or beyond them would throw in the decimal constructor, so the TryCast methods
 			// reject them first.
 			_minDoubleValue = System.Convert.ToDouble(decimal.MinValue);
 			_maxDoubleValue = System.Convert.ToDouble(decimal.MaxValue);
@@ -137,7 +137,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting {
 		public static bool TryCastDouble(double doubleValue, out decimal decimalValue) {
 			// NaN, infinities and anything beyond decimal's range are rejected rather than letting
 			// the decimal constructor throw.
-			if (double.IsNaN(doubleValue) || double.IsInfinity(doubleValue) || doubleValue > _maxDoubleValue || doubleValue < _minDoubleValue) {
+			if (double.IsNaN(doubleValue) || double.IsInfinity(doubleValue) || doubleValue >= _maxDoubleValue || doubleValue <= _minDoubleValue) {
 				decimalValue = new decimal();
 				return false;
 			}
@@ -147,7 +147,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting {
 		}
 
 		public static bool TryCastFloat(float floatValue, out decimal decimalValue) {
-			if (float.IsNaN(floatValue) || float.IsInfinity(floatValue) || floatValue > _maxFloatValue || floatValue < _minFloatValue) {
+			if (float.IsNaN(floatValue) || float.IsInfinity(floatValue) || floatValue >= _maxFloatValue || floatValue <= _minFloatValue) {
 				decimalValue = new decimal();
 				return false;
 			}
@@ -167,7 +167,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting {
 			}
 
 			var parsedDoubleValue = doubleValue.Value;
-			if (double.IsNaN(parsedDoubleValue) || double.IsInfinity(parsedDoubleValue) || parsedDoubleValue > _maxDoubleValue || parsedDoubleValue < _minDoubleValue) {
+			if (double.IsNaN(parsedDoubleValue) || double.IsInfinity(parsedDoubleValue) || parsedDoubleValue >= _maxDoubleValue || parsedDoubleValue <= _minDoubleValue) {
 				decimalValue = new decimal();
 				return false;
 			}
@@ -183,7 +183,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting {
 			}
 
 			var parsedFloatValue = floatValue.Value;
-			if (float.IsNaN(parsedFloatValue) || float.IsInfinity(parsedFloatValue) || parsedFloatValue > _maxFloatValue || parsedFloatValue < _minFloatValue) {
+			if (float.IsNaN(parsedFloatValue) || float.IsInfinity(parsedFloatValue) || parsedFloatValue >= _maxFloatValue || parsedFloatValue <= _minFloatValue) {
 				decimalValue = new decimal();
 				return false;
 			}
