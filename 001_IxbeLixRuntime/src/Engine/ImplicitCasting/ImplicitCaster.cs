@@ -682,8 +682,7 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 					Expression.Condition(NullableExpressions<char>.HasValue(tempVariable), Expressions.ConvertCharToString(NullableExpressions<char>.Value(tempVariable)), StringCaster.NullString));
 			});
 			// DBNull maps to a typed null decimal?, so the compiled runtime cast yields a null
-			// object. ConvertNonNull turns that into the target's Null, and CastObject returns
-			// null as is.
+			// object. ConvertNonNull and CastObject turn that into the target's Null.
 			_inputExplicitCasts[typeof(DBNull)] = new ExplicitCast(typeof(decimal?), typeof(DBNull), source => NullableExpressions<decimal>.NullValue);
 			_inputExplicitCasts[typeof(ElementValue)] = new ExplicitCast(typeof(object), typeof(ElementValue), Expressions.ConvertElementValue);
 			_inputExplicitCasts[typeof(Field)] = new ExplicitCast(typeof(object), typeof(Field), Expressions.ConvertField);
@@ -756,6 +755,10 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 			
 			// Build the cast expression based of the caster and delegate builder
 			cast = castExprFunc(caster, source);
+			if (outputExplicitCast != null)
+			{
+				cast = outputExplicitCast.CastExpression(cast);
+			}
 			return true;
 		}
 		
@@ -1010,8 +1013,8 @@ namespace IxbeLix.Runtime.Engine.ImplicitCasting
 				value = inputExplicitCast.RuntimeCast(value);
 				if (value == null)
 				{
-					// null will stop conversion in its tracks and return null.
-					return null;
+					// null will stop conversion in its tracks and return the caster's Null.
+					return caster.Null;
 				}
 			}
 			
