@@ -199,7 +199,8 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 				// to the owning language rule, so EvaluateExpression events report the rule and
 				// not the version element.
 				_languageRuleVersions[rule.Guid] = languageRuleDef;
-				CacheVersionedRuleElements(pure.RuleElement, cache, languageRuleDef);
+				if (pure.RuleElement != null)
+					CacheVersionedRuleElements(pure.RuleElement, cache, languageRuleDef);
 			}
 
 			var childCollections = rule.GetAllChildCollections();
