@@ -111,7 +111,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             // The response holds its failure rather than throwing it, so the check is done here.
             // The throw happens after tracing and before any assignment, which means a failed call
             // never writes to the target element.
-            var resultExceptionCheckExpr = Expression.Condition(Expression.NotEqual(resultExceptionExpr, Expression.Constant(null, resultExceptionExpr.GetType())),
+            var resultExceptionCheckExpr = Expression.Condition(Expression.NotEqual(resultExceptionExpr, Expression.Constant(null, resultExceptionExpr.Type)),
                 Expression.Throw(resultExceptionExpr), Expression.Empty());
 
             blockExprs.Add(resultExceptionCheckExpr);
@@ -176,7 +176,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             // entry rather than reusing the old one.
             return $"RS:{restServiceSettings.RootUrl}:{restOperationSettings.UriTemplate}:{restOperationSettings.CacheDuration.TotalSeconds}:" +
                 $"{restServiceSettings.RestServiceAuthenticationType}:{restServiceSettings.UserName}:{restServiceSettings.Password?.GetHashCode().ToString("X8") ?? ""}:" +
-                $"{restServiceSettings.Domain}:{restServiceSettings.X509CertificatePath}:{restServiceSettings.AllowUntrustedCertificates}:{String.Join(",", tokenValues.Select(token => token.Value))}";
+                $"{restServiceSettings.Domain}:{restServiceSettings.X509CertificatePath}:{restServiceSettings.AllowUntrustedCertificates}:{String.Join(",", tokenValues.Select(token => token.Value))}:" +
+                $"{restOperationSettings.Verb}:{restOperationSettings.BodyFormat}:{restOperationSettings.Body}:{String.Join(",", restOperationSettings.Headers.Select(h => h.HeaderName + "=" + h.HeaderValue))}";
         }
 
         public static HttpServiceResponse InvokeRestService(RestServiceSettings restServiceSettings, RestOperationSettings restOperationSettings, List<RestServiceToken> tokenValues,
