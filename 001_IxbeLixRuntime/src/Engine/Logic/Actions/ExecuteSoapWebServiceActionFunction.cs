@@ -55,8 +55,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 					statements.Add(Expression.Assign(assignableMessageObj, Expression.New(messageBodyField.FieldType)));
 				}
 				statements.Add(ValueMappingHelpers.MapOutbound(compileContext, assignableMessageObj, actionInfo.Arguments));
-				// Headers map onto the same object as the arguments, the body when there is one.
-				statements.Add(ValueMappingHelpers.MapOutbound(compileContext, assignableMessageObj, actionInfo.SoapInputHeaders));
+				// Headers map onto the message contract itself, not onto the body.
+				statements.Add(ValueMappingHelpers.MapOutbound(compileContext, inputParam, actionInfo.SoapInputHeaders));
 
 				var serviceObj = Expression.Parameter(typeof(ICommunicationObject));
 				Expression invokeWebSvcExpr = ExpressionFactory.Call(Expression.Convert(serviceObj, proxy.GetType()), opMethod, inputParam);
@@ -72,7 +72,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				statements.Add(Expression.Assign(outputParam, invokeWebSvcExpr));
 
 				statements.Add(ValueMappingHelpers.MapInbound(compileContext, assignResultMessageObj, actionInfo.ResultMappings));
-				statements.Add(ValueMappingHelpers.MapInbound(compileContext, assignResultMessageObj, actionInfo.SoapOutputHeaders));
+				statements.Add(ValueMappingHelpers.MapInbound(compileContext, outputParam, actionInfo.SoapOutputHeaders));
 
 				Expression<Action<ICommunicationObject>> invokeExpr = Expression.Lambda<Action<ICommunicationObject>>(Expression.Block(new[] { inputParam, outputParam }, statements), serviceObj);
 
