@@ -391,9 +391,12 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions.Http
 
 						httpRequestMessage.Headers.Add(header.HeaderName, header.HeaderValue);
 						break;
-					// A content header on a GET fails, since SetContent leaves Content null for
+					// A content header on a GET is skipped, since SetContent leaves Content null for
 					// GET.
 					case HttpHeaderType.ContentHeader:
+						if (httpRequestMessage.Content == null)
+							break;
+
 						if (httpRequestMessage.Content.Headers.Contains(header.HeaderName))
 							httpRequestMessage.Content.Headers.Remove(header.HeaderName);
 
