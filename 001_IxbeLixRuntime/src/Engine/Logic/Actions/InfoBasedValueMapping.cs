@@ -97,6 +97,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                 // The binder is resolved at run time against the actual source state, so the
                 // member layout does not need to be known when this is compiled.
                 expressions.Add(BindingUtils.MakeDynamicExpression(compileContext, compileContext.DelegateCache.GetMapToObjectBinder(), typeof(void), invocationArgs.ToArray()));
+                expressions.Add(externalTargetExpr);
 
                 expression = Expression.Block(new[] { externalTargetExpr }, expressions);
             }
