@@ -14,9 +14,11 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
             var depth = 0;
             do
             {
-                // The Read result is ignored, so at end of input the loop relies on TokenType no
-                // longer being a start token.
-                reader.Read();
+                // At end of input Read returns false and the loop stops, even if depth is above 0.
+                if (!reader.Read())
+                {
+                    break;
+                }
                 var tokenType = reader.TokenType;
                 if (IsStartToken(tokenType))
                 {
