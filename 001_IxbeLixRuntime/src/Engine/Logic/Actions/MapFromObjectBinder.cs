@@ -97,6 +97,10 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                         new EqualToExpression(ValueAccessor.Expressions.Count(BindingUtils.GetLimitExpression(externalObjectArg)),
                             Expression.Constant(targetFieldCount)), Function.TrueExpression)));
             }
+            else
+            {
+                restrictions = restrictions.Merge(BindingRestrictions.GetInstanceRestriction(externalObjectArg.Expression, null));
+            }
 
 
             // restriction based on data type
