@@ -89,7 +89,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Aggregate
         {
             // Text is compared numerically: "10" and "9" give "9", where text order would give
             // "10". An empty collection passes a null decimal? to the final conversion.
-            var result = collection.GetMembers().Select(memberContainer => ImplicitCaster.Convert<string, decimal?>(memberValueFunc.GetResult(memberContainer, collection, scope, frameId, memberValueFunc.OuterValueStack))).OrderBy(value => value).FirstOrDefault();
+            var result = collection.GetMembers().Select(memberContainer => ImplicitCaster.Convert<string, decimal?>(memberValueFunc.GetResult(memberContainer, collection, scope, frameId, memberValueFunc.OuterValueStack))).Min();
             return ImplicitCaster.Convert<decimal?, string>(result);
         }
     }
