@@ -76,10 +76,10 @@ namespace IxbeLix.Runtime.Engine.State
 			if (changed == false)
 				return;
 
-			// Every container of the rule set's parent type is updated. Per-instance exceptions
-			// are not consulted, so an instance already in the requested state through an
-			// exception is still put on or taken off the agenda.
-			foreach (var ruleSetElement in _state.GetContainers().Where(container => container.ContainerInfo.InfoId == ruleSetInfo.ParentContainer.InfoId).Select(container => container.GetElement(ruleSetInfo)))
+			// Every container of the rule set's parent type is updated, except those with a
+			// per-instance exception, whose effective state does not follow the global flag.
+			var exceptionInstances = activationState.Instances;
+			foreach (var ruleSetElement in _state.GetContainers().Where(container => container.ContainerInfo.InfoId == ruleSetInfo.ParentContainer.InfoId && exceptionInstances.Contains(container.ContainerId) == false).Select(container => container.GetElement(ruleSetInfo)))
 			{
 				OnActivationChanged(ruleSetElement, active);
 				if (engine.ShouldInstrument_StateChanges)
