@@ -219,11 +219,13 @@ namespace IxbeLix.Runtime.Engine.State
                     memberIndex++;
                 }
 
-                // Members past the end of the outside list are dropped; unlike the clear above,
-                // their parent contexts are left in place.
+                // Members past the end of the outside list are dropped; as in the clear above,
+                // they lose their parent contexts.
                 while (_members.Count > memberIndex)
                 {
                     changed = true;
+                    CollectionMemberContainer<StateContainer> droppedMember = _members[memberIndex];
+                    RemoveParentContexts(droppedMember.MemberValue, droppedMember.OneBasedMemberIndex, scope, frameId);
                     _members.RemoveAt(memberIndex);
                     _modificationId++;
                 }
