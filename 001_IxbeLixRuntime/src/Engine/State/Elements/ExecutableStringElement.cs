@@ -164,11 +164,11 @@ namespace IxbeLix.Runtime.Engine.State.Elements
 
         protected override ValueList Convert(object value)
         {
-            if (value is ValueList)
+            if (value is ValueList || value == null)
                 return (ValueList) value;
 
-            // Any non-ValueList input is parsed from its string form. Unlike the other types, a
-            // null input is not special-cased.
+            // Any non-ValueList input is parsed from its string form. Like the other types, a
+            // null input is returned directly.
             return ValueList.Parse(value.ToString());
         }
 
