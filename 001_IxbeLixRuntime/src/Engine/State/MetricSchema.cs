@@ -27,7 +27,7 @@ namespace IxbeLix.Runtime.Engine.State
 		public const int CurrentVersion = 1;
 
 		private readonly List<MetricProperty> _properties;
-		private readonly int _hashcode;
+		private int _hashcode;
 
 		internal MetricSchema(IEnumerable<MetricProperty> properties) : this(properties, CurrentVersion)
 		{
@@ -36,8 +36,7 @@ namespace IxbeLix.Runtime.Engine.State
 		private MetricSchema(IEnumerable<MetricProperty> properties, int version)
 		{
 			_properties = new List<MetricProperty>(properties);
-			// The hash is fixed at construction, so properties appended later through Add do not
-			// change it.
+			// The hash is computed at construction and recomputed when Add appends a property.
 			_hashcode = HashCodeUtility.GetCompositeHashCode(_properties.ToArray());
 			// Version is still at its default of zero here, because it is assigned on the next
 			// line, so the hash never reflects the version passed in.
@@ -48,6 +47,10 @@ namespace IxbeLix.Runtime.Engine.State
 		internal void Add(MetricProperty property)
 		{
 			_properties.Add(property);
+			// Combined with the same default version value the constructor uses, so the result
+			// matches a schema built with these properties at once.
+			_hashcode = HashCodeUtility.CombinePersistableHashCode(
+				HashCodeUtility.GetCompositeHashCode(_properties.ToArray()), default(int));
 		}
 
 		/// <summary>
