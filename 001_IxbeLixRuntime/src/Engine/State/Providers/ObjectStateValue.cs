@@ -61,7 +61,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 				var catches = new List<CatchBlock>
 				{
 					Expression.Catch(typeof(RuntimeException),
-						Expression.Rethrow(typeof(object))),
+						Expression.Rethrow(getIndexer.ReturnType)),
 					Expression.Catch(typeof(Exception),
 						new DefaultValueExpression(getIndexer.ReturnType)),
 				};
