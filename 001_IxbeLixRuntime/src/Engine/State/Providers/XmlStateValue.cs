@@ -136,7 +136,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 			{
 				var att = root.Attribute(member);
 				if (att == null)
-					root.Add(new XAttribute(member, assignedValue));
+					root.Add(new XAttribute(member, assignedValue ?? string.Empty));
 				else
 					att.Value = assignedValue == null ? string.Empty : assignedValue.ToString();
 				return;
@@ -233,17 +233,14 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 				var root = (value as Tuple<XElement, string>).Item1;
 				var memberName = (value as Tuple<XElement, string>).Item2;
 
-				// idx is treated as one-based: the member at idx-1 is located, and the node that
-				// follows it is replaced. For example, idx 3 locates the second member and
-				// replaces the third node. idx 0 or any idx above the count throws.
-				var elementAbove = root.Elements(memberName).InDocumentOrder().ElementAtOrDefault(idx - 1);
+				// idx is zero-based: the member at idx is replaced. When idx equals the count, the
+				// new member is appended after the last member. Any other idx throws.
+				var members = root.Elements(memberName).InDocumentOrder();
+				var elementAbove = idx > 0 ? members.ElementAtOrDefault(idx - 1) : null;
+				var elementBelow = idx >= 0 ? members.ElementAtOrDefault(idx) : null;
 
-				if (elementAbove == null)
+				if (elementAbove == null && elementBelow == null)
 					throw new IndexOutOfRangeException();
-
-				// This takes the next sibling element of any name, not only the next member. When
-				// there is none, the new member is appended after elementAbove.
-				var elementBelow = elementAbove.ElementsAfterSelf().FirstOrDefault();
 
 				if (!(mem is XElement) || ((XElement)mem).Name != memberName)
 					mem = new XElement(memberName, mem);
