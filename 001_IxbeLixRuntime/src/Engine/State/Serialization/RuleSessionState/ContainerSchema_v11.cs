@@ -315,10 +315,6 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 					var collectionMembers = ((IEnumerable<uint>)containerData.Values[containerFieldIndex]).ToArray();
 					foreach(var collectionMember in collectionMembers)
 					{
-						// Members beyond the collection's current size are not matched by position
-						// and are ignored.
-						if (memberIndex > stateCollection.Count)
-							break;
 						if (intraSchemaContainers.TryGetValue(collectionMember, out StateContainerData childData))
 						{
 							if (childData.IsCreated)
@@ -327,7 +323,8 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 							}
 							else
 							{
-								var memberContainer = stateCollection.GetMember(memberIndex);
+								// Members beyond the collection's current size are not matched by position.
+								var memberContainer = memberIndex <= stateCollection.Count ? stateCollection.GetMember(memberIndex) : null;
 								if (memberContainer != null)
 								{
 									childData.Schema.LoadContainerPrimitiveValues(memberContainer, scope, frameId, stack, childData.Values);
@@ -343,7 +340,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 								deferredInterSchemaContainerRelationships[collectionMember] = deferredRelationshipActions = new List<Action<StateContainerData>>();
 							}
 							deferredRelationshipActions.Add(
-								(child) => ReconcileChildContainer(containerData.Container, child, fieldInfo, scope, frameId, stack));
+								(child) => stateCollection.Append(child.Container, scope, frameId, stack));
 						}
 						memberIndex++;
 					}
