@@ -457,10 +457,9 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 				_state.ActivationState.SetRuleSetActivation(ruleSetInfo, activationStatePair.Value.PatternActive, _scope.Engine, _frameId);
 				foreach (var loadSequence in activationStatePair.Value.ActivationStates)
 				{
-					// Guards by the dictionary's count, so load sequences are expected to run
-					// 1..Count without gaps.
-					if(loadSequence.LoadSequence <= containerLoadSequences.Count)
-						_state.ActivationState.SetRuleSetInstanceActivation(ruleSetInfo, containerLoadSequences[loadSequence.LoadSequence].Container, loadSequence.Active, _scope.Engine, _frameId);
+					// Load sequences with no container read back are skipped.
+					if(containerLoadSequences.TryGetValue(loadSequence.LoadSequence, out var containerData))
+						_state.ActivationState.SetRuleSetInstanceActivation(ruleSetInfo, containerData.Container, loadSequence.Active, _scope.Engine, _frameId);
 				}
 			}
 		}
