@@ -850,7 +850,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.Xml
 						}
 						else
 						{
-							if (particle.FieldInfo == null)
+							if (particle.FieldInfo == null || particle.FieldInfo.DataType == null)
 							{
 								reader.Skip();
 							}
