@@ -158,7 +158,7 @@ namespace IxbeLix.Runtime.Engine.State
 			if (previousSearch.Contains(this))
 				return;
 
-			if (newSearch.Contains(this) && !circles.Contains(this))
+			if (newSearch.Contains(this))
 			{
 				circles.Add(this);
 				return;
@@ -965,7 +965,8 @@ namespace IxbeLix.Runtime.Engine.State
 					if (element.CanGetValue)
 					{
 						var childContainer = (StateContainer) element.GetValue(scope, frameId, valueStack);
-						ApplyDefaultValuesAfterStateLoad_Recurse(childContainer, scope, frameId, valueStack, visitedContainers);
+						if (childContainer != null)
+							ApplyDefaultValuesAfterStateLoad_Recurse(childContainer, scope, frameId, valueStack, visitedContainers);
 					}
 				}
 				else if (((IValueInfo) field).DataType is ICollectionInfo)
@@ -1181,8 +1182,9 @@ namespace IxbeLix.Runtime.Engine.State
 			// Replace each old member context with one keyed by the new one-based member index
 			var itemsToUpdate = sequenceToUpdate.ToArray();
 			foreach (var item in itemsToUpdate)
-			{
 				_parentContexts.Remove(item.Element);
+			foreach (var item in itemsToUpdate)
+			{
 				item.ContainerContext.OneBasedMemberIndex = item.NewMemberIndex;
 				var newElement = new CollectionMemberElement(item.Element.Collection, item.NewMemberIndex);
 				_parentContexts.Add(newElement, item.ContainerContext);
