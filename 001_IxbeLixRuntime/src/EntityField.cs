@@ -110,9 +110,10 @@ namespace IxbeLix.Runtime
             if (entityObject == null)
                 return base.TryInvokeMember(binder, args, out result);
 
-            // SingleOrDefault throws when overloads share the name, and the argument count is not
-            // checked before Invoke.
-            MethodInfo method = entityObject.GetType().GetMethods().SingleOrDefault(m => m.Name.Equals(binder.Name, StringComparison.OrdinalIgnoreCase));
+            // Only a single method matching both the name and the argument count is invoked;
+            // otherwise the call falls back to the base binder.
+            var candidates = entityObject.GetType().GetMethods().Where(m => m.Name.Equals(binder.Name, StringComparison.OrdinalIgnoreCase) && m.GetParameters().Length == args.Length).ToList();
+            MethodInfo method = candidates.Count == 1 ? candidates[0] : null;
             if (method == null)
                 return base.TryInvokeMember(binder, args, out result);
 
