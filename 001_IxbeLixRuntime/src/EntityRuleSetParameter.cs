@@ -28,7 +28,8 @@ namespace IxbeLix.Runtime
         {
             // Names resolve on the entity first and fall back to the parameter's own children only
             // when the entity has no match.
-            return this.Value.ToEntity().GetChildElement(name) ?? base.GetChildElement(name);
+            var entity = this.Value.ToEntity();
+            return (entity != null ? entity.GetChildElement(name) : null) ?? base.GetChildElement(name);
         }
 
         /// <summary>
