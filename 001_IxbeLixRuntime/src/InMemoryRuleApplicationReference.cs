@@ -14,7 +14,7 @@ namespace IxbeLix.Runtime
 
         public InMemoryRuleApplicationReference(RuleApplicationDef ruleApplicationDef)
         {
-            _ruleApplicationDef = ruleApplicationDef ?? throw new ArgumentNullException("ruleApplicationDef");
+            _ruleApplicationDef = (RuleApplicationDef)(ruleApplicationDef ?? throw new ArgumentNullException("ruleApplicationDef")).Copy();
 
             // Use a lazy
             _trackingKey = new Lazy<string>(() => String.Format("{0}:{1:X8}", _ruleApplicationDef.Name, _ruleApplicationDef.GetContentCode()));
