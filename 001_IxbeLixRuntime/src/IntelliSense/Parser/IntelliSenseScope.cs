@@ -32,11 +32,7 @@ internal class IntelliSenseScope
         {
             foreach (var name in _dict.Keys)
             {
-                if ((object)name is string n)
-                {
-                    var id = SymbolTable.StringToId(n);
-                    yield return id;
-                }
+                yield return name;
             }
         }
     }
