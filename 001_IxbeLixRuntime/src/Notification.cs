@@ -220,7 +220,7 @@ namespace IxbeLix.Runtime
 			return new Notification()
 			{
 				_timestamp = _timestamp,
-				_valuePairs = new Dictionary<string, object>(_valuePairs),
+				_valuePairs = _valuePairs != null ? new Dictionary<string, object>(_valuePairs) : null,
 				_ordinal = _ordinal,
 				_elementId = _elementId,
 				_name = _name,
