@@ -718,7 +718,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 				{
 					throw IntegrationExceptionFactory.SDKPrimitiveFieldsHaveNoChildFields();
 				}
-				return Value.ToEntity().Fields;
+				return ValueContainer != null ? Value.ToEntity().Fields : null;
 			}
 		}
 
