@@ -91,7 +91,7 @@ namespace IxbeLix.Runtime.Scripting
                                         EngineExceptionFactory
                                             .ValuesRightHandSideArgumentForEnumOperationMustBeX(
                                                 $"{binder.Operation}")))),
-                            Restrictions);
+                            Restrictions.Merge(BindingUtils.GetTypeRestriction(arg)));
                 }
             }
             else
@@ -107,7 +107,7 @@ namespace IxbeLix.Runtime.Scripting
                                     Expression.Constant(
                                         EngineExceptionFactory
                                             .ValuesArgumentsForEnumOperationMustBeOfTheSameType($"{binder.Operation}")))),
-                            Restrictions);
+                            Restrictions.Merge(BindingUtils.GetTypeRestriction(arg)));
                 }
             }
 
