@@ -108,7 +108,7 @@ namespace IxbeLix.Runtime.Scripting
 			{
 				return new DynamicMetaObject( BindingUtils.EnsureObjectResult( Expression.Throw( Expression.Constant( EngineExceptionFactory.ValuesFirstArgumentToOrderByMethodMustBeX() ) ) ), Restrictions );
 			}
-			else if ( args.Count() == 2 && args[1].LimitType != typeof( Func<object, object, int> ) && args[1].LimitType != typeof( ScriptFunction ) )
+			else if ( args.Count() == 2 && args[1].LimitType != ( args[0].LimitType == typeof( ScriptFunction ) ? typeof( ScriptFunction ) : typeof( Func<object, object, int> ) ) )
 			{
 				return new DynamicMetaObject( BindingUtils.EnsureObjectResult( Expression.Throw( Expression.Constant( EngineExceptionFactory.ValuesSecondArgumentToOrderByMethodMustBeX() ) ) ), Restrictions );
 			}
