@@ -51,7 +51,8 @@ internal class ScriptGetIndexBinder : GetIndexBinder
             return new DynamicMetaObject(
                 BindingUtils.EnsureObjectResult(
                     Expression.Throw(Expression.New(typeof(NullReferenceException)))),
-                target.Restrictions.Merge(indexes[0].Restrictions)
+                target.Restrictions.Merge(BindingUtils.GetTypeRestriction(target))
+                    .Merge(indexes[0].Restrictions).Merge(BindingUtils.GetTypeRestriction(indexes[0]))
             );
 
         // Restricting both runtime types keeps the cached rule from being reused for other target
@@ -120,7 +121,7 @@ internal class ScriptGetMemberBinder : GetMemberBinder
 
         // Engine types expose only the members listed for UDFs. A name that is not such a property
         // binds to a throw, while other types go to InteropMetaObject.
-        if (target.LimitType.Namespace.StartsWith("IxbeLix", StringComparison.Ordinal))
+        if (target.LimitType.Namespace?.StartsWith("IxbeLix", StringComparison.Ordinal) == true)
         {
             var isProperty = IxbeLix.Shared.TypeUtils.GetAllowedMembersForUdfs(target.LimitType)
                 .Where(mi => mi.Name == Name && mi.MemberType == MemberTypes.Property).Any();
