@@ -289,7 +289,7 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Parser
 			if (stmt == node.Statement)
 				return node;
 
-			return new CatchClauseNode(stmt);
+			return new FinallyClauseNode(stmt);
 		}
 
 		protected AbstractSyntaxTreeVisitor()
