@@ -321,11 +321,11 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Parser
                             objectInfo.ReflectedType = type;
 
                             // (var p3 = { Id: 7, Name: 'Dow', IsDJI: true }) -> (var p3: { ~System.Int Id; ~System.String Name; ~System.Boolean IsDJI; })
-                            if (type == typeof(ScriptObject))
+                            if (type == typeof(ScriptObject) && rhs is ObjectLiteralExpressionNode)
                             {
-                                // This direct cast assumes ScriptObject came from an object
-                                // literal; InferType also returns ScriptObject for "this", which
-                                // would throw here.
+                                // This direct cast relies on the check above admitting only object
+                                // literals; InferType also returns ScriptObject for "this", which
+                                // is skipped here.
                                 var obj = (ObjectLiteralExpressionNode)rhs;
                                 var properties = new List<RuntimeReflection.RSPropertyInfo>();
                                 foreach (string key in obj.InitVars.Keys)
