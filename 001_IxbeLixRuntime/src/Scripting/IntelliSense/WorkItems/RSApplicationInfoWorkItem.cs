@@ -123,8 +123,8 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
         }
 
         /// <summary>
-        /// A function added after the scan gets a compilation unit but only a Renamed handler, not
-        /// the return-type or argument handlers the scan attaches.
+        /// A function added after the scan gets a compilation unit and the same Renamed,
+        /// return-type and argument handlers the scan attaches.
         /// </summary>
         private void udfLibrary_udfAdded(object sender, RuleRepositoryDefChangeEventArgs e)
         {
@@ -133,6 +133,12 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.WorkItems
             // cast to UdfDef and may be null if the def is another type.
             CompilationUnit cu = CodeProvider.AddCompilationUnit(_rsApplicationInfo.GetLibraryInfo(udfCollection.Parent.Guid), e.Def.ThisRuleApp, e.Def as UdfDef);
             e.Def.Renamed += udf_Renamed;
+            UdfDef addedUdf = e.Def as UdfDef;
+            if (addedUdf != null)
+            {
+                addedUdf.ReturnTypeInfoChanged += udf_ReturnTypeInfoChanged;
+                addedUdf.FunctionArgumentsChanged += udf_FunctionArgumentsChanged;
+            }
             CodeProvider.AddGlobalContexts(cu);
             CodeProvider.RegisterCompilationUnit(cu);
         }
