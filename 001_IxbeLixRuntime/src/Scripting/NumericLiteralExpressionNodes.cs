@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using IxbeLix.Runtime.Engine.Compiler;
@@ -50,13 +51,13 @@ namespace IxbeLix.Runtime.Scripting
             }
 
             decimal decVal;
-            if (Decimal.TryParse(_val, out decVal))
+            if (Decimal.TryParse(_val, NumberStyles.Number, CultureInfo.InvariantCulture, out decVal))
             {
                 return Expression.Constant(decVal, typeof(object));
             }
 
             // This is reached only when the text is neither a valid long nor a valid decimal under
-            // current-culture parsing.
+            // invariant-culture parsing.
             throw new NotSupportedException(RuntimeErrorMessageFactory.ExpressionCannotParseValueForDecimalNode().ErrorMessage);
         }
 
