@@ -92,9 +92,9 @@ namespace IxbeLix.Runtime.Scripting
 			: base(RuntimeErrorMessageFactory.ScriptRuntimeExceptionPassthru(value is string ? value.ToString() : string.Empty), scriptInfo.SourceLocation)
         {
             Value = value;
-			// Holds the live call-stack collection, not a copy, so ScriptStackTrace reflects the
-			// stack when it is read.
-			_stackTrace = scriptInfo.CallStack;
+			// Holds a copy of the call-stack collection, so ScriptStackTrace reflects the
+			// stack when the exception was created.
+			_stackTrace = new List<string>(scriptInfo.CallStack);
         }
 
 		public ScriptRuntimeException(Exception inner, RuntimeScriptInformation scriptInfo)
@@ -102,7 +102,7 @@ namespace IxbeLix.Runtime.Scripting
         {
             // Value is the wrapper's message text, not the inner exception.
             Value = Message;
-			_stackTrace = scriptInfo.CallStack;
+			_stackTrace = new List<string>(scriptInfo.CallStack);
         }
 
         public object Value { get; protected set; }
