@@ -63,8 +63,8 @@ namespace IxbeLix.Runtime.Scripting
             // The check uses the runtime type of the key, so a null or non-string key throws. Only
             // a string key can name a member.
             if (args[0].LimitType != typeof(string))
-                return new DynamicMetaObject(BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.ValuesScriptObjectIndexerRequiresASingleStringParameter()))), Restrictions);
-            return new DynamicMetaObject(GetMember(BindingUtils.GetLimitExpression(args[0])), Restrictions);
+                return new DynamicMetaObject(BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.ValuesScriptObjectIndexerRequiresASingleStringParameter()))), Restrictions.Merge(GetKeyRestrictions(args[0])));
+            return new DynamicMetaObject(GetMember(BindingUtils.GetLimitExpression(args[0])), Restrictions.Merge(GetKeyRestrictions(args[0])));
         }
         public override DynamicMetaObject BindSetMember(SetMemberBinder binder, DynamicMetaObject value)
         {
@@ -86,8 +86,14 @@ namespace IxbeLix.Runtime.Scripting
             if (args.Count() != 1)
                 return new DynamicMetaObject(BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.ValuesScriptObjectIndexerRequiresASingleStringParameter()))), Restrictions);
             if (args[0].LimitType != typeof(string))
-                return new DynamicMetaObject(BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.ValuesScriptObjectIndexerRequiresASingleStringParameter()))), Restrictions);
-            return new DynamicMetaObject(SetMember(BindingUtils.GetLimitExpression(args[0]), value.Expression), Restrictions);
+                return new DynamicMetaObject(BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.ValuesScriptObjectIndexerRequiresASingleStringParameter()))), Restrictions.Merge(GetKeyRestrictions(args[0])));
+            return new DynamicMetaObject(SetMember(BindingUtils.GetLimitExpression(args[0]), value.Expression), Restrictions.Merge(GetKeyRestrictions(args[0])));
+        }
+        private static BindingRestrictions GetKeyRestrictions(DynamicMetaObject key)
+        {
+            if (key.HasValue && key.Value == null)
+                return key.Restrictions.Merge(BindingRestrictions.GetInstanceRestriction(key.Expression, null));
+            return key.Restrictions.Merge(BindingRestrictions.GetTypeRestriction(key.Expression, key.LimitType));
         }
         private Expression GetMember(Expression memberNameExpr)
         {
