@@ -40,7 +40,7 @@ namespace IxbeLix.Runtime.Scripting
         public override void _ToTScript(Buffer buffer, TScriptWriterContext context)
         {
             // The value is always written in double quotes, whichever quote the source used.
-            buffer.Append(string.Format("\"{0}\"", _value));
+            buffer.Append(string.Format("\"{0}\"", _value.Replace("\\", "\\\\").Replace("\"", "\\\"")));
         }
     }
 }
