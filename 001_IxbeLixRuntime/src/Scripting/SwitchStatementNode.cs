@@ -125,7 +125,11 @@ namespace IxbeLix.Runtime.Scripting
 			{
 				// The default block runs unconditionally after the cases, so only a break inside a
 				// matched case skips it.
-				exprs.Add( Expression.Block( _defaultClause.Statements.Select( s => s.GetExpression( compiler ) ) ) );
+				var defaultStmts = _defaultClause.Statements.Select( s => s.GetExpression( compiler ) ).ToList();
+				if( defaultStmts.Count > 0 )
+				{
+					exprs.Add( Expression.Block( defaultStmts ) );
+				}
 			}
 
 			exprs.Add( Expression.Label( flowCtx.BreakLabel ) );
