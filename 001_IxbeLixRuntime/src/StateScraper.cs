@@ -30,6 +30,12 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		private Dictionary<object, StateContainer> _readContainers;
 
+		/// <summary>
+		/// Maps each engine container already written back to its target object, so a shared or
+		/// cyclic container graph yields one target object per container and the walk ends.
+		/// </summary>
+		private Dictionary<StateContainer, object> _writtenContainers;
+
 		#endregion Declarations
 
 		#region CTOR
@@ -69,6 +75,7 @@ namespace IxbeLix.Runtime
 				throw IntegrationExceptionFactory.SDKStateScraperValuesAlreadyExtractedFromContainer();
 			}
 			_readContainers = new Dictionary<object, StateContainer>();
+			_writtenContainers = new Dictionary<StateContainer, object> { { _container, state } };
 			var boundValue = _stateSettings.GetBoundValue(state, _container.ContainerInfo);
 			WalkContainerForWriteback(_container, boundValue);
 		}
@@ -103,6 +110,12 @@ namespace IxbeLix.Runtime
 		{
 			if (sourceValue != null)
 			{
+				object written;
+				if (_writtenContainers.TryGetValue((StateContainer)sourceValue, out written))
+				{
+					target.SetValue(fieldInfo.Name, written, _scope.Engine);
+					return;
+				}
 				// An existing target object is reused and updated in place; a new default object
 				// is made only when the target field is null.
 				var boundValue = target.GetValue(fieldInfo.Name, _scope.Engine);
@@ -111,6 +124,7 @@ namespace IxbeLix.Runtime
 					boundValue = target.GetDefaultValueForField((IFieldInfo)fieldInfo);
 					target.SetValue(fieldInfo.Name, boundValue, _scope.Engine);
 				}
+				_writtenContainers[(StateContainer)sourceValue] = boundValue;
 				boundValue = _stateSettings.GetBoundValue(boundValue, ((StateContainer)sourceValue).ContainerInfo);
 				WalkContainerForWriteback((StateContainer)sourceValue, (IBoundValue)boundValue);
 			}
@@ -141,8 +155,15 @@ namespace IxbeLix.Runtime
 
 			foreach (var member in sourceCollection.GetMembers().Select(memberContainer => memberContainer.MemberValue))
 			{
+				object written;
+				if (_writtenContainers.TryGetValue(member, out written))
+				{
+					target.AddCollectionMember(written);
+					continue;
+				}
 				var memberContainerTarget = target.GetDefaultValueForMember(member.ContainerInfo);
 				var boundMember = _stateSettings.GetBoundValue(memberContainerTarget, member.ContainerInfo);
+				_writtenContainers[member] = memberContainerTarget;
 				// The member is added before its fields are filled, so the collection holds the
 				// same object that the walk then populates.
 				target.AddCollectionMember(memberContainerTarget);
