@@ -280,7 +280,7 @@ namespace IxbeLix.Runtime.Tracing.Writers
 					// Frames come in depth-first pre-order, so every open Frame element that is
 					// not this frame's parent can be closed. For root 1, child 2 and grandchild 3,
 					// then frame 4 under 1, reaching 4 pops 3 and 2 and closes two Frame elements.
-					while (parentStack.Count > 0 && parentStack.Peek() != frame.ParentFrameId)
+					while (frameElementCount > 0 && parentStack.Peek() != frame.ParentFrameId)
 					{
 						writer.WriteEndElement();
 						frameElementCount--;
@@ -425,7 +425,7 @@ namespace IxbeLix.Runtime.Tracing.Writers
 				startIndex = 1;
 
 			if (startIndex > _events.Count)
-				startIndex = _events.Count;
+				startIndex = Math.Max(_events.Count, 1);
 
 			if (length < 1)
 				length = 1;
@@ -459,6 +459,9 @@ namespace IxbeLix.Runtime.Tracing.Writers
 			var wildcardPattern = filterPattern.Contains('*') ? filterPattern : string.Format("*{0}*", filterPattern);
 			var filtered = _events.Where(traceEvent => EventMatchesWildcardFilter(traceEvent, wildcardPattern)).ToArray();
 
+			if (startIndex > filtered.Length)
+				return new TraceEvent[0];
+
 			if (startIndex + length - 1 > filtered.Length)
 				length = filtered.Length - startIndex + 1;
 
@@ -481,6 +484,9 @@ namespace IxbeLix.Runtime.Tracing.Writers
 				startIndex = _events.Count;
 
 			var filtered = _events.Where(traceEvent => traceEvent.SourceDefId == sourceDefId).ToArray();
+
+			if (startIndex > filtered.Length)
+				return new TraceEvent[0];
 
 			if (startIndex + length - 1 > filtered.Length)
 				length = filtered.Length - startIndex + 1;
