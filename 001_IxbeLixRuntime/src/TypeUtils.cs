@@ -317,17 +317,24 @@ namespace IxbeLix.Runtime
 		public static void InvokeWithRegisteredAssemblyHandler(Action action)
 		{
 			int entanceCount = 0;
-			// The handler answers the first resolve request and returns null for the next one,
-			// resetting the counter; this stops GetAssembly from re-entering the handler without
+			// The handler returns null for a resolve request raised while it is already resolving;
+			// this stops GetAssembly from re-entering the handler without
 			// end if loading raises AssemblyResolve again.
 			ResolveEventHandler handler = (sender, args) =>
 			{
-				if (entanceCount++ > 0)
+				if (entanceCount > 0)
 				{
-					entanceCount = 0;
 					return null;
 				}
-				return GetAssembly(GetSimpleAssemblyName(args.Name));
+				entanceCount++;
+				try
+				{
+					return GetAssembly(GetSimpleAssemblyName(args.Name));
+				}
+				finally
+				{
+					entanceCount--;
+				}
 			};
 			AppDomain.CurrentDomain.AssemblyResolve += handler;
 			try
