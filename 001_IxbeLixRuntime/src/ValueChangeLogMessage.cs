@@ -124,6 +124,8 @@ namespace IxbeLix.Runtime
             writer.WriteStartElement("ValueChangeLogMessage", NamespaceUris.Schema);
             writer.WriteAttributeString("elementId", _elementId);
             writer.WriteAttributeString("changeType", _changeType.ToString());
+            writer.WriteAttributeString("infoId", XmlConvert.ToString(InfoId));
+            writer.WriteAttributeString("containerId", XmlConvert.ToString(ContainerId));
             // The dataType attribute is written only for strings; its absence reads back as
             // Object.
             if (_dataType == DataType.String)
