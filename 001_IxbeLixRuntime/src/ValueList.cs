@@ -124,7 +124,7 @@ namespace IxbeLix.Runtime
 		public bool IsValueOnly
 		{
 			// An empty list counts as value-only.
-			get { return _items.All(item => string.IsNullOrWhiteSpace(item.DisplayText)); }
+			get { return _items.All(item => item.DisplayText == item.Value); }
 		}
 		#endregion
 
