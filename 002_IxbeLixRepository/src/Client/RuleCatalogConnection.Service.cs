@@ -3020,9 +3020,11 @@ namespace IxbeLix.Repository.Client {
 				RuleAppRef appRef = null;
 
 				TrackEvent(EventType.GetInfo, _ => appRef = _proxy.GetRuleAppRef(ruleAppGuid, label, publicRevision));
+				if(appRef == null) {
+					return null;
+				}
 				
-				// An inactive app is turned into an exception, not returned. A null reply throws
-				// NullReferenceException here.
+				// An inactive app is turned into an exception, not returned.
 				if(!appRef.IsActive) {
 					const string message = "This RuleApplication is not active in the catalog.";
 					throw new RepositoryServiceException(message);
@@ -3041,6 +3043,9 @@ namespace IxbeLix.Repository.Client {
 				RuleAppRef appRef = null;
 
 				TrackEvent(EventType.GetInfo, _ => appRef = _proxy.GetRuleAppRef(ruleAppName, label, publicRevision));
+				if(appRef == null) {
+					return null;
+				}
 				
 				if(!appRef.IsActive) {
 					const string message = "This RuleApplication is not active in the catalog.";
