@@ -755,10 +755,13 @@ namespace IxbeLix.Repository.Client
         {
             try
             {
-                // When the rule app itself is in the collection, nothing is checked out.
-                if (!defsToCheckOut.Contains(ruleapp))
+                // When the rule app itself is in the collection, the other defs are checked out first and the container afterwards.
+                var defs = new List<RuleRepositoryDefBase>(defsToCheckOut);
+                bool includesRuleApp = defs.Remove(ruleapp);
+                CheckOutDefs(ruleapp, defs, comments);
+                if (includesRuleApp)
                 {
-                    CheckOutDefs(ruleapp, defsToCheckOut, comments);
+                    CheckOutRuleApplication(ruleapp, false, comments);
                 }
             }
             catch (RuleException)
