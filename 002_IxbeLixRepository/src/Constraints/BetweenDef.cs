@@ -52,15 +52,15 @@ namespace IxbeLix.Repository.Constraints
 
             var otherDef = (BetweenDef)editedDef;
 
-            // Both values are objects, so != compares references, not text; two equal strings held
-            // in separate instances still count as a change.
-            if (FirstValue != otherDef.FirstValue)
+            // Both values are objects, so they are compared with object.Equals to compare text rather
+            // than references.
+            if (!object.Equals(FirstValue, otherDef.FirstValue))
             {
                 foundDifference = true;
                 AddStandardChangeMessage(messages, "first value", GetDisplayMessage(FirstValue), GetDisplayMessage(otherDef.FirstValue));
             }
 
-            if (SecondValue != otherDef.SecondValue)
+            if (!object.Equals(SecondValue, otherDef.SecondValue))
             {
                 foundDifference = true;
                 AddStandardChangeMessage(messages, "second value", GetDisplayMessage(SecondValue), GetDisplayMessage(otherDef.SecondValue));
