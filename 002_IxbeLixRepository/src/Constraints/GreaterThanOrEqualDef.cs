@@ -48,8 +48,8 @@ namespace IxbeLix.Repository.Constraints
 
             var otherDef = (GreaterThanOrEqualDef)editedDef;
 
-            // Reference comparison; equal text in separate instances counts as a difference.
-            if (this.GreaterThanOrEqualValue != otherDef.GreaterThanOrEqualValue)
+            // Value comparison; equal text in separate instances counts as the same.
+            if (!object.Equals(this.GreaterThanOrEqualValue, otherDef.GreaterThanOrEqualValue))
             {
                 foundDifference = true;
                 AddStandardChangeMessage(messages, "value", GetDisplayMessage(GreaterThanOrEqualValue), GetDisplayMessage(otherDef.GreaterThanOrEqualValue));
