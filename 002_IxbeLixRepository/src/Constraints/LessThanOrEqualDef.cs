@@ -49,8 +49,8 @@ namespace IxbeLix.Repository.Constraints
 
             var otherDef = (LessThanOrEqualDef)editedDef;
 
-            // Reference comparison; equal text held in separate instances is reported as a change.
-            if (this.LessThanOrEqualValue != otherDef.LessThanOrEqualValue)
+            // Value comparison; equal text held in separate instances is not reported as a change.
+            if (!Object.Equals(this.LessThanOrEqualValue, otherDef.LessThanOrEqualValue))
             {
                 foundDifference = true;
 
