@@ -293,9 +293,8 @@ namespace IxbeLix.Repository.Data
         }
 
         /// <summary>
-        /// Only non-Input parameters are collected, in command order. Collecting stops after the
-        /// first ReturnValue or InputOutput parameter, so any output parameters after it are not
-        /// read.
+        /// Only non-Input parameters are collected, in command order. Every ReturnValue,
+        /// InputOutput and Output parameter is read.
         /// </summary>
         private static void GetOutParameterValues(AnyDbCommand cmd, List<object> outputParams)
         {
@@ -305,9 +304,9 @@ namespace IxbeLix.Repository.Data
                 {
                     outputParams.Add(p);
                     if (p.Direction == ParameterDirection.ReturnValue)
-                        break;
+                        continue;
                     if (p.Direction == ParameterDirection.InputOutput)
-                        return;
+                        continue;
                 }
             }
         }
@@ -377,7 +376,7 @@ namespace IxbeLix.Repository.Data
             if (tableToUse == null)
                 throw new RuleException("Table name '" + tableName + "' not found.");
 			
-            DataElementDef overrideDede = dataElementOverrides[tableToUse.Name];
+            DataElementDef overrideDede = dataElementOverrides != null ? dataElementOverrides[tableToUse.Name] : null;
             if (overrideDede != null)
             {
                 if (!(overrideDede is TableDef))
@@ -803,9 +802,9 @@ namespace IxbeLix.Repository.Data
 
         private static string ReplaceVarInstancesOnly(string origString, string find, string replaceWith)
         {
-            // This matches find only where it is not touching another lowercase letter, digit or
+            // This matches find, in any case, only where it is not touching another letter, digit or
             // underscore. In "x=@id and y=@idx", only the first "@id" is replaced.
-            Regex wrdExpressionToFind = new Regex(@"([^a-z0-9_]|^)(" + find + @")([^a-z0-9_]|$)", RegexOptions.None);
+            Regex wrdExpressionToFind = new Regex(@"([^a-z0-9_]|^)(" + find + @")([^a-z0-9_]|$)", RegexOptions.IgnoreCase);
             StringBuilder sb = new StringBuilder();
             Match m = wrdExpressionToFind.Match(origString);
             int appendEnd = 0;
