@@ -56,12 +56,12 @@ namespace IxbeLix.Repository.Decisions
 		{
 			// HasFlag means a field flagged both Input and Output appears in both Inputs() and
 			// Outputs().
-			return _fields.Where(fld => fld.DecisionFieldType.HasFlag(DecisionFieldType.Input));
+			return Fields.Where(fld => fld.DecisionFieldType.HasFlag(DecisionFieldType.Input));
 		}
 
 		internal IEnumerable<DecisionFieldDef> Outputs()
 		{
-			return _fields.Where(fld => fld.DecisionFieldType.HasFlag(DecisionFieldType.Output));
+			return Fields.Where(fld => fld.DecisionFieldType.HasFlag(DecisionFieldType.Output));
 		}
 
 		#endregion
