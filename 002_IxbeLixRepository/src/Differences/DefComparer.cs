@@ -115,6 +115,7 @@ namespace IxbeLix.Repository.Differences
 		private void CollectItemsToCompare(out List<RuleRepositoryDefBase> compareItems, out ConcurrentDictionary<Guid, CompareDefPair> matchedDefs)
 		{
 			// Build a cache of GUIDs so that "look-up" defs don't need to be found by walking the tree.
+			_defLookup.Clear();
 			foreach (RuleRepositoryDefBase def in _ruleApplicationDef.AsEnumerable())
 			{
 				// Duplicate GUIDs would make the pairing ambiguous, so the whole comparison fails
