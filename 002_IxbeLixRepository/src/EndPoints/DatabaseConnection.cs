@@ -84,6 +84,8 @@ namespace IxbeLix.Repository.EndPoints {
 				// The connection is taken from the transaction, so ConnectionString reads through
 				// it.
 				_dbConnection = _dbTransaction.Connection;
+				if(_dbConnection != null)
+					_dbConnectionTypeName = GetFqNameFromType(_dbConnection.GetType());
 				_dbConnectionPassedToCtor = true;
 			}
 		}
@@ -100,7 +102,7 @@ namespace IxbeLix.Repository.EndPoints {
         private string GetFqNameFromType(Type type)
         {
             // Produces "Namespace.Type, Assembly" with a space after the comma. dbTypeImpl
-            // compares against forms without the space, so names built here map to Other there.
+            // removes that space before comparing, so names built here are recognised there.
             return type.FullName + ", " + type.GetTypeInfo().Assembly.GetName().Name;
         }
         #endregion
@@ -424,7 +426,7 @@ namespace IxbeLix.Repository.EndPoints {
 
 		private AnyDbType dbTypeImpl {
 			get {
-				switch(this.DbConnectionTypeName) {
+				switch(this.DbConnectionTypeName == null ? null : this.DbConnectionTypeName.Replace(", ", ",")) {
 				case "System.Data.OleDb.OleDbConnection,System.Data":
 					return AnyDbType.OleDb;
 
