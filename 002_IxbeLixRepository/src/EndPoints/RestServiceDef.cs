@@ -56,7 +56,7 @@ public sealed class RestServiceDef : EndPointDef, IRestServiceDef
     {
         RestServiceDef editedEndPointDef = (RestServiceDef) editedDef;
 
-        // AllowUntrustedCertificates is not compared here, so changing only that flag reports no
+        // AllowUntrustedCertificates is compared as well, so changing only that flag reports a
         // difference.
         bool modified = false;
 
@@ -100,6 +100,12 @@ public sealed class RestServiceDef : EndPointDef, IRestServiceDef
         if (editedEndPointDef.X509CertificatePassword != this.X509CertificatePassword)
         {
             this.AddStandardChangeMessage(messages, "certificate password", this.X509CertificatePassword, editedEndPointDef.X509CertificatePassword);
+            modified = true;
+        }
+
+        if (editedEndPointDef.AllowUntrustedCertificates != this.AllowUntrustedCertificates)
+        {
+            this.AddStandardChangeMessage(messages, "allow untrusted certificates", this.AllowUntrustedCertificates.ToString(), editedEndPointDef.AllowUntrustedCertificates.ToString());
             modified = true;
         }
 
