@@ -618,8 +618,10 @@ namespace IxbeLix.Repository.Expressions
             _memberNames[index] = new CleanedSpan(newArgName)
               .ReplaceLeadingTrailingCleanedSpans(arg.CleanedLeadingSpan, arg.CleanedTrailingSpan);
           }
-          // The new node's Parent is not set here, unlike ReplaceChild.
+          // The old node is detached and the new node attached as a child of this list, as in ReplaceChild.
+          _members[index].Parent = null;
           _members[index] = newNode;
+          _members[index].Parent = this;
           return true;
         }
       }
