@@ -240,7 +240,7 @@ namespace IxbeLix.Repository.Expressions
 
     public int CompareTo(CleanedSpan other, StringComparison comparisonType)
     {
-      return String.Compare(_source, _cleanedStartIndex, other.Source, other.CleanedStartIndex, CleanedLength, comparisonType);
+      return String.Compare(CleanedValue, other.CleanedValue, comparisonType);
     }
 
     public int IndexOf(char character)
