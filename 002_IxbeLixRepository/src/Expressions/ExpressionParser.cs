@@ -412,7 +412,7 @@ namespace IxbeLix.Repository.Expressions
 							int parenLoc;
 							TryParse_RightParen(sRight, sRight.StartIndex, out parenLoc);
 
-							CleanedSpan functionArgSuspect = sRight.Substring(sRight.CleanedStartIndex, sRight.CleanedLength, sRight.StartIndex + 1, parenLoc - 1);
+							CleanedSpan functionArgSuspect = sRight.Substring(sRight.StartIndex + 1, parenLoc - sRight.StartIndex - 1, sRight.StartIndex + 1, parenLoc - 1);
 							CleanedSpan[] functionArgs;
 							TryParse_FunctionParms(expression, functionArgSuspect, out functionArgs);
 
