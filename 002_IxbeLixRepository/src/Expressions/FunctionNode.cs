@@ -331,9 +331,8 @@ namespace IxbeLix.Repository.Expressions
     /// </returns>
     public override int GetHashCode()
     {
-      // Uses only the name; equal nodes differing in name case hash alike only if the ordinal name
-      // hash agrees, which differs from the case-insensitive equality.
-      return Name.GetHashCode();
+      // Uses only the name, hashed ignoring case under the current culture to agree with equality.
+      return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Name);
     }
 
     /// <summary>
@@ -400,8 +399,8 @@ namespace IxbeLix.Repository.Expressions
         return false;
       }
 
-      // The context must be the same instance, and arguments must be equal by member identity.
-      if (!ReferenceEquals(node1.Context, node2.Context))
+      // The contexts must compare equal, and arguments must be equal by member identity.
+      if (ExpressionNode.Compare(node1.Context, node2.Context) != 0)
       {
         return false;
       }
