@@ -27,7 +27,7 @@ namespace IxbeLix.Repository.Expressions
     /// </param>
     public LiteralDate(DateTime date) : this(date, GetText(date))
     {
-      _date = date;
+      _date = date.Date;
     }
 
     internal LiteralDate(DateTime dateTime, CleanedSpan source) : base(source)
@@ -100,9 +100,8 @@ namespace IxbeLix.Repository.Expressions
           return _date.ToString(cultureInfo.DateTimeFormat.ShortDatePattern, cultureInfo);
 
         default:
-          // Other kinds append the kind marker; this call passes no culture, so the current
-          // culture formats it.
-          return _date.ToString(cultureInfo.DateTimeFormat.ShortDatePattern + 'K');
+          // Other kinds append the kind marker; the requested culture formats it.
+          return _date.ToString(cultureInfo.DateTimeFormat.ShortDatePattern + 'K', cultureInfo);
       }
     }
 
