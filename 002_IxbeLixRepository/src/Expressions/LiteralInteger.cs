@@ -27,9 +27,9 @@ namespace IxbeLix.Repository.Expressions
 
 		static CleanedSpan GetText(long value)
 		{
-			// Integers have no group separators in this format, so the current culture affects at
-			// most the negative sign.
-			return new CleanedSpan(value.ToString());
+			// Integers have no group separators in this format, and the invariant culture keeps
+			// the negative sign as ASCII.
+			return new CleanedSpan(value.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public override DataType DataType
