@@ -324,9 +324,10 @@ namespace IxbeLix.Repository.Expressions
 		[System.Reflection.Obfuscation]
 		public override int GetHashCode()
 		{
-			// The leading node is left out of the hash, matching CheckNonNullEquality, which also
-			// ignores it.
+			// The leading node is part of the hash, matching CheckNonNullEquality, which also
+			// compares it.
 			int hash = _operationType.GetHashCode();
+			if (_leadingNode != null) hash ^= _leadingNode.GetHashCode();
 			for (int i = 0; i < _fragments.Count; i++)
 				hash ^= _fragments[i].GetHashCode();
 			return hash;
@@ -355,12 +356,12 @@ namespace IxbeLix.Repository.Expressions
 		}
 
 		/// <summary>
-		/// Equality looks at the operation type and the fragments only; groups that differ only in
-		/// the leading node are equal.
+		/// Equality looks at the operation type, the leading node and the fragments.
 		/// </summary>
 		static bool CheckNonNullEquality(OperationGroupNode node1, OperationGroupNode node2)
 		{
 			if (node1.OperationType != node2.OperationType) return false;
+			if (!object.Equals(node1.LeadingNode, node2.LeadingNode)) return false;
 
 			OperationFragmentNode[] fragments1 = node1.Fragments;
 			OperationFragmentNode[] fragments2 = node2.Fragments;
