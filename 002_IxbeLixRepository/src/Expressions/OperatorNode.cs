@@ -61,9 +61,8 @@ namespace IxbeLix.Repository.Expressions
     [XmlAttribute]
     public String Syntax
     {
-      // Cached on first read; ToLower here follows the current culture, unlike the unary node,
-      // which lowers with the invariant culture.
-      get { return _syntax ?? (_syntax = _opSource.CleanedValue.ToLower()); }
+      // Cached on first read; lowered with the invariant culture, as the unary node does.
+      get { return _syntax ?? (_syntax = _opSource.CleanedValue.ToLowerInvariant()); }
     }
 
     /// <summary>
