@@ -853,7 +853,7 @@ namespace IxbeLix.Repository
 					}
 					else
 					{
-						_customXmlName = null;
+						_customXmlName = value;
 					}
 					OnPropertyChanged("CustomXmlName");
 				}
