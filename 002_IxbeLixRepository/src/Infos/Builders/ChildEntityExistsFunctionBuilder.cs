@@ -116,7 +116,7 @@ namespace IxbeLix.Repository.Infos.Builders
 
                         // The target is reached directly and there is no filter, so a non-null
                         // field already proves existence; the filter tree is not needed.
-                        if (!hasFilter && isTargetContainer)
+                        if (!hasFilter && isTargetContainer && !field.IsComplexField)
                         {
                             evalInfo = evalInfo == null ? checker : engine.BuildEvalToOrOperator(evalInfo, checker);
                         }
@@ -145,6 +145,7 @@ namespace IxbeLix.Repository.Infos.Builders
             }
             // Popped only on the normal path, so a sibling branch may visit the same container
             // again; an exception leaves the stack unbalanced.
+            isTargetContainer = false;
             containerRecursionStack.Pop();
             return evalInfo != null;
         }
