@@ -56,9 +56,10 @@ namespace IxbeLix.Repository.Infos.Builders
 				ci = evalToTarget.ResultContext.ToValueInfo().ParentContainer;
 			}
 
-			// The helper reads members of ci without a null check, so the null case above does not
-			// reach the build error below.
-			ci = GetEntityIdFunctionBuilder.EnsureSchemaReferenceCanGetToAnAuthoredEntityContainer(engine, ci);
+			// The helper reads members of ci without a null check, so it is only called when ci is set
+			// and the null case above reaches the build error below.
+			if (ci != null)
+				ci = GetEntityIdFunctionBuilder.EnsureSchemaReferenceCanGetToAnAuthoredEntityContainer(engine, ci);
 			if (ci != null)
 			{
 				// The entity name is fixed at build time and emitted as a string literal, so no
