@@ -47,7 +47,7 @@ namespace IxbeLix.Repository.Infos.Builders
 			engine.EnsureEvalTypesSupportEqualityComparison(comparisonArguments);
 			result.FunctionSyntax = "IfCase";
 			result.FunctionId = IfCaseFunctionBuilder.FunctionId;
-			result.ResultDataType = engine.DataTypes.String;
+			result.ResultDataType = result.Arguments[result.Arguments.Count - 1].ResultDataType;
 			return result;
 		}
 	}
