@@ -127,8 +127,8 @@ namespace IxbeLix.Repository.Infos.Builders
 				new Dictionary<string, RuleRepositoryDefBase>(), "Classification", activeNames))
 				return;
 
-			// Every def in the collection is walked here, not only the active ones checked above.
-			foreach (ClassificationDef def in classificationDefCollection)
+			// Only the active defs checked above are walked here.
+			foreach (ClassificationDef def in activeClassifications)
 			{
 				BuildErrorMessage errorMessage;
 				if (!def.SupportsPlatform(_buildEngine.Platform, out errorMessage))
