@@ -174,7 +174,7 @@ namespace IxbeLix.Repository.Infos
     public RuleSetInfo ApplyDefaultsRuleSetInfo { get { return (RuleSetInfo)Values.GetChildLogicFor(this, LogicGroupKeys.ApplyDefaults).FirstOrDefault(); } }
     IRuleSetInfo IContainerInfo.ApplyDefaultsRuleSetInfo { get { if (!_defaultsRuleSetInitialized) { _defaultsRuleSet = ApplyDefaultsRuleSetInfo; _defaultsRuleSetInitialized = true; } return _defaultsRuleSet; } }
     IFieldInfo IContainerInfo.GetField(string name) { return ((IContainerInfo)this).GetField(name, false); }
-    IFieldInfo IContainerInfo.GetField(string name, bool caseInsensitive) { return Values.NonSystemFields.FirstOrDefault(item => String.Compare(item.Name, name, StringComparison.CurrentCultureIgnoreCase) == 0); }
+    IFieldInfo IContainerInfo.GetField(string name, bool caseInsensitive) { return Values.NonSystemFields.FirstOrDefault(item => String.Compare(item.Name, name, caseInsensitive ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture) == 0); }
     IInfoCollection<IFieldInfo> IContainerInfo.Fields { get { return Values.ReadOnly.Fields; } }
     IInfoCollection<IFieldInfo> IContainerInfo.NonSystemFields { get { return Values.ReadOnly.NonSystemFields; } }
 
