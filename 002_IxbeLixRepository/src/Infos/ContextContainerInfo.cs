@@ -112,9 +112,8 @@ namespace IxbeLix.Repository.Infos
 			if (this.ContextParentContainerFieldInfo != null && this.ContextParentContainerFieldInfo.DataType.IsContainer
 				&& this.ContextParentContainerFieldInfo.DataType.ToContainerInfo().TryGetPathToAuthoredEntity(checkList, out path))
 			{
-				// Appends ParentContainerFieldInfo, not ContextParentContainerFieldInfo, which was
-				// the field tested above.
-				path.AppendContext(this.ParentContainerFieldInfo);
+				// Appends ContextParentContainerFieldInfo, the field tested above.
+				path.AppendContext(this.ContextParentContainerFieldInfo);
 				return true;
 			}
 			path = null;
