@@ -102,13 +102,13 @@ namespace IxbeLix.Repository.Infos
             else
             {
                 // Sequential: each condition consumes sequence numbers in order. The fallback
-                // starts at the value after the last condition, but its return value is discarded,
-                // so the numbers it takes are not added to the result.
+                // starts at the value after the last condition, and the numbers it takes are
+                // added to the result.
                 foreach (ExclusiveRuleConditionInfo conditionInfo in Conditions)
                 {
                     nextNextSequence = conditionInfo.SetLogicIntraRingSequence(nextNextSequence);
                 }
-                OtherwiseLogic?.SetLogicIntraRingSequence(nextNextSequence);
+                nextNextSequence = OtherwiseLogic?.SetLogicIntraRingSequence(nextNextSequence) ?? nextNextSequence;
             }
             return nextNextSequence;
         }
