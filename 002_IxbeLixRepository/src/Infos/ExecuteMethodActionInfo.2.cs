@@ -340,7 +340,7 @@ namespace IxbeLix.Repository.Infos {
                 case Data.ParameterDirection.Input:
                     argValue.InputValueEval = sourceEval;
                     if (argValue.InputValueEval != null) {
-                        EnsureTypeCompatabilityForAssignment(argValue.InputValueEval.ResultDataType, functionParmInfo.ParameterType, expression);
+                        EnsureTypeCompatabilityForAssignment(functionParmInfo.ParameterType, argValue.InputValueEval.ResultDataType, expression);
                     }
                     return;
                 case Data.ParameterDirection.InputOutput:
@@ -484,7 +484,7 @@ namespace IxbeLix.Repository.Infos {
 
         public static void EnsureTypeCompatabilityForAssignment(DataTypeInfo targetDataType, DataTypeInfo sourceValueDataType, string expression) {
             if(targetDataType.IsCollection) {
-                if(!IsSupportedCollectionAssignment(targetDataType.ToCollectionInfo(), sourceValueDataType)) {
+                if(!sourceValueDataType.IsNullOrUnknown && !IsSupportedCollectionAssignment(targetDataType.ToCollectionInfo(), sourceValueDataType)) {
                         throw new BuildException(AuthoringErrorMessages.Factory.UnsupportedAssignmentOfCollectionFromMethodResult(expression));
                 }
             } else if (!targetDataType.SupportsAssignmentFrom(sourceValueDataType) && !targetDataType.IsValueList) {
