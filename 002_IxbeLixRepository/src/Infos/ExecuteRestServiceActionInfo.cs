@@ -273,6 +273,7 @@ namespace IxbeLix.Repository.Infos
 
 				// Every input the operation declares must be given by name; a match is exact and
 				// case-sensitive.
+				if (restOperationInfo != null)
 				foreach (var input in restOperationInfo.Inputs)
 				{
 					if (actionDef.InputValues.FirstOrDefault(x => x.ArgName == input.Name) == null)
