@@ -241,7 +241,7 @@ namespace IxbeLix.Repository.Infos
 
 				// The filter runs before the iterator variable is assigned, so it may not read
 				// that variable.
-				if (MemberFilterEval.GetValuesRead().Any(element => element.InfoId.Equals(variableValueInfo.InfoId)))
+				if (variableValueInfo != null && MemberFilterEval.GetValuesRead().Any(element => element.InfoId.Equals(variableValueInfo.InfoId)))
 				{
 					engine.RecordAuthoringError(this, "Filter", AuthoringErrorMessages.Factory.ForEachIteratorVariableCannotBeReferencedByFilter(FilterExpression));
 				}
