@@ -111,10 +111,10 @@ namespace IxbeLix.Repository.Infos
 
 			int commentStart = ret.IndexOf("//");
 
-			// Removes a trailing comment but leaves any space before it.
+			// Removes a trailing comment and any space before it.
 			if (commentStart != -1)
 			{
-				ret = ret.Substring(0, commentStart);
+				ret = ret.Substring(0, commentStart).Trim();
 			}
 
 			return ret;
