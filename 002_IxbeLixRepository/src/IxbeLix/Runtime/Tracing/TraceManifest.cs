@@ -92,6 +92,10 @@ namespace IxbeLix.Runtime.Tracing
                                 break;
                         }
                     }
+                    else
+                    {
+                        reader.Read();
+                    }
                 }
             }
             return manifest;
