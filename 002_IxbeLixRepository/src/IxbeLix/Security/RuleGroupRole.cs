@@ -88,13 +88,13 @@ namespace IxbeLix.Security
             }
             else
             {
-                // XOR toggles bits, so it is guarded here. Without the guard, clearing a flag that
-                // is not set would turn it on.
+                // Only clear when at least one of the given flags is held.
+                // Clearing a flag that is not set leaves it off.
                 if (HasPermission(permission))
                 {
-                    // With a combined mask that is only partly set, XOR clears the set bits and
-                    // sets the unset ones.
-                    Permissions = Permissions ^ permission;
+                    // AND with the complement clears the set bits and leaves the unset ones
+                    // unset.
+                    Permissions = Permissions & ~permission;
                 }
             }
         }
