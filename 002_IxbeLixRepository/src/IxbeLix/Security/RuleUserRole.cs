@@ -89,8 +89,8 @@ namespace IxbeLix.Security
             {
                 if (HasPermission(permission))
                 {
-                    // XOR toggles bits, so it is guarded. Clearing an unset flag must not set it.
-                    Permissions = Permissions ^ permission;
+                    // AND with the complement clears only the given flags and never sets any.
+                    Permissions = Permissions & ~permission;
                 }
             }
         }
