@@ -62,7 +62,7 @@ namespace IxbeLix.Repository.Lexicon
 				StringBuilder sb = new StringBuilder();
 
 				IFunctionSignaturePart parameter = _parameters[0];
-				sb.Append(parameter.ToLongSignature(escapeTagger));
+				sb.Append(parameter.ToLongSignature(null));
 
 				for(Int32 i = 1; i < _parameters.Length; i++)
 				{
@@ -70,14 +70,14 @@ namespace IxbeLix.Repository.Lexicon
 					sb.Append(" ");
 
 					parameter = _parameters[i];
-					sb.Append(parameter.ToLongSignature(escapeTagger));
+					sb.Append(parameter.ToLongSignature(null));
 				}
 
 				signature = StartDelimiter + sb + EndDelimiter;
 			}
 
-			// The tagger runs on every part and again on the whole list, so each parameter's text
-			// is passed through it twice.
+			// The tagger runs once on the whole list, so each parameter's text
+			// is passed through it once.
 			if(escapeTagger != null)
 				return escapeTagger(signature);
 
