@@ -75,8 +75,8 @@ namespace IxbeLix.Repository.Lexicon
 		#region Constructors
 
 		/// <summary>
-		/// Reserved words are added to _keywords only once the nested ReservedWords class
-		/// initializes, so Keywords may lack them until a reserved-word lookup or Add has run.
+		/// Reserved words are added to _keywords when the nested ReservedWords class initializes,
+		/// which this constructor forces, so Keywords always includes them.
 		/// </summary>
 		static ReservedWordProvider()
 		{
@@ -87,6 +87,8 @@ namespace IxbeLix.Repository.Lexicon
 
 			foreach(RuleFunction ruleFunction in MasterFunctionList.Functions)
 				_keywords.Add(ruleFunction.Name);
+
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ReservedWords).TypeHandle);
 		}
 
 		#endregion
