@@ -103,8 +103,8 @@ namespace IxbeLix.Repository.Regression
 		}
 
 		/// <summary>
-		/// Copies the path, type, expected value and notes; the expected value type and the Guid
-		/// are not copied.
+		/// Copies the path, type, expected value type, expected value and notes; the Guid is not
+		/// copied.
 		/// </summary>
 		internal AssertionDef Clone()
 		{
@@ -112,6 +112,7 @@ namespace IxbeLix.Repository.Regression
 			{
 				TargetElementPath = TargetElementPath,
 				AssertionType = AssertionType,
+				ExpectedValueType = ExpectedValueType,
 				ExpectedValue = ExpectedValue,
 				Notes = Notes
 			};
@@ -271,7 +272,7 @@ namespace IxbeLix.Repository.Regression
 			var value = valueBackup;
 			var modifiedText = false;
 			var result = RuleRepositoryDefBase.GetSyntaxInvariant(ref value, ref modifiedText, FormulaParseFormat.Formula);
-			if (valueBackup != value) this.SetValue<string>(propName, value);
+			if (valueBackup != value) this.SetValue<string>(propName, RemoveDataTypeDelimetersAfterParsing(value, dataType));
 			return RemoveDataTypeDelimetersAfterParsing(result, dataType);
 		}
 
