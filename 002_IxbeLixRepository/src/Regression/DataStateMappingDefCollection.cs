@@ -70,7 +70,7 @@ namespace IxbeLix.Repository.Regression
             DataStateMappingDefCollection clone = new DataStateMappingDefCollection();
             foreach (var member in Items)
             {
-                clone.Items.Add(member.Clone());
+                clone.Add(member.Clone());
             }
             return clone;
         }
