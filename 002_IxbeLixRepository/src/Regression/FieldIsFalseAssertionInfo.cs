@@ -22,7 +22,7 @@ namespace IxbeLix.Repository.Regression
 		private static readonly string[] _args = { "name" };
 
 		public FieldIsFalseAssertionInfo()
-			: base(AssertionType.FieldIsTrue)
+			: base(AssertionType.FieldIsFalse)
 		{
 		}
 
