@@ -123,12 +123,14 @@ namespace IxbeLix.Repository.Regression
 				// SetValue returning false means the value did not change, so handlers are not
 				// attached twice.
 				if (SetValue(nameof(ReferencedDef), value) == false) { return; }
-				// The new target is subscribed before the old one is released, and a null value is
-				// not guarded here.
-				value.PropertyChanged += ReferencedDef_PropertyChanged;
+				// The new target is subscribed before the old one is released; a null value only
+				// releases the old one and keeps the cached id, name and type.
+				if (value != null)
+					value.PropertyChanged += ReferencedDef_PropertyChanged;
 				if (previousReferencedDef != null)
 					previousReferencedDef.PropertyChanged -= ReferencedDef_PropertyChanged;
-				OnReferencedDefChanged();
+				if (value != null)
+					OnReferencedDefChanged();
 			}
 		}
 		public Boolean IsFolderDef => ReferencedDefType == typeof(FolderDef).Name;
