@@ -32,14 +32,14 @@ namespace IxbeLix.Repository.Regression
 			set
 			{
 				// Before the container changes, every referenced def is resolved and given the
-				// collection's current container, so the old value is passed on, not the new one.
+				// new container value.
 				TestSuiteDef testSuiteDef = GetAncestor<TestSuiteDef>();
 				if (testSuiteDef != null)
 				{
 					foreach (ReferenceToDef referenceToDef in this)
 					{
 						IDef referencedDef = referenceToDef.EnsureReferencedDef(testSuiteDef);
-						referencedDef.Container = Container;
+						referencedDef.Container = value;
 					}
 				}
 				base.Container = value;
