@@ -40,6 +40,9 @@ namespace IxbeLix.Repository.Regression
 			else
 				rootEntity = (EntityDef)def;
 
+			if (rootEntity == null)
+				return DataStateSchemaType.Single;
+
 			var rootEntitySchema = GetSchemaEndPoint(rootEntity);
 
 			// check for temporary entities
