@@ -22,6 +22,8 @@ namespace IxbeLix.Repository.Regression
 				// The data states take the new container first, so they share the test's owner.
 				if (this.DataStates != null)
 					this.DataStates.Container = value;
+				if (this.ExpectedDataStates != null)
+					this.ExpectedDataStates.Container = value;
 				base.Container = value;
 			}
 		}
