@@ -334,9 +334,10 @@ namespace IxbeLix.Repository.Regression
 					var test = this.GetTest(folderItem.ReferencedDefId);
 					if (test.Container == null) test.Container = folder;
 					if (test.Parent == null) test.Parent = folder;
-					// Only entities are accepted as a test root here, while data states also
-					// accept rule sets.
-					if (!ruleAppDef.Entities.Contains(test.RootContextName))
+					// Entities and rule sets are both accepted as a test root here, as for data
+					// states.
+					if (!ruleAppDef.Entities.Contains(test.RootContextName)
+						&& !ruleAppDef.RuleSets.Contains(test.RootContextName))
 						invalidTestIds.Add(test.Guid);
 					// A test may be added more than once to the list when several checks fail.
 					if (!test.AreDataStatesValid())
