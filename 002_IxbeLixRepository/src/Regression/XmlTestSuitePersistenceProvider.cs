@@ -116,9 +116,13 @@ namespace IxbeLix.Repository.Regression
                     throw new XmlValidationException(String.Format("XML for '{0}' does not validate against the schema provided.", type.Name), validationErrors.ToArray(), String.Empty);
                 return deserializedObject;
 			}
+			catch (XmlValidationException)
+			{
+				throw;
+			}
 			catch (Exception ex)
 			{
-				// Every failure, including the validation exception above, is rethrown as a
+				// Every other failure is rethrown as a
 				// wrapped exception here.
 				throw XmlSerializationUtility.Get2TopExMessages(String.Format("Error deserializing type '{0}': {1}"
                     , type.Name
