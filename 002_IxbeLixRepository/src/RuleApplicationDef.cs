@@ -1189,7 +1189,7 @@ namespace IxbeLix.Repository
                             {
                                 //Handle casing of file.
                                 //Note: If newly created, it will take on filename casing.
-                                string[] files = Directory.GetFiles(Path.GetDirectoryName(filename), Path.GetFileName(filename), SearchOption.TopDirectoryOnly);
+                                string[] files = Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(filename)), Path.GetFileName(filename), SearchOption.TopDirectoryOnly);
                                 string existingFilename = files.FirstOrDefault();     //Will be null if file is new
                                 if (existingFilename != null)
                                     filename = existingFilename;
@@ -2405,7 +2405,7 @@ namespace IxbeLix.Repository
 			get {
 				// Attributes are also written when decisions exist or a sort order is to be
 				// persisted.
-				return base.AttributesSpecified || _decisions.Count > 0 || VersionGridSortOrderSettings.PersistVersionGridSortOrder;
+				return base.AttributesSpecified || (_decisions != null && _decisions.Count > 0) || VersionGridSortOrderSettings.PersistVersionGridSortOrder;
 			}
 		}
 
