@@ -89,7 +89,7 @@ namespace IxbeLix.Repository.RuleElements
         {
             Collection.FormulaText = collectionName;
             // The handler is hooked to the CalcDef made here; a CalcDef assigned later through
-            // Collection is not subscribed.
+            // Collection is subscribed by its setter.
             Collection.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.WhenCollectionChanged);
         }
 
@@ -126,7 +126,11 @@ namespace IxbeLix.Repository.RuleElements
                 // re-parented every time.
                 if (!ReferenceEquals(_collection, value))
                 {
+                    if (_collection != null)
+                        _collection.PropertyChanged -= this.WhenCollectionChanged;
                     _collection = value;
+                    if (_collection != null)
+                        _collection.PropertyChanged += this.WhenCollectionChanged;
                     OnPropertyChanged("Collection");
                 }
                 if (_collection != null)
