@@ -96,7 +96,7 @@ namespace IxbeLix.Repository.RuleElements
         /// <returns> A boolean of whether or not the differences was found. True or False.</returns>
         protected override bool FindModifiedDifferences(RuleRepositoryDefBase editedDef, Differences.RuleRepositoryDifferenceMessageCollection messages)
         {
-            // The filter and the sort fields are not compared, so changes to them alone are not
+            // The sort fields are not compared, so changes to them alone are not
             // reported.
             bool differenceFound = false;
             CopyCollectionActionDef that = (CopyCollectionActionDef)editedDef;
@@ -109,6 +109,13 @@ namespace IxbeLix.Repository.RuleElements
             {
                 differenceFound = true;
                 AddStandardChangeMessage(messages, "'To' collection", ToCollection.FormulaText, that.ToCollection.FormulaText);
+            }
+            string thisFilter = _copyFromCollectionMemberFilter == null ? string.Empty : _copyFromCollectionMemberFilter.FormulaText;
+            string thatFilter = that._copyFromCollectionMemberFilter == null ? string.Empty : that._copyFromCollectionMemberFilter.FormulaText;
+            if (thisFilter != thatFilter)
+            {
+                differenceFound = true;
+                AddStandardChangeMessage(messages, "member filter", thisFilter, thatFilter);
             }
             if (CopyMode != that.CopyMode)
             {
