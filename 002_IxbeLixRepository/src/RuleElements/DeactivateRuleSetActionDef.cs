@@ -213,9 +213,10 @@ namespace IxbeLix.Repository.RuleElements {
 			// types of a field they could reference a changed field.
 
 			if (e.RefactorType == RuleRefactorType.PruneSyntax) {
-				// The early return skips the version loop, so pruning leaves versions unvisited,
-				// unlike the category action, which still visits them.
+				// Pruning clears the target and still visits the versions, like the category action.
 				this.Target = string.Empty;
+				foreach (RuleElementVersion version in this.Versions)
+					version.HandleRuleRefactor(e);
 				return;
 				}
 
