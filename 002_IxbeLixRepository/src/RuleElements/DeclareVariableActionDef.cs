@@ -310,11 +310,11 @@ namespace IxbeLix.Repository.RuleElements {
 			// Entity rows get keys of the form Entity0, Entity1 and so on, keeping every key
 			// unique; the index advances even when a blank or duplicate name is skipped.
 			int index = 0;
-			// Checked before any entity names are added, so a missing entity fails early with the
-			// def name in the message.
-			if (this.ThisEntity == null) {
+			// Checked before any entity names are added, so a missing rule application fails early
+			// with the def name in the message.
+			if (this.ThisRuleApp == null) {
 				throw new RuleException(
-					"ThisEntity not initialized for: " + this.Name);
+					"ThisRuleApp not initialized for: " + this.Name);
 			}
 			foreach (string entityName 
 				  in RuleDisplayUtility.GetEntityNames(this.ThisRuleApp)) {
