@@ -252,8 +252,13 @@ namespace IxbeLix.Repository.RuleElements {
 		/// <param name="collectionMemberType"></param>
 		/// <returns></returns>
 		public override RuleRepositoryDefCollection GetChildCollection(Type collectionMemberType) {
-			// Any RuleElementDef type is directed to Conditions, so items dropped or pasted onto
-			// this rule become new branches, not default sub rules.
+			// Simple rules, and the general RuleElementDef type, are directed to Conditions, so they
+			// become new branches; other rule elements go to the default sub rules.
+			if (collectionMemberType != typeof(RuleElementDef)
+				&& !ReflectionUtils.IsOrIsSubclassOf(typeof(SimpleRuleDef),collectionMemberType)
+				&& ReflectionUtils.IsOrIsSubclassOf(typeof(RuleElementDef),collectionMemberType)) {
+				return this.DefaultSubRules;
+			}
 			if (ReflectionUtils.IsOrIsSubclassOf(typeof(RuleElementDef),collectionMemberType)) {
 				return this.Conditions;
 			}
