@@ -95,7 +95,7 @@ namespace IxbeLix.Repository.RuleFlow
 			get 
 			{
 				// Reading is rejected for non-Convergence shapes; writing is always allowed.
-				if (_shapeType != RuleFlowShapeType.Convergence)
+				if (this.ShapeType != RuleFlowShapeType.Convergence)
 				{
 					throw new RuleException("Get access is only supported when ShapeType is '" + typeof(RuleFlowShapeType).Name + "." + RuleFlowShapeType.Convergence.ToString() + "'");
 				}
