@@ -381,6 +381,7 @@ namespace IxbeLix.Repository
 			if (guids.Count == 0)
 				return;
 
+			index = -1;
 			if (index < 0)
 			{
 				var lr = this as LanguageRuleDef;
@@ -1395,7 +1396,10 @@ namespace IxbeLix.Repository
 
 					var lrDef = child as LanguageRuleDef;
 					if (lrDef?.RuleElement != null)
+					{
 						lrDef.RuleElement.Guid = Guid.NewGuid(); // has to be initialised before parent, the set parent delegate clears the rule element
+						AssignNewGuidsRecurse(lrDef.RuleElement);
+					}
 
 					var drDef = child as DecisionTableDef;
 					if (drDef != null)
