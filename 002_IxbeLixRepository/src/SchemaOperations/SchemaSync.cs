@@ -285,7 +285,8 @@ namespace IxbeLix.Repository.SchemaOperations
 
 		private static void AlignSelectedEntitiesAndFields(ISchemaEndPoint schemaEndPoint)
 		{
-			var entities = schemaEndPoint.EntityDefsInfo.EntityDefInfos.ToDictionary(entity => entity.Name);
+			var entities = schemaEndPoint.EntityDefsInfo.EntityDefInfos.GroupBy(entity => entity.Name)
+				.ToDictionary(group => group.Key, group => group.FirstOrDefault(entity => entity.IsSelected) ?? group.First());
 			foreach (EntityDefInfo entInfo in schemaEndPoint.EntityDefsInfo.EntityDefInfos)
 			{
 				AlignSelectedEntitiesAndFields_Recurse(entInfo, entities);
