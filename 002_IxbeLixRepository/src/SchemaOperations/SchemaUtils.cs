@@ -75,11 +75,11 @@ namespace IxbeLix.Repository.SchemaOperations
                 case OleDbType.TinyInt:
                 case OleDbType.UnsignedTinyInt:
                 case OleDbType.UnsignedSmallInt:
+                    return typeof(int);
                 case OleDbType.UnsignedInt:
                 case OleDbType.BigInt:
-                    // BigInt and the unsigned types are mapped to int too, so their values can
-                    // exceed its range.
-                    return typeof(int);
+                    // BigInt and UnsignedInt are mapped to long, so their values fit.
+                    return typeof(long);
                 case OleDbType.Boolean:
                     return typeof(bool);
                 case OleDbType.Currency:
@@ -124,7 +124,7 @@ namespace IxbeLix.Repository.SchemaOperations
 
         public static DataType CnvFromClrType(Type type, OleDbType dbType, string colName)
         {
-            if (type == typeof(int))
+            if (type == typeof(int) || type == typeof(long))
                 return DataType.Integer;
             if (type == typeof(bool))
                 return DataType.Boolean;
