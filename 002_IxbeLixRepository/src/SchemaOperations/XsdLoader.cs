@@ -423,7 +423,7 @@ namespace IxbeLix.Repository.SchemaOperations
 				if (SchemaUtils.IsFabricatedModelGroupCollectionName(modelGroup.QualifiedName.Name))
 					fieldName = GetValidName(modelGroup.GroupType.ToString(), container.Name, peerNames);
 				else
-				    fieldName = GetValidName(modelGroup.QualifiedName.Name.Substring(10, modelGroup.QualifiedName.Name.IndexOf(':', 9) - 3), container.Name, peerNames);
+				    fieldName = GetValidName(modelGroup.QualifiedName.Name.Substring(10, modelGroup.QualifiedName.Name.IndexOf(':', 10) - 10), container.Name, peerNames);
 
 				FieldDefInfo field = new FieldDefInfo(container.Name, fieldName, DataType.Complex, modelGroup.QualifiedName.Name)
 				{
@@ -807,6 +807,9 @@ namespace IxbeLix.Repository.SchemaOperations
 								// Loading can add the same type back under another base through
 								// deferrals.Add, so it may stay pending for another pass.
 								loader.LoadXsdComplexType(tuple.Item1, tuple.Item2, this);
+
+								if (tuple.Item1.IsPopulated)
+									_extensionDependents[pair.Key].Remove(tuple);
 							}
 
 							if (pair.Value.Count == 0)
@@ -1392,7 +1395,7 @@ namespace IxbeLix.Repository.SchemaOperations
 			{
 				LoadXsdModelGroup(complexType.ParticleGroup, ((XmlSchemaGroupRef)containerSchemaParticle).Particle, deferrals);
 			}
-			else
+			else if (schemaComplexType.DerivedBy != XmlSchemaDerivationMethod.Extension || complexType.ParticleGroup == null)
 				complexType.ParticleGroup = _state.EmptyXsdModelGroup;
 		}
 
