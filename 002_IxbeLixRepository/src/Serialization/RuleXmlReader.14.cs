@@ -140,6 +140,7 @@ namespace IxbeLix.Repository.Serialization {
                 // Advances past non-content nodes before checking for the closing tag.
                 _reader.MoveToContent();
             }
+            ReadEndElement();
             return o;
         }
 
