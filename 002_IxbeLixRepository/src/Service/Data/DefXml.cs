@@ -187,6 +187,11 @@ namespace IxbeLix.Repository.Service.Data {
         return null;
       }
 
+      if (String.IsNullOrEmpty(defXml._xml) && defXml._ruleApp != null)
+      {
+        defXml._xml = ZipUtility.Decompress<RuleApplicationDef>(defXml._ruleApp).GetXml();
+      }
+
       var xml = defXml.Xml;
       if (defXml.Type != typeof(RuleApplicationDef))
       {
