@@ -65,11 +65,12 @@ namespace IxbeLix.Repository.Service
 		{
 			var sb = new StringBuilder();
 			// Validation errors are listed before the standard exception text. The
-			// ValidationErrors getter is used here, so State must hold "ValidationErrors".
-			if (ValidationErrors.Count != 0)
+			// ValidationErrors getter is used here; when State has no "ValidationErrors" none are listed.
+			RuleApplicationValidationErrorCollection errors = State.ContainsKey("ValidationErrors") ? ValidationErrors : null;
+			if (errors != null && errors.Count != 0)
 			{
 				sb.Append("\r\nSecurity error description:" + Environment.NewLine);
-				foreach (RuleApplicationValidationError error in ValidationErrors)
+				foreach (RuleApplicationValidationError error in errors)
 				{
 					sb.Append(error.Message + Environment.NewLine);
 				}
