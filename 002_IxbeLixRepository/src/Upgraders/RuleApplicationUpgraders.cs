@@ -273,10 +273,9 @@ namespace IxbeLix.Repository.Upgraders
                     {
                         RemoveEntityReferenceFromDeclaredVariablesRecurse(((RuleSetDef)ruleset).Rules);
                     }
-                    // When a rule set folder is met, the method returns after handling that
-                    // folder, so any elements after it in this same collection are not visited by
-                    // this call.
-                    return;
+                    // A rule set folder is handled through its rule sets above, and the walk moves
+                    // on to the next element in this same collection.
+                    continue;
                 }
                 var containedRules = (RuleElementDefCollection)rules[i].GetChildCollection(typeof(RuleElementDef));
                 if (containedRules != null && containedRules.Count > 0)
@@ -1370,7 +1369,7 @@ namespace IxbeLix.Repository.Upgraders
                 List<XElement> uiElementDescendants = new List<XElement>(entityDefTagElement.Descendants(uiElementTag));
                 for (int i1 = 0; i1 < uiElementDescendants.Count; i1++)
                 {
-                    uiElementDescendants.Remove();
+                    uiElementDescendants[i1].Remove();
                 }
             }
         }
@@ -1636,6 +1635,8 @@ namespace IxbeLix.Repository.Upgraders
                 {
                     if (node.ReplaceWith(functionNode))
                         replaced = true;
+                    else
+                        continue;
                 }
                 // Replacing a node changes the tree, so the node list is collected again. Setting
                 // i to -1 makes the loop resume at index 0. The loop ends only because every
@@ -2598,17 +2599,17 @@ namespace IxbeLix.Repository.Upgraders
             {
                 var oldClassInfo = pair.Key;
                 var newClassInfo = pair.Value;
-                foreach (var fieldOrProperty in oldClassInfo.Fields.Cast<AssemblyDef.StateBase>().Union(newClassInfo.Properties))
+                foreach (var fieldOrProperty in newClassInfo.Fields.Cast<AssemblyDef.StateBase>().Union(newClassInfo.Properties))
                 {
-                    var newFieldOrProperty = newClassInfo.GetFieldOrPropertyByMemberName(fieldOrProperty.Name);
-                    if (newFieldOrProperty == null)
+                    var oldFieldOrProperty = oldClassInfo.GetFieldOrPropertyByMemberName(fieldOrProperty.Name);
+                    if (oldFieldOrProperty == null)
                     {
                         fieldOrProperty.Include = false;
                     }
                     else
                     {
-                        fieldOrProperty.Alias = newFieldOrProperty.Alias;
-                        fieldOrProperty.Include = newFieldOrProperty.Include;
+                        fieldOrProperty.Alias = oldFieldOrProperty.Alias;
+                        fieldOrProperty.Include = oldFieldOrProperty.Include;
                     }
                 }
             }
@@ -2674,7 +2675,7 @@ namespace IxbeLix.Repository.Upgraders
                 {
                     oldClassInfos.TryGetValue(key, out nextOldClassInfo);
                 }
-                if (nextOldClassInfo != null)
+                if (nextOldClassInfo != null && matchedOldClassInfos.ContainsKey(nextOldClassInfo))
                 {
                     RecurseMatchUpgradedClassInfo(nextOldClassInfo, matchedOldClassInfos, unmatchedOldClassInfos, oldClassInfos, newClassInfos, circularCheck);
                 }
