@@ -84,9 +84,13 @@ namespace IxbeLix.Repository.Utilities
 					if (!recursedEntListforField.Contains(entInRef))
 					{
 						recursedEntListforField.Add(entInRef);
-						// Follows only the first unvisited branch and returns its result, even
-						// when that is null, without trying later fields.
-						return RecurseEntityFields(entInRef, fieldsRefEnt, recursedEntListforField, entRefMap);
+						// Follows each unvisited branch in turn and returns the first field found,
+						// trying later fields when a branch yields null.
+						FieldDef found = RecurseEntityFields(entInRef, fieldsRefEnt, recursedEntListforField, entRefMap);
+						if (found != null)
+						{
+							return found;
+						}
 					}
 				}				
 			}
