@@ -48,15 +48,17 @@ namespace IxbeLix.Repository.Utilities
                 if (results.Errors.Count > 1)
                 {
                     string message = string.Format("{0} and {1} others", results.Errors[0].ErrorText, results.Errors.Count - 1);
+                    throw new InvalidOperationException(message);
                 }
                 else
                 {
                     string message = results.Errors[0].ErrorText;
+                    throw new InvalidOperationException(message);
                 }
             }
 
-            // The error messages are built but not used, and results.CompiledAssembly is returned
-            // either way.
+            // Compile errors are reported by the exception above; otherwise results.CompiledAssembly
+            // is returned.
             return results.CompiledAssembly;
 
         }
