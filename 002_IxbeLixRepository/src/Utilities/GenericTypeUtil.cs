@@ -24,9 +24,9 @@ namespace IxbeLix.Repository.Utilities
         private static readonly Regex   s_typeRegex = new Regex(@"(?<type>[a-zA-Z0-9_.`+]+)\[(?<args>.+)\]");
         /// <summary>
         /// Matches each "[TypeName, AssemblyName]" pair inside the argument text; anything after
-        /// the assembly name, such as version or culture, is not part of the match.
+        /// the assembly name, such as version or culture, is matched but not captured.
         /// </summary>
-        private static readonly Regex   s_argsRegex = new Regex(@"\[(?<type>[a-zA-Z0-9_+.`]+),\s*(?<assembly>[a-zA-Z0-9._]+)\]");
+        private static readonly Regex   s_argsRegex = new Regex(@"\[(?<type>[a-zA-Z0-9_+.`]+),\s*(?<assembly>[a-zA-Z0-9._]+)(,[^\[\]]*)?\]");
         /// <summary>
         /// The greedy ".*" runs to the last closing bracket, so the assembly group is the name
         /// after the outer generic type, not one of the argument assemblies.
@@ -81,14 +81,23 @@ namespace IxbeLix.Repository.Utilities
                     // NOTE: The Assembly.GetType method requires the 
                     // full type name (ie. NamespaceName.NestedNamespaceName.TypeName)
                     // when it is case sensitive.
-                    typeArgs.Add(typeArgAssm.GetType(typeArgTypeName, throwOnError));
+                    Type typeArg = typeArgAssm.GetType(typeArgTypeName, throwOnError);
+                    if ( typeArg == null )
+                    {
+                        return null;
+                    }
+                    typeArgs.Add(typeArg);
                 }
 			
                 // Construct the generic type name portion
                 Assembly typeAssm = AssemblyLoaderUtility.LoadAssembly(assemblyName, AssemblyDef.GetDefaultEndPointAssembliesDir());
-                // With throwOnError false a missing base type gives null here, and the
-                // MakeGenericType call then throws.
-                constructedGenericType = typeAssm.GetType(baseTypeName, throwOnError).MakeGenericType(typeArgs.ToArray());
+                // With throwOnError false a missing base type gives null here, and null
+                // is returned.
+                Type baseType = typeAssm.GetType(baseTypeName, throwOnError);
+                if ( baseType != null )
+                {
+                    constructedGenericType = baseType.MakeGenericType(typeArgs.ToArray());
+                }
             }
             else if ( throwOnError )
             {
