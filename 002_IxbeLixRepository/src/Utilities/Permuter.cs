@@ -175,10 +175,11 @@ namespace IxbeLix.Repository.Utilities
                 {
                     List<T>   permutation = new List<T>();
 
-                    for (int permutationIndex = 0; permutationIndex < permutationIndices.Length; permutationIndex++)
+                    for (int permutationIndex = 0; permutationIndex < permutationIndices.Length && permutationIndices[permutationIndex] < input[permutationIndex].Count; permutationIndex++)
                         permutation.Add(input[permutationIndex][permutationIndices[permutationIndex]]);
 
-                    permutations.Add(permutation);
+                    if (permutation.Count == permutationIndices.Length)
+                        permutations.Add(permutation);
                 }
 
                 // Recurse into the next input
