@@ -19,19 +19,30 @@ namespace IxbeLix.Repository.Utilities.ProtocolBuffers
         }
 
 
+        private static void ReadExactly(Stream stream, byte[] bytes)
+        {
+            var offset = 0;
+            while (offset < bytes.Length)
+            {
+                var read = stream.Read(bytes, offset, bytes.Length - offset);
+                if (read <= 0)
+                    throw new EndOfStreamException();
+                offset += read;
+            }
+        }
+
         public static uint ReadUInt32(Stream stream)
         {
             var bytes = new byte[4];
-            // The return count is not checked, so a short stream leaves trailing zero bytes in the
-            // value.
-            stream.Read(bytes, 0, 4);
+            // Reads until all four bytes arrive; a stream that ends early raises EndOfStreamException.
+            ReadExactly(stream, bytes);
             return (uint)BitConverter.ToInt32(bytes, 0);
         }
 
         public static int ReadInt32(Stream stream)
         {
             var bytes = new byte[4];
-            stream.Read(bytes, 0, 4);
+            ReadExactly(stream, bytes);
             return BitConverter.ToInt32(bytes, 0);
         }   
     }
