@@ -22,17 +22,28 @@ namespace IxbeLix.Repository.Utilities.ProtocolBuffers
         public static ulong ReadUInt64(Stream stream)
         {
             var bytes = new byte[8];
-            // The return count is not checked, so a short stream leaves trailing zero bytes in the
-            // value.
-            stream.Read(bytes, 0, 8);
+            // Reads until all eight bytes arrive; a stream that ends early raises EndOfStreamException.
+            FillBuffer(stream, bytes);
             return (ulong)BitConverter.ToInt64(bytes, 0);
         }
 
         public static long ReadInt64(Stream stream)
         {
             var bytes = new byte[8];
-            stream.Read(bytes, 0, 8);
+            FillBuffer(stream, bytes);
             return BitConverter.ToInt64(bytes, 0);
         }   
+
+        private static void FillBuffer(Stream stream, byte[] buffer)
+        {
+            var offset = 0;
+            while (offset < buffer.Length)
+            {
+                var read = stream.Read(buffer, offset, buffer.Length - offset);
+                if (read == 0)
+                    throw new EndOfStreamException();
+                offset += read;
+            }
+        }
     }
 }
