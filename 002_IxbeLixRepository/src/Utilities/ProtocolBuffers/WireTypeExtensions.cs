@@ -74,14 +74,23 @@ namespace IxbeLix.Repository.Utilities.ProtocolBuffers
                     break;
 
                 case WireType.Varint:
-                    // Only up to five bytes are consumed, so longer varints are not fully skipped.
-                    VarintEncoder.ReadUInt32(stream);
+                    // Bytes are consumed until the last byte of the varint, whatever its length.
+                    SkipVarint(stream);
                     break;
 
                 default:
                     throw new IxbeLix.Common.Exceptions.RuleException(
                         string.Format("Cannot skip unhandled tag #{0} because it is unhandled wiretype '{1}'.", tag, wireType));
             }
+        }
+
+        private static void SkipVarint(Stream stream)
+        {
+            int b;
+            do
+            {
+                b = stream.ReadByte();
+            } while (b >= 0x80);
         }
     }
 }
