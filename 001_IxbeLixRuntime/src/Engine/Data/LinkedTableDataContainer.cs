@@ -24,9 +24,10 @@ namespace IxbeLix.Runtime.Engine.Data
         private int _queryCacheHit;
         private string CreateCacheKey(string[] columnNames, string filter, DatabaseQueryArgument[] args, string orderBy, TimeSpan cacheTimeout)
         {
-            // Null argument values count as an empty string in the key.
-            var argValues = args.Select(x => x.ArgumentValue == null ? "" : x.ArgumentValue.ToString());
-            return $"LTQ:{_connectionString}:{cacheTimeout.TotalSeconds}:{string.Join(",", columnNames)}:{_tableName}:{filter}:{string.Join(",", argValues)}:{orderBy}";
+            // Each argument value carries its length and a null one is keyed apart from an empty
+            // string, so commas in a value or a null cannot make two argument lists share a key.
+            var argValues = args.Select(x => x.ArgumentValue == null ? "N;" : "V" + x.ArgumentValue.ToString().Length + ":" + x.ArgumentValue);
+            return $"LTQ:{_connectionString}:{cacheTimeout.TotalSeconds}:{string.Join(",", columnNames)}:{_tableName}:{filter}:{string.Concat(argValues)}:{orderBy}";
         }
 
         public LinkedTableDataContainer(IDataQueryCache dataQueryCache, ITableInfo tableInfo, IDatabaseTableVersionInfo versionInfo, IDatabaseConnection connection)
