@@ -316,6 +316,43 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void CachedSqlQueryKeepsApartArgumentsThatJoinAlike()
+		{
+			string connectionString = "Data Source=" + Path.Combine(_dir, "pairs.db");
+			var ruleApp = new RuleApplicationDef("Pairs");
+			ruleApp.EndPoints.Add(new DatabaseConnection("Shop", connectionString) { DbConnectionTypeName = typeof(SQLiteConnection).FullName + ", System.Data.SQLite" });
+			SqlQueryDef query = Query("JoinOf", CommandType.SelectValue, "select @a || '|' || @b", "@a", "@b");
+			query.SqlQuerySettings.ReturnDataType = DataType.String;
+			query.SqlQuerySettings.CacheDuration = 60;
+			ruleApp.DataElements.Add(query);
+			var pair = new EntityDef("Pair");
+			pair.Fields.Add(new FieldDef("A", DataType.String));
+			pair.Fields.Add(new FieldDef("B", DataType.String));
+			pair.Fields.Add(new FieldDef("Joined", DataType.String));
+			var join = new ExecuteSqlQueryActionDef("Join") { SqlQuery = "JoinOf", QueryReturnAssignTo = "Joined" };
+			join.ParameterValues.Add(new ExecuteSqlQueryActionParameterValueDef("@a", "A", DataType.String, SqlQueryParmDef.ParameterDirection.Input));
+			join.ParameterValues.Add(new ExecuteSqlQueryActionParameterValueDef("@b", "B", DataType.String, SqlQueryParmDef.ParameterDirection.Input));
+			var ruleSet = new RuleSetDef("Load");
+			ruleSet.Rules.Add(join);
+			pair.RuleElements.Add(ruleSet);
+			ruleApp.Entities.Add(pair);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity first = session.CreateEntity("Pair");
+				first.Fields["A"].SetValue("a,b");
+				first.Fields["B"].SetValue("c");
+				Entity second = session.CreateEntity("Pair");
+				second.Fields["A"].SetValue("a");
+				second.Fields["B"].SetValue("b,c");
+				session.ApplyRules();
+
+				Assert.Equal("a,b|c", first.Fields["Joined"].Value.ToObject());
+				Assert.Equal("a|b,c", second.Fields["Joined"].Value.ToObject());
+			}
+		}
+
+		[Fact]
 		public void XPathQueryActionUsesItsDefaultAndTheFirstRow()
 		{
 			var ruleApp = new RuleApplicationDef("Catalog");
@@ -339,6 +376,36 @@ namespace IxbeLix.Tests
 
 				Assert.Equal(-1m, (decimal)entity.Fields["Price"].Value);
 				Assert.Equal(1.5m, (decimal)entity.Fields["First"].Value);
+			}
+		}
+
+		[Fact]
+		public void XPathQueryActionReadsTheAttributesOfSelfClosingElements()
+		{
+			var ruleApp = new RuleApplicationDef("Store");
+			ruleApp.DataElements.Add(new XmlDocumentDef("ProductXml", new XmlDocumentSettings(XmlDocumentSourceType.Inline,
+				"<products><product code='A1' price='1.5'/><product code='B2' price='2.25'/></products>")));
+			ruleApp.DataElements.Add(new XPathQueryDef("All") { XPathQuerySettings = { DataElementName = "ProductXml", QueryText = "/products/product" } });
+			var product = new EntityDef("Product");
+			product.Fields.Add(new FieldDef("Code", DataType.String));
+			product.Fields.Add(new FieldDef("Price", DataType.Number));
+			ruleApp.Entities.Add(product);
+			var shelf = new EntityDef("Shelf");
+			shelf.Fields.Add(new FieldDef("Products", DataType.Entity, "Product") { IsCollection = true });
+			var ruleSet = new RuleSetDef("Load");
+			var read = new ExecuteXPathQueryActionDef("Read") { XPathQuery = "All", QueryReturnAssignTo = "Products" };
+			read.ColumnMappings.Add(new NameExpressionPairDef("code", "Code"));
+			read.ColumnMappings.Add(new NameExpressionPairDef("price", "Price"));
+			ruleSet.Rules.Add(read);
+			shelf.RuleElements.Add(ruleSet);
+			ruleApp.Entities.Add(shelf);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Shelf");
+				session.ApplyRules();
+
+				Assert.Equal(new[] { "A1 1.5", "B2 2.25" }, entity.Collections["Products"].Select(m => m.Fields["Code"].Value.ToObject() + " " + Convert.ToDecimal(m.Fields["Price"].Value.ToObject())));
 			}
 		}
 

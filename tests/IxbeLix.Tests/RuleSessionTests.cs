@@ -65,6 +65,17 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void FieldWithoutAValueEqualsNoOtherValue()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				Entity order = session.CreateEntity("Order");
+
+				Assert.False(order.Fields["Discount"].Value.Equals(0m));
+			}
+		}
+
+		[Fact]
 		public void GetElementWithAnUnknownEntityIdReturnsNull()
 		{
 			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
