@@ -104,6 +104,32 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void MinOverTextMembersSkipsAMemberWithNoValue()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Code", DataType.String));
+			ruleApp.Entities.Add(line);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			order.Fields.Add(new FieldDef("Lowest", "Min(Lines, Code)", DataType.String));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				foreach (string code in new[] { "30", null, "20" })
+				{
+					Entity member = session.CreateEntity("Line");
+					if (code != null)
+						member.Fields["Code"].SetValue(code);
+					((EntityCollection)orderEntity.Collections["Lines"]).Add(member);
+				}
+				session.ApplyRules();
+				Assert.Equal(20m, Convert.ToDecimal(orderEntity.Fields["Lowest"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
 		public void RoundDownAndRoundUpKeepValuesThatAreAlreadyRound()
 		{
 			Assert.Equal(new object[] { 0.29m, 4.35m, 0.07m, -1.24m },

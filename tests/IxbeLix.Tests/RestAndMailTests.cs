@@ -163,6 +163,30 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void CachedOperationsOnOneUriKeepTheirOwnReplies()
+		{
+			string root;
+			using (Serve((request, response) => request.HttpMethod, out root))
+			{
+				RestOperationDef read = Operation("Read", RestOperationVerb.Get, "items"), create = Operation("Create", RestOperationVerb.Post, "items");
+				read.CacheDuration = create.CacheDuration = 60;
+				Assert.Equal("POST", Run(root, "", new[] { read, create }, Call("Read"), Call("Create")));
+			}
+		}
+
+		[Fact]
+		public void GetWithAContentTypeHeaderIsSent()
+		{
+			string root;
+			using (Serve((request, response) => "sent " + request.HttpMethod, out root))
+			{
+				RestOperationDef getItem = Operation("GetItem", RestOperationVerb.Get, "items");
+				getItem.Headers.Add(new RestOperationHeaderDef { Name = "Content-Type", Value = "application/json" });
+				Assert.Equal("sent GET", Run(root, "", new[] { getItem }, Call("GetItem")));
+			}
+		}
+
+		[Fact]
 		public void FormBodyValueKeepsItsAmpersand()
 		{
 			string root;
