@@ -86,20 +86,19 @@ namespace IxbeLix.Runtime
 			}
 
 		/// <summary>
-		/// Dynamic method calls go to the bound object first, matched by name ignoring case.
-		/// Reading BoundValue throws if an SDK caller does this while rules run. SingleOrDefault
-		/// throws when the bound type has more than one public method with that name, such as
-		/// overloads or names differing only in case. Unbound entities, or names with no match,
-		/// fall through to the base handling.
+		/// Dynamic method calls go to the bound object first, matched by name ignoring case and by
+		/// argument count. Reading BoundValue throws if an SDK caller does this while rules run.
+		/// Unbound entities, or names with no single match, fall through to the base handling.
 		/// </summary>
 		internal override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
 			{
 			object boundValue = BoundValue;
-			var method = boundValue != null ? boundValue.GetType().GetMethods().SingleOrDefault(m => m.Name.Equals(binder.Name, StringComparison.InvariantCultureIgnoreCase)) : null;
+			var candidates = boundValue != null ? boundValue.GetType().GetMethods().Where(m => m.Name.Equals(binder.Name, StringComparison.InvariantCultureIgnoreCase) && m.GetParameters().Length == args.Length).ToList() : null;
+			var method = candidates != null && candidates.Count == 1 ? candidates[0] : null;
 			if (method != null)
 				{
-				// Arguments are passed as given. Invoke throws if their count or types do not fit
-				// the method's signature.
+				// Arguments are passed as given. Invoke throws if their types do not fit the
+				// method's signature.
 				result = method.Invoke(boundValue, args);
 				return true;
 				}
