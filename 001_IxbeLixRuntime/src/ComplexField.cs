@@ -146,9 +146,10 @@ namespace IxbeLix.Runtime
             var complex = Value.ToObject();
             if (complex != null)
             {
-                // SingleOrDefault throws when two public methods differ only by case or are
-                // overloads sharing a name.
-                MethodInfo method = complex.GetType().GetMethods().SingleOrDefault(m => m.Name.ToLowerInvariant() == binder.Name.ToLowerInvariant());
+                // Only a single method matching both the name and the argument count is invoked;
+                // otherwise the call falls back to the base binder.
+                var candidates = complex.GetType().GetMethods().Where(m => m.Name.ToLowerInvariant() == binder.Name.ToLowerInvariant() && m.GetParameters().Length == args.Length).ToList();
+                MethodInfo method = candidates.Count == 1 ? candidates[0] : null;
                 if (method != null)
                 {
                     result = method.Invoke(complex, args);
