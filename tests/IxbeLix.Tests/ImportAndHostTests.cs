@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -8,6 +9,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.EndPoints;
@@ -171,6 +173,31 @@ namespace IxbeLix.Tests
 				pride.Names.Add("Bo");
 				Entity entity = session.CreateEntity("Pride", (object)pride);
 				Assert.Equal(new[] { "Ann", "Bo" }, entity.Collections["Names"].Select(member => member.Fields["Value"].Value.ToString()));
+			}
+		}
+
+		[Fact]
+		public void EntityBoundToADictionaryOfStringsReadsItsFieldsThroughTheIndexer()
+		{
+			using (var session = new RuleSession(OrderApp.Create()))
+			{
+				var values = new Dictionary<string, string> { ["Price"] = "30", ["Quantity"] = "5" };
+				Entity order = session.CreateEntity("Order", values);
+				session.ApplyRules();
+				Assert.Equal(150m, Convert.ToDecimal(order.Fields["Total"].Value.ToObject()));
+			}
+		}
+
+		[Fact]
+		public void EmptyingAFieldBoundToAMissingXmlAttributeWritesAnEmptyAttribute()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Note", DataType.String) { CustomXmlName = "@Note" });
+			using (var session = new RuleSession(ruleApp))
+			{
+				var xml = XElement.Parse("<Order><Price>30</Price><Quantity>5</Quantity></Order>");
+				session.CreateEntity("Order", xml).Fields["Note"].SetValue(null);
+				Assert.Equal("", (string)xml.Attribute("Note"));
 			}
 		}
 

@@ -65,6 +65,34 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void SavedRuleSetDeactivationLoadsBackAfterAnEarlierEntityWasRemoved()
+		{
+			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
+			var state = new MemoryStream();
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity first = session.CreateEntity("Order");
+				Entity order = session.CreateEntity("Order");
+				order.Fields["Price"].SetValue(30m);
+				order.Fields["Quantity"].SetValue(5);
+				order.RuleSets["CheckOrder"].IsActivated = false;
+				session.RemoveEntity(first.ElementId);
+				session.SaveState(state, true, order);
+			}
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				state.Position = 0;
+				session.LoadState(state);
+				Entity order = session.GetEntities().Single();
+				session.ApplyRules();
+
+				Assert.False(order.RuleSets["CheckOrder"].IsActivated);
+				Assert.True(order.Fields["Discount"].Value.IsNull);
+			}
+		}
+
+		[Fact]
 		public void UdfTypedByRuleDataTypesIsCalledFromAFormula()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();
