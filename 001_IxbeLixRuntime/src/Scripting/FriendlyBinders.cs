@@ -104,7 +104,7 @@ namespace IxbeLix.Runtime.Scripting
 			}
 
 			// Protect IxbeLix runtime types from UDFs
-			if (target.LimitType.Namespace.StartsWith("IxbeLix"))
+			if (target.LimitType.Namespace?.StartsWith("IxbeLix") == true)
 			{
 				// Only methods on the allow list are allowed
 				var allowedMembersForUdfs = IxbeLix.Shared.TypeUtils.GetAllowedMembersForUdfs(target.LimitType);
@@ -169,13 +169,14 @@ namespace IxbeLix.Runtime.Scripting
 				return new DynamicMetaObject(
 					BindingUtils.EnsureObjectResult(Expression.Throw(
 						Expression.New(typeof(NullReferenceException)))), 
-					target.Restrictions.Merge(indexes[0].Restrictions));
+					target.Restrictions.Merge(BindingUtils.GetTypeRestriction(target))
+						.Merge(indexes[0].Restrictions).Merge(BindingUtils.GetTypeRestriction(indexes[0])));
 			}
 
 
 			var restrictions = BindingRestrictions.Combine(indexes.ToList()).Merge(target.Restrictions).Merge(BindingUtils.GetTypeRestriction(target));
 
-			if (target.LimitType.Namespace.StartsWith(ReflectedNames.IxbeLixRepository, StringComparison.Ordinal))
+			if (target.LimitType.Namespace?.StartsWith(ReflectedNames.IxbeLixRepository, StringComparison.Ordinal) == true)
 			{
 				return new DynamicMetaObject(
 					BindingUtils.EnsureObjectResult(
@@ -243,7 +244,7 @@ namespace IxbeLix.Runtime.Scripting
 
 			// The trailing dot limits the check to child namespaces of IxbeLix.Repository, not that
 			// namespace itself.
-			if (target.LimitType.Namespace.StartsWith("IxbeLix.Repository."))
+			if (target.LimitType.Namespace?.StartsWith("IxbeLix.Repository.") == true)
 			{
 				return new DynamicMetaObject(
 					BindingUtils.EnsureObjectResult(Expression.Throw(Expression.Constant(EngineExceptionFactory.PropertySettersAreNotSupportedFoIxbeLixRepository()))), 
