@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Runtime;
 using IxbeLix.Runtime.Engine;
@@ -65,6 +67,8 @@ namespace IxbeLix.Tests
 		[InlineData("var r = 0; for (var v = [1, 3, 2].OrderBy(function(x) { return x; }, function(a, b) { return b - a; })) r = r * 10 + v; for (var w = [1, 2].Union([3, 4], function(x) { return x % 2; })) r = r * 10 + w; return r;", 32112L)]
 		[InlineData("var o = {a: 1, b: 2}; return o.HasMember('a') && o.RemoveMember('b') && !o.HasMember('b');", true)]
 		[InlineData("return {'it\\'s': 3}['it\\'s'];", 3L)]
+		[InlineData("function at(l) { try { return l[0]; } catch (e) { return -1; } } function put(l) { try { l[0] = 7; return l[0]; } catch (e) { return -1; } } return at(null) * 10 + at([7]) + put(null) * 100 + put([0]) * 1000;", 6897L)]
+		[InlineData("function get(o, k) { try { return o[k]; } catch (e) { return -1; } } var o = {a: 5}; return get(o, 1) * 10 + get(o, 'a');", -5L)]
 		[InlineData("function f(a) { if (a) return; return 1; } return f(true) == null && f(false) == 1;", true)]
 		[InlineData("var s = 0; for (var i = 0; i < 4; i++) { switch (i) { case 1: continue; } s += i; } return s;", 5L)]
 		[InlineData("try { throw 'x'; } catch (e) { return e.FromScript; }", true)]
@@ -74,6 +78,21 @@ namespace IxbeLix.Tests
 		public void LanguageConstructsGiveTheirResult(string script, object expected)
 		{
 			Assert.Equal(expected, Run(script));
+		}
+
+		[Fact]
+		public void DecimalLiteralReadsTheSameUnderACommaDecimalCulture()
+		{
+			var culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(3m, Run("return 1.5 * 2;"));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Theory]
