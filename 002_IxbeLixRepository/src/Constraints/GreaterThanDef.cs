@@ -49,8 +49,8 @@ namespace IxbeLix.Repository.Constraints
 
             var otherDef = (GreaterThanDef)editedDef;
 
-            // Reference comparison; equal text in separate instances is reported as changed.
-            if (this.GreaterThanValue != otherDef.GreaterThanValue)
+            // Value comparison; equal text in separate instances is not reported as changed.
+            if (!object.Equals(this.GreaterThanValue, otherDef.GreaterThanValue))
             {
                 foundDifference = true;
 
