@@ -49,8 +49,8 @@ namespace IxbeLix.Repository.Constraints
 
             var otherDef = (LessThanDef)editedDef;
 
-            // Reference comparison; equal text in separate instances counts as a difference.
-            if (this.LessThanValue != otherDef.LessThanValue)
+            // Value comparison; equal text in separate instances counts as the same.
+            if (!object.Equals(this.LessThanValue, otherDef.LessThanValue))
             {
                 foundDifference = true;
 
