@@ -36,9 +36,9 @@ namespace IxbeLix.Repository.Constraints
 
             var otherDef = (EqualsDef)editedDef;
 
-            // Reference comparison of objects; equal text held in separate string instances is
+            // Value comparison of objects; equal text held in separate string instances is not
             // reported as changed.
-            if (this.Value != otherDef.Value)
+            if (!object.Equals(this.Value, otherDef.Value))
             {
                 foundDifference = true;
 
