@@ -85,15 +85,14 @@ namespace IxbeLix.Repository.Expressions
 			}
 			else if(_dateTime.Kind == DateTimeKind.Unspecified)
 			{
-				// These ToString calls take no provider, so separators and digits follow the
-				// thread's current culture even when only the patterns come from cultureInfo.
-				result = _dateTime.ToString(cultureInfo.DateTimeFormat.ShortDatePattern) + " " +
-					_dateTime.ToString(cultureInfo.DateTimeFormat.LongTimePattern);
+				// The requested culture gives both the patterns and the separators and digits.
+				result = _dateTime.ToString(cultureInfo.DateTimeFormat.ShortDatePattern, cultureInfo) + " " +
+					_dateTime.ToString(cultureInfo.DateTimeFormat.LongTimePattern, cultureInfo);
 			}
 			else
 			{
-				result = _dateTime.ToString(cultureInfo.DateTimeFormat.ShortDatePattern) + " " +
-					_dateTime.ToString(cultureInfo.DateTimeFormat.LongTimePattern + "K");
+				result = _dateTime.ToString(cultureInfo.DateTimeFormat.ShortDatePattern, cultureInfo) + " " +
+					_dateTime.ToString(cultureInfo.DateTimeFormat.LongTimePattern + "K", cultureInfo);
 			}
 
 			return result;
