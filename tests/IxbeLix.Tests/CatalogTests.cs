@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -94,6 +95,25 @@ namespace IxbeLix.Tests
 				RuleApplicationDef released = connection.GetRuleAppByLabel(ruleApp.Guid, "Released");
 				Assert.Equal(1, released.PublicRevision);
 				Assert.Equal(3, released.Entities["Order"].Fields.Count);
+			}
+		}
+
+		[Fact]
+		public void CheckingOutARuleSetTogetherWithItsRuleAppChecksOutBoth()
+		{
+			using (RuleCatalogConnection connection = _catalog.Connect())
+			{
+				var controller = new RuleCatalogController(connection, RuleCatalogControllerMode.irAuthor);
+				RuleApplicationDef ruleApp = OrderApp.Create();
+				ruleApp.Name = "CheckOutWithApp";
+				ruleApp.RuleSets.Add(new RuleSetDef("Checks"));
+				ruleApp = connection.CreateRuleApplication(ruleApp, "");
+				controller.CheckOut(ruleApp, new List<RuleRepositoryDefBase> { ruleApp, ruleApp.RuleSets["Checks"] }, "");
+
+				var checkedOut = connection.GetCheckoutSets(ruleApp).SelectMany(set => set.Defs).Select(def => def.Key.Guid).ToList();
+				Assert.Equal(2, checkedOut.Count);
+				Assert.Contains(ruleApp.Guid, checkedOut);
+				Assert.Contains(ruleApp.RuleSets["Checks"].Guid, checkedOut);
 			}
 		}
 

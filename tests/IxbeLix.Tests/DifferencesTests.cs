@@ -1,5 +1,6 @@
 using System.Linq;
 using IxbeLix.Repository;
+using IxbeLix.Repository.Constraints;
 using IxbeLix.Repository.Decisions;
 using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.RuleElements;
@@ -33,6 +34,41 @@ namespace IxbeLix.Tests
 			RuleApplicationDef copy = RuleApplicationDef.LoadXml(original.GetXml());
 
 			Assert.Empty(new DefComparer(original, copy).FindDifferences());
+		}
+
+		[Fact]
+		public void ConstraintEditedOnlyInItsNotFlagReportsNoChangedValue()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			FieldConstraintDefCollection constraints = original.Entities["Order"].Fields["Quantity"].Constraints;
+			constraints.Add(new BetweenDef { FirstValue = 1, SecondValue = 99 });
+			constraints.Add(new GreaterThanOrEqualDef(1));
+			constraints.Add(new LessThanOrEqualDef(99));
+			constraints.Add(new GreaterThanDef(0));
+			constraints.Add(new LessThanDef(100));
+			constraints.Add(new EqualsDef { Value = 5 });
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			FieldConstraintDefCollection editedConstraints = edited.Entities["Order"].Fields["Quantity"].Constraints;
+
+			for (int i = 0; i < constraints.Count; i++)
+			{
+				((FieldConstraintDef)editedConstraints[i]).Not = true;
+				var messages = new DefComparer(constraints[i], editedConstraints[i]).FindDifferences();
+				Assert.NotEmpty(messages);
+				Assert.DoesNotContain(messages, m => m.Message.Contains("value"));
+			}
+		}
+
+		[Fact]
+		public void AComparerAskedAgainFindsTheSameDifferences()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			edited.Entities["Order"].Fields["Total"].Calc.FormulaText = "Price * Quantity * 2";
+			var comparer = new DefComparer(original, edited);
+			comparer.FindDifferences();
+
+			Assert.Single(comparer.FindDifferences(), m => m.DifferenceType == RuleRepositoryDifferenceType.Modified);
 		}
 
 		[Fact]

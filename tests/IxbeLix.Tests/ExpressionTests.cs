@@ -37,6 +37,16 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void LogicalFunctionCallFollowedByAnOperatorParsesAsAFunction()
+		{
+			var and = Assert.IsType<OperatorNode>(new Expression("Flag = Or(A, B) and C").RootNode);
+
+			Assert.Equal("and", and.Name);
+			var equal = Assert.IsType<OperatorNode>(and.LeftNode);
+			Assert.Equal(2, Assert.IsType<FunctionNode>(equal.RightNode).Arguments.Count);
+		}
+
+		[Fact]
 		public void FunctionCallParsesWithItsArguments()
 		{
 			var max = Assert.IsType<FunctionNode>(new Expression("Max(Price, 3)").RootNode);
