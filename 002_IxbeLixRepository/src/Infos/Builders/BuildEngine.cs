@@ -863,7 +863,7 @@ namespace IxbeLix.Repository.Infos.Builders
 			{
 				var parameterInfo = parameterArray[index];
 				var expectedArgumentInfo = BuildEvalInfo(taskFrame, schemaContext, argument);
-				ExecuteMethodActionInfo.EnsureTypeCompatabilityForAssignment(expectedArgumentInfo.ResultDataType, parameterInfo.ParameterType, expectedArgumentInfo.ExpressionSyntax);
+				ExecuteMethodActionInfo.EnsureTypeCompatabilityForAssignment(parameterInfo.ParameterType, expectedArgumentInfo.ResultDataType, expectedArgumentInfo.ExpressionSyntax);
 				evalInfo.Arguments.Add(expectedArgumentInfo);
 				index++;
 			}
