@@ -174,5 +174,38 @@ namespace IxbeLix.Tests
 				Assert.Equal(new[] { 1, 2, 3 }, lines.Select(member => Convert.ToInt32(member.Fields["Idx"].Value.ToObject())));
 			}
 		}
+
+		[Fact]
+		public void ChildEntityExistsTwoEntityFieldsDownTestsTheLastField()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Amount", DataType.Number));
+			ruleApp.Entities.Add(line);
+			var holder = new EntityDef("Holder");
+			holder.Fields.Add(new FieldDef("Item", DataType.Entity, "Line"));
+			ruleApp.Entities.Add(holder);
+			var outer = new EntityDef("Outer");
+			outer.Fields.Add(new FieldDef("Holder", DataType.Entity, "Holder"));
+			ruleApp.Entities.Add(outer);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Outer", DataType.Entity, "Outer"));
+			order.Fields.Add(new FieldDef("HasLine", "ChildEntityExists(Line, Outer)", DataType.Boolean));
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				Entity outerEntity = session.CreateEntity("Outer");
+				Entity holderEntity = session.CreateEntity("Holder");
+				orderEntity.Fields["Outer"].SetValue(outerEntity);
+				outerEntity.Fields["Holder"].SetValue(holderEntity);
+				session.ApplyRules();
+				Assert.False((bool)orderEntity.Fields["HasLine"].Value.ToObject());
+
+				holderEntity.Fields["Item"].SetValue(session.CreateEntity("Line"));
+				session.ApplyRules();
+				Assert.True((bool)orderEntity.Fields["HasLine"].Value.ToObject());
+			}
+		}
 	}
 }

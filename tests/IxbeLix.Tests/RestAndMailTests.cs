@@ -141,6 +141,14 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void CallOfAnUnknownRestOperationIsReportedAsAnAuthoringError()
+		{
+			Exception e = Record.Exception(() => Run("http://localhost/", "", new RestOperationDef[0], Call("Missing")));
+			Assert.Equal("Rule application \"Shop\" has 1 compile error: Expression 'Missing' didn't resolve to a Rest Operation. On Load.CallMissing Aspect: Resource",
+				Assert.IsType<CompileException>(e).Message);
+		}
+
+		[Fact]
 		public void RestOperationCalledAsAFunctionGivesTheAnswerText()
 		{
 			string root;

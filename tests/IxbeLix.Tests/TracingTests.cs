@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Xml;
 using IxbeLix.Repository;
 using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.RuleElements;
@@ -161,6 +164,17 @@ namespace IxbeLix.Tests
 			{
 				File.Delete(package);
 			}
+		}
+
+		[Fact]
+		public void ManifestWithAnUnknownElementHoldingTextIsRead()
+		{
+			// A manifest written by a newer version, read as DecompressTraceFile reads the manifest of a package.
+			const string xml = "<TraceManifest version=\"4.6.0\"><Origin>newer writer</Origin><FrameCount>3</FrameCount></TraceManifest>";
+			MethodInfo readXml = typeof(TraceManifest).GetMethod("ReadXml", BindingFlags.NonPublic | BindingFlags.Static);
+			Task<TraceManifest> read = Task.Run(() => (TraceManifest)readXml.Invoke(null, new object[] { XmlReader.Create(new StringReader(xml)) }));
+			Assert.True(read.Wait(TimeSpan.FromSeconds(20)), "The manifest was still being read after 20 s.");
+			Assert.Equal(3, read.Result.FrameCount);
 		}
 
 		[Fact]
