@@ -112,5 +112,24 @@ namespace IxbeLix.Tests
 				Assert.Contains(connection.ValidatePermissions(ruleApp), e => e.SourceDefGuid == ruleApp.Guid && e.Message.Contains("ModifyDefs"));
 			}
 		}
+
+		/// <summary>
+		/// Clearing several permissions from a role that holds only some of them takes those away and grants
+		/// none of the others.
+		/// </summary>
+		[Fact]
+		public void ClearingPermissionsFromARoleGrantsNoneItLacked()
+		{
+			const RuleUserRolePermissions held = RuleUserRolePermissions.OpenDefs | RuleUserRolePermissions.ModifyDefs;
+			const RuleUserRolePermissions cleared = RuleUserRolePermissions.ModifyDefs | RuleUserRolePermissions.RemoveDefs;
+			var userRole = new RuleUserRole("Viewers") { Permissions = held };
+			var groupRole = new RuleGroupRole("Editing") { Permissions = held };
+
+			userRole.SetPermission(cleared, false);
+			groupRole.SetPermission(cleared, false);
+
+			Assert.Equal(RuleUserRolePermissions.OpenDefs, userRole.Permissions);
+			Assert.Equal(RuleUserRolePermissions.OpenDefs, groupRole.Permissions);
+		}
 	}
 }

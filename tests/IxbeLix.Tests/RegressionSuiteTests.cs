@@ -4,6 +4,7 @@ using IxbeLix.Common.Exceptions;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Regression;
 using IxbeLix.Repository.Regression.Exceptions;
+using IxbeLix.Repository.RuleElements;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -108,6 +109,26 @@ namespace IxbeLix.Tests
 			suite.ActiveRuleApplicationDef = OrderApp.Create();
 
 			Assert.Throws<MismatchedTestSuiteRuleAppGuidException>(() => suite.ActiveRuleApplicationDef = OrderApp.Create());
+		}
+
+		/// <summary>
+		/// A test can be rooted on an independent rule set, which has no owning entity; attaching the rule
+		/// application accepts it, as it does a data state rooted on a rule set.
+		/// </summary>
+		[Fact]
+		public void TestRootedOnAnIndependentRuleSetIsAcceptedWithItsRuleApplication()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var ruleSet = new RuleSetDef("ApplyDiscount");
+			ruleApp.RuleSets.Add(ruleSet);
+			TestSuiteDef suite = TestSuiteDef.Create();
+			var test = new TestDef(TestContextDef.Create(ruleSet)) { DisplayName = "Discount" };
+			suite.RootTestsFolder.Members.Add(test);
+
+			suite.ActiveRuleApplicationDef = ruleApp;
+
+			Assert.Equal("ApplyDiscount", test.RootContextName);
+			Assert.Same(ruleApp, suite.ActiveRuleApplicationDef);
 		}
 
 		[Fact]
