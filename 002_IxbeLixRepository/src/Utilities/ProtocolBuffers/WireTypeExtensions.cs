@@ -53,7 +53,10 @@ namespace IxbeLix.Repository.Utilities.ProtocolBuffers
                     return;
 
                 var bytes = new byte[endPosition - stream.Position];
-                stream.Read(bytes, 0, bytes.Length);
+                var offset = 0;
+                int read;
+                while (offset < bytes.Length && (read = stream.Read(bytes, offset, bytes.Length - offset)) > 0)
+                    offset += read;
             }
         }
 
