@@ -101,8 +101,15 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
         {
             var length = (int)VarintEncoder.ReadUInt32(stream);
             var buffer = new byte[length];
-            // A single Read may return fewer bytes than asked for.
-            stream.Read(buffer, 0, length);
+            // Reads until all bytes arrive; a stream that ends early raises EndOfStreamException.
+            var offset = 0;
+            while (offset < length)
+            {
+                var read = stream.Read(buffer, offset, length - offset);
+                if (read <= 0)
+                    throw new EndOfStreamException();
+                offset += read;
+            }
             return System.Text.Encoding.UTF8.GetString(buffer);
         }
 
