@@ -160,6 +160,41 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void ExtensionTypesKeepTheElementsOfEveryBaseInAChain()
+		{
+			var ruleApp = new RuleApplicationDef("Imported");
+			var schemaDef = new XmlSchemaDef("PartySchema");
+			ruleApp.EndPoints.Add(schemaDef);
+			ImportAndApply(schemaDef,
+				"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' elementFormDefault='qualified'>" +
+				"<xs:complexType name='VipType'><xs:complexContent><xs:extension base='CustomerType'><xs:sequence><xs:element name='Level' type='xs:int'/></xs:sequence></xs:extension></xs:complexContent></xs:complexType>" +
+				"<xs:complexType name='CustomerType'><xs:complexContent><xs:extension base='PartyType'><xs:attribute name='Id' type='xs:int'/></xs:extension></xs:complexContent></xs:complexType>" +
+				"<xs:complexType name='PartyType'><xs:sequence><xs:element name='Name' type='xs:string'/></xs:sequence></xs:complexType>" +
+				"<xs:element name='Vip' type='VipType'/>" +
+				"</xs:schema>");
+
+			Assert.Equal(new[] { "Id", "Name" }, ruleApp.Entities["CustomerType"].Fields.Cast<FieldDef>().Select(f => f.Name));
+			Assert.Equal(new[] { "Id", "Name", "Level" }, ruleApp.Entities["VipType"].Fields.Cast<FieldDef>().Select(f => f.Name));
+		}
+
+		[Fact]
+		public void RepeatedGroupReferenceBecomesACollectionNamedAfterTheGroup()
+		{
+			var ruleApp = new RuleApplicationDef("Imported");
+			var schemaDef = new XmlSchemaDef("OrderSchema");
+			ruleApp.EndPoints.Add(schemaDef);
+			ImportAndApply(schemaDef,
+				"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' elementFormDefault='qualified'>" +
+				"<xs:group name='LineGroup'><xs:sequence><xs:element name='Sku' type='xs:string'/><xs:element name='Qty' type='xs:int'/></xs:sequence></xs:group>" +
+				"<xs:element name='Order'><xs:complexType><xs:group ref='LineGroup' maxOccurs='unbounded'/></xs:complexType></xs:element>" +
+				"</xs:schema>");
+
+			FieldDef lines = Assert.Single(ruleApp.Entities["Order"].Fields.Cast<FieldDef>());
+			Assert.Equal("LineGroup", lines.Name);
+			Assert.True(lines.IsCollection);
+		}
+
+		[Fact]
 		public void RemovingOrphansRemovesOnlyEntitiesThisSchemaMadeAndNoLongerHas()
 		{
 			const string box = "<xs:element name='Box'><xs:complexType><xs:sequence><xs:element name='Size' type='xs:int'/></xs:sequence></xs:complexType></xs:element>";

@@ -71,6 +71,27 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void CircularReferenceBehindAnAcyclicFieldBecomesTemporaryBeforeVersion36()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Entities["Order"].Fields.Add(new FieldDef("Customer", DataType.Entity, "Customer"));
+			var customer = new EntityDef("Customer");
+			customer.Fields.Add(new FieldDef("Address", DataType.Entity, "Address"));
+			customer.Fields.Add(new FieldDef("Account", DataType.Entity, "Account"));
+			var address = new EntityDef("Address");
+			address.Fields.Add(new FieldDef("City", DataType.String));
+			var account = new EntityDef("Account");
+			account.Fields.Add(new FieldDef("LastOrder", DataType.Entity, "Order"));
+			ruleApp.Entities.Add(customer);
+			ruleApp.Entities.Add(address);
+			ruleApp.Entities.Add(account);
+
+			RuleApplicationDef loaded = RuleApplicationDef.LoadXml(AsFeatureVersion(ruleApp, 35).ToString());
+
+			Assert.Equal(StateLocation.TemporaryState, loaded.Entities["Account"].Fields["LastOrder"].StateLocation);
+		}
+
+		[Fact]
 		public void EachVersion76WebServiceActionGetsItsOwnTimeoutAndRetry()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();
