@@ -82,6 +82,7 @@ namespace IxbeLix.Repository.Utilities
         public void Clear()
         {
             InternalDictionary.Clear();
+            _firstItem = default(T);
         }
         
         /// <summary>
