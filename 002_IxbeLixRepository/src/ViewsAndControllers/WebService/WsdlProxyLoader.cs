@@ -314,6 +314,9 @@ namespace IxbeLix.Repository.ViewsAndControllers.WebService {
 							break;
 						}
 					}
+					if (sd == null) {
+						throw new RuleException("No WSDL document was found among the embedded schemas.");
+					}
 				}
 				else {
 					sd = WebServiceDefController.GetServiceDescription(webServiceDef.WsdlUri);
