@@ -40,15 +40,17 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
 
         private void BuildReturnValue(TemplateValueDef valueDef, ExecuteMethodActionDef actionDef)
         {
-            // In a referenced context, nested context placeholders are unwrapped but, unlike
-            // parameters, the result is not wrapped again with the context.
+            // In a referenced context, nested context placeholders are unwrapped and, like
+            // parameters, the result is wrapped again with the context; an empty target stays
+            // empty, so the result is not assigned.
             if (valueDef.IsInReferencedContext(out string context))
             {
                 // -- We need to fill the assignment expression, then unwrap any internal referenced context placeholders, and rewrap them properly
                 PlaceholderExpression expression = new PlaceholderExpression(MethodReturnAssignTo.ArgExpression);
                 expression.FillFromArguments(valueDef.PlaceholderValues);
                 UnwrapPlaceholderContexts(expression);
-                actionDef.MethodReturnAssignTo = expression.ToString();
+                string target = expression.ToString();
+                actionDef.MethodReturnAssignTo = String.IsNullOrWhiteSpace(target) ? target : WrapContext(context, target);
             }
             else
             {
