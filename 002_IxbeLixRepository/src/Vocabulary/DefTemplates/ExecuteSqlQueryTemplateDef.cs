@@ -233,9 +233,14 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
                 differencesFound = true;
             }
 
-            // Items are paired by position; this assumes the edited template has at least as many
-            // parameters, or the indexer will fail. Extra edited items are not compared.
-            for (int i = 0; i < ParameterValues.Count; i++)
+            // Items are paired by position up to the shorter list; a change in the number of
+            // parameters is reported as a change of count.
+            if (ParameterValues.Count != edited.ParameterValues.Count)
+            {
+                AddStandardChangeMessage(messages, "ParameterValues count", ParameterValues.Count.ToString(), edited.ParameterValues.Count.ToString());
+                differencesFound = true;
+            }
+            for (int i = 0; i < Math.Min(ParameterValues.Count, edited.ParameterValues.Count); i++)
 			{
                 RuleElements.ExecuteSqlQueryActionParameterValueDef thisPV = ParameterValues[i];
                 RuleElements.ExecuteSqlQueryActionParameterValueDef editedPV = edited.ParameterValues[i];
@@ -243,7 +248,11 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
 			}
 
             // ColumnMappings
-            for (int i = 0; i < ColumnMappings.Count; i++) {
+            if (ColumnMappings.Count != edited.ColumnMappings.Count) {
+                AddStandardChangeMessage(messages, "ColumnMappings count", ColumnMappings.Count.ToString(), edited.ColumnMappings.Count.ToString());
+                differencesFound = true;
+            }
+            for (int i = 0; i < Math.Min(ColumnMappings.Count, edited.ColumnMappings.Count); i++) {
                 NameExpressionPairDef thisMapping = ColumnMappings[i];
                 NameExpressionPairDef editedMapping = edited.ColumnMappings[i];
                 thisMapping.FindDifferences(editedMapping, messages);
