@@ -161,6 +161,8 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
                 WebServiceEndPointName = WebServiceEndPointName,
                 Inputs = Inputs,
                 Outputs = Outputs,
+                RequestHeaders = RequestHeaders,
+                ResponseHeaders = ResponseHeaders,
                 TimeoutMs = TimeoutMs,
                 Retry = Retry
             };
@@ -259,13 +261,12 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
         }
 
         private void CheckForValidOperationName(List<CompileError> errors) {
-            // Disposed after the lookup; an unknown endpoint name gives null and no operation
+            // An unknown or non-web-service endpoint name gives null and no operation
             // error.
-            using (var endpoint = (WebServiceDef)ThisRuleApp.EndPoints[WebServiceEndPointName]) {
-                if (endpoint != null) {
-                    if (endpoint.Operations[OperationName] == null) {
-                        errors.Add(RepositoryValidationErrors.ExecuteWebServiceOperationNameInvalid(this, OperationName, Name, this.WebServiceEndPointName));
-                    }
+            var endpoint = ThisRuleApp.EndPoints[WebServiceEndPointName] as WebServiceDef;
+            if (endpoint != null) {
+                if (endpoint.Operations[OperationName] == null) {
+                    errors.Add(RepositoryValidationErrors.ExecuteWebServiceOperationNameInvalid(this, OperationName, Name, this.WebServiceEndPointName));
                 }
             }
         }
