@@ -49,9 +49,9 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
         {
             base.HandleRuleRefactor(e);
 
-            // Only the collection prototype is updated on refactor; the index prototype is left
-            // unchanged.
+            // Both the collection prototype and the index prototype are updated on refactor.
             ChangePrototypeAsNeeded(ref _targetCollectionPrototype, e);
+            ChangePrototypeAsNeeded(ref _targetCollectionMemberIndexPrototype, e);
         }
 
         public override RuleRepositoryDefCollection[] GetAllChildCollections()
@@ -124,9 +124,10 @@ namespace IxbeLix.Repository.Vocabulary.DefTemplates
             string contextPath;
             if (valueDef.IsInReferencedContext(out contextPath))
             {
-                // Placeholder contexts are unwrapped only for the collection, while both values
+                // Placeholder contexts are unwrapped for both values, and both values
                 // are wrapped in the context path.
                 UnwrapPlaceholderContexts(collPrototypeExp);
+                UnwrapPlaceholderContexts(indexExp);
 
                 actionDef.CollectionName = WrapContext(contextPath, collPrototypeExp.ToString());
                 actionDef.MemberIndexExpression = WrapContext(contextPath, indexExp.ToString());
