@@ -265,10 +265,10 @@ namespace IxbeLix.Repository.Vocabulary
 			RuleTextSearchContext foundLocation = base.ContainsText(searchMode, searchText, recurseIntoChildren);
 
 			// Name matches lower-case the target name but not searchText, so callers are expected
-			// to pass lower-case text. A null TargetDecisionName throws here.
+			// to pass lower-case text. A null TargetDecisionName is treated as empty.
 			if ((searchMode & RuleTextSearchContext.Name) == RuleTextSearchContext.Name)
 			{
-				if (this.TargetDecisionName.ToLower().IndexOf(searchText) > -1) foundLocation |= RuleTextSearchContext.Name;
+				if ((this.TargetDecisionName ?? string.Empty).ToLower().IndexOf(searchText) > -1) foundLocation |= RuleTextSearchContext.Name;
 			}
 
 			if (recurseIntoChildren)
