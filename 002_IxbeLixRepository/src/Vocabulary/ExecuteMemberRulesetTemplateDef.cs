@@ -118,9 +118,9 @@ namespace IxbeLix.Repository.Vocabulary
 
 			if ((searchMode & RuleTextSearchContext.Name) == RuleTextSearchContext.Name)
 			{
-				// Both searches lower-case stored text only, and throw if the name or filter is
-				// null.
-				if (this.TargetCollectionName.ToLower().IndexOf(searchText) > -1) foundLocation |= RuleTextSearchContext.Name;
+				// Both searches lower-case stored text only; a null collection name never matches
+				// (the filter getter already maps null to empty).
+				if (this.TargetCollectionName != null && this.TargetCollectionName.ToLower().IndexOf(searchText) > -1) foundLocation |= RuleTextSearchContext.Name;
 			}
 
 			if ((searchMode & RuleTextSearchContext.Expressions) == RuleTextSearchContext.Expressions)
