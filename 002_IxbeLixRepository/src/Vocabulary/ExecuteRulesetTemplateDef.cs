@@ -219,9 +219,9 @@ namespace IxbeLix.Repository.Vocabulary
 		{
 			var textFoundContext = base.ContainsText(searchMode, searchText, recurseIntoChildren);
 
-			// TargetRulesetName is lowered, but searchText is not, and the search throws if the
-			// name is null.
-			if ((searchMode & RuleTextSearchContext.Name) == RuleTextSearchContext.Name && TargetRulesetName.ToLower().IndexOf(searchText) > -1)
+			// TargetRulesetName is lowered, but searchText is not (callers pass lower-case text);
+			// an unset name never matches.
+			if ((searchMode & RuleTextSearchContext.Name) == RuleTextSearchContext.Name && TargetRulesetName != null && TargetRulesetName.ToLower().IndexOf(searchText) > -1)
 			{
 				textFoundContext |= RuleTextSearchContext.Name;
 			}
