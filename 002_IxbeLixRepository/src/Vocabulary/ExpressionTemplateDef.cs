@@ -339,7 +339,7 @@ namespace IxbeLix.Repository.Vocabulary
 			// Each search area is checked on its own, so one template can match in Comments, Name
 			// and Expressions at the same time.
 			if ((searchMode & RuleTextSearchContext.Comments) == RuleTextSearchContext.Comments
-				&& this.Description.ToLower().IndexOf(searchText) > -1)
+				&& this.Description != null && this.Description.ToLower().IndexOf(searchText) > -1)
 			{
 				result |= RuleTextSearchContext.Comments;
 			}
