@@ -155,7 +155,7 @@ namespace IxbeLix.Repository.Vocabulary
 				{
 					result |= RuleTextSearchContext.Expressions;
 				}
-				else if (this.FieldName.ToLower().IndexOf(searchText) > -1)
+				else if (this.FieldName != null && this.FieldName.ToLower().IndexOf(searchText) > -1)
 				{
 					result |= RuleTextSearchContext.Expressions;
 				}
