@@ -412,14 +412,14 @@ namespace IxbeLix.Repository.Vocabulary
             }
             if ((searchMode & RuleTextSearchContext.Name) == RuleTextSearchContext.Name)
             {
-                if (MenuGroup.ToLower().IndexOf(searchText) > -1)
+                if (MenuGroup != null && MenuGroup.ToLower().IndexOf(searchText) > -1)
                 {
                     results |= RuleTextSearchContext.Name;
                 }
             }
             if ((searchMode & RuleTextSearchContext.Expressions) == RuleTextSearchContext.Expressions)
             {
-                if (BusinessLanguagePrototype.ToLower().IndexOf(searchText) > -1)
+                if (BusinessLanguagePrototype != null && BusinessLanguagePrototype.ToLower().IndexOf(searchText) > -1)
                 {
                     results |= RuleTextSearchContext.Expressions;
                 }
