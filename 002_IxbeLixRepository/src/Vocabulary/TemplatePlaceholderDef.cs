@@ -209,7 +209,7 @@ namespace IxbeLix.Repository.Vocabulary
             if ((searchMode & RuleTextSearchContext.DisplayName) == RuleTextSearchContext.DisplayName)
             {
                 // The text is lowered but searchText is not, so callers must pass it already
-                // lower-case. A null DisplayText or Description throws here.
+                // lower-case. A null DisplayText throws here.
                 if (DisplayText.ToLower().IndexOf(searchText) > -1)
                 {
                     results |= RuleTextSearchContext.DisplayName;
@@ -217,7 +217,7 @@ namespace IxbeLix.Repository.Vocabulary
             }
             if ((searchMode & RuleTextSearchContext.Comments) == RuleTextSearchContext.Comments)
             {
-                if (Description.ToLower().IndexOf(searchText) > -1)
+                if (Description != null && Description.ToLower().IndexOf(searchText) > -1)
                 {
                     results |= RuleTextSearchContext.Comments;
                 }
