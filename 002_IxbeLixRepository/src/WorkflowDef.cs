@@ -131,10 +131,9 @@ namespace IxbeLix.Repository
 				if (!ReferenceEquals(value, _source))
 				{
 					_source = value;
-					// Assigning null throws here, because SetParent is called on the new value
-					// without a null check. The source can therefore be cleared only through the
-					// constructor's initial state.
-					_source.SetParent(this);
+					// Assigning null clears the source; SetParent runs only for a non-null value.
+					if (_source != null)
+						_source.SetParent(this);
 					OnPropertyChanged("WorkflowSource");
 				}
 			}
@@ -360,13 +359,13 @@ namespace IxbeLix.Repository
 
 			WorkflowDef datasource = (WorkflowDef)editedDef;
 
-			// This assumes both definitions have a source; if WorkflowSource is null on this side,
-			// the call throws. The message reports only the two source type names, so a change
+			// A missing source on either side counts as a difference unless both are missing. The
+			// message reports only the two source type names, so a change
 			// inside a source of the same type shows the same name on both sides.
-			if (!WorkflowSource.Equals(datasource.WorkflowSource))
+			if (!Equals(WorkflowSource, datasource.WorkflowSource))
 			{
 				found_something = true;
-				AddStandardChangeMessage(messages, "workflow source", WorkflowSource.GetType().Name, datasource.WorkflowSource.GetType().Name);
+				AddStandardChangeMessage(messages, "workflow source", WorkflowSource == null ? String.Empty : WorkflowSource.GetType().Name, datasource.WorkflowSource == null ? String.Empty : datasource.WorkflowSource.GetType().Name);
 			}
 
 			if (LastWorkflowConfigAssemblyPath != datasource.LastWorkflowConfigAssemblyPath)
