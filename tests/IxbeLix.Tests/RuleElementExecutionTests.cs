@@ -8,6 +8,7 @@ using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.RuleFlow;
 using IxbeLix.Repository.UDFs;
 using IxbeLix.Repository.Vocabulary;
+using IxbeLix.Repository.Vocabulary.DefTemplates;
 using IxbeLix.Runtime;
 using Xunit;
 
@@ -227,6 +228,24 @@ namespace IxbeLix.Tests
 				session.ApplyRules();
 				Assert.Equal(6m, Convert.ToDecimal(order.Fields["Both"].Value.ToObject()));
 			}
+		}
+
+		[Fact]
+		public void MethodTemplateInAReferencedContextWrapsItsReturnTargetLikeItsParameters()
+		{
+			// A return target is written relative to the context; a call whose result is not kept has none.
+			var actions = new[] { "Doubled", "" }.Select(target =>
+			{
+				var template = new ExecuteMethodTemplateDef { AliasName = "Lib", MethodName = "Twice", MethodReturnAssignTo = new ReturnValueDef(target) };
+				template.ParameterValues.Add(new ExecuteMethodActionParamDef("$v$", "x", typeof(decimal).FullName, "mscorlib"));
+				var value = new TemplateValueDef();
+				value.PlaceholderValues["context"] = "Line";
+				value.PlaceholderValues["v"] = "Line.Price";
+				return (ExecuteMethodActionDef)template.BuildActionDef(value);
+			}).ToList();
+
+			Assert.Equal(new[] { "_inward(Line,_outward(Line.Price))", "_inward(Line,Doubled)", "" },
+				new[] { actions[0].ParameterValues[0].ArgExpression, actions[0].MethodReturnAssignTo, actions[1].MethodReturnAssignTo });
 		}
 
 		[Fact]
