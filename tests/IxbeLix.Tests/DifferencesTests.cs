@@ -6,6 +6,8 @@ using IxbeLix.Repository.Differences;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.UDFs;
 using IxbeLix.Repository.ValueLists;
+using IxbeLix.Repository.Vocabulary;
+using IxbeLix.Repository.Vocabulary.DefTemplates;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -132,6 +134,26 @@ namespace IxbeLix.Tests
 			var messages = new DefComparer(original, edited).FindDifferences().Select(m => m.Message).OrderBy(m => m);
 
 			Assert.Equal(new[] { "fire mode changed from 'Auto' to 'Explicit'", "run mode changed from 'Sequential' to 'Optimized'" }, messages);
+		}
+
+		[Fact]
+		public void ChangedCountsOfSqlQueryTemplateParametersAndColumnMappingsAreReported()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			var query = new ExecuteSqlQueryTemplateDef { Name = "Lookup" };
+			query.ParameterValues.Add(new ExecuteSqlQueryActionParameterValueDef("p1", "Price", DataType.Number, SqlQueryParmDef.ParameterDirection.Input));
+			query.ParameterValues.Add(new ExecuteSqlQueryActionParameterValueDef("p2", "Quantity", DataType.Integer, SqlQueryParmDef.ParameterDirection.Input));
+			original.Vocabulary = new VocabularyDef();
+			original.Vocabulary.Templates.Add(query);
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			var editedQuery = (ExecuteSqlQueryTemplateDef)edited.Vocabulary.Templates["Lookup"];
+			editedQuery.ParameterValues.RemoveAt(1);
+			editedQuery.ColumnMappings.Add(new NameExpressionPairDef("Total", "Price"));
+
+			var messages = new DefComparer(original, edited).FindDifferences()
+				.Where(m => m.Guid == query.Guid).Select(m => m.Message).OrderBy(m => m);
+
+			Assert.Equal(new[] { "ColumnMappings count changed from '0' to '1'", "ParameterValues count changed from '2' to '1'" }, messages);
 		}
 
 		[Fact]

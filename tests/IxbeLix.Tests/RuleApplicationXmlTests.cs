@@ -8,6 +8,7 @@ using IxbeLix.Repository;
 using IxbeLix.Repository.Decisions;
 using IxbeLix.Repository.Logging.Loggers;
 using IxbeLix.Repository.RuleElements;
+using IxbeLix.Repository.Vocabulary;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -205,6 +206,9 @@ namespace IxbeLix.Tests
 			decide.Rules.Add(new FireNotificationActionDef("Approved") { NotificationMessageText = "approved" });
 			approve.RuleSets.Add(decide);
 			ruleApp.Decisions.Add(approve);
+			// A decision template whose target was never set is searched as well.
+			ruleApp.Vocabulary = new VocabularyDef();
+			ruleApp.Vocabulary.Templates.Add(new ExecuteDecisionTemplateDef { Name = "RunDecision" });
 
 			Assert.Equal(RuleTextSearchContext.Expressions, order.ContainsText(RuleTextSearchContext.Expressions, "ship to", true));
 			Assert.Equal(RuleTextSearchContext.Expressions, ruleApp.ContainsText(RuleTextSearchContext.Expressions, "ship to", true));

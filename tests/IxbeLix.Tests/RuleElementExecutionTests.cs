@@ -314,11 +314,15 @@ namespace IxbeLix.Tests
 			order.Fields.Add(new FieldDef("Idx", DataType.Integer));
 			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
 			FieldDef picked = order.Fields.Add(new FieldDef("Picked", "GetMemberByIndex(Lines, Idx).Amount", DataType.Number));
+			var remove = new RemoveCollectionMemberTemplateDef { Name = "RemovePicked", MenuGroup = "Lines", BusinessLanguagePrototype = "remove picked", TargetCollectionPrototype = "Lines", TargetCollectionMemberIndexPrototype = "Idx" };
+			order.Vocabulary = new VocabularyDef();
+			order.Vocabulary.Templates.Add(remove);
 
 			line.Fields["Idx"].Name = "LineIdx";
 			order.Fields["Idx"].Name = "Pick";
 
 			Assert.Equal("GetMemberByIndex(Lines, Pick).Amount", picked.Calc.FormulaText);
+			Assert.Equal("Pick", remove.TargetCollectionMemberIndexPrototype);
 			using (var session = new RuleSession(ruleApp))
 			{
 				Entity orderEntity = session.CreateEntity("Order");

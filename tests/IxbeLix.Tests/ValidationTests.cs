@@ -2,8 +2,11 @@ using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
 using IxbeLix.Repository.Classifications;
+using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.Platforms;
 using IxbeLix.Repository.UDFs;
+using IxbeLix.Repository.Vocabulary;
+using IxbeLix.Repository.Vocabulary.DefTemplates;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -54,6 +57,17 @@ namespace IxbeLix.Tests
 			ruleApp.AuthoringSettings.TargetPlatform = TargetPlatform.JavaScript;
 
 			Assert.Equal(new[] { "PlatformNotSupportedClassification", "PlatformNotSupportedUdf" }, ruleApp.Validate().Select(e => e.AuthoringErrorCode.ToString()).OrderBy(c => c));
+		}
+
+		[Fact]
+		public void WebServiceTemplateNamingADatabaseEndpointIsValidated()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.EndPoints.Add(new DatabaseConnection("Db", "Server=x"));
+			ruleApp.Vocabulary = new VocabularyDef();
+			ruleApp.Vocabulary.Templates.Add(new ExecuteWebServiceTemplateDef { Name = "Call", MenuGroup = "Calls", BusinessLanguagePrototype = "call", WebServiceEndPointName = "Db", OperationName = "Op" });
+
+			Assert.Empty(ruleApp.Validate());
 		}
 
 		[Fact]
