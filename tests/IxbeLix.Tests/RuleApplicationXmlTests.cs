@@ -216,6 +216,20 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void RuleAppSearchPassesOverVocabularyTemplateTextThatWasNeverSet()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			ruleApp.Vocabulary = new VocabularyDef();
+			ruleApp.Vocabulary.Templates.Add(new ExecuteRulesetTemplateDef { Name = "Run" });
+			ruleApp.Vocabulary.Templates.Add(new ExecuteMemberRulesetTemplateDef { Name = "RunEach", TargetRulesetName = "Check" });
+			ruleApp.Vocabulary.Templates.Add(new ExpressionTemplateDef { Name = "Dbl", ExpressionPrototype = "2 * 2" });
+			ruleApp.Vocabulary.Templates.Add(new NotificationTemplateDef { Name = "Warn", MessagePrototype = "too big" });
+			var all = RuleTextSearchContext.Name | RuleTextSearchContext.Comments | RuleTextSearchContext.Expressions;
+
+			Assert.Equal(RuleTextSearchContext.Name, ruleApp.ContainsText(all, "run", true));
+		}
+
+		[Fact]
 		public void LoadingFromOutsideTheLibraryWritesTheLoadLineToTheRepositoryLog()
 		{
 			string path = OrderApp.TempPath(".ruleapp");
