@@ -169,5 +169,17 @@ namespace IxbeLix.Tests
 
 			Assert.Equal(new[] { "Inserted: 'Approve' was inserted into 'OrderApp'", "Inserted: 'Helpers' was inserted into 'OrderApp'" }, messages);
 		}
+
+		[Fact]
+		public void AWorkflowSourceSetOnOneSideOnlyIsReportedAsAChangedSource()
+		{
+			RuleApplicationDef original = OrderApp.Create();
+			original.EndPoints.Add(new WorkflowDef("Flow"));
+			RuleApplicationDef edited = RuleApplicationDef.LoadXml(original.GetXml());
+			((WorkflowDef)edited.EndPoints["Flow"]).WorkflowSource = new WorkflowDef.CompiledWorkflowSourceDef();
+
+			Assert.Single(new DefComparer(original, edited).FindDifferences(), m => m.Message.Contains("workflow source"));
+			Assert.Single(new DefComparer(edited, original).FindDifferences(), m => m.Message.Contains("workflow source"));
+		}
 	}
 }

@@ -206,9 +206,6 @@ namespace IxbeLix.Tests
 			decide.Rules.Add(new FireNotificationActionDef("Approved") { NotificationMessageText = "approved" });
 			approve.RuleSets.Add(decide);
 			ruleApp.Decisions.Add(approve);
-			// A decision template whose target was never set is searched as well.
-			ruleApp.Vocabulary = new VocabularyDef();
-			ruleApp.Vocabulary.Templates.Add(new ExecuteDecisionTemplateDef { Name = "RunDecision" });
 
 			Assert.Equal(RuleTextSearchContext.Expressions, order.ContainsText(RuleTextSearchContext.Expressions, "ship to", true));
 			Assert.Equal(RuleTextSearchContext.Expressions, ruleApp.ContainsText(RuleTextSearchContext.Expressions, "ship to", true));
@@ -224,6 +221,11 @@ namespace IxbeLix.Tests
 			ruleApp.Vocabulary.Templates.Add(new ExecuteMemberRulesetTemplateDef { Name = "RunEach", TargetRulesetName = "Check" });
 			ruleApp.Vocabulary.Templates.Add(new ExpressionTemplateDef { Name = "Dbl", ExpressionPrototype = "2 * 2" });
 			ruleApp.Vocabulary.Templates.Add(new NotificationTemplateDef { Name = "Warn", MessagePrototype = "too big" });
+			ruleApp.Vocabulary.Templates.Add(new ExecuteDecisionTemplateDef { Name = "RunDecision" });
+			// A new template has no menu group, prototype or placeholder description.
+			var clear = new ClearCollectionTemplateDef { Name = "ClearLines" };
+			clear.Placeholders.Add(new TemplatePlaceholderDef("lines"));
+			ruleApp.Vocabulary.Templates.Add(clear);
 			var all = RuleTextSearchContext.Name | RuleTextSearchContext.Comments | RuleTextSearchContext.Expressions;
 
 			Assert.Equal(RuleTextSearchContext.Name, ruleApp.ContainsText(all, "run", true));
