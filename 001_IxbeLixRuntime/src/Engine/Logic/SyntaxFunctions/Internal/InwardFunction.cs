@@ -19,7 +19,21 @@ internal class InwardFunction : Function
 
 	public override Guid Id => FunctionId;
 
+	/// <summary>
+	/// The assignment-target variant of BuildExpression: the value argument is compiled as the
+	/// target inside the other container, with the same stack handling.
+	/// </summary>
+	public override Expression BuildAssignmentTargetExpressionTree(IEvalInfo targetInfo, FunctionCompileContext compileContext)
+	{
+		return ExpressionBuilder.InstrumentFunction(compileContext, targetInfo, GetType(), (info, cc) => BuildInward(info, cc, true));
+	}
+
 	protected override Expression BuildExpression(IInfo targetInfo, FunctionCompileContext compileContext)
+	{
+		return BuildInward(targetInfo, compileContext, false);
+	}
+
+	private static Expression BuildInward(IInfo targetInfo, FunctionCompileContext compileContext, bool asAssignmentTarget)
 	{
 		ContextValueEvalInfo contextValueEvalInfo = (ContextValueEvalInfo)targetInfo;
 		ParameterExpression enteringContextExpr = Expression.Parameter(typeof(StateContainer));
@@ -34,7 +48,9 @@ internal class InwardFunction : Function
 		// evaluation but not after it.
 		Expression injectOuterContext = ValueStack.Expressions.SetValue(compileContext.ValueStackExpr, "outerContext", compileContext.ContextExpr);
 		BinaryExpression instrumentedFinallyExpr = Expression.Assign(compileContext.ValueStackExpr, originalStackVar);
-		Expression valueExpr = ExpressionBuilder.BuildFunctionArgumentWithNewContext(compileContext, contextValueEvalInfo.ValueArg, enteringContextExpr);
+		Expression valueExpr = asAssignmentTarget
+			? ExpressionBuilder.BuildFunctionArgumentAssignmentTargetWithNewContext(compileContext, contextValueEvalInfo.ValueArg, LogicInfoArgument.ValueArgNewContext, enteringContextExpr)
+			: ExpressionBuilder.BuildFunctionArgumentWithNewContext(compileContext, contextValueEvalInfo.ValueArg, enteringContextExpr);
 		// The finally restores the original stack even when the inner value throws.
 		return Expression.Block(new ParameterExpression[2] { enteringContextExpr, originalStackVar }, assignContextExpr, originalStackExpr, instrumentedStackExpr, injectOuterContext, Expression.TryFinally(valueExpr, instrumentedFinallyExpr));
 	}
