@@ -249,6 +249,40 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void AssignmentTemplateInAReferencedContextSetsTheFieldOfThatEntity()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var customer = new EntityDef("Customer");
+			customer.Fields.Add(new FieldDef("Greeting", DataType.String));
+			ruleApp.Entities.Add(customer);
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Note", DataType.String));
+			order.Fields.Add(new FieldDef("Customer", DataType.Entity, "Customer"));
+			var template = new AssignmentTemplateDef { Name = "Greet", MenuGroup = "Customer", BusinessLanguagePrototype = "greet with $v$", TargetExpressionPrototype = "Greeting", ValueExpressionPrototype = "$v$" };
+			var v = new TemplatePlaceholderDef("v");
+			v.Accepts.Add(new DataTypeValueDef(DataType.String));
+			template.Placeholders.Add(v);
+			customer.Vocabulary = new VocabularyDef();
+			customer.Vocabulary.Templates.Add(template);
+			// The template is used from Order on its Customer: the action becomes _inward(Customer,Greeting) = ...
+			var value = new TemplateValueDef { Name = "GreetCustomer", SourceTemplateGuid = template.Guid, CompiledType = typeof(SetValueActionDef) };
+			value.PlaceholderValues["v"] = "Note";
+			value.PlaceholderValues["context"] = "Customer";
+			var ruleSet = new RuleSetDef("Greet");
+			ruleSet.Rules.Add(value);
+			order.RuleElements.Add(ruleSet);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity orderEntity = session.CreateEntity("Order");
+				orderEntity.Fields["Note"].SetValue("hello");
+				orderEntity.Fields["Customer"].SetValue(session.CreateEntity("Customer"));
+				session.ApplyRules();
+				Assert.Equal("hello", orderEntity.Fields["Customer"].Fields["Greeting"].Value.ToString());
+			}
+		}
+
+		[Fact]
 		public void RenamedCategoryIsRenamedInTheRuleSetsAssignedToIt()
 		{
 			RuleApplicationDef ruleApp = OrderApp.CreateWithDiscountRule();
