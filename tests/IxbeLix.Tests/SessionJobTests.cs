@@ -12,7 +12,7 @@ using Xunit;
 namespace IxbeLix.Tests
 {
 	/// <summary>
-	/// Rule session jobs of issue 9, run as a caller runs them. Each test starts behind the licence check:
+	/// Rule session jobs, run as a caller runs them. Each test starts behind the licence check:
 	/// it marks the Server product as validated in LicenseValidator.Instance itself.
 	/// </summary>
 	[Collection(SharedLicenseValidatorCollection.Name)]
