@@ -236,7 +236,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 			Expression resultAssignment = Expression.Assign(sourceObjectVar, externalObjectExpr);
 
 			// If midway through the expression chain, ensure we're operating on the value of the member/property, not its container
-			// JIRA:IRS-3550 - If the value expression is null, coalesce it to the type's default to avoid runtime failure
+			// If the value expression is null, coalesce it to the type's default to avoid runtime failure
 			// when the conditional expression is built.
 			if (mapChildValue)
 			{
@@ -326,7 +326,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 			Expression resultAssignment = Expression.Assign(sourceObjectVar, externalObjectExpr);
 
 			// If midway through the expression chain, ensure we're operating on the value of the member/property, not its container
-			// JIRA:IRS-3550 - If the value expression is null, coalesce it to the type's default to avoid runtime failure
+			// If the value expression is null, coalesce it to the type's default to avoid runtime failure
 			// when the conditional expression is built.
 			if (mapChildValue)
 			{
