@@ -140,12 +140,12 @@ namespace IxbeLix.Runtime
                         : CollectionChangeType.Added,
                 MemberIndex = string.IsNullOrEmpty(reader.GetAttribute("memberIndex"))
                                         ? new int?()
-                                        : new int?(int.TryParse(reader.GetAttribute("memberIndex"), out int num) ? num : 0),
+                                        : new int?(int.TryParse(reader.GetAttribute("memberIndex"), out int memberIndex) ? memberIndex : 0),
                 MemberId = reader.GetAttribute("memberId"),
-                CollectionCount = int.TryParse(reader.GetAttribute("collectionCount"), out int num1) ? num1 : 0,
+                CollectionCount = int.TryParse(reader.GetAttribute("collectionCount"), out int collectionCount) ? collectionCount : 0,
             };
             result.MemberId = reader.GetAttribute("memberId");
-            result.CollectionCount = int.TryParse(reader.GetAttribute("collectionCount"), out int num2) ? num2 : 0;
+            result.CollectionCount = int.TryParse(reader.GetAttribute("collectionCount"), out int reparsedCollectionCount) ? reparsedCollectionCount : 0;
             // Defaults stand when the attributes are absent or cannot be parsed, because TryParse
             // writes the default on failure.
             Guid collectionContainerId = Guid.Empty;
