@@ -199,10 +199,10 @@ namespace IxbeLix.Runtime.Engine.Dependencies
 				// inputs as direct dependencies, instead of the assigned element itself.
 				if (_assignmentDependencies.TryGetValue(element, out values))
 				{
-					foreach (var value2 in values)
+					foreach (var dependency in values)
 					{
-						if (_valueDependencies.ContainsKey(value2.Element) == false)
-							_valueDependencies[value2.Element] = value2;
+						if (_valueDependencies.ContainsKey(dependency.Element) == false)
+							_valueDependencies[dependency.Element] = dependency;
 					}
 				}
 				else if (_valueDependencies.ContainsKey(element) == false)
@@ -230,10 +230,10 @@ namespace IxbeLix.Runtime.Engine.Dependencies
 				List<DependencyValue> values;
 				if (_assignmentDependencies.TryGetValue(element, out values))
 				{
-					foreach (var value2 in values)
+					foreach (var dependency in values)
 					{
-						if (_valueDependencies.ContainsKey(value2.Element) == false)
-							_valueDependencies[value2.Element] = value2;
+						if (_valueDependencies.ContainsKey(dependency.Element) == false)
+							_valueDependencies[dependency.Element] = dependency;
 					}
 				}
 				else if (_valueDependencies.ContainsKey(element) == false)

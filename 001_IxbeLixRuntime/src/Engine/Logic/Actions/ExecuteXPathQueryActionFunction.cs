@@ -61,7 +61,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                         Type parameterType = TypeUtils.ToCLRType(argInfo.ParameterInfo.ParameterType, false);
                         var inputValueEvalInfo = argInfo.InputValueEval;
 
-                        Expression b1 = ExpressionBuilder.InstrumentFunctionArgument(
+                        Expression parameterNameExpr = ExpressionBuilder.InstrumentFunctionArgument(
                             compileContext,
                             argInfo,
                             LogicInfoArgument.ExecuteQueryArgument_ParameterName,
@@ -73,7 +73,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
                                 inputValueEvalInfo,
                                 LogicInfoArgument.ExecuteQueryArgument_InputValue).EnsureCastTo(parameterType));
 
-                        return Expression.Block(b1, valueExpr);
+                        return Expression.Block(parameterNameExpr, valueExpr);
                     }));
 
             // Holds the result set so that its rows can be read after ExecuteRows has run once,

@@ -491,11 +491,11 @@ namespace IxbeLix.Runtime.Engine.Logic.Rules.DecisionTables
             }
           }
         }
-        catch (Exception e2)
+        catch (Exception ex)
         {
           // A failure in a condition or in logging is handled, and iteration moves on to the next
           // row.
-          RuleEngine.HandleException(e2, container, decisionTableInfo, scope, frameId, valueStack);
+          RuleEngine.HandleException(ex, container, decisionTableInfo, scope, frameId, valueStack);
         }
       }
     }
