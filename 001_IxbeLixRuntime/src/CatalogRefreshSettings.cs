@@ -53,10 +53,10 @@ namespace IxbeLix.Runtime
 		internal static CatalogRefreshSettings FromXml(XmlReader reader)
 		{
 			reader.MoveToContent();
-			var cre = new CatalogRefreshSettings(TimeSpan.Parse(reader.GetAttribute("refreshInterval")));
+			var settings = new CatalogRefreshSettings(TimeSpan.Parse(reader.GetAttribute("refreshInterval")));
 			// Advances past the element so the caller's reader continues after it.
 			reader.Read();
-			return cre;
+			return settings;
 		}
 
 		internal void ToXml(XmlWriter writer)

@@ -37,12 +37,12 @@ namespace IxbeLix.Runtime
 				_newEngineExceptionWithElementConstructorInfo = typeof(EngineException).GetConstructor(new[] { typeof(StateContainer), typeof(IEvalInfo), typeof(long), typeof(Exception) });
 				_getErrorTagWithErrorMessageMethodInfo = new Func<string, RuntimeErrorMessage>(RuntimeErrorMessageFactory.ErrorTagWithErrorMessage).Method;
 				_getAddReferenceMethodInfo = new Action<StateContainer, IEvalInfo, long>(ex.AddReference).Method;
-				Expression<Func<EngineException, string>> ss = ex1 => ex1.Message;
-				Expression<Func<RuntimeErrorMessage, string>> rr = error => error.ErrorMessage;
+				Expression<Func<EngineException, string>> messageLambda = exception => exception.Message;
+				Expression<Func<RuntimeErrorMessage, string>> errorMessageLambda = error => error.ErrorMessage;
 				// The property lambdas are unwrapped in case the body carries a conversion, so the
 				// cast to MemberExpression holds.
-				_messagePropertyInfo = (PropertyInfo)((MemberExpression)ss.Body.UnwrapConversionExpression()).Member;
-				_errorMessagePropertyInfo = (PropertyInfo)((MemberExpression)rr.Body.UnwrapConversionExpression()).Member;
+				_messagePropertyInfo = (PropertyInfo)((MemberExpression)messageLambda.Body.UnwrapConversionExpression()).Member;
+				_errorMessagePropertyInfo = (PropertyInfo)((MemberExpression)errorMessageLambda.Body.UnwrapConversionExpression()).Member;
 			}
 
 			private static readonly ConstructorInfo _newEngineExceptionWithStringConstructorInfo;
