@@ -471,8 +471,8 @@ namespace IxbeLix.Runtime.Tracing.Writers
                 // from stored int to type name.
                 for (var intlInstrumentationType = 0; intlInstrumentationType < Tables.INSTRUMENTATION_TYPE.IntToType.Length; intlInstrumentationType++)
                 {
-                    ((SQLiteParameter)instrumentationTypeCmd.Parameters[0]).Value = intlInstrumentationType;
-                    ((SQLiteParameter)instrumentationTypeCmd.Parameters[1]).Value = Tables.INSTRUMENTATION_TYPE.IntToType[intlInstrumentationType].ToString();
+                    instrumentationTypeCmd.Parameters[0].Value = intlInstrumentationType;
+                    instrumentationTypeCmd.Parameters[1].Value = Tables.INSTRUMENTATION_TYPE.IntToType[intlInstrumentationType].ToString();
                     instrumentationTypeCmd.ExecuteNonQuery();
                 }
             }
@@ -532,42 +532,42 @@ namespace IxbeLix.Runtime.Tracing.Writers
                 _insertEventCmd.Transaction = txn;
                 foreach (TraceEvent traceEvent in _events)
                 {
-                    ((SQLiteParameter)_insertEventCmd.Parameters[0]).Value = traceEvent.EventId;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[1]).Value = traceEvent.ParentEventId;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[2]).Value = traceEvent.Timestamp.Ticks;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[3]).Value = traceEvent.EventFrameId;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[4]).Value = traceEvent.DisplayName;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[5]).Value = (object)traceEvent.Result ?? DBNull.Value;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[6]).Value = traceEvent.ValueChanged ? 1 : 0;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[7]).Value = traceEvent.SourceDefId;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[8]).Value = (object)traceEvent.StateIdentifier ?? DBNull.Value;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[9]).Value = traceEvent.ActivityType.ToString();
-                    ((SQLiteParameter)_insertEventCmd.Parameters[10]).Value = traceEvent.AttributeCount;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[11]).Value = traceEvent.EvaluationCount;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[12]).Value = (object)traceEvent.Context ?? DBNull.Value;
-                    ((SQLiteParameter)_insertEventCmd.Parameters[13]).Value = traceEvent.NestedEventId;
+                    _insertEventCmd.Parameters[0].Value = traceEvent.EventId;
+                    _insertEventCmd.Parameters[1].Value = traceEvent.ParentEventId;
+                    _insertEventCmd.Parameters[2].Value = traceEvent.Timestamp.Ticks;
+                    _insertEventCmd.Parameters[3].Value = traceEvent.EventFrameId;
+                    _insertEventCmd.Parameters[4].Value = traceEvent.DisplayName;
+                    _insertEventCmd.Parameters[5].Value = (object)traceEvent.Result ?? DBNull.Value;
+                    _insertEventCmd.Parameters[6].Value = traceEvent.ValueChanged ? 1 : 0;
+                    _insertEventCmd.Parameters[7].Value = traceEvent.SourceDefId;
+                    _insertEventCmd.Parameters[8].Value = (object)traceEvent.StateIdentifier ?? DBNull.Value;
+                    _insertEventCmd.Parameters[9].Value = traceEvent.ActivityType.ToString();
+                    _insertEventCmd.Parameters[10].Value = traceEvent.AttributeCount;
+                    _insertEventCmd.Parameters[11].Value = traceEvent.EvaluationCount;
+                    _insertEventCmd.Parameters[12].Value = (object)traceEvent.Context ?? DBNull.Value;
+                    _insertEventCmd.Parameters[13].Value = traceEvent.NestedEventId;
                     _insertEventCmd.ExecuteNonQuery();
                 }
                 _insertAttributeCmd.Transaction = txn;
                 foreach (TraceEventAttribute eventAttribute in _attributes)
                 {
-                    ((SQLiteParameter)_insertAttributeCmd.Parameters[0]).Value = eventAttribute.EventId;
-                    ((SQLiteParameter)_insertAttributeCmd.Parameters[1]).Value = eventAttribute.Name;
-                    ((SQLiteParameter)_insertAttributeCmd.Parameters[2]).Value = (object)eventAttribute.Value ?? DBNull.Value;
+                    _insertAttributeCmd.Parameters[0].Value = eventAttribute.EventId;
+                    _insertAttributeCmd.Parameters[1].Value = eventAttribute.Name;
+                    _insertAttributeCmd.Parameters[2].Value = (object)eventAttribute.Value ?? DBNull.Value;
                     _insertAttributeCmd.ExecuteNonQuery();
                 }
                 _insertEvaluationCmd.Transaction = txn;
                 foreach (TraceEventEvaluation eventEvaluation in _evaluations)
                 {
-                    ((SQLiteParameter)_insertEvaluationCmd.Parameters[0]).Value = eventEvaluation.EventId;
-                    ((SQLiteParameter)_insertEvaluationCmd.Parameters[1]).Value = eventEvaluation.RootFrameId;
-                    ((SQLiteParameter)_insertEvaluationCmd.Parameters[2]).Value = eventEvaluation.DisplayName;
+                    _insertEvaluationCmd.Parameters[0].Value = eventEvaluation.EventId;
+                    _insertEvaluationCmd.Parameters[1].Value = eventEvaluation.RootFrameId;
+                    _insertEvaluationCmd.Parameters[2].Value = eventEvaluation.DisplayName;
                     using (MemoryStream stream = new MemoryStream())
                     {
                         // Each evaluation detail is serialized into its own stream, and the bytes
                         // are stored in the binary Data column.
                         eventEvaluation.EvaluationDetail.SerializeEvalDetail(stream);
-                        ((SQLiteParameter)_insertEvaluationCmd.Parameters[3]).Value = stream.ToArray();
+                        _insertEvaluationCmd.Parameters[3].Value = stream.ToArray();
                     }
                     _insertEvaluationCmd.ExecuteNonQuery();
                 }
@@ -789,12 +789,12 @@ namespace IxbeLix.Runtime.Tracing.Writers
 
         public void BeginFrame(DateTime timestamp, InstrumentationType type, long frameId, long parentFrameId, Guid containerId, int infoId)
         {
-            ((SQLiteParameter) _frameCmd.Parameters[0]).Value = (timestamp - _startTime).Ticks;
-            ((SQLiteParameter) _frameCmd.Parameters[1]).Value = frameId;
-            ((SQLiteParameter) _frameCmd.Parameters[2]).Value = parentFrameId;
-            ((SQLiteParameter) _frameCmd.Parameters[3]).Value = Tables.INSTRUMENTATION_TYPE.TypeToInt[type];
-            ((SQLiteParameter) _frameCmd.Parameters[4]).Value = containerId;
-            ((SQLiteParameter) _frameCmd.Parameters[5]).Value = infoId;
+            _frameCmd.Parameters[0].Value = (timestamp - _startTime).Ticks;
+            _frameCmd.Parameters[1].Value = frameId;
+            _frameCmd.Parameters[2].Value = parentFrameId;
+            _frameCmd.Parameters[3].Value = Tables.INSTRUMENTATION_TYPE.TypeToInt[type];
+            _frameCmd.Parameters[4].Value = containerId;
+            _frameCmd.Parameters[5].Value = infoId;
             _frameCmd.ExecuteNonQuery();
             IncrementFrameCounter();
         }
@@ -809,11 +809,11 @@ namespace IxbeLix.Runtime.Tracing.Writers
 
         public void RecordAspect(DateTime timestamp, long frameId, string name, string value, TraceDataType dataType)
         {
-            ((SQLiteParameter) _aspectCmd.Parameters[0]).Value = (timestamp - _startTime).Ticks;
-            ((SQLiteParameter) _aspectCmd.Parameters[1]).Value = frameId;
-            ((SQLiteParameter) _aspectCmd.Parameters[2]).Value = name;
-            ((SQLiteParameter) _aspectCmd.Parameters[3]).Value = dataType;
-            ((SQLiteParameter) _aspectCmd.Parameters[4]).Value = (object)value ?? DBNull.Value;
+            _aspectCmd.Parameters[0].Value = (timestamp - _startTime).Ticks;
+            _aspectCmd.Parameters[1].Value = frameId;
+            _aspectCmd.Parameters[2].Value = name;
+            _aspectCmd.Parameters[3].Value = dataType;
+            _aspectCmd.Parameters[4].Value = (object)value ?? DBNull.Value;
             _aspectCmd.ExecuteNonQuery();
         }
 
