@@ -61,7 +61,7 @@ namespace IxbeLix.Runtime
 			}
 			// SingleOrDefault throws if two value lists share the name, so names are assumed
 			// unique within the rule application.
-			IValueListInfo valueListInfo = (IValueListInfo)_ruleAppInfo.DataInfos.OfType<IValueListInfo>().SingleOrDefault(info => info.Name == name);
+			IValueListInfo valueListInfo = _ruleAppInfo.DataInfos.OfType<IValueListInfo>().SingleOrDefault(info => info.Name == name);
 			if (valueListInfo == null)
 			{
 				throw new InvalidOperationException("Value list '" + name + "' not found ixbelix application.");
@@ -130,7 +130,7 @@ namespace IxbeLix.Runtime
 				throw new ArgumentNullException("name");
 			}
 			// SingleOrDefault throws if two tables share the name.
-			ITableInfo tableInfo = (ITableInfo)_ruleAppInfo.DataInfos.OfType<ITableInfo>().SingleOrDefault(info => info.Name == name);
+			ITableInfo tableInfo = _ruleAppInfo.DataInfos.OfType<ITableInfo>().SingleOrDefault(info => info.Name == name);
 			if (tableInfo == null)
 			{
 				throw new InvalidOperationException(String.Format("Inline table '{0}' not found ixbelix application.", name));

@@ -81,7 +81,7 @@ namespace IxbeLix.Runtime
 				if (logicalParentInfo is IContainerInfo)
 					return base.Parent;
 
-				IStateElement parentStateElem = ((StateContainer)this.StateElement.Container)
+				IStateElement parentStateElem = this.StateElement.Container
 					.GetElement((IValueInfo)logicalParentInfo);
 
 				return parentStateElem.ToSdkElement( Context );

@@ -43,7 +43,7 @@ namespace IxbeLix.Runtime
         internal ValueChangeLogMessage(long messageId, IStateElement source, ValueChangeType changeType, object value)
             : base(messageId)
         {
-            var info = (IValueInfo)source.ElementInfo;
+            var info = source.ElementInfo;
             ContainerId = source.ContainerId;
             InfoId = ((Info)info).InfoId;
             _elementId = source.GetElementId();

@@ -279,7 +279,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 				var memberName = (value as Tuple<XElement, string>).Item2;
 
 				// If we do not put these back in document order, then the returned collection will not get saved in document order.
-				return (System.Collections.Generic.IEnumerable<object>)root.Elements(memberName).InDocumentOrder().Cast<object>();
+				return root.Elements(memberName).InDocumentOrder().Cast<object>();
 			});
 		}
 

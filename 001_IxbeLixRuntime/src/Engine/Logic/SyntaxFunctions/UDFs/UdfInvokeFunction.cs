@@ -118,7 +118,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.UDFs
 			{
 				// Parameters are matched to arguments by position; fewer parameters than arguments
 				// throws an index error.
-				var parameterInfo = ((IUdfInfo)info.Udf).Parameters.ToArray()[i];
+				var parameterInfo = info.Udf.Parameters.ToArray()[i];
 
 				// Pass the arguments any containers as they are without unwrapping them.
 				// Because valuelist arguments need to be exposed to the underlying scripting API as a special ValueListDataContainer concrete type
