@@ -61,8 +61,7 @@ namespace IxbeLix.Runtime.Scripting
 
 		protected override Expression _GetExpression( ScriptCompiler compiler )
 		{
-			var test = Expression.Block( _decls.Select( node => node.GetExpression( compiler ) ) );
-			return test;
+			return Expression.Block( _decls.Select( node => node.GetExpression( compiler ) ) );
 		}
 
 		/// <summary>

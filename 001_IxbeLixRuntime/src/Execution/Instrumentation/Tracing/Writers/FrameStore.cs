@@ -76,8 +76,7 @@ namespace IxbeLix.Runtime.Execution.Instrumentation.Tracing.Writers
 
             // The live queue is returned, so enumerating it takes a snapshot while new frames can
             // still be added.
-            IEnumerable<V4TraceFrame> result = frames;
-            return result;
+            return frames;
         }
 
         public IEnumerable<ITraceAspect> GetAspects(long frameId)
@@ -89,8 +88,7 @@ namespace IxbeLix.Runtime.Execution.Instrumentation.Tracing.Writers
                 return _emptyAspects;
             }
 
-            IEnumerable<ITraceAspect> result = aspects;
-            return result;
+            return aspects;
         }
     }
 }
