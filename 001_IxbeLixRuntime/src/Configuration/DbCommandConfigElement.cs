@@ -13,7 +13,7 @@ namespace IxbeLix.Runtime.Configuration
 		#region Defaults
 
 		/// <summary>
-		/// Not read by the property below; the attribute default of 30 seconds applies instead.
+		/// Default of the commandTimeout attribute below, in seconds.
 		/// </summary>
 		private const int COMANDTIMEOUT_DEFAULT = 30;
 
@@ -21,7 +21,7 @@ namespace IxbeLix.Runtime.Configuration
 
 		#region Configuration Properties
 		[Obfuscation]
-		[ConfigurationProperty("commandTimeout", DefaultValue = 30)]
+		[ConfigurationProperty("commandTimeout", DefaultValue = COMANDTIMEOUT_DEFAULT)]
 		public int DbCommandTimeout
 		{
 			get

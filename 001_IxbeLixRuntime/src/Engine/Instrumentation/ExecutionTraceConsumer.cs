@@ -172,7 +172,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation
 
 				// Buffer it - note that we don't dispose the innerWriter because the BufferedTraceWriter will dispose it for us
 				// Allow up to 5,000,000 frames
-				Interlocked.Exchange(ref _writer, new BufferedTraceWriter(innerWriter, 5000000));
+				Interlocked.Exchange(ref _writer, new BufferedTraceWriter(innerWriter, BufferedTraceWriter.MAX_RULE_TRACING_BUFFER_SIZE_DEFAULT));
 			}
 
 			// The root id must be set before BeginFrame, because the session frame and its
