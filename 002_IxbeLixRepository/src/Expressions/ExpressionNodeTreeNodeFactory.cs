@@ -30,28 +30,28 @@ namespace IxbeLix.Repository.Expressions {
                     // The casts depend on NodeType matching the concrete class. If a node reports
                     // a type whose class does not match, the cast throws InvalidCastException
                     // before any content is built.
-                    FunctionNode node1 = (FunctionNode)(node);
+                    FunctionNode functionNode = (FunctionNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Function16.png"));
-                    contentList.Add(new TreeNodeText(node1.Name));
+                    contentList.Add(new TreeNodeText(functionNode.Name));
                     break;
                 case ExpressionNodeType.ArgumentList:
-                    ArgumentListNode node2 = (ArgumentListNode)(node);
+                    ArgumentListNode argumentListNode = (ArgumentListNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/BulletList16.png"));
                     break;
                 case ExpressionNodeType.Operator:
-                    OperatorNode node3 = (OperatorNode)(node);
+                    OperatorNode operatorNode = (OperatorNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Formula16.png"));
-                    contentList.Add(new TreeNodeText(node3.Syntax));
+                    contentList.Add(new TreeNodeText(operatorNode.Syntax));
                     break;
                 case ExpressionNodeType.UnaryOperator:
-                    UnaryOperatorNode node4 = (UnaryOperatorNode)(node);
+                    UnaryOperatorNode unaryOperatorNode = (UnaryOperatorNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Formula16.png"));
-                    contentList.Add(new TreeNodeText(node4.Syntax));
+                    contentList.Add(new TreeNodeText(unaryOperatorNode.Syntax));
                     break;
                 case ExpressionNodeType.Field:
-                    FieldNode node5 = (FieldNode)(node);
+                    FieldNode fieldNode = (FieldNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Field16.png"));
-                    contentList.Add(new TreeNodeText(node5.Name));
+                    contentList.Add(new TreeNodeText(fieldNode.Name));
                     break;
                 // All seven literal kinds share one icon and show LiteralStringValue as their
                 // label, so the display does not tell them apart beyond that text.
@@ -62,35 +62,35 @@ namespace IxbeLix.Repository.Expressions {
                 case ExpressionNodeType.LiteralNull:
                 case ExpressionNodeType.LiteralString:
                 case ExpressionNodeType.LiteralDate:
-                    LiteralNode node6 = (LiteralNode)(node);
+                    LiteralNode literalNode = (LiteralNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Edit16.png"));
-                    contentList.Add(new TreeNodeText(node6.LiteralStringValue));
+                    contentList.Add(new TreeNodeText(literalNode.LiteralStringValue));
                     break;
                 case ExpressionNodeType.Empty:
-                    EmptyNode node7 = (EmptyNode)(node);
+                    EmptyNode emptyNode = (EmptyNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/ErrorListItem16.png"));
                     break;
                 case ExpressionNodeType.Token:
-                    TokenNode node8 = (TokenNode)(node);
+                    TokenNode tokenNode = (TokenNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Calculation16.png"));
-                    contentList.Add(new TreeNodeText(node8.Name));
+                    contentList.Add(new TreeNodeText(tokenNode.Name));
                     break;
                 case ExpressionNodeType.Attribute:
-                    DeprecatedAttributeNode node9 = (DeprecatedAttributeNode)(node);
+                    DeprecatedAttributeNode attributeNode = (DeprecatedAttributeNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/Attributes16.png"));
                     // The "@" prefix appears only in the displayed label. AttributeName itself is
                     // left as it is.
-                    contentList.Add(new TreeNodeText(("@" + node9.AttributeName)));
+                    contentList.Add(new TreeNodeText(("@" + attributeNode.AttributeName)));
                     break;
                 case ExpressionNodeType.OperationFragment:
-                    OperationFragmentNode node10 = (OperationFragmentNode)(node);
+                    OperationFragmentNode fragmentNode = (OperationFragmentNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/IfThen16.png"));
-                    contentList.Add(new TreeNodeText(node10.Name));
+                    contentList.Add(new TreeNodeText(fragmentNode.Name));
                     break;
                 case ExpressionNodeType.OperationGroup:
-                    OperationGroupNode node11 = (OperationGroupNode)(node);
+                    OperationGroupNode groupNode = (OperationGroupNode)(node);
                     contentList.Add(new TreeNodeImageName("Images/IfThenElse16.png"));
-                    contentList.Add(new TreeNodeText(node11.OperationType));
+                    contentList.Add(new TreeNodeText(groupNode.OperationType));
                     break;
                 default:
                     // Any node type not listed here fails loudly instead of producing a node with
@@ -108,44 +108,44 @@ namespace IxbeLix.Repository.Expressions {
             List<ExpressionNode> childList = new List<ExpressionNode>();
             switch (node.NodeType) {
                 case ExpressionNodeType.Function:
-                    FunctionNode node1 = (FunctionNode)(node);
+                    FunctionNode functionNode = (FunctionNode)(node);
                     // For a Function, the context is placed ahead of the argument list, so it
                     // appears as the first child.
-                    if ((node1.Context != null)) {
-                        childList.Add(node1.Context);
+                    if ((functionNode.Context != null)) {
+                        childList.Add(functionNode.Context);
                     }
-                    if ((node1.Arguments != null)) {
-                        childList.Add(node1.Arguments);
+                    if ((functionNode.Arguments != null)) {
+                        childList.Add(functionNode.Arguments);
                     }
                     break;
                 case ExpressionNodeType.ArgumentList:
-                    ArgumentListNode node2 = (ArgumentListNode)(node);
+                    ArgumentListNode argumentListNode = (ArgumentListNode)(node);
                     // The arguments are read by index so the children keep the order of the
                     // argument list. A list with zero arguments yields an ArgumentList node with
                     // no children.
-                    for (int i = 0; (i < node2.Count); i = (i + 1)) {
-                        childList.Add(node2[i]);
+                    for (int i = 0; (i < argumentListNode.Count); i = (i + 1)) {
+                        childList.Add(argumentListNode[i]);
                     }
                     break;
                 case ExpressionNodeType.Operator:
-                    OperatorNode node3 = (OperatorNode)(node);
-                    if ((node3.LeftNode != null)) {
-                        childList.Add(node3.LeftNode);
+                    OperatorNode operatorNode = (OperatorNode)(node);
+                    if ((operatorNode.LeftNode != null)) {
+                        childList.Add(operatorNode.LeftNode);
                     }
-                    if ((node3.RightNode != null)) {
-                        childList.Add(node3.RightNode);
+                    if ((operatorNode.RightNode != null)) {
+                        childList.Add(operatorNode.RightNode);
                     }
                     break;
                 case ExpressionNodeType.UnaryOperator:
-                    UnaryOperatorNode node4 = (UnaryOperatorNode)(node);
-                    if ((node4.Node != null)) {
-                        childList.Add(node4.Node);
+                    UnaryOperatorNode unaryOperatorNode = (UnaryOperatorNode)(node);
+                    if ((unaryOperatorNode.Node != null)) {
+                        childList.Add(unaryOperatorNode.Node);
                     }
                     break;
                 case ExpressionNodeType.Field:
-                    FieldNode node5 = (FieldNode)(node);
-                    if ((node5.Context != null)) {
-                        childList.Add(node5.Context);
+                    FieldNode fieldNode = (FieldNode)(node);
+                    if ((fieldNode.Context != null)) {
+                        childList.Add(fieldNode.Context);
                     }
                     break;
                 case ExpressionNodeType.LiteralBoolean:
@@ -157,35 +157,35 @@ namespace IxbeLix.Repository.Expressions {
                 case ExpressionNodeType.LiteralDate:
                     // These kinds never have children. The cast is still performed, so a node
                     // whose class does not match its NodeType throws here too.
-                    LiteralNode node6 = (LiteralNode)(node);
+                    LiteralNode literalNode = (LiteralNode)(node);
                     break;
                 case ExpressionNodeType.Empty:
-                    EmptyNode node7 = (EmptyNode)(node);
+                    EmptyNode emptyNode = (EmptyNode)(node);
                     break;
                 case ExpressionNodeType.Token:
-                    TokenNode node8 = (TokenNode)(node);
+                    TokenNode tokenNode = (TokenNode)(node);
                     break;
                 case ExpressionNodeType.Attribute:
-                    DeprecatedAttributeNode node9 = (DeprecatedAttributeNode)(node);
-                    if ((node9.Context != null)) {
-                        childList.Add(node9.Context);
+                    DeprecatedAttributeNode attributeNode = (DeprecatedAttributeNode)(node);
+                    if ((attributeNode.Context != null)) {
+                        childList.Add(attributeNode.Context);
                     }
                     break;
                 case ExpressionNodeType.OperationFragment:
-                    OperationFragmentNode node10 = (OperationFragmentNode)(node);
-                    if ((node10.ExpressionNode != null)) {
-                        childList.Add(node10.ExpressionNode);
+                    OperationFragmentNode fragmentNode = (OperationFragmentNode)(node);
+                    if ((fragmentNode.ExpressionNode != null)) {
+                        childList.Add(fragmentNode.ExpressionNode);
                     }
                     break;
                 case ExpressionNodeType.OperationGroup:
-                    OperationGroupNode node11 = (OperationGroupNode)(node);
+                    OperationGroupNode groupNode = (OperationGroupNode)(node);
                     // The leading node, when present, comes before every fragment. Fragments are
                     // added without a null check, and a null Fragments collection would throw when
                     // the loop starts.
-                    if ((node11.LeadingNode != null)) {
-                        childList.Add(node11.LeadingNode);
+                    if ((groupNode.LeadingNode != null)) {
+                        childList.Add(groupNode.LeadingNode);
                     }
-                    foreach (ExpressionNode fragment in node11.Fragments) {
+                    foreach (ExpressionNode fragment in groupNode.Fragments) {
                         childList.Add(fragment);
                     }
                     break;
