@@ -274,16 +274,16 @@ namespace IxbeLix.Repository
 			}
 			if (_classifications != null)
 			{
-				int count2 = _classifications.Count;
-				for (int num2 = 0; num2 < count2; num2++)
+				int classificationCount = _classifications.Count;
+				for (int i = 0; i < classificationCount; i++)
 				{
-					_classifications[num2].HandleRuleRefactor(e);
+					_classifications[i].HandleRuleRefactor(e);
 				}
 			}
 			if (_fields != null)
 			{
-				int count3 = _fields.Count;
-				for (int i = 0; i < count3; i++)
+				int fieldCount = _fields.Count;
+				for (int i = 0; i < fieldCount; i++)
 				{
 					_fields[i].HandleRuleRefactor(e);
 				}
@@ -300,10 +300,10 @@ namespace IxbeLix.Repository
 			}
 			else if (e.RefactorType == RuleRefactorType.CollectInvalidTemplateNames)
 			{
-				CollectInvalidTemplateNamesEventArgs refactor2 = (CollectInvalidTemplateNamesEventArgs)e;
-				if (refactor2.Def.Guid != base.Guid && IncludeInBusinessLanguage)
+				CollectInvalidTemplateNamesEventArgs templateRefactor = (CollectInvalidTemplateNamesEventArgs)e;
+				if (templateRefactor.Def.Guid != base.Guid && IncludeInBusinessLanguage)
 				{
-					refactor2.Add(DisplayName, base.Guid, InvalidTemplateNameType.Field);
+					templateRefactor.Add(DisplayName, base.Guid, InvalidTemplateNameType.Field);
 				}
 			}
 			for (int j = 0; j < RuleElements.Count; j++)
@@ -352,10 +352,10 @@ namespace IxbeLix.Repository
 				return dataTypeListDisplayNames;
 			}
 			bool isFoundComplex = false;
-			foreach (DataRow row2 in dataTypeListDisplayNames.Rows)
+			foreach (DataRow row in dataTypeListDisplayNames.Rows)
 			{
-				string value2 = row2[0].ToString();
-				if (value2 == DataType.Complex.ToString())
+				string value = row[0].ToString();
+				if (value == DataType.Complex.ToString())
 				{
 					isFoundComplex = true;
 				}
@@ -2211,10 +2211,10 @@ namespace IxbeLix.Repository
 					item.SetParent(null);
 					item.SetParent(this);
 				}
-				foreach (ClassificationDef item2 in Classifications)
+				foreach (ClassificationDef classification in Classifications)
 				{
-					item2.SetParent(null);
-					item2.SetParent(this);
+					classification.SetParent(null);
+					classification.SetParent(this);
 				}
 				// An attribute-style custom XML name is rebuilt from the display name; the setter
 				// then stores "@" plus Name, and the getter returns that form.
