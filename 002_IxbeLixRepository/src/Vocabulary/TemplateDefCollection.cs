@@ -69,10 +69,10 @@ namespace IxbeLix.Repository.Vocabulary
         /// </summary>
         protected override void OnRemoveComplete(int index, object value)
         {
-            TemplateDef royaleWithCheese = value as TemplateDef;
-            if (royaleWithCheese != null)
+            TemplateDef templateDef = value as TemplateDef;
+            if (templateDef != null)
             {
-                TemplateDef.FireRemoveEvent(royaleWithCheese);
+                TemplateDef.FireRemoveEvent(templateDef);
             }
             base.OnRemoveComplete(index, value);
         }
