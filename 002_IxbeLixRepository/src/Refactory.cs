@@ -321,18 +321,18 @@ namespace IxbeLix.Repository
                         // Existing argument text is carried over by placeholder name. Placeholders
                         // with no matching argument are given an empty expression.
                         string expForThisArg = exp.GetExpressionForArgName(ph.Name);
-                        Expression e2;
+                        Expression argExpression;
                         if (expForThisArg.Length > 0)
                         {
-                          e2 = new Expression(expForThisArg, false);
+                          argExpression = new Expression(expForThisArg, false);
                         }
                         else
                         {
-                          e2 = new Expression(string.Empty, false);
+                          argExpression = new Expression(string.Empty, false);
                         }
-                        if (e2.RootNode != null)
+                        if (argExpression.RootNode != null)
                         {
-                          newArguments.Add(ph.Name, e2.RootNode);
+                          newArguments.Add(ph.Name, argExpression.RootNode);
                         }
                       }
                       // After ReplaceWith the old child nodes are detached. So the list is rebuilt
@@ -609,9 +609,9 @@ namespace IxbeLix.Repository
                     if (fieldDef != null && fieldDef.ValueListSpecified &&
                         fieldDef.ValueList.SourceValueListName == lEventArgs.ListName)
                     {
-                      for (int i2 = 0; i2 < matchInfo.Count; i2++)
+                      for (int matchIndex = 0; matchIndex < matchInfo.Count; matchIndex++)
                       {
-                        matchInfo[i2].Value.ReplaceWith(new LiteralString(lEventArgs.Changes[matchInfo[i2].Associate].Second));
+                        matchInfo[matchIndex].Value.ReplaceWith(new LiteralString(lEventArgs.Changes[matchInfo[matchIndex].Associate].Second));
                       }
                       changed = true;
                     }

@@ -2860,11 +2860,11 @@ namespace IxbeLix.Repository
 					list.Sort(new DefMetadataCollectionCollectionSorter());
 				}
 
-				foreach (KeyValuePair<AttributeGroupKey, CollectionItem> kvp2 in list)
+				foreach (KeyValuePair<AttributeGroupKey, CollectionItem> kvp in list)
 				{
 					writer.WriteStartElement("anyType");
 					writer.WriteAttributeString("type", "http://www.w3.org/2001/XMLSchema-instance", typeof (CollectionItem).Name);
-					CollectionItem col = kvp2.Value;
+					CollectionItem col = kvp.Value;
 
 					writer.WriteStartElement("Key", "http://www.ixbelix.com/XmlSchema/Schema");
 					if (col.Key.Name != null)

@@ -213,10 +213,10 @@ namespace IxbeLix.Repository
 				XAttribute attribute = fieldNode.Attribute("type");
 				if (attribute != null && attribute.Value.EndsWith(":dateTime"))
 				{
-					XAttribute a2 = fieldNode.Attribute("name");
-					if (a2 != null)
+					XAttribute nameAttribute = fieldNode.Attribute("name");
+					if (nameAttribute != null)
 					{
-						fieldNames.Add(a2.Value);
+						fieldNames.Add(nameAttribute.Value);
 					}
 				}
 			}

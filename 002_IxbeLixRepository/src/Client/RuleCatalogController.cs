@@ -522,10 +522,10 @@ namespace IxbeLix.Repository.Client
                 // CheckedIn.
                 def.CatalogState = (def is RuleSetFolderDef) ? CatalogState.None : CatalogState.CheckedIn;
             }
-            DefInfo defInfo1 =
+            DefInfo catalogDefInfo =
                 ruleAppInfo.Defs.FirstOrDefault(existingDef => existingDef.Key.Guid == def.Guid);
             //Mark the added state before datafolderDef check as it is special case
-            if (defInfo1 == null && !(def is DataFolderDef) && !def.IsSchemaElement)
+            if (catalogDefInfo == null && !(def is DataFolderDef) && !def.IsSchemaElement)
             {
                 // Only these top-level managed types are looked up on the server. Other unknown
                 // defs keep the state set above.
@@ -534,10 +534,10 @@ namespace IxbeLix.Repository.Client
                     var results = GetDefInfos(new List<Def> { Def.FromDefBase(def) });
                     if (results != null && results.Count > 0)
                     {
-                        defInfo1 = results[0];
+                        catalogDefInfo = results[0];
                     }
 
-                    if (defInfo1 == null)
+                    if (catalogDefInfo == null)
                     {
                         SetAddedStateRecursive(def);
                     }
@@ -547,11 +547,11 @@ namespace IxbeLix.Repository.Client
             // Sharing state follows the server metadata. A non-empty master guid equal to this app
             // means SharedAsMaster, a different master means SharedByMaster, and no master means
             // plain Shared. A deprecated flag is applied only to shareable defs.
-            if (defInfo1 != null && defInfo1.IsShareable)
+            if (catalogDefInfo != null && catalogDefInfo.IsShareable)
             {
-                if (defInfo1.MasterRuleappGuid!=null && defInfo1.MasterRuleappGuid != Guid.Empty)
+                if (catalogDefInfo.MasterRuleappGuid!=null && catalogDefInfo.MasterRuleappGuid != Guid.Empty)
                 {
-                    if (defInfo1.MasterRuleappGuid == appInfo.AppGuid )
+                    if (catalogDefInfo.MasterRuleappGuid == appInfo.AppGuid )
                     {
                         def.CatalogSharingState = CatalogSharingState.SharedAsMaster;
                     }  
@@ -565,7 +565,7 @@ namespace IxbeLix.Repository.Client
                     def.CatalogSharingState = CatalogSharingState.Shared;
                 }
 
-                if (defInfo1.IsDeprecated)
+                if (catalogDefInfo.IsDeprecated)
                 {
                     def.CatalogDefState = CatalogDefState.Deprecated;
                 }

@@ -79,26 +79,26 @@ namespace IxbeLix.Repository.Regression
 
 			var function = new FunctionNode(CustomFunctionName);
 
-			ExpressionNode value1 = new FieldNode(sourceDef.TargetElementPath);
+			ExpressionNode collectionNode = new FieldNode(sourceDef.TargetElementPath);
 
-			ExpressionNode value2;
+			ExpressionNode expectedCountNode;
 			switch (sourceDef.ExpectedValueType)
 			{
 				case ExpectedValueDataType.Integer:
 					// Convert.ToInt32 throws on text that is not a whole number or is outside the
 					// Int32 range.
-					value2 = new LiteralInteger(Convert.ToInt32(sourceDef.ExpectedValue));
+					expectedCountNode = new LiteralInteger(Convert.ToInt32(sourceDef.ExpectedValue));
 					break;
 				case ExpectedValueDataType.String:
-					value2 = new LiteralString(sourceDef.ExpectedValue);
+					expectedCountNode = new LiteralString(sourceDef.ExpectedValue);
 					break;
 				default:
 					// Only Integer and String are valid expected types for a count check.
 					throw new ArgumentOutOfRangeException();
 			}
 
-			function.Arguments.Add(_args[0], value1);
-			function.Arguments.Add(_args[1], value2);
+			function.Arguments.Add(_args[0], collectionNode);
+			function.Arguments.Add(_args[1], expectedCountNode);
 
 			return function;
 		}

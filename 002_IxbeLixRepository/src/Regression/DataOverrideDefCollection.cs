@@ -69,19 +69,19 @@ namespace IxbeLix.Repository.Regression
         /// </summary>
         public void AddSetValue(string path, string value)
         {
-            var value2 = new DataStateOverrideDef();
-            value2.DataOverrideType = DataStateOverrideDef.DataOverrideDefType.SetValue;
-            value2.TargetPath = path;
-            value2.Value = value;
-            Add(value2);
+            var overrideDef = new DataStateOverrideDef();
+            overrideDef.DataOverrideType = DataStateOverrideDef.DataOverrideDefType.SetValue;
+            overrideDef.TargetPath = path;
+            overrideDef.Value = value;
+            Add(overrideDef);
         }
 
         public void AddCollectionMember(string path)
         {
-            var value2 = new DataStateOverrideDef();
-            value2.DataOverrideType = DataStateOverrideDef.DataOverrideDefType.AddCollectionMember;
-            value2.TargetPath = path;
-            Add(value2);
+            var overrideDef = new DataStateOverrideDef();
+            overrideDef.DataOverrideType = DataStateOverrideDef.DataOverrideDefType.AddCollectionMember;
+            overrideDef.TargetPath = path;
+            Add(overrideDef);
         }
     }
 }

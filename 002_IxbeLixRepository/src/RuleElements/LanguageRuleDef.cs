@@ -179,24 +179,24 @@ namespace IxbeLix.Repository.RuleElements
 			// Determine if something other than settings for 
 			// versions has changed on the language rule.
 
-			var temp1 = (LanguageRuleDef)MemberwiseClone();
+			var thisCopy = (LanguageRuleDef)MemberwiseClone();
 			// Shallow clones let parent, security and reserved token attributes be blanked without
 			// touching the live objects.
-			var temp2 = (LanguageRuleDef)((LanguageRuleDef)editedDef).MemberwiseClone();
+			var editedCopy = (LanguageRuleDef)((LanguageRuleDef)editedDef).MemberwiseClone();
 
-			temp1.SetParent(null);
-			temp2.SetParent(null);
-			temp1.SecurityPermissions = EmptySecurityPermissionCollection;
-			temp2.SecurityPermissions = EmptySecurityPermissionCollection;
+			thisCopy.SetParent(null);
+			editedCopy.SetParent(null);
+			thisCopy.SecurityPermissions = EmptySecurityPermissionCollection;
+			editedCopy.SecurityPermissions = EmptySecurityPermissionCollection;
 			// Ignore the version and condition placeholder settings since they are managed
 			// through the VersionManager dialog
-			temp1.Attributes = Attributes.Copy();
-			temp1.Attributes.Remove(ReservedIxbeLixTokenKey);
-			temp2.Attributes = editedDef.Attributes.Copy();
-			temp2.Attributes.Remove(ReservedIxbeLixTokenKey);
+			thisCopy.Attributes = Attributes.Copy();
+			thisCopy.Attributes.Remove(ReservedIxbeLixTokenKey);
+			editedCopy.Attributes = editedDef.Attributes.Copy();
+			editedCopy.Attributes.Remove(ReservedIxbeLixTokenKey);
 			// A difference in anything other than version tokens, parent or security counts as
 			// modified.
-			return (temp1.GetContentStringCode(forSecurity) != temp2.GetContentStringCode(forSecurity));
+			return (thisCopy.GetContentStringCode(forSecurity) != editedCopy.GetContentStringCode(forSecurity));
 		}
 
 		/// <summary>

@@ -1367,9 +1367,9 @@ namespace IxbeLix.Repository.Upgraders
             foreach (XElement entityDefTagElement in doc.Descendants(entityDefTag))
             {
                 List<XElement> uiElementDescendants = new List<XElement>(entityDefTagElement.Descendants(uiElementTag));
-                for (int i1 = 0; i1 < uiElementDescendants.Count; i1++)
+                for (int i = 0; i < uiElementDescendants.Count; i++)
                 {
-                    uiElementDescendants[i1].Remove();
+                    uiElementDescendants[i].Remove();
                 }
             }
         }
@@ -1388,10 +1388,10 @@ namespace IxbeLix.Repository.Upgraders
 
             for (int i = 0; i < ruleElementDefs.Count; i++)
             {
-                XAttribute typeAttr2 = ruleElementDefs[i].Attribute(type);
-                if (typeAttr2 != null)
+                XAttribute typeAttr = ruleElementDefs[i].Attribute(type);
+                if (typeAttr != null)
                 {
-                    if (typeAttr2.Value == "ClosePopupActionDef" || typeAttr2.Value == "ShowPopupActionDef")
+                    if (typeAttr.Value == "ClosePopupActionDef" || typeAttr.Value == "ShowPopupActionDef")
                     {
                         ruleElementDefs[i].Remove();
                         count++;
@@ -1777,10 +1777,10 @@ namespace IxbeLix.Repository.Upgraders
                 case AttributeContext.Collection:
                     while (parent != null)
                     {
-                        XAttribute intr2 = parent.Attribute(isCollection);
+                        XAttribute isCollectionAttr = parent.Attribute(isCollection);
                         // Only IsCollection="true" (in any letter case) counts. An ancestor that
                         // is a collection but has no Name is passed over.
-                        if ((intr2 != null) && (CultureInfo.InvariantCulture.TextInfo.ToLower(intr2.Value) == "true"))
+                        if ((isCollectionAttr != null) && (CultureInfo.InvariantCulture.TextInfo.ToLower(isCollectionAttr.Value) == "true"))
                         {
                             XAttribute attr = parent.Attribute(name);
                             if (attr != null)

@@ -104,7 +104,7 @@ namespace IxbeLix.Repository.Utilities
 					}
 
 					// find associated parent field
-					bool found2 = false;
+					bool foundParentField = false;
 					foreach (EntityDefInfo e in entityDefsInfo.EntityDefInfos)
 					{
 						if (DataSetUtility.StripNsPrefixIfAny(e.MappedSourceEntityName) == r.ParentTable.TableName)
@@ -116,7 +116,7 @@ namespace IxbeLix.Repository.Utilities
 								// not only the first.
 								if (fd.DataTypeEntityName == childRefName)
 								{
-									found2 = true;
+									foundParentField = true;
 									fd.IsCollection = false;
 									fd.Name = childRefName;
 									fd.MappedSourceFieldName = childRefName;
@@ -124,7 +124,7 @@ namespace IxbeLix.Repository.Utilities
 							}
 						}
 					}
-					if (!found2)
+					if (!foundParentField)
 					{
 						throw new RuleException("Did not find 1:1 parent '" + r.ParentTable.TableName + "' : child '" + r.ChildTable.TableName + "' field");
 					}

@@ -53,15 +53,15 @@ namespace IxbeLix.Repository.Infos.Builders
             {
                 // The default is built in the original context, not the member context, because it
                 // must still be usable when no member matches.
-                var defaultValueEvalInfo2 = engine.BuildEvalInfo(taskFrame, schemaContext, defaultValue);
+                var defaultValueEvalInfo = engine.BuildEvalInfo(taskFrame, schemaContext, defaultValue);
 
                 // Check compatibility of the eval infos.
-                if (!EvalInfo.TryReconcileMultiplePotentialResultDataTypes(engine, functionEvalInfo.ResultDataType, defaultValueEvalInfo2.ResultDataType, out var newResultDataType))
+                if (!EvalInfo.TryReconcileMultiplePotentialResultDataTypes(engine, functionEvalInfo.ResultDataType, defaultValueEvalInfo.ResultDataType, out var newResultDataType))
                     throw new BuildException(AuthoringErrorMessages.Factory.AdhocErrorMessage("CollectionLookup function only supports returning default values which are compatible with the result value"));
                 // The result type widens to a type that covers both the member value and the
                 // default.
                 functionEvalInfo.ResultDataType = newResultDataType;
-                functionEvalInfo.Arguments.Add(defaultValueEvalInfo2);
+                functionEvalInfo.Arguments.Add(defaultValueEvalInfo);
             }
 
             // Checked after reconciling, so a default cannot turn a primitive member into a

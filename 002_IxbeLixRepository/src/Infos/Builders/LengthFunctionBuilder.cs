@@ -28,15 +28,15 @@ namespace IxbeLix.Repository.Infos.Builders
 			{
 				var functionNode = sourceNode.Assert_FunctionNode(engine, this, 1, 1);
 
-				var result1 = engine.NewInfo<FunctionEvalInfo>();
-				result1.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));
-				result1.FunctionId = FunctionId;
+				var result = engine.NewInfo<FunctionEvalInfo>();
+				result.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));
+				result.FunctionId = FunctionId;
 				// The name as written is kept as the syntax, so the chosen spelling and casing
 				// survive.
-				result1.FunctionSyntax = functionNode.Name;
-				result1.ResultDataType = engine.DataTypes.Integer;
+				result.FunctionSyntax = functionNode.Name;
+				result.ResultDataType = engine.DataTypes.Integer;
 
-				return result1;
+				return result;
 			}
 
 			// The short spelling builds the same node as Length.
@@ -44,13 +44,13 @@ namespace IxbeLix.Repository.Infos.Builders
 			{
 				var functionNode = sourceNode.Assert_FunctionNode(engine, this, 1, 1);
 
-				var result1 = engine.NewInfo<FunctionEvalInfo>();
-				result1.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));
-				result1.FunctionId = FunctionId;
-				result1.FunctionSyntax = functionNode.Name;
-				result1.ResultDataType = engine.DataTypes.Integer;
+				var result = engine.NewInfo<FunctionEvalInfo>();
+				result.Arguments.Add(engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]));
+				result.FunctionId = FunctionId;
+				result.FunctionSyntax = functionNode.Name;
+				result.ResultDataType = engine.DataTypes.Integer;
 
-				return result1;
+				return result;
 			}
 
 			// Any other name routed to this builder fails the build.

@@ -137,10 +137,10 @@ namespace IxbeLix.Repository.SchemaOperations.XsdSerializationDirectives
 			modelGroup.FieldInfo = fieldInfo;
 			var memberContainerInfo = (IContainerInfo)((ICollectionInfo)fieldInfo.DataType).MemberDataType;
 			var uncorrelatedParticles = new XsdParticleDictionary(modelGroup.Particles);
-			foreach (var fieldInfo2 in memberContainerInfo.NonSystemFields)
+			foreach (var memberFieldInfo in memberContainerInfo.NonSystemFields)
 			{
-				if (!fieldInfo2.IsMarkedAsTempField)
-					CorrelateFieldInfo(xsdLoader, fieldInfo2, fieldInfo2.XmlIsAttribute, fieldInfo2.XmlName, fieldInfo2.XmlNamespace ?? containerNamespace, containerNamespace, _emptyAttributes, uncorrelatedParticles, correlations, entities, uncorrelatedEntities, circularReferenceCheck, allowCollectionIndent);
+				if (!memberFieldInfo.IsMarkedAsTempField)
+					CorrelateFieldInfo(xsdLoader, memberFieldInfo, memberFieldInfo.XmlIsAttribute, memberFieldInfo.XmlName, memberFieldInfo.XmlNamespace ?? containerNamespace, containerNamespace, _emptyAttributes, uncorrelatedParticles, correlations, entities, uncorrelatedEntities, circularReferenceCheck, allowCollectionIndent);
 			}
 		}
 	}
