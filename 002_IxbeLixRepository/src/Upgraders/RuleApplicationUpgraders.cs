@@ -158,7 +158,7 @@ namespace IxbeLix.Repository.Upgraders
 
             // The document is loaded only after every old list has been removed. The replacement
             // lists are then attached to the object model, not to the XML.
-            RuleApplicationDef ruleApp = (RuleApplicationDef)RuleApplicationDef.LoadXml(xdoc.ToString());
+            RuleApplicationDef ruleApp = RuleApplicationDef.LoadXml(xdoc.ToString());
             // Add the static valuelists
             foreach (KeyValuePair<Guid, XElement> kvp in fieldIdToStaticValueList)
             {

@@ -183,49 +183,49 @@ namespace IxbeLix.Repository.Utilities.ProtocolBuffers
         {
             ulong storage = (ulong)stream.ReadByte();
             if (storage < 128)
-                return (long)((long)storage >> 1) ^ (-((long)storage & 0x01));
+                return ((long)storage >> 1) ^ (-((long)storage & 0x01));
 
             ulong chunk = storage & 0x7F;
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 7;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 14;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 21;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 28;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 35;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 42;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 49;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 56;
             if (storage < 128)
-                return (long)((long)chunk >> 1) ^ (-((long)chunk & 0x01));
+                return ((long)chunk >> 1) ^ (-((long)chunk & 0x01));
 
             storage = (ulong)stream.ReadByte();
             chunk |= (storage & 0x7F) << 63;
