@@ -172,8 +172,7 @@ namespace IxbeLix.Repository.Data
             if (fieldElem == null)
                 return null;
 
-            ListItemDefCollection listItems = GetValueList(fieldElem.ValueList.SourceValueListName, versionDateParameters, referenceParamValues, new ExecStatInfo(), 30);
-            return listItems;
+            return GetValueList(fieldElem.ValueList.SourceValueListName, versionDateParameters, referenceParamValues, new ExecStatInfo(), 30);
         }
 
         public ListItemDefCollection GetValueList(ValueListReferenceDef valueListReference)

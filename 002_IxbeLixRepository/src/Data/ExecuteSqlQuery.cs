@@ -54,8 +54,7 @@ namespace IxbeLix.Repository.Data
                 // name.
                 foreach (IDbDataParameter dbParm in outputParams)
                 {
-                    IDbDataParameter dbParm1 = dbParm;
-                    dbParm1.ParameterName = dbParm1.ParameterName.Substring(1) ?? "";
+                    dbParm.ParameterName = dbParm.ParameterName.Substring(1) ?? "";
                     DataColumn indOutputParam = new DataColumn(dbParm.ParameterName.ToString());
                     indParameter.Columns.Add(indOutputParam);
                 }
@@ -94,8 +93,7 @@ namespace IxbeLix.Repository.Data
                 // name.
                 foreach (IDbDataParameter dbParm in outputParams)
                 {
-                    IDbDataParameter dbParm1 = dbParm;
-                    dbParm1.ParameterName = dbParm1.ParameterName.Substring(1) ?? "";
+                    dbParm.ParameterName = dbParm.ParameterName.Substring(1) ?? "";
                     DataColumn indOutputParam = new DataColumn(dbParm.ParameterName.ToString());
                     indParameter.Columns.Add(indOutputParam);
                 }

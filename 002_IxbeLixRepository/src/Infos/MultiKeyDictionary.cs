@@ -26,8 +26,7 @@ namespace IxbeLix.Repository.Infos
             Dictionary<TKey2, TValue> secondDictionary;
             if (_primaryDictionary.TryGetValue(key1, out secondDictionary))
             {
-                bool exists = secondDictionary.TryGetValue(key2, out value);
-                return exists;
+                return secondDictionary.TryGetValue(key2, out value);
             }
             else
             {

@@ -112,8 +112,7 @@ namespace IxbeLix.Repository.Infos
 							matchingColumns.Add(column);
 					}
 				}
-				DataColumnStructure[] result = matchingColumns.Select(item => new DataColumnStructure {ColumnName = item.ColumnName, DataType = item.DataType}).ToArray();
-				return result;
+				return matchingColumns.Select(item => new DataColumnStructure {ColumnName = item.ColumnName, DataType = item.DataType}).ToArray();
 			}
 
 			#region Load_TableDef_Inline

@@ -20,8 +20,7 @@ namespace IxbeLix.Repository.ViewsAndControllers
 
 				WsdlExporter wsdlExporter = new WsdlExporter();
 				wsdlExporter.ExportEndpoint(_endpoint);
-				MetadataSet metadataSet = wsdlExporter.GetGeneratedMetadata();
-				return metadataSet;
+				return wsdlExporter.GetGeneratedMetadata();
 			}
 			set
 			{
@@ -34,10 +33,8 @@ namespace IxbeLix.Repository.ViewsAndControllers
 
 		private static ServiceEndpoint SanitizeContractInEndpoint(ServiceEndpoint endpoint)
 		{
-			ServiceEndpoint sanitizedEndpoint =
-				new ServiceEndpoint(new ContractDescription(endpoint.Contract.Name, endpoint.Contract.Namespace))
+			return new ServiceEndpoint(new ContractDescription(endpoint.Contract.Name, endpoint.Contract.Namespace))
 				{Address = endpoint.Address, Binding = endpoint.Binding, Name = endpoint.Name};
-			return sanitizedEndpoint;
 		}
 
 		public WsdlEndpoint(ServiceEndpoint endpoint)

@@ -132,8 +132,7 @@ namespace IxbeLix.Repository.Vocabulary
                 if (sourceDef != null && sourceDef is IDynamicActionDef)
                 {
                     IDynamicActionDef templateDef = (IDynamicActionDef)sourceDef;
-                    RuleActionDef actionDef = templateDef.BuildActionDef(this);
-                    return actionDef;
+                    return templateDef.BuildActionDef(this);
                 }
             }
 

@@ -16,8 +16,7 @@ namespace IxbeLix.Repository.Infos.Builders
 		public EvalInfo Build(BuildEngine engine, BuildTaskFrame taskFrame, EvalSchemaContext schemaContext, ExpressionNode sourceNode)
 		{
 			var functionNode = sourceNode.Assert_FunctionNode(engine, this, 1, 1);
-			var result = engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]);
-			return result;
+			return engine.BuildEvalInfo(taskFrame, schemaContext, functionNode.Arguments[0]);
 		}
 	}
 }

@@ -639,8 +639,7 @@ namespace IxbeLix.Repository.ViewsAndControllers.WebService {
 		public static string CreateAssemblyName(string assemblyNamePrefix, string hashCode) {
 			// The prefix is cut to 25 characters. Example: "Orders" with "000000FF" gives
 			// "Orders-000000FF".
-			string assemblyCandidate = assemblyNamePrefix.Substring(0, Math.Min(assemblyNamePrefix.Length, 25)) + "-" + hashCode;
-			return assemblyCandidate;
+			return assemblyNamePrefix.Substring(0, Math.Min(assemblyNamePrefix.Length, 25)) + "-" + hashCode;
 		}
 
 		public static WsdlEndpoint LoadEndpoint(Assembly proxyAssembly, string portName) {
