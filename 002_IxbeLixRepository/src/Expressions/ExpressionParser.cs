@@ -1122,7 +1122,7 @@ namespace IxbeLix.Repository.Expressions
 		internal static OperationGroupNode ParseLogicOperationGroup(ExpressionNode expression, ExpressionParseFlags flags)
 		{
 			CultureState originalCultureState = new CultureState(CultureInfo.CurrentCulture);
-			StringBuilder stringBuilder = new StringBuilder(100);
+			StringBuilder stringBuilder = new StringBuilder(ExpressionNode.AverageExpressionStringCapacity);
 			// The node is written back to text and parsed again to split it at flat-precedence
 			// logic operators.
 			expression.BuildNodeExpression(ref stringBuilder, ref originalCultureState);

@@ -116,7 +116,7 @@ namespace IxbeLix.Repository.Expressions
     /// </returns>
     public override string BuildNodeExpression(CultureInfo cultureInfo)
     {
-      StringBuilder builder = new StringBuilder(100);
+      StringBuilder builder = new StringBuilder(ExpressionNode.AverageExpressionStringCapacity);
       CultureState cultureState = new CultureState(cultureInfo);
       this.BuildNodeExpression(ref builder, ref cultureState);
 

@@ -57,7 +57,7 @@ namespace IxbeLix.Repository.Expressions
 
 		public override string BuildNodeExpression(CultureInfo cultureInfo)
 		{
-			StringBuilder builder = new StringBuilder(100);
+			StringBuilder builder = new StringBuilder(ExpressionNode.AverageExpressionStringCapacity);
 			CultureState cultureState = new CultureState(cultureInfo);
 			BuildNodeExpression(ref builder, ref cultureState);
 			return builder.ToString();

@@ -53,7 +53,7 @@ namespace IxbeLix.Repository.Expressions
 		[System.Reflection.Obfuscation]
 		public override string BuildNodeExpression(System.Globalization.CultureInfo cultureInfo)
 		{
-			StringBuilder builder = new StringBuilder(100);
+			StringBuilder builder = new StringBuilder(ExpressionNode.AverageExpressionStringCapacity);
 			CultureState cultureState = new CultureState(cultureInfo);
 			BuildNodeExpression(ref builder, ref cultureState);
 			return builder.ToString();
@@ -242,7 +242,7 @@ namespace IxbeLix.Repository.Expressions
 		[System.Reflection.Obfuscation]
 		public override string BuildNodeExpression(System.Globalization.CultureInfo cultureInfo)
 		{
-			StringBuilder builder = new StringBuilder(100);
+			StringBuilder builder = new StringBuilder(ExpressionNode.AverageExpressionStringCapacity);
 			CultureState cultureState = new CultureState(cultureInfo);
 			BuildNodeExpression(ref builder, ref cultureState);
 			return builder.ToString();
