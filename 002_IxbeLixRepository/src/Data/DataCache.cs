@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Reflection;
 using System.Collections.Generic;
+using IxbeLix.Repository.Configuration;
 
 namespace IxbeLix.Repository.Data
 {
@@ -195,7 +196,7 @@ namespace IxbeLix.Repository.Data
             {
                 if(_cacheDepth == -1)
                 {
-                    _cacheDepth = 1000;
+                    _cacheDepth = RepositoryConfig.DataCacheDepth;
                 }
                 return _cacheDepth;
             }
