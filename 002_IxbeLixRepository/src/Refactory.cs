@@ -122,7 +122,6 @@ namespace IxbeLix.Repository
             ExpressionNode.CollectNodes(expression.RootNode, fields);
 
 
-            //CAL-195
             RuleApplicationDef ruleAppDef = refactorPoint.ThisRuleApp;
 
 
@@ -135,7 +134,7 @@ namespace IxbeLix.Repository
               FieldNode node = fields[i];
               if (node.Name == args.OldName)
               {
-                // CAL-547 if this is an all-entities field, then make sure the FullName indicates we are refactoring Rule App.Data as a whole
+                // If this is an all-entities field, then make sure the FullName indicates we are refactoring Rule App.Data as a whole
                 if (args.OldFullName.StartsWith(ruleAppDef.Name + ".Data."))
                 {
                   if (node.Context == null)
@@ -185,7 +184,7 @@ namespace IxbeLix.Repository
                       if (matchThis != ruleAppDef) matchThis = null;
                     } // context passes associated basic test...
                   } // if match not found with basic test (fullname==name && contex=null -- which means in this entity
-                  //CAL-278 If the function is a child of another function, we need to see if the matching collection is in this entity
+                  // If the function is a child of another function, we need to see if the matching collection is in this entity
                   if (matchThis == null)
                   {
                     // When the field's context is a function, such as the indexed collection in
@@ -213,9 +212,9 @@ namespace IxbeLix.Repository
                           matchThis = refactorPoint.ThisRuleApp.Entities[entityName].FindDef(fullName);
                         }  // ParentNodeMatch
                       }    // ParentNodeMatch
-                    }      //CAL-278 if contetx is a function
+                    }      // if contetx is a function
                   }
-                  //CAL-278 A field in an aggregate function's argument after a collection of this entity, evaluated for each member, names a member of that collection, as Amount in Sum(Lines, Amount)
+                  // A field in an aggregate function's argument after a collection of this entity, evaluated for each member, names a member of that collection, as Amount in Sum(Lines, Amount)
                   for (ExpressionNode argNode = node; argNode.Parent != null && refactorPoint.ThisEntity != null; argNode = argNode.Parent)
                   {
                     ArgumentListNode arguments = argNode.Parent as ArgumentListNode;
@@ -632,7 +631,7 @@ namespace IxbeLix.Repository
     /// </summary>
     private static bool IsUdfFunction(RuleApplicationDef ruleAppDef, FunctionNode node)
     {
-      // CAL-195 -- UDFs are coming off of the rule app namespace
+      // UDFs are coming off of the rule app namespace
       if (ruleAppDef != null && node.Context != null && node.Context is FieldNode)
       {
         FieldNode funcContextNode = (FieldNode)node.Context;
@@ -685,7 +684,6 @@ namespace IxbeLix.Repository
       return changed;
     }
 
-    //CAL-2044
     private static bool OnDataElementRename(RuleRepositoryDefBase refactorPoint, Expression expression, DefNameRefactorEventArgs e)
     {
       // since we only refactor the name of datafields, data elements are really just shortcuts to datafields.
@@ -728,7 +726,7 @@ namespace IxbeLix.Repository
       return changed;
     }
 
-    // CAL-2131: Out of order function syntax render.
+    // Out of order function syntax render.
     private static IEnumerable<ExpressionNode> GetNodesFromRoot(ExpressionNode root)
     {
       var nodes = new List<ExpressionNode>();

@@ -602,7 +602,7 @@ namespace IxbeLix.Repository.Upgraders
                 if (!preprocessRequired)
                 {
                     preprocessRequired = true; // so this won't run again
-                    PreProcessUpgradeDataSetFieldCollHandling(ruleApp); // Before Reapplying the schema connections handles the scenario described in RPS-3514
+                    PreProcessUpgradeDataSetFieldCollHandling(ruleApp); // Before Reapplying the schema connections
                 }
                 XmlSchemaDefController controller = new XmlSchemaDefController(xsd);
                 try
@@ -732,7 +732,7 @@ namespace IxbeLix.Repository.Upgraders
                         if (RuleApplicationDef.CurrentFeatureVersion >= 12 && !preprocessRequired)	// We don't need to do this for upgrades to less than rev 12
                         {
                             preprocessRequired = true; // We don't need to run the preprocess after this
-                            PreProcessUpgradeDataSetFieldCollHandling(ruleApp); // Before Reapplying the schema connections handles the scenario described in RPS-3514
+                            PreProcessUpgradeDataSetFieldCollHandling(ruleApp); // Before Reapplying the schema connections
                         }
 
                         try
@@ -763,7 +763,7 @@ namespace IxbeLix.Repository.Upgraders
                 if (assemblyDef == null)
                     continue;
 
-                //Fix the Enumeration update issue introduced by RPS-5644 introduced by PB4-940 - we are updating constrain values
+                //Fix the Enumeration update issue - we are updating constrain values
                 foreach (EntityDefInfo e in sep.EntityDefsInfo.EntityDefInfos)
                 {
                     foreach (FieldDefInfo f in e.Fields)
@@ -1710,7 +1710,7 @@ namespace IxbeLix.Repository.Upgraders
             }
             else
             {
-                // RPS-6764: StackOverflow in upgrader
+                // Avoids a StackOverflow in the upgrader
                 using (CultureUtility.SwitchThreadCultureToInvariant())
                 {
                     var lexp = new Expression(localexpressionvalue, ExpressionParseFlags.None, true);

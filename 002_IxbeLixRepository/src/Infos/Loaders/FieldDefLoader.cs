@@ -664,7 +664,7 @@ namespace IxbeLix.Repository.Infos.Loaders
             CascadedReferenceDef implicitCascade = GetImplicitParentContextCascade(fieldDef);
             if (implicitCascade != null)
             {
-                // fix for 12709, we do not expect this cascade for entity collections because we place a dummy 'new Member' child ctx element on member add, and
+                // We do not expect this cascade for entity collections because we place a dummy 'new Member' child ctx element on member add, and
                 // do NOT cascade the parent context (the collection container in that case)
                 CreateImplicitParentField(entityCollectionFieldInfo);
             }
@@ -859,7 +859,7 @@ namespace IxbeLix.Repository.Infos.Loaders
                     {
                         if (fieldDef.IsCollection)
                         {
-                            // fix for IR-50066, don't forget to descend into collection ... fixes a crash with groups that contain complex asset collections
+                            // Don't forget to descend into collection ... fixes a crash with groups that contain complex asset collections
                             CollectionInfo collectionInfo = (CollectionInfo)fieldInfo.DataType;
                             AssignXsdBoundFieldXmlInfo(engine, schemaEndPointXmlInfo, fieldDef, fieldDefInfo, (ContainerInfo)collectionInfo.MemberDataType);
                         }
@@ -891,7 +891,7 @@ namespace IxbeLix.Repository.Infos.Loaders
                     {
                         if (fieldDef.IsCollection)
                         {
-                            // fix for IR-50066, don't forget to descend into collection ... fixes a crash with groups that contain complex asset collections
+                            // Don't forget to descend into collection ... fixes a crash with groups that contain complex asset collections
                             CollectionInfo collectionInfo = (CollectionInfo)fieldInfo.DataType;
                             AssignUnboundFieldXmlInfo(schemaEndPointXmlInfo, fieldDef, (ContainerInfo)collectionInfo.MemberDataType);
                         }
