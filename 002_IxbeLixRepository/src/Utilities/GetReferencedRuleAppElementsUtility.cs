@@ -136,17 +136,17 @@ namespace IxbeLix.Repository.Utilities
             {
                 if (item is RuleSetDef)
                 {
-                    GetReferencedElements(((RuleSetDef)((object)item)).Rules); 
+                    GetReferencedElements(((RuleSetDef)item).Rules); 
                 }
 
                 if (item is RuleActionDef)
                 {
-                    SelectReferencedElementbyAction(((RuleActionDef)((object)item)));
+                    SelectReferencedElementbyAction((RuleActionDef)item);
                 }
 
                 if (item is RuleSetFolderDef)
                 {
-                    GetReferencedElements(((RuleSetFolderDef)((object)item)).RuleSets);
+                    GetReferencedElements(((RuleSetFolderDef)item).RuleSets);
                 }
             }
         }
@@ -160,17 +160,17 @@ namespace IxbeLix.Repository.Utilities
             switch (action.RuleActionType)
             {
                 case RuleActionType.SendMail:
-                    SendMailActionDef sma = (SendMailActionDef)((object)action);
+                    SendMailActionDef sma = (SendMailActionDef)action;
                     _endpointsCollection.Add(sma.Copy());
                     _endPointNames.Add(sma.SendMailServer);
                     break;
                 case RuleActionType.ExecuteWebServiceOperation:
-                    ExecuteWebServiceOperationActionDef ews = (ExecuteWebServiceOperationActionDef)((object)action);
+                    ExecuteWebServiceOperationActionDef ews = (ExecuteWebServiceOperationActionDef)action;
                     _endpointsCollection.Add(ews.Copy());
                     _endPointNames.Add(ews.WebServiceEndPointName);
                     break;
                 case RuleActionType.ExecuteMethod:
-                    ExecuteMethodActionDef ema = (ExecuteMethodActionDef)((object)action);
+                    ExecuteMethodActionDef ema = (ExecuteMethodActionDef)action;
                     _endpointsCollection.Add(ema.Copy());
                     // The endpoint name recorded for a method action is the name of the assembly
                     // definition that holds the method.

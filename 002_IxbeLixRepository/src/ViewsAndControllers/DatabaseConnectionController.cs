@@ -46,7 +46,7 @@ namespace IxbeLix.Repository.ViewsAndControllers
         {
             // The passed items replace the model's definitions, so null clears them before Apply
             // runs.
-            this.Model.EntityDefsInfo = (EntityDefsInfo)((object)items); // which can be null.
+            this.Model.EntityDefsInfo = (EntityDefsInfo)items; // which can be null.
             return this.Apply();
         }
 
