@@ -1061,7 +1061,7 @@ namespace IxbeLix.Repository
 			{
 				foreach (EntityDef entityDef in ruleApp.Entities)
 				{
-					if ((object)entityDef != this)
+					if (entityDef != this)
 					{
 						foreach (FieldDef field in entityDef.GetAllFields().Where(f => f.IsAnEntityDataType && string.Equals(f.DataTypeEntityName, Name, StringComparison.Ordinal)))
 						{
@@ -1557,7 +1557,7 @@ namespace IxbeLix.Repository
 				var ruleSetFolder = ruleElement as RuleSetFolderDef;
 				if (ruleSetFolder != null)
 				{
-					GetAllRuleSetsRecurse((IContainsRuleElements)ruleSetFolder, result);
+					GetAllRuleSetsRecurse(ruleSetFolder, result);
 				}
 			}
 		}

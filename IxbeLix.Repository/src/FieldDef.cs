@@ -1277,7 +1277,7 @@ namespace IxbeLix.Repository
 				// The reference check runs first; a new reference that is equivalent to the
 				// current one is ignored, so no change event fires and the parent is not
 				// reassigned.
-				if ((object)_valueList != value && (_valueList == null || !_valueList.IsEquivalent(value)))
+				if (_valueList != value && (_valueList == null || !_valueList.IsEquivalent(value)))
 				{
 					_valueList = value;
 					_valueList?.SetParent(this);
@@ -1384,7 +1384,7 @@ namespace IxbeLix.Repository
 			}
 			set
 			{
-				if ((object)_classifications != value)
+				if (_classifications != value)
 				{
 					_classifications = value;
 					if (_classifications != null)

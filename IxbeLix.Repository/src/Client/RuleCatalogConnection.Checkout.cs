@@ -94,7 +94,7 @@ namespace IxbeLix.Repository.Client {
 		/// backgroundCompileEnabled is a nullable bool.
 		/// </summary>
 		internal RuleCatalogConnection(Uri serviceUri, TimeSpan connTimeout, string sender, bool backgroundCompileEnabled, bool backgroundCompileConfigured, Guid ruleSessionId)
-			: this(serviceUri, connTimeout, (string)null, (string)null, false, RuleCatalogAuthenticationType.SingleSignOn, sender, backgroundCompileEnabled, backgroundCompileConfigured, ruleSessionId) {
+			: this(serviceUri, connTimeout, null, null, false, RuleCatalogAuthenticationType.SingleSignOn, sender, backgroundCompileEnabled, backgroundCompileConfigured, ruleSessionId) {
 		}
 		
 		/// <summary>

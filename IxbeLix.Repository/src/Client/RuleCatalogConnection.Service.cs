@@ -2306,13 +2306,13 @@ namespace IxbeLix.Repository.Client {
 				if(implicitElements != null) {
 					foreach(RuleRepositoryDefBase def in implicitElements) {
 						if(def is DataElementDef) {
-							((RuleRepositoryDefCollection)result.DataElements).Add(def.CopyWithSameGuids());
+                            result.DataElements.Add(def.CopyWithSameGuids());
 							// The source def is marked shareable on the server; the copy keeps the
 							// same guids, so both refer to the same catalog def.
 							SetShareableFlagForDef(def, true);
 						}
 						else if(def is EndPointDef && !result.EndPoints.Contains(def.Name)) {
-							((RuleRepositoryDefCollection)result.EndPoints).Add(def.CopyWithSameGuids());
+                            result.EndPoints.Add(def.CopyWithSameGuids());
 							SetShareableFlagForDef(def, true);
 						}
 					}
@@ -2814,7 +2814,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentNullException("ruleAppName");
 			}
 
-			return GetRuleAppRef(ruleAppName, (string) null, null);
+			return GetRuleAppRef(ruleAppName, null, null);
 		}
 
 
@@ -2829,7 +2829,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentNullException("ruleAppName");
 			}
 
-			return GetRuleAppRef(ruleAppName, (string) null, publicRevision);
+			return GetRuleAppRef(ruleAppName, null, publicRevision);
 		}
 
 		/// <summary>
@@ -2847,7 +2847,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentNullException("label");
 			}
 
-			return GetRuleAppRef(ruleAppName, label, (int?) null);
+			return GetRuleAppRef(ruleAppName, label, null);
 		}
 
 		/// <summary>
@@ -2860,7 +2860,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentException("Guid should not be Guid.Empty", "ruleAppGuid");
 			}
 
-			return GetRuleAppRef(ruleAppGuid, (string) null, null);
+			return GetRuleAppRef(ruleAppGuid, null, null);
 		}
 
 		/// <summary>
@@ -2874,7 +2874,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentException("Guid should not be Guid.Empty", "ruleAppGuid");
 			}
 
-			return GetRuleAppRef(ruleAppGuid, (string) null, publicRevision);
+			return GetRuleAppRef(ruleAppGuid, null, publicRevision);
 		}
 
 		/// <summary>
@@ -2892,7 +2892,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentNullException("label");
 			}
 
-			return GetRuleAppRef(ruleAppGuid, label, (int?) null);
+			return GetRuleAppRef(ruleAppGuid, label, null);
 		}
 
 		/// <summary>
@@ -2906,7 +2906,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentNullException("ruleAppName");
 			}
 
-			return DoesRuleAppExist(ruleAppName, (string) null, publicRevision);
+			return DoesRuleAppExist(ruleAppName, null, publicRevision);
 		}
 
 		/// <summary>
@@ -2918,7 +2918,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentNullException("ruleAppName");
 			}
 
-			return DoesRuleAppExist(ruleAppName, (string) null, null);
+			return DoesRuleAppExist(ruleAppName, null, null);
 		}
 
 		/// <summary>
@@ -2942,7 +2942,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentException("Guid should not be Guid.Empty", "ruleAppGuid");
 			}
 
-			return DoesRuleAppExist(ruleAppGuid, (string) null, null);
+			return DoesRuleAppExist(ruleAppGuid, null, null);
 		}
 
 		/// <summary>
@@ -2956,7 +2956,7 @@ namespace IxbeLix.Repository.Client {
 				throw new ArgumentException("Guid should not be Guid.Empty", "ruleAppGuid");
 			}
 
-			return DoesRuleAppExist(ruleAppGuid, (string) null, publicRevision);
+			return DoesRuleAppExist(ruleAppGuid, null, publicRevision);
 		}
 
 		/// <summary>

@@ -381,7 +381,7 @@ namespace IxbeLix.Repository.Client
 
 		public CatalogInfo GetCatalogInformation()
 		{
-			return SendRequest(new GetCatalogInformationRequest(), (RuleServiceUser)null, (channel, req) => channel.GetCatalogInformation(req)).CatalogInfo;
+			return SendRequest(new GetCatalogInformationRequest(), null, (channel, req) => channel.GetCatalogInformation(req)).CatalogInfo;
 		}
 
 		public CatalogInfo UpdateCatalogInformation(UpdateCatalogInformation updateCatalogInformation)
@@ -391,7 +391,7 @@ namespace IxbeLix.Repository.Client
 
 		public int GetMaxItemsInObjectGraph()
 		{
-			if (!int.TryParse(SendRequest((GetCatalogInformationRequest)null, (RuleServiceUser)null, (channel, req) => channel.GetMaxItemsInObjectGraph()).Value, out var maxItemsInObjectGraph))
+			if (!int.TryParse(SendRequest((GetCatalogInformationRequest)null, null, (channel, req) => channel.GetMaxItemsInObjectGraph()).Value, out var maxItemsInObjectGraph))
 				return 0;
 			return maxItemsInObjectGraph;
 		}
@@ -948,7 +948,7 @@ namespace IxbeLix.Repository.Client
 
 		public UpgradeStatus GetUpgradeStatus()
 		{
-			return SendRequest(new GetUpgradeStatusRequest(), (RuleServiceUser)null, (channel, req) => channel.GetUpgradeStatus(req)).Status;
+			return SendRequest(new GetUpgradeStatusRequest(), null, (channel, req) => channel.GetUpgradeStatus(req)).Status;
 		}
 
 		public DiagnosticInfo RunDiagnostics(RuleServiceUser requestingUser)

@@ -134,7 +134,7 @@ namespace IxbeLix.Repository.DecisionTables
 		/// </summary>
 		public RuleElementDef GenerateCompilerDefinition()
 		{
-			return ExitOnFirstTrue ? (RuleElementDef) ConvertToExclusiveRuleDefPrivate() : ConvertToSimpleRuleDef();
+			return ExitOnFirstTrue ? ConvertToExclusiveRuleDefPrivate() : ConvertToSimpleRuleDef();
 		}
 
 		private ConditionDimensionDefCollection _conditions;
@@ -224,7 +224,7 @@ namespace IxbeLix.Repository.DecisionTables
 					continue;
 				for (int ix = 0; ix < Decisions.Count; ix++)
 				{
-					if (((object)Decisions[ix]) == ((object)decision))
+					if (Decisions[ix] == decision)
 						continue;
 					if (duplicates.Contains(Decisions[ix]))
 						continue;

@@ -103,7 +103,7 @@ namespace IxbeLix.Repository.EndPoints
 						((InternalXmlSchemaDef)currDef).RuleAppDef = IsInternal ? ((InternalXmlSchemaDef)this).RuleAppDef : GetRuleApp();
 					else
 						currDef.SetParent(Parent);
-					var ctlr = new XmlSchemaDefController(currDef, (IXmlSchemaDefView)null);
+					var ctlr = new XmlSchemaDefController(currDef, null);
 
 					string localXsdPath = null;
 					// An HTTP path or an existing file is used as is. Otherwise, with embedded

@@ -832,7 +832,7 @@ namespace IxbeLix.Repository.Expressions
 									// A value without a time of day and without a local kind is
 									// taken as a date only, e.g. #2020-01-31# becomes a date and
 									// #2020-01-31 10:00# a date-time.
-									parsed = (dt.TimeOfDay == TimeSpan.Zero) ? (ExpressionNode)new LiteralDate(dt, sParse) : new LiteralDateTime(dt, sParse);
+									parsed = (dt.TimeOfDay == TimeSpan.Zero) ? new LiteralDate(dt, sParse) : new LiteralDateTime(dt, sParse);
 									break;
 								default:
 									parsed = new LiteralDateTime(dt, sParse);

@@ -166,7 +166,7 @@ namespace IxbeLix.Repository.Expressions
 			if (node1.Syntax != node2.Syntax) return false;
 			// The operands are compared by reference, not by value, so two parsed copies of "+ 1"
 			// are not equal.
-			return ((object)node1.ExpressionNode == (object)node2.ExpressionNode);
+			return (node1.ExpressionNode == node2.ExpressionNode);
 		}
 
 		internal override bool ReplaceChild(ExpressionNode child, ExpressionNode replacement)

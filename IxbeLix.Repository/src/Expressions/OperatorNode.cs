@@ -317,11 +317,11 @@ namespace IxbeLix.Repository.Expressions
       }
       // Compares by reference: two nodes parsed separately from identical text are not equal here;
       // use CleanedEquals for a text comparison.
-      if ((object)node1.LeftNode != (object)node2.LeftNode)
+      if (node1.LeftNode != node2.LeftNode)
       {
         return false;
       }
-      return (object)node1.RightNode == (object)node2.RightNode;
+      return node1.RightNode == node2.RightNode;
     }
 
     public override bool IsComplex
@@ -376,7 +376,7 @@ namespace IxbeLix.Repository.Expressions
     {
       // Checked by reference; a null child matches a null operand, so a missing operand can be
       // filled in.
-      if ((object)_left == (object)child)
+      if (_left == child)
       {
         if (_left != null)
         {
@@ -398,7 +398,7 @@ namespace IxbeLix.Repository.Expressions
         // True means the child was found here; false lets the caller search elsewhere.
         return true;
       }
-      if ((object)_right == (object)child)
+      if (_right == child)
       {
         if (_right != null)
         {

@@ -281,13 +281,13 @@ namespace IxbeLix.Repository.Expressions
         return false;
       }
       // Reference comparison on the operand, as in the binary node.
-      return (object)node1.Node == (object)node2.Node;
+      return node1.Node == node2.Node;
     }
 
     internal override bool ReplaceChild(ExpressionNode child, ExpressionNode replacement)
     {
       // Reference check; null child matches a null operand so an empty slot can be filled.
-      if ((object)_innerNode != (object)child)
+      if (_innerNode != child)
       {
         return false;
       }

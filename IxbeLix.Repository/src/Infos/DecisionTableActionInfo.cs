@@ -206,7 +206,7 @@ namespace IxbeLix.Repository.Infos
                 {
                     actionInfo.DisplayName = actionValueDef.DisplayText;
 
-                    RuleElementDef ruleDef = actionValueDef.RuleElement as RuleElementDef;
+                    RuleElementDef ruleDef = actionValueDef.RuleElement;
 
                     if (ruleDef != null)
                     {

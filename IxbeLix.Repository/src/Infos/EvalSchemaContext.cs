@@ -99,7 +99,7 @@ namespace IxbeLix.Repository.Infos
                     GetAllResolvableSchemaNames(localMembersOnly, name)
                         .Where(m => m.StepName == name)
                         .ToList()
-                        .OrderBy(m => (int) m.Path.Priority).ToList();
+                        .OrderBy(m => m.Path.Priority).ToList();
                 // The numbering in the feedback is only a trace of the ranked list; only the first
                 // entry is used.
                 int pathCount = 0;
@@ -155,7 +155,7 @@ namespace IxbeLix.Repository.Infos
 
         public static EvalSchemaContext New(ContainerInfo containerInfo)
         {
-            return EvalSchemaContext.New((SchemaContext)containerInfo.GetDataTypeResultContext());
+            return EvalSchemaContext.New(containerInfo.GetDataTypeResultContext());
         }
 
         public static EvalSchemaContext NewFromSource(ValueInfo fromElement)

@@ -18,7 +18,7 @@ namespace IxbeLix.Repository.Infos
 		public readonly Func<ITraceFrame, string> GetDisplayName;
 
 		public EvaluationDetailConfig(LogicInfoArgument argumentName, EvaluationDetailType type)
-			: this(argumentName, type, (string)null, null)
+			: this(argumentName, type, null, null)
 		{
 		}
 

@@ -100,7 +100,7 @@ namespace IxbeLix.Repository.Infos
             }
             if (ConditionEval != null)
             {
-                yield return new LogicDebugItem("Condition", (ILogicDebugString)ConditionEval);
+                yield return new LogicDebugItem("Condition", ConditionEval);
             }
             yield return new LogicDebugItem("Children", ChildLogic.Cast<ILogicDebugString>());
         }

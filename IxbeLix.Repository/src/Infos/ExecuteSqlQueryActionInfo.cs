@@ -136,7 +136,7 @@ namespace IxbeLix.Repository.Infos
 				{
 					// Each argument builds inside its own named frame, so one failing argument is
 					// reported under its parameter name without stopping the others.
-					argFrame.InvokeWithErrorCheck((Action<BuildEngine, BuildTaskFrame, ExecuteQueryArgumentInfo, EvalSchemaContext>)BuildArgumentInputValue, engine, argFrame, arg, schemaContext);
+					argFrame.InvokeWithErrorCheck(BuildArgumentInputValue, engine, argFrame, arg, schemaContext);
 				}
 			}
 
@@ -144,7 +144,7 @@ namespace IxbeLix.Repository.Infos
 			{
 				using (var mappingFrame = taskFrame.BeginFrame("Output Parameter: " + mapping.ExternalValueName))
 				{
-					mappingFrame.InvokeWithErrorCheck((Action<BuildEngine, BuildTaskFrame, ValueMappingInfo, ExecuteSqlQueryActionInfo, EvalSchemaContext, bool>)BuildMapping, engine, mappingFrame, mapping, this, schemaContext, true);
+					mappingFrame.InvokeWithErrorCheck(BuildMapping, engine, mappingFrame, mapping, this, schemaContext, true);
 				}
 			}
 
@@ -152,7 +152,7 @@ namespace IxbeLix.Repository.Infos
 			{
 				using (var mappingFrame = taskFrame.BeginFrame("Result"))
 				{
-                    mappingFrame.InvokeWithErrorCheck((Action<BuildEngine, BuildTaskFrame, ValueMappingInfo, ExecuteSqlQueryActionInfo, EvalSchemaContext, bool>)BuildMapping, engine, mappingFrame, ResultMapping, this, schemaContext, true);
+                    mappingFrame.InvokeWithErrorCheck(BuildMapping, engine, mappingFrame, ResultMapping, this, schemaContext, true);
 				}
                 // A default value is only built for a primitive result; with no result mapping, a
                 // non-primitive result, or a blank expression it stays unset.

@@ -66,7 +66,7 @@ namespace IxbeLix.Repository.Infos
 		public int InfoId { get; set; }
 		ISourceDefInfo IFieldConstraintInfo.SourceDefInfo
 		{
-			get { return this.SourceDefInfo as ISourceDefInfo; }
+			get { return SourceDefInfo; }
 		}
 
 		IFieldInfo IFieldConstraintInfo.TargetField

@@ -175,7 +175,7 @@ namespace IxbeLix.Repository.Infos
 			// dependencies. Elsewhere it builds normally.
 			if (IsMultiFire && LogicalParentContainer.ChildrenCanOwnDependencies)
 			{
-				engine.RecordAuthoringError((IBuildErrorOwner)this, "IsMultiFire", AuthoringErrorMessages.Factory.AdhocErrorMessage("Multi fire notifications are not supported under optimized rulesets"));
+				engine.RecordAuthoringError(this, "IsMultiFire", AuthoringErrorMessages.Factory.AdhocErrorMessage("Multi fire notifications are not supported under optimized rulesets"));
 			}
 
 			// Only null is checked here. The loader never assigns a blank field name, so it stays
@@ -196,7 +196,7 @@ namespace IxbeLix.Repository.Infos
 				}
 				catch (BuildException ex)
 				{
-					engine.RecordAuthoringError((IBuildErrorOwner)this, "AssociatedField", ex);
+					engine.RecordAuthoringError(this, "AssociatedField", ex);
 				}
 			}
 

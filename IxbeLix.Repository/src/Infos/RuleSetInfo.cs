@@ -377,7 +377,7 @@ namespace IxbeLix.Repository.Infos
 		{
 			if (Parameters.Count > 0)
 			{
-				yield return new LogicDebugItem("Parameters", (IEnumerable<RuleSetParameterInfo>)Parameters);
+				yield return new LogicDebugItem("Parameters", Parameters);
 			}
 			yield return new LogicDebugItem("Children", ChildLogic);
 		}
@@ -510,7 +510,7 @@ namespace IxbeLix.Repository.Infos
 
 		T ILogicalContainerInfo.AddNewChild<T>(string logicGroupKey)
 		{
-			return ParentContainer.Values.AddNew<T>((ILogicalContainerInfo)this, logicGroupKey);
+			return ParentContainer.Values.AddNew<T>(this, logicGroupKey);
 		}
 
 		protected override void Build(BuildEngine engine, BuildTaskFrame taskFrame)
@@ -543,7 +543,7 @@ namespace IxbeLix.Repository.Infos
 				}
 				catch (BuildException ex)
 				{
-					engine.RecordAuthoringError((IBuildErrorOwner)variable, "Default", ex);
+					engine.RecordAuthoringError(variable, "Default", ex);
 				}
 			}
 		}

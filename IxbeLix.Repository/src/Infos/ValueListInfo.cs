@@ -70,7 +70,7 @@ namespace IxbeLix.Repository.Infos
 			{
 				// The info is registered before the items are validated, so a duplicate error
 				// leaves a list holding only the items before it.
-				InlineValueListInfo inlineInfo = (InlineValueListInfo)engine.RuleAppInfo.DataInfos.AddNew<InlineValueListInfo>();
+				InlineValueListInfo inlineInfo = engine.RuleAppInfo.DataInfos.AddNew<InlineValueListInfo>();
 				engine.CreateSourceDefInfo(valueListDef, inlineInfo);
 
 				inlineInfo.Name = valueListDef.Name;

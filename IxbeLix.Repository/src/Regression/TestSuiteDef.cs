@@ -217,7 +217,7 @@ namespace IxbeLix.Repository.Regression
 			if (ruleAppDef == null)
 				return null;
 
-			var entity = ruleAppDef.Entities[rootEntityorRulesetName] as EntityDef;
+			var entity = ruleAppDef.Entities[rootEntityorRulesetName];
 			if (entity != null) return entity;
 
 			var ruleSet = ruleAppDef.RuleSets[rootEntityorRulesetName] as RuleSetDef;

@@ -249,7 +249,7 @@ namespace IxbeLix.Repository.RuleElements
 		public ExecuteMethodActionParamDefCollection GetSyncedParameterValuesList()
 		{
 			// Passing no error list means signature lookup problems are not recorded.
-			return ExecuteMethodDefExtensions.GetSyncedParameterValuesList(this, GetSelectedMethodIndex((List<CompileError>)null), null);
+			return ExecuteMethodDefExtensions.GetSyncedParameterValuesList(this, GetSelectedMethodIndex(null), null);
 		}
 
 

@@ -37,7 +37,7 @@ namespace IxbeLix.Repository.RuleElements
 		/// </summary>
 		/// <param name="initialItems">The initial set of items to populate this collection.</param>
 		[EditorBrowsable( EditorBrowsableState.Never )]
-		public ExecuteMethodActionParamDefCollection(ExecuteMethodActionParamDef[] initialItems) : base((System.Collections.ICollection) initialItems) {}
+		public ExecuteMethodActionParamDefCollection(ExecuteMethodActionParamDef[] initialItems) : base(initialItems) {}
 
 		#endregion Constructors
 

@@ -165,7 +165,7 @@ namespace IxbeLix.Repository.RuleElements
 
             foreach (RuleSetParameterDef param in sourceRuleSetDef.Parameters)
             {
-                ((RuleRepositoryDefCollection)targetRuleFlowDef.Parameters).Add(param.CopyWithSameGuids());
+                targetRuleFlowDef.Parameters.Add(param.CopyWithSameGuids());
             }
         }
 

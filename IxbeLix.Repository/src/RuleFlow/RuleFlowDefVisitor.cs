@@ -76,7 +76,7 @@ namespace IxbeLix.Repository.RuleFlow
 			else
 			{
 				var actionDef = flowElement as RuleActionDef;
-				Enum unexpectedValue = actionDef != null ? (Enum)actionDef.RuleActionType : flowElement.RuleElementType;
+				Enum unexpectedValue = actionDef != null ? actionDef.RuleActionType : flowElement.RuleElementType;
 				OnVisitError(unexpectedValue, flowElement, ref context);
 			}
 		}

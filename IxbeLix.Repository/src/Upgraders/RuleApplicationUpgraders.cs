@@ -413,7 +413,7 @@ namespace IxbeLix.Repository.Upgraders
                     var schema = (ISchemaEndPoint)endpoint;
                     foreach (var ei in schema.EntityDefsInfo.EntityDefInfos)
                     {
-                        foreach (FieldDefInfo field in ((EntityDefInfo)ei).Fields)
+                        foreach (FieldDefInfo field in ei.Fields)
                         {
                             RemoveEntityReferenceFromBoundSchemaItems(field);
                         }

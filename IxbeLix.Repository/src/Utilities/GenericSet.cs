@@ -17,11 +17,11 @@ namespace IxbeLix.Repository.Utilities
             public bool   Equals(T x, T y)
             {
                 // Calling through object means x must not be null; a null x throws here.
-                return ((object)x).Equals((object)y);
+                return x.Equals(y);
             }
             public int    GetHashCode(T obj)
             {
-                return ((object)obj).GetHashCode();
+                return obj.GetHashCode();
             }
         }
 

@@ -103,7 +103,7 @@ namespace IxbeLix.Repository.ViewsAndControllers
 
         public IxbeLix.Repository.EndPoints.DatabaseConnection Import(bool updateModel)
         {
-            return Import((EntityDefInfo[])null, updateModel);
+            return Import(null, updateModel);
         }
 
         public IxbeLix.Repository.EndPoints.DatabaseConnection Import()

@@ -78,7 +78,7 @@ namespace IxbeLix.Repository.Vocabulary
 			IContainsFields relativeContext = EntityDef.GetRelativeContext(this.TargetCollectionName, this.ThisEntity, this.ThisRuleApp);
 			if (relativeContext != null && relativeContext is FieldDef)
 			{
-				return ExecuteActionDef.GetRuleSet(this.ThisRuleApp, (IContainsRuleElements)null, relativeContext as FieldDef, (RuleSetDef)null, this.TargetRulesetName);
+				return ExecuteActionDef.GetRuleSet(this.ThisRuleApp, null, relativeContext as FieldDef, null, this.TargetRulesetName);
 			}
 			return null;
 		}

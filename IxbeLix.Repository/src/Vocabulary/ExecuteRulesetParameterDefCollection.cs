@@ -74,7 +74,7 @@ namespace IxbeLix.Repository.Vocabulary
         {
             foreach (var parameterDef in this)
             {
-                if (((ExecuteRulesetParameterDef) parameterDef).FieldName == fieldName)
+                if (parameterDef.FieldName == fieldName)
                     return true;
             }
             return false;

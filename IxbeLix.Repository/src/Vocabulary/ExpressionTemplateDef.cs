@@ -413,8 +413,8 @@ namespace IxbeLix.Repository.Vocabulary
 
 			// An empty Impersonates list is treated as Void, so two templates with no return type
 			// compare as equal.
-			RuleFunctionDataType myDataType = (RuleFunctionDataType)(this.Impersonates.Count > 0 ? this.Impersonates[0].RuleFunctionDataType : RuleFunctionDataType.Void);
-			RuleFunctionDataType ourDataType = (RuleFunctionDataType)(editedAction.Impersonates.Count > 0 ? editedAction.Impersonates[0].RuleFunctionDataType : RuleFunctionDataType.Void);
+			RuleFunctionDataType myDataType = this.Impersonates.Count > 0 ? this.Impersonates[0].RuleFunctionDataType : RuleFunctionDataType.Void;
+			RuleFunctionDataType ourDataType = editedAction.Impersonates.Count > 0 ? editedAction.Impersonates[0].RuleFunctionDataType : RuleFunctionDataType.Void;
 			if (myDataType != ourDataType)
 			{
 				anyChanges = true;
@@ -635,7 +635,7 @@ namespace IxbeLix.Repository.Vocabulary
 			{
 				return false;
 			}
-			if ((object)this == (object)other)
+			if (this == other)
 			{
 				return true;
 			}

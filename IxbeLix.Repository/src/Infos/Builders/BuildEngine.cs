@@ -192,7 +192,7 @@ namespace IxbeLix.Repository.Infos.Builders
 				return;
 			}
 
-			using (BuildTaskFrame taskFrame = parentFrame.BeginFrame("Build", (IBuildErrorOwner)info))
+			using (BuildTaskFrame taskFrame = parentFrame.BeginFrame("Build", info))
 			{
 				_provider.StartedBuilding(info.InfoId);
 				taskFrame.InvokeWithErrorCheck(info.Build, this, taskFrame);

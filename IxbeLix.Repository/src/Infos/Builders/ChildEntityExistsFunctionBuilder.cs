@@ -123,7 +123,7 @@ namespace IxbeLix.Repository.Infos.Builders
                         else
                         {
                             var evalInfoToContainer = engine.BuildEvalToContextValueEvalInfo(containerValueEvalInfo, subEvalInfo);
-                            var checkerAndContainer = field.IsComplexField ? (EvalInfo)evalInfoToContainer : engine.BuildEvalToAndOperator(checker, evalInfoToContainer);
+                            var checkerAndContainer = field.IsComplexField ? evalInfoToContainer : engine.BuildEvalToAndOperator(checker, evalInfoToContainer);
                             evalInfo = evalInfo == null ? checkerAndContainer : engine.BuildEvalToOrOperator(evalInfo, checkerAndContainer);
                         }
                     }

@@ -28,7 +28,7 @@ namespace IxbeLix.Repository.Infos.Builders
 
 			// The result is typed Integer only when every operand is typed Integer, checked by
 			// reference. For example, 2 * 3 is Integer, but 2 * 1.5 is Decimal.
-			if(evalInfo.Arguments.Count(arg => (object)arg.ResultDataType == (object)engine.DataTypes.Integer) == evalInfo.Arguments.Count())
+			if(evalInfo.Arguments.Count(arg => arg.ResultDataType == engine.DataTypes.Integer) == evalInfo.Arguments.Count())
 			{
 				evalInfo.ResultDataType = engine.DataTypes.Integer;
 			}

@@ -34,7 +34,7 @@ namespace IxbeLix.Security
                 {
                     // It counts as an override only when the defining node is the very def asked
                     // about, compared by reference.
-                    origin = new PermissionOrigin(defOfPermission, (object)defOfPermission == (object)def);
+                    origin = new PermissionOrigin(defOfPermission, defOfPermission == def);
                     return defOfPermission.SecurityPermissions.FindPermission(perm, role.Name);
                 }
                 // With no def-level entry, the role's own flags decide, and the origin is the role

@@ -324,7 +324,7 @@ namespace IxbeLix.Repository.Service.Data
         /// </summary>
         public bool Equals(VersionNeutralTypeName other)
         {
-            if ((object)other == null)
+            if (other == null)
                 return false;
 
             return _assemblyName == other._assemblyName && _typeName == other._typeName;

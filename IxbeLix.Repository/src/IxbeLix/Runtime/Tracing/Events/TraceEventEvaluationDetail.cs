@@ -243,7 +243,7 @@ namespace IxbeLix.Runtime.Tracing.Events
 			// list, so empty records stay cheap.
 			if (!this._childPairs.IsValueCreated)
 			{
-				VarintEncoder.WriteField(stream, TagChildPairCount, (byte)0);
+				VarintEncoder.WriteField(stream, TagChildPairCount, 0);
 				return;
 			}
 			VarintEncoder.WriteField(stream, TagChildPairCount, (uint)this._childPairs.Value.Count);
