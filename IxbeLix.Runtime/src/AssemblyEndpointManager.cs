@@ -44,7 +44,7 @@ namespace IxbeLix.Runtime
             // Distinct removes repeated (alias, name) pairs, such as overloads that share an
             // alias. If one lowercased alias maps to two different names, ToDictionary throws.
             return classInfo.Methods
-                .Select(method => Tuple.Create(method.MethodAlias.ToLowerInvariant(), ((IFunctionInfo)method).Name))
+                .Select(method => Tuple.Create(method.MethodAlias.ToLowerInvariant(), method.Name))
                 .Distinct()
                 .ToDictionary(tuple => tuple.Item1, tuple => tuple.Item2);
         }

@@ -126,7 +126,7 @@ namespace IxbeLix.Runtime
 		{
 			// Assumes every IInfo passed here is an Info; other implementations throw
 			// InvalidCastException.
-			return Expression.Constant(((Info)info).InfoId);
+			return Expression.Constant(info.InfoId);
 		}
 
 		public static Expression GetLimitExpression(this DynamicMetaObject dmo)

@@ -290,7 +290,7 @@ namespace IxbeLix.Runtime
 			{
 				return false;
 			}
-			return Equals((RuleApplicationReference)other);
+			return Equals(other);
 		}
 
 		public override int GetHashCode()

@@ -95,7 +95,7 @@ namespace IxbeLix.Runtime
             // objects.
             _containerFactory = !ruleAppReference.ReuseInternalStateObjects
                                     ? new DefaultContainerFactory()
-                                    : (IContainerFactory)new PooledContainerFactory();
+                                    : new PooledContainerFactory();
 
             _delegateCaches = new ConcurrentDictionary<CompileSettings, DelegateCache>();
             _metricSchemas = new ConcurrentDictionary<IContainerInfo, MetricSchema>();
@@ -155,7 +155,7 @@ namespace IxbeLix.Runtime
         /// </summary>
         public bool? HasErrors
         {
-            get { return _ruleAppInfo == null ? null : (bool?)_ruleAppInfo.HasErrors; }
+            get { return _ruleAppInfo == null ? null : _ruleAppInfo.HasErrors; }
         }
 
         public RuleApplicationDataContainerCache DataContainerCache

@@ -42,7 +42,7 @@ namespace IxbeLix.Runtime
             // or has more than one, so a member container reached from a different collection or
             // position cannot be wrapped here.
             var memberContext = member.GetParentContexts().OfType<CollectionMemberContext>()
-                .Single(ctxt => ctxt.Element.Equals((IStateElement)elementRef) && ctxt.OneBasedMemberIndex == oneBasedMemberIndex);
+                .Single(ctxt => ctxt.Element.Equals(elementRef) && ctxt.OneBasedMemberIndex == oneBasedMemberIndex);
             // The member is bound to the context of this exact collection slot, so the same
             // container held in two collections yields two distinct members.
             memberElement.Initialize(memberContext.Id);

@@ -74,7 +74,7 @@ namespace IxbeLix.Runtime
                 }
 
                 // Names are compared in lower case, so rule set lookup by name ignores case.
-                return GetElements<Tuple<StateContainer, IValueInfo>, RuleSet>(ruleSets, (tuple, name) => ((IExecutableInfo)tuple.Item2).Name.ToLowerInvariant() == name.ToLowerInvariant(), (tuple) => tuple.Item1.GetElement(tuple.Item2));
+                return GetElements<Tuple<StateContainer, IValueInfo>, RuleSet>(ruleSets, (tuple, name) => tuple.Item2.Name.ToLowerInvariant() == name.ToLowerInvariant(), (tuple) => tuple.Item1.GetElement(tuple.Item2));
             }
         }
 

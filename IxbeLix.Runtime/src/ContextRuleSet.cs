@@ -51,11 +51,11 @@ namespace IxbeLix.Runtime
             var contextParentContainer = ((IStateElement<StateContainer>)contextContainer.GetElement(contextContainerInfo.ContextParentContainerFieldInfo)).GetCachedValue();
             var contextParentElementInfo = contextContainerInfo.ContextOwner;
 
-            if (((IExecutableInfo)contextParentElementInfo).IsCollection)
+            if (contextParentElementInfo.IsCollection)
             {
                 var contextMemberParent = contextContainerInfo.ContextOwner;
                 CollectionMember collectionMember;
-                if (((IDataTypeInfo)contextOwnerChildContainer.ContainerInfo).ValueClass == ValueClass.EntityContainer)
+                if (contextOwnerChildContainer.ContainerInfo.ValueClass == ValueClass.EntityContainer)
                 {
                     // A throwaway collection wrapper over the parent container is created only so
                     // the member has a parent collection to reference.
@@ -79,7 +79,7 @@ namespace IxbeLix.Runtime
 
             // For a non-collection owner the field is built on the parent container, with entity
             // versus complex chosen by the owner's value class.
-            if (((IDataTypeInfo)contextOwnerChildContainer.ContainerInfo).ValueClass == ValueClass.EntityContainer)
+            if (contextOwnerChildContainer.ContainerInfo.ValueClass == ValueClass.EntityContainer)
             {
                 return new EntityField(contextParentContainer.ContainerId, contextParentElementInfo, context);
             }

@@ -23,7 +23,7 @@ namespace IxbeLix.Runtime
             _containerInfo = containerInfo;
             // Every decision container must have exactly one value named DecisionStart, matched
             // case-sensitively; construction throws otherwise.
-            _ruleSetInfo = (IRuleSetInfo)(_containerInfo.Values.Single(elementInfo => ((IExecutableInfo)elementInfo).Name == "DecisionStart"));
+            _ruleSetInfo = (IRuleSetInfo)(_containerInfo.Values.Single(elementInfo => elementInfo.Name == "DecisionStart"));
         }
 
         internal StateContainer Container => StateElement.Container;
@@ -55,7 +55,7 @@ namespace IxbeLix.Runtime
             {
                 // Each child is looked up by its source definition and filtered on the Input flag;
                 // a null lookup result would throw here, so every child must have a definition.
-                childElements = childElements.Where(element => !((DecisionFieldDef)Context.RuleAppInfo.GetRuleApplicationDef().LookupItemReturnNull(((IExecutableInfo)element).SourceDefGuid)).DecisionFieldType.HasFlag(DecisionFieldType.Input));
+                childElements = childElements.Where(element => !((DecisionFieldDef)Context.RuleAppInfo.GetRuleApplicationDef().LookupItemReturnNull(element.SourceDefGuid)).DecisionFieldType.HasFlag(DecisionFieldType.Input));
             }
             return GetElements<SchemaChildElement>(childElements, info => StateElement.Container.GetElement(info));
         }
@@ -75,7 +75,7 @@ namespace IxbeLix.Runtime
         /// <summary>
         /// Gets this decision's name.
         /// </summary>
-        public override string Name => ((IDataTypeInfo)(_containerInfo)).Name;
+        public override string Name => _containerInfo.Name;
 
         /// <summary>
         /// Executes the decision with any assigned inputs.
@@ -192,10 +192,10 @@ namespace IxbeLix.Runtime
                 {
                     // Matching is ordinal and case-sensitive, and a null input or input name
                     // throws here.
-                    if (input.Name.Equals(((IExecutableInfo)field).Name, StringComparison.Ordinal))
+                    if (input.Name.Equals(field.Name, StringComparison.Ordinal))
                     {
                         var stateElement = StateElement.Container.GetElement(field);
-                        if (((IExecutableInfo)field).IsCollection)
+                        if (field.IsCollection)
                         {
                             // Collection inputs are refused before any value is set for this
                             // field, though earlier fields may already have been assigned.
@@ -250,7 +250,7 @@ namespace IxbeLix.Runtime
                 {
                     //Load JSON based inputs
                     StateElement.Container.ReadJson(input, EntityOrigin.RootSDK, Context.Scope, Context.FrameId, Context.ValueStack,
-                        (element, stackDepth) => ((IExecutableInfo)element.ElementInfo).IsField && ((stackDepth <= 0)
+                        (element, stackDepth) => element.ElementInfo.IsField && ((stackDepth <= 0)
                             // Provide the ability to select which inputs are available
                             ? ((IFieldInfo)element.ElementInfo).IsDecisionInput
                             // Read inputs below root, which is mainly a side effect of ComplexTypes becoming entities when loaded as an input to this decision

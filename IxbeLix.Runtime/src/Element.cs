@@ -108,7 +108,7 @@ namespace IxbeLix.Runtime
 		internal Collection<T> GetElements<T>(IEnumerable<IValueInfo> infos, Func<IValueInfo, IStateElement> getElement)
 			where T : Element
 		{
-			return GetElements<IValueInfo, T>(infos, (info, name) => ((IExecutableInfo)info).Name.Equals(name, StringComparison.OrdinalIgnoreCase), getElement);
+			return GetElements<IValueInfo, T>(infos, (info, name) => info.Name.Equals(name, StringComparison.OrdinalIgnoreCase), getElement);
 		}
 
 		/// <summary>

@@ -24,7 +24,7 @@ namespace IxbeLix.Runtime
 	{
 		public static bool operator <(decimal? lhs, ElementValue rhs)
 		{
-			decimal? a = (decimal?)lhs;
+			decimal? a = lhs;
 			decimal? b = rhs.ToInternal<decimal?>();
 			// Lifted comparison: the result is false whenever either side has no value, so null <
 			// 5 and null >= 5 are both false. Because of this, !(a < b) does not imply a >= b;
@@ -47,14 +47,14 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public static bool operator <(ElementValue lhs, double? rhs)
 		{
-			double? a = (double?)lhs.ToInternal<double?>();
+			double? a = lhs.ToInternal<double?>();
 			double? b = rhs;
 			return (a.GetValueOrDefault() < b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator <(double? lhs, ElementValue rhs)
 		{
-			double? a = (double?)lhs;
+			double? a = lhs;
 			double? b = rhs.ToInternal<double?>();
 			return (a.GetValueOrDefault() < b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -74,14 +74,14 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public static bool operator <(ElementValue lhs, float? rhs)
 		{
-			float? a = (float?)lhs.ToInternal<float?>();
+			float? a = lhs.ToInternal<float?>();
 			float? b = rhs;
 			return (a.GetValueOrDefault() < b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator <(float? lhs, ElementValue rhs)
 		{
-			float? a = (float?)lhs;
+			float? a = lhs;
 			float? b = rhs.ToInternal<float?>();
 			return (a.GetValueOrDefault() < b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -106,14 +106,14 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public static bool operator >=(ElementValue lhs, decimal? rhs)
 		{
-			decimal? a = (decimal?)lhs.ToInternal<decimal?>();
+			decimal? a = lhs.ToInternal<decimal?>();
 			decimal? b = rhs;
 			return (a.GetValueOrDefault() >= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator >=(decimal? lhs, ElementValue rhs)
 		{
-			decimal? a = (decimal?)lhs;
+			decimal? a = lhs;
 			decimal? b = rhs.ToInternal<decimal?>();
 			return (a.GetValueOrDefault() >= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -130,14 +130,14 @@ namespace IxbeLix.Runtime
 		
 		public static bool operator >=(ElementValue lhs, double? rhs)
 		{
-			double? a = (double?)lhs.ToInternal<double?>();
+			double? a = lhs.ToInternal<double?>();
 			double? b = rhs;
 			return (a.GetValueOrDefault() >= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator >=(double? lhs, ElementValue rhs)
 		{
-			double? a = (double?)lhs;
+			double? a = lhs;
 			double? b = rhs.ToInternal<double?>();
 			return (a.GetValueOrDefault() >= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -154,14 +154,14 @@ namespace IxbeLix.Runtime
 		
 		public static bool operator >=(ElementValue lhs, float? rhs)
 		{
-			float? a = (float?)lhs.ToInternal<float?>();
+			float? a = lhs.ToInternal<float?>();
 			float? b = rhs;
 			return (a.GetValueOrDefault() >= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator >=(float? lhs, ElementValue rhs)
 		{
-			float? a = (float?)lhs;
+			float? a = lhs;
 			float? b = rhs.ToInternal<float?>();
 			return (a.GetValueOrDefault() >= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -182,14 +182,14 @@ namespace IxbeLix.Runtime
 		/// </summary>
 		public static bool operator <=(ElementValue lhs, decimal? rhs)
 		{
-			decimal? a = (decimal?)lhs.ToInternal<decimal?>();
+			decimal? a = lhs.ToInternal<decimal?>();
 			decimal? b = rhs;
 			return (a.GetValueOrDefault() <= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator <=(decimal? lhs, ElementValue rhs)
 		{
-			decimal? a = (decimal?)lhs;
+			decimal? a = lhs;
 			decimal? b = rhs.ToInternal<decimal?>();
 			return (a.GetValueOrDefault() <= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -206,14 +206,14 @@ namespace IxbeLix.Runtime
 		
 		public static bool operator <=(ElementValue lhs, double? rhs)
 		{
-			double? a = (double?)lhs.ToInternal<double?>();
+			double? a = lhs.ToInternal<double?>();
 			double? b = rhs;
 			return (a.GetValueOrDefault() <= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator <=(double? lhs, ElementValue rhs)
 		{
-			double? a = (double?)lhs;
+			double? a = lhs;
 			double? b = rhs.ToInternal<double?>();
 			return (a.GetValueOrDefault() <= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
@@ -230,14 +230,14 @@ namespace IxbeLix.Runtime
 		
 		public static bool operator <=(ElementValue lhs, float? rhs)
 		{
-			float? a = (float?)lhs.ToInternal<float?>();
+			float? a = lhs.ToInternal<float?>();
 			float? b = rhs;
 			return (a.GetValueOrDefault() <= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}
 		
 		public static bool operator <=(float? lhs, ElementValue rhs)
 		{
-			float? a = (float?)lhs;
+			float? a = lhs;
 			float? b = rhs.ToInternal<float?>();
 			return (a.GetValueOrDefault() <= b.GetValueOrDefault()) && (a.HasValue && b.HasValue);
 		}

@@ -79,10 +79,10 @@ namespace IxbeLix.Runtime
             if (!val.HasValue)
             {
                 val2 = new short?();
-                nullable = val2.HasValue ? new int?((int)val2.GetValueOrDefault()) : new int?();
+                nullable = val2.HasValue ? new int?(val2.GetValueOrDefault()) : new int?();
             }
             else
-                nullable = new int?((int)val.GetValueOrDefault());
+                nullable = new int?(val.GetValueOrDefault());
             int? nullable1 = nullable;
             if (!val1.HasValue || !nullable1.HasValue)
                 return null;
@@ -104,10 +104,10 @@ namespace IxbeLix.Runtime
                 // Clearing val1 here makes nullable2 null whenever the element has no value. That
                 // way a missing right side never borrows the left side's value.
                 val1 = new short?();
-                nullable2 = val1.HasValue ? new int?((int)val1.GetValueOrDefault()) : new int?();
+                nullable2 = val1.HasValue ? new int?(val1.GetValueOrDefault()) : new int?();
             }
             else
-                nullable2 = new int?((int)val2.GetValueOrDefault());
+                nullable2 = new int?(val2.GetValueOrDefault());
             int? val3 = nullable2;
             if (!nullable1.HasValue || !val3.HasValue)
                 return null;
@@ -197,8 +197,8 @@ namespace IxbeLix.Runtime
         public static int? operator &(ElementValue lhs, ushort? rhs)
         {
             var qv = lhs.ToInternal<ushort?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value & val.Value;
@@ -207,8 +207,8 @@ namespace IxbeLix.Runtime
         public static int? operator &(ushort? lhs, ElementValue rhs)
         {
             var qv = rhs.ToInternal<ushort?>();
-            int? val = qv.HasValue ? (int)qv.Value : new int?();
-            int? intVal = lhs.HasValue ? (int)lhs.Value : new int?();
+            int? val = qv.HasValue ? qv.Value : new int?();
+            int? intVal = lhs.HasValue ? lhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value & val.Value;
@@ -235,8 +235,8 @@ namespace IxbeLix.Runtime
         public static int? operator &(ElementValue lhs, byte? rhs)
         {
             var qv = lhs.ToInternal<byte?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value & val.Value;
@@ -245,8 +245,8 @@ namespace IxbeLix.Runtime
         public static int? operator &(byte? lhs, ElementValue rhs)
         {
             var qv = rhs.ToInternal<byte?>();
-            int? val = qv.HasValue ? (int)qv.Value : new int?();
-            int? intVal = lhs.HasValue ? (int)lhs.Value : new int?();
+            int? val = qv.HasValue ? qv.Value : new int?();
+            int? intVal = lhs.HasValue ? lhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value & val.Value;
@@ -273,8 +273,8 @@ namespace IxbeLix.Runtime
         public static int? operator &(ElementValue lhs, char? rhs)
         {
             var qv = lhs.ToInternal<char?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value & val.Value;
@@ -283,8 +283,8 @@ namespace IxbeLix.Runtime
         public static int? operator &(char? lhs, ElementValue rhs)
         {
             var qv = rhs.ToInternal<char?>();
-            int? val = qv.HasValue ? (int)qv.Value : new int?();
-            int? intVal = lhs.HasValue ? (int)lhs.Value : new int?();
+            int? val = qv.HasValue ? qv.Value : new int?();
+            int? intVal = lhs.HasValue ? lhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value & val.Value;
@@ -375,10 +375,10 @@ namespace IxbeLix.Runtime
                 // The reset keeps a missing element value from being replaced by rhs. Without it,
                 // (short)5 | missing would give 5 instead of null.
                 val2 = new short?();
-                nullable = val2.HasValue ? new int?((int)val2.GetValueOrDefault()) : new int?();
+                nullable = val2.HasValue ? new int?(val2.GetValueOrDefault()) : new int?();
             }
             else
-                nullable = new int?((int)val.GetValueOrDefault());
+                nullable = new int?(val.GetValueOrDefault());
             int? nullable1 = nullable;
             if (!val1.HasValue || !nullable1.HasValue)
                 return null;
@@ -396,10 +396,10 @@ namespace IxbeLix.Runtime
             {
                 // The reset ensures a missing element value produces null instead of reusing lhs.
                 val1 = new short?();
-                nullable2 = val1.HasValue ? new int?((int)val1.GetValueOrDefault()) : new int?();
+                nullable2 = val1.HasValue ? new int?(val1.GetValueOrDefault()) : new int?();
             }
             else
-                nullable2 = new int?((int)val2.GetValueOrDefault());
+                nullable2 = new int?(val2.GetValueOrDefault());
             int? val3 = nullable2;
             if (!nullable1.HasValue || !val3.HasValue)
                 return null;
@@ -475,8 +475,8 @@ namespace IxbeLix.Runtime
         public static int? operator |(ElementValue lhs, ushort? rhs)
         {
             var qv = lhs.ToInternal<ushort?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value | val.Value;
@@ -485,8 +485,8 @@ namespace IxbeLix.Runtime
         public static int? operator |(ushort? lhs, ElementValue rhs)
         {
             var qv = rhs.ToInternal<ushort?>();
-            int? val = qv.HasValue ? (int)qv.Value : new int?();
-            int? intVal = lhs.HasValue ? (int)lhs.Value : new int?();
+            int? val = qv.HasValue ? qv.Value : new int?();
+            int? intVal = lhs.HasValue ? lhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value | val.Value;
@@ -508,8 +508,8 @@ namespace IxbeLix.Runtime
         public static int? operator |(ElementValue lhs, byte? rhs)
         {
             var qv = lhs.ToInternal<byte?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value | val.Value;
@@ -518,8 +518,8 @@ namespace IxbeLix.Runtime
         public static int? operator |(byte? lhs, ElementValue rhs)
         {
             var qv = rhs.ToInternal<byte?>();
-            int? val = qv.HasValue ? (int)qv.Value : new int?();
-            int? intVal = lhs.HasValue ? (int)lhs.Value : new int?();
+            int? val = qv.HasValue ? qv.Value : new int?();
+            int? intVal = lhs.HasValue ? lhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value | val.Value;
@@ -545,8 +545,8 @@ namespace IxbeLix.Runtime
         public static int? operator |(ElementValue lhs, char? rhs)
         {
             var qv = lhs.ToInternal<char?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value | val.Value;
@@ -555,8 +555,8 @@ namespace IxbeLix.Runtime
         public static int? operator |(char? lhs, ElementValue rhs)
         {
             var qv = rhs.ToInternal<char?>();
-            int? val = qv.HasValue ? (int)qv.Value : new int?();
-            int? intVal = lhs.HasValue ? (int)lhs.Value : new int?();
+            int? val = qv.HasValue ? qv.Value : new int?();
+            int? intVal = lhs.HasValue ? lhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value | val.Value;
@@ -646,10 +646,10 @@ namespace IxbeLix.Runtime
                 // The reset ensures a missing element value gives null and never lhs's value. Sign
                 // extension means (short)-1 ^ (short)1 gives int -2.
                 val2 = new short?();
-                nullable = val2.HasValue ? new int?((int)val2.GetValueOrDefault()) : new int?();
+                nullable = val2.HasValue ? new int?(val2.GetValueOrDefault()) : new int?();
             }
             else
-                nullable = new int?((int)val.GetValueOrDefault());
+                nullable = new int?(val.GetValueOrDefault());
             int? nullable1 = nullable;
             if (!val1.HasValue || !nullable1.HasValue)
                 return null;
@@ -666,10 +666,10 @@ namespace IxbeLix.Runtime
             {
                 val1 = new short?();
                 // The reset ensures a missing element value gives null and never lhs's value.
-                nullable2 = val1.HasValue ? new int?((int)val1.GetValueOrDefault()) : new int?();
+                nullable2 = val1.HasValue ? new int?(val1.GetValueOrDefault()) : new int?();
             }
             else
-                nullable2 = new int?((int)val2.GetValueOrDefault());
+                nullable2 = new int?(val2.GetValueOrDefault());
             int? val3 = nullable2;
             if (!nullable1.HasValue || !val3.HasValue)
                 return null;
@@ -754,8 +754,8 @@ namespace IxbeLix.Runtime
         public static int? operator ^(ElementValue lhs, ushort? rhs)
         {
             var qv = lhs.ToInternal<ushort?>();
-            int? intVal = qv.HasValue ? (int)qv.Value : new int?();
-            int? val = rhs.HasValue ? (int)rhs.Value : new int?();
+            int? intVal = qv.HasValue ? qv.Value : new int?();
+            int? val = rhs.HasValue ? rhs.Value : new int?();
             if (!intVal.HasValue || !val.HasValue)
                 return null;
             return intVal.Value ^ val.Value;

@@ -244,7 +244,7 @@ namespace IxbeLix.Runtime
 		{
 			if (typeof(T) == typeof(object))
 			{
-				return (T)((object)this.ToObject());
+				return (T)this.ToObject();
 			}
 			T result;
 			try
@@ -310,7 +310,7 @@ namespace IxbeLix.Runtime
 			{
 				return false;
 			}
-			return lhs.Equals((object)rhs);
+			return lhs.Equals(rhs);
 		}
 
 		public static bool operator !=(ElementValue lhs, ElementValue rhs)
@@ -865,12 +865,12 @@ namespace IxbeLix.Runtime
 		{
 			// Short, ushort, byte and char operands widen to int, so the result type is int and
 			// cannot overflow the narrow type.
-			return (int?)lhs.ToInternal<short?>() + (int?)rhs;
+			return lhs.ToInternal<short?>() + rhs;
 		}
 
 		public static int? operator +(short? lhs, ElementValue rhs)
 		{
-			return (int?)lhs + (int?)rhs.ToInternal<short?>();
+			return lhs + rhs.ToInternal<short?>();
 		}
 
 		public static ulong operator +(ElementValue lhs, ulong rhs)
@@ -927,12 +927,12 @@ namespace IxbeLix.Runtime
 
 		public static int? operator +(ElementValue lhs, ushort? rhs)
 		{
-			return (int?)lhs.ToInternal<ushort?>() + (int?)rhs;
+			return lhs.ToInternal<ushort?>() + rhs;
 		}
 
 		public static int? operator +(ushort? lhs, ElementValue rhs)
 		{
-			return (int?)lhs + (int?)rhs.ToInternal<ushort?>();
+			return lhs + rhs.ToInternal<ushort?>();
 		}
 
 		public static int operator +(ElementValue lhs, byte rhs)
@@ -947,12 +947,12 @@ namespace IxbeLix.Runtime
 
 		public static int? operator +(ElementValue lhs, byte? rhs)
 		{
-			return (int?)lhs.ToInternal<byte?>() + (int?)rhs;
+			return lhs.ToInternal<byte?>() + rhs;
 		}
 
 		public static int? operator +(byte? lhs, ElementValue rhs)
 		{
-			return (int?)lhs + (int?)rhs.ToInternal<byte?>();
+			return lhs + rhs.ToInternal<byte?>();
 		}
 
 		public static int operator +(ElementValue lhs, char rhs)
@@ -967,7 +967,7 @@ namespace IxbeLix.Runtime
 
 		public static int? operator +(ElementValue lhs, char? rhs)
 		{
-			return (int?)lhs.ToInternal<char?>() + (int?)rhs;
+			return lhs.ToInternal<char?>() + rhs;
 		}
 	}
 }

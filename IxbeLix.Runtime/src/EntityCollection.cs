@@ -34,7 +34,7 @@ namespace IxbeLix.Runtime
         /// </summary>
         public string MemberDataTypeName
         {
-            get { return ((IDataTypeInfo)MemberContainer).Name; }
+            get { return MemberContainer.Name; }
         }
 
         /// <summary>

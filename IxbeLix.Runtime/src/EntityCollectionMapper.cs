@@ -167,7 +167,7 @@ namespace IxbeLix.Runtime
 				throw new ArgumentNullException("function");
 			}
 			// Equality is keyed by info id, so the collection info must also be an Info.
-			_settings.MapEqualityFuncToContainerInfo(((Info)_collectionInfo).InfoId, function);
+			_settings.MapEqualityFuncToContainerInfo(_collectionInfo.InfoId, function);
 			return this;
 		}
 	}

@@ -241,7 +241,7 @@ namespace IxbeLix.Runtime
 
                 // Names are compared in lower case, so rule set lookup by name is
                 // case-insensitive.
-                return this.GetElements<Tuple<StateContainer, IValueInfo>, RuleSet>(ruleSetInfos, (tuple, name) => ((IExecutableInfo)tuple.Item2).Name.ToLowerInvariant() == name.ToLowerInvariant(), tuple => tuple.Item1.GetElement(tuple.Item2));
+                return this.GetElements<Tuple<StateContainer, IValueInfo>, RuleSet>(ruleSetInfos, (tuple, name) => tuple.Item2.Name.ToLowerInvariant() == name.ToLowerInvariant(), tuple => tuple.Item1.GetElement(tuple.Item2));
             }
         }
 
@@ -272,7 +272,7 @@ namespace IxbeLix.Runtime
         /// </summary>
         public string DataTypeEntityName
         {
-            get { return ((IValueInfo)(IFieldInfo)Info).DataType.Name; }
+            get { return ((IFieldInfo)Info).DataType.Name; }
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace IxbeLix.Runtime
                 // The data type of this field's element is used as the entity type, so the new
                 // entity always matches the field.
                 var containerInfo = (IContainerInfo)StateElement.ElementInfo.DataType;
-                var entity = Context.CreateEntity(((IDataTypeInfo)containerInfo).Name, boundValue, EntityOrigin.NonRootSDK);
+                var entity = Context.CreateEntity(containerInfo.Name, boundValue, EntityOrigin.NonRootSDK);
                 this.Value = entity;
                 return entity;
             }

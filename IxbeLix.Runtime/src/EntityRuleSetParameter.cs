@@ -115,7 +115,7 @@ namespace IxbeLix.Runtime
         /// </summary>
         public string DataTypeEntityName
         {
-            get { return ((IValueInfo)(IRuleSetParameterInfo)Info).DataType.Name; }
+            get { return ((IRuleSetParameterInfo)Info).DataType.Name; }
         }
 
         /// <summary>

@@ -427,12 +427,12 @@ namespace IxbeLix.Runtime
 			if( _ruleSetStats.Count > 0 )
 			{
 				writer.WriteStartElement( XmlNames.RuleSets, XmlNames.NamespaceUri );
-				foreach( var kvp in _ruleSetStats.OrderBy( pair => ( (IValueInfo) pair.Key ).ParentContainer.Name ) )
+				foreach( var kvp in _ruleSetStats.OrderBy( pair => pair.Key.ParentContainer.Name ) )
 				{
 					IRuleSetInfo ruleSetInfo = kvp.Key;
 					writer.WriteStartElement( XmlNames.RuleSet );
 					writer.WriteAttributeString( XmlNames.Name, kvp.Key.Name );
-					writer.WriteAttributeString( XmlNames.Parent, ( (IValueInfo) ruleSetInfo ).ParentContainer.Name );
+					writer.WriteAttributeString( XmlNames.Parent, ruleSetInfo.ParentContainer.Name );
 					writer.WriteAttributeString( XmlNames.FullName, kvp.Key.FullName );
 					ExecStatInfo info;
 					TimeSpan functionCompileTime = _detailStatsFunctionCompileTimes.TryGetValue( ruleSetInfo, out info ) ? info.RunningTotal : TimeSpan.Zero;
@@ -546,9 +546,9 @@ namespace IxbeLix.Runtime
 				{
 					IActionInfo actionInfo = kvp.Key;
 					writer.WriteStartElement( XmlNames.Action );
-					writer.WriteAttributeString( XmlNames.Name, ( (IExecutableInfo) actionInfo ).Name );
+					writer.WriteAttributeString( XmlNames.Name, actionInfo.Name );
 					writer.WriteAttributeString( XmlNames.Parent, InfoUtils.GetParentRuleSet( actionInfo ).Name );
-					writer.WriteAttributeString( XmlNames.FullName, ( (IExecutableInfo) actionInfo ).FullName );
+					writer.WriteAttributeString( XmlNames.FullName, actionInfo.FullName );
 					ExecStatInfo info;
 					TimeSpan functionCompileTime = _detailStatsFunctionCompileTimes.TryGetValue( kvp.Key, out info ) ? info.RunningTotal : TimeSpan.Zero;
 					writer.WriteElementString( XmlNames.FunctionCompileTime, XmlNames.NamespaceUri, XmlConvert.ToString( functionCompileTime ) );
@@ -596,11 +596,11 @@ namespace IxbeLix.Runtime
 			if( _calcStats.Count > 0 )
 			{
 				writer.WriteStartElement( XmlNames.CalculationFields, XmlNames.NamespaceUri );
-				foreach( var kvp in _calcStats.OrderBy( pair => ( (IValueInfo) pair.Key ).ParentContainer.Name ) )
+				foreach( var kvp in _calcStats.OrderBy( pair => pair.Key.ParentContainer.Name ) )
 				{
 					writer.WriteStartElement( XmlNames.CalculationField );
 					writer.WriteAttributeString( XmlNames.Name, kvp.Key.Name );
-					writer.WriteAttributeString( XmlNames.Parent, ( (IValueInfo) kvp.Key ).ParentContainer.Name );
+					writer.WriteAttributeString( XmlNames.Parent, kvp.Key.ParentContainer.Name );
 					writer.WriteAttributeString( XmlNames.FullName, kvp.Key.FullName );
 					ExecStatInfo info;
 					TimeSpan functionCompileTime = _detailStatsFunctionCompileTimes.TryGetValue( kvp.Key, out info ) ? info.RunningTotal : TimeSpan.Zero;

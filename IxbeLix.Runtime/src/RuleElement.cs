@@ -38,9 +38,9 @@ namespace IxbeLix.Runtime
 			}
 		}
 
-		public override String Name => ((IExecutableInfo)(IValueInfo)this.Info).Name;
+		public override String Name => ((IValueInfo)this.Info).Name;
 
-		internal override Guid DefGuid => ((IExecutableInfo)(IValueInfo)this.Info).SourceDefGuid;
+		internal override Guid DefGuid => ((IValueInfo)this.Info).SourceDefGuid;
 
 		public virtual ElementValue Value
 		{
@@ -134,7 +134,7 @@ namespace IxbeLix.Runtime
 					// Unnamed logic elements are left out, so the name indexer and
 					// case-insensitive lookups only see named ones.
 					infos = ((ILogicElementsContainerInfo) this.Info).ChildLogicElements_ExcludingParameters
-						.Where( info => !String.IsNullOrWhiteSpace(((IExecutableInfo)info).Name) );
+						.Where( info => !String.IsNullOrWhiteSpace(info.Name) );
 				}
 
 				return this.GetElements<Rule>( infos, info => this.StateElement.Container.GetElement( info ) );
@@ -149,6 +149,6 @@ namespace IxbeLix.Runtime
 		/// <summary>
 		/// Keyed by info id rather than name, e.g. "&lt;container guid&gt;+&lt;info id&gt;".
 		/// </summary>
-		internal override String ContextPropertiesKey => String.Format("{0}+{1}", this.StateElement.Container.ContainerId, ((Info)this.Info).InfoId);
+		internal override String ContextPropertiesKey => String.Format("{0}+{1}", this.StateElement.Container.ContainerId, Info.InfoId);
 	}
 }

@@ -2223,8 +2223,8 @@ namespace IxbeLix.Runtime
             {
                 // This matches on info IDs only, so dependencies from every instance of the two
                 // fields are counted.
-                return ValueDependencyTable.Count(record => (record.PublishingInfoId == ((Info)pubField.Info).InfoId) &&
-                                                            (record.SubscribingInfoId == ((Info)subField.Info).InfoId));
+                return ValueDependencyTable.Count(record => (record.PublishingInfoId == pubField.Info.InfoId) &&
+                                                            (record.SubscribingInfoId == subField.Info.InfoId));
             }
 
             internal int GetValueDependencyCount(Info pubInfo, Info subInfo)

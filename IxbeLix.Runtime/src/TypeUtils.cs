@@ -985,7 +985,7 @@ namespace IxbeLix.Runtime
 				Expression.Condition(
 					ExpressionFactory.IsNull(exSource),
 					// SPECIAL-CASE:
-					convertNullToEmptyString ? (Expression)Expression.Constant(string.Empty) : new DefaultValueExpression(typeof(string)),
+					convertNullToEmptyString ? Expression.Constant(string.Empty) : new DefaultValueExpression(typeof(string)),
 					ExpressionFactory.Call(exSource, exSource.Type.GetMethod(nameof(ToString), Type.EmptyTypes))
 				);
 

@@ -45,7 +45,7 @@ namespace IxbeLix.Runtime
         {
             var info = source.ElementInfo;
             ContainerId = source.ContainerId;
-            InfoId = ((Info)info).InfoId;
+            InfoId = info.InfoId;
             _elementId = source.GetElementId();
             _newValue = value == null ? NullValue : TruncateIfNeeded(value);
             _changeType = changeType;

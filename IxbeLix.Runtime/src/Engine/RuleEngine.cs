@@ -760,7 +760,7 @@ namespace IxbeLix.Runtime.Engine
             var element = (IExecutableElement)container.GetElementByExecutableInfo(executableInfo);
             // The reference is added at each level the exception crosses, recording the container,
             // info and frame at that level.
-            ex.AddReference(container, executableInfo, ((Info)executableInfo).InfoId, frameId);
+            ex.AddReference(container, executableInfo, executableInfo.InfoId, frameId);
 
             // Cycle-count and timeout failures bypass every error policy and store no result, so
             // they always end execution.

@@ -62,12 +62,12 @@ namespace IxbeLix.Runtime.Scripting
 			// empty sequence, and null entries become Empty too.
 			Func<Expression> getExpression = () =>
 			                                 _stmts == null || _stmts.Count == 0
-			                                 	? (Expression) Expression.Empty()
-			                                 	: Expression.Block(
+			                                 	? Expression.Empty()
+                                                 : Expression.Block(
 			                                 		_stmts.Select(stmt =>
 			                                 		              stmt == null
-			                                 		              	? (Expression) Expression.Empty()
-			                                 		              	: stmt.GetExpression(compiler)
+			                                 		              	? Expression.Empty()
+                                                                       : stmt.GetExpression(compiler)
 			                                 			));
 
 		    if (this.UseWrappingScope)

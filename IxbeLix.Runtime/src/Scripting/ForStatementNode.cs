@@ -105,7 +105,7 @@ namespace IxbeLix.Runtime.Scripting
 				// A missing condition counts as true, so "for(;;)" runs until a break or a return.
 				Expression condition = forLoop.Condition != null
 					? Expression.Convert(forLoop.Condition.GetExpression(compiler), typeof (bool))
-					: (Expression) Function.TrueExpression;
+					: Function.TrueExpression;
 				Expression suffix = forLoop.Suffix != null
 					? forLoop.Suffix.GetExpression(compiler)
 					: Expression.Empty();

@@ -100,7 +100,7 @@ namespace IxbeLix.Runtime.Scripting
 
 			// Falling off the end of a function that returns values gives default(object), which
 			// is null.
-			LabelExpression returnLabel = Expression.Label( labelTarget, _body.HasReturnValue ? ((Expression)new DefaultValueExpression( typeof(object) )) : Expression.Empty() );
+			LabelExpression returnLabel = Expression.Label( labelTarget, _body.HasReturnValue ? new DefaultValueExpression(typeof(object)) : Expression.Empty() );
 
 			Expression body = Expression.TryFinally(
 				Expression.Block( _body.GetExpression( compiler ), returnLabel ),
@@ -115,7 +115,7 @@ namespace IxbeLix.Runtime.Scripting
 			compiler.PopScope();
 
 			return compiler.Assign( decl,
-				ScriptFunction.Expressions.New( unnamed ? (Expression) new DefaultValueExpression( typeof( string ) ) : Expression.Constant( _name ), compiler.RuntimeScriptInfoExpr,
+				ScriptFunction.Expressions.New( unnamed ? new DefaultValueExpression(typeof(string)) : Expression.Constant( _name ), compiler.RuntimeScriptInfoExpr,
 				methodScope ) );
 		}
 

@@ -62,7 +62,7 @@ namespace IxbeLix.Runtime.Scripting
 			var tResult = treeParser.program();
 			// With recovery on, the tree parser can leave error nodes in place of statements; only
 			// top-level children are checked, and the first one found is thrown.
-			CheckAndThrowRecoveryErrors(tResult.Start as BaseTree);
+			CheckAndThrowRecoveryErrors(tResult.Start);
 
 			// Return the TScript AST
 			return tResult.result;
@@ -102,7 +102,7 @@ namespace IxbeLix.Runtime.Scripting
 		{
 			using (var reader = new StringReader(script))
 			{
-				return FromTextReader((TextReader)reader, recoverAST, validateAST);
+				return FromTextReader(reader, recoverAST, validateAST);
 			}
 		}
 	}

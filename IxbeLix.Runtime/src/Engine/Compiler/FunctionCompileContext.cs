@@ -577,7 +577,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
             ParameterExpression parm;
             // Parameters are keyed by info id and shared across all nested contexts, so the same
             // parameter reference always maps to one ParameterExpression.
-            if (!_lambdaParameters.TryGetValue(((Info)parameterReferenceInfo).InfoId, out parm))
+            if (!_lambdaParameters.TryGetValue(parameterReferenceInfo.InfoId, out parm))
             {
                 var dataType = parameterReferenceInfo.DataType;
                 // Decimal, integer, boolean and date-time types get matching CLR types; every other
@@ -587,7 +587,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
                                  : dataType.IsBoolean ? Expression.Parameter(typeof(bool), parameterReferenceInfo.ParameterName)
                                  : dataType.IsDateTime ? Expression.Parameter(typeof(DateTime), parameterReferenceInfo.ParameterName)
                                  : Expression.Parameter(typeof(string), parameterReferenceInfo.ParameterName);
-                _lambdaParameters[((Info)parameterReferenceInfo).InfoId] = parm;
+                _lambdaParameters[parameterReferenceInfo.InfoId] = parm;
             }
             return parm;
         }
@@ -595,7 +595,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
         public ParameterExpression GetLambdaParameter(IParameterReferenceEvalInfo parameterReferenceInfo)
         {
             ParameterExpression parm;
-            if (!_lambdaParameters.TryGetValue(((Info)parameterReferenceInfo).InfoId, out parm))
+            if (!_lambdaParameters.TryGetValue(parameterReferenceInfo.InfoId, out parm))
             {
                 // Returns null rather than throwing when the parameter was never added.
                 return null;

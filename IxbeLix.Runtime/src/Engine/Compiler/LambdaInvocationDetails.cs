@@ -34,7 +34,7 @@ namespace IxbeLix.Runtime.Engine.Compiler
 			expressions.Add(indentedStackExpr);
 			// With no context flags and no references the list holds only the assignment and the
 			// result, so the caller's stack is passed through and no indented stack is made.
-			return expressions.Count <= 2 ? (Expression) stackExpr : Expression.Block(new[] { indentedStackExpr }, expressions);
+			return expressions.Count <= 2 ? stackExpr : Expression.Block(new[] { indentedStackExpr }, expressions);
 		}
 
 		public void AddReference(StackValueExpression reference) { _references.Add(reference); }

@@ -107,7 +107,7 @@ namespace IxbeLix.Runtime.Engine.Data
                 // A throwaway instance with a null info only supplies the SendMail method handle,
                 // which is mapped to the interface definition; no mail is sent and Name would fail
                 // on it.
-                _getSendMethodInfo = MethodInfoExtensions.GetInterfaceDefinition(new Func<string, string, string, bool, string, string, IEnumerable<string>, bool>(((IMailServerConnection)new MailServerConnection(null)).SendMail).Method, typeof(IMailServerConnection));
+                _getSendMethodInfo = MethodInfoExtensions.GetInterfaceDefinition(new Func<string, string, string, bool, string, string, IEnumerable<string>, bool>(new MailServerConnection(null).SendMail).Method, typeof(IMailServerConnection));
 			}
 
             public static Expression SendMail(Expression connection, Expression fromAddress, Expression fromName, Expression toAddresses,

@@ -60,14 +60,14 @@ namespace IxbeLix.Runtime.Engine.Data
             {
                 // The input is converted to ValueAccessor first so typed subclasses and
                 // object-typed expressions both bind to the base property.
-                return ((Expression)Expression.Convert(valueAccessor, typeof(ValueAccessor))).Property(_countPropertyInfo);
+                return Expression.Convert(valueAccessor, typeof(ValueAccessor)).Property(_countPropertyInfo);
             }
 
             public static Expression GetFirst(Expression valueAccessor)
             {
                 // Reads index zero; if the accessor is empty, the failure comes from the indexer
                 // implementation when the expression runs.
-                return ((Expression)Expression.Convert(valueAccessor, typeof(ValueAccessor))).Call(_intIndexMethodInfo, ImplicitCasting.Int32Caster.Zero);
+                return Expression.Convert(valueAccessor, typeof(ValueAccessor)).Call(_intIndexMethodInfo, ImplicitCasting.Int32Caster.Zero);
             }
 
             public static Expression DataQueryResultSet_Rows(Expression dataQueryResultSet)

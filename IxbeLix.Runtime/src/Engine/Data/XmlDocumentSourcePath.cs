@@ -22,7 +22,7 @@ namespace IxbeLix.Runtime.Engine.Data
         /// </summary>
         public int InfoId
         {
-            get { return ((Info)_pathInfo).InfoId; }
+            get { return _pathInfo.InfoId; }
         }
 
         public XPathDocument Xml

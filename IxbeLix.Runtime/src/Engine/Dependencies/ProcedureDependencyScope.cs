@@ -65,7 +65,7 @@ namespace IxbeLix.Runtime.Engine.Dependencies
 
 			foreach (var info in ruleSetInfo.TransientChildContainers)
 			{
-				var container = (ContainerElement)parentContainer.GetElementByOrdinal(((IValueInfo)info).ElementOrdinal);
+				var container = (ContainerElement)parentContainer.GetElementByOrdinal(info.ElementOrdinal);
 				// Containers rooted to the SDK are kept; only the others are uninitialized.
 				if (container.IsRootedToSdk == false)
 				{

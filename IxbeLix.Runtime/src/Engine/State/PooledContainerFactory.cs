@@ -15,14 +15,14 @@ namespace IxbeLix.Runtime.Engine.State
         public StateContainer GetContainer(IContainerInfo containerInfo)
         {
             return _containers
-                .GetOrAdd(((Info) containerInfo).InfoId, _ => new ObjectPool<StateContainer>())
+                .GetOrAdd(containerInfo.InfoId, _ => new ObjectPool<StateContainer>())
                 .Get(() => new StateContainer(containerInfo));
         }
 
         public void ContainerDone(StateContainer container)
         {
             _containers
-                .GetOrAdd(((Info) container.ContainerInfo).InfoId, _ => new ObjectPool<StateContainer>())
+                .GetOrAdd(container.ContainerInfo.InfoId, _ => new ObjectPool<StateContainer>())
                 .Put(container);
         }
 

@@ -371,7 +371,7 @@ namespace IxbeLix.Runtime.Engine.State
 					executableElement.ResetExecutionCount();
 
 					var ruleSetInfo = executableElement.ExecutableInfo as IRuleSetInfo;
-					if (ruleSetInfo != null && ((IExecutableInfo)ruleSetInfo).DependencyOwner && 
+					if (ruleSetInfo != null && ruleSetInfo.DependencyOwner && 
 					    !SessionState.IsRuleSetActive(this, ruleSetInfo))
 					{
 						var retractableActions = SessionState.GetPendingRetractableActions(element);
@@ -751,12 +751,12 @@ namespace IxbeLix.Runtime.Engine.State
 			// Iterate all fields looking for container values
 			foreach (var field in container.ContainerInfo.Fields)
 			{
-				if (field.IsSystemField || ((IValueInfo)field).DataType.IsPrimitive)
+				if (field.IsSystemField || field.DataType.IsPrimitive)
 					continue; // skip these
 
 				var element = container.GetElement(field);
 
-				if (((IExecutableInfo) field).IsCollection)
+				if (field.IsCollection)
 				{
 					var collectionElement = (CollectionElement) element;
 					var collection = collectionElement.GetTypedValue(scope, frameId, stack);
@@ -959,7 +959,7 @@ namespace IxbeLix.Runtime.Engine.State
 			// Visit nested containers
 			foreach (var field in container.ContainerInfo.Fields)
 			{
-				if (((IValueInfo)field).DataType.ValueClass == ValueClass.ComplexFieldContainer)
+				if (field.DataType.ValueClass == ValueClass.ComplexFieldContainer)
 				{
 					var element = container.GetElement(field);
 					if (element.CanGetValue)
@@ -969,7 +969,7 @@ namespace IxbeLix.Runtime.Engine.State
 							ApplyDefaultValuesAfterStateLoad_Recurse(childContainer, scope, frameId, valueStack, visitedContainers);
 					}
 				}
-				else if (((IValueInfo) field).DataType is ICollectionInfo)
+				else if (field.DataType is ICollectionInfo)
 				{
 					var element = container.GetElement(field);
 					if (element.CanGetValue && element.HasBeenAssigned)

@@ -685,7 +685,7 @@ namespace IxbeLix.Runtime.SDK.Schema
 					RuleSession.GetValidations(true).Where(
 						validation =>
 						validation.TargetField.ContainerId == ContainerId &&
-						validation.TargetField.InfoId == ((IxbeLix.Repository.Infos.Info)Info).InfoId
+						validation.TargetField.InfoId == Info.InfoId
 						)
 					);
 		}

@@ -258,7 +258,7 @@ namespace IxbeLix.Runtime.Tracing.Writers
 			using (Stream stream = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.None))
 			using (StreamWriter writer = new StreamWriter(stream, Encoding.UTF8))
 			{
-				((ITraceEventCollection)this).WriteTabDelimited((TextWriter)writer);
+				((ITraceEventCollection)this).WriteTabDelimited(writer);
 			}
 		}
 

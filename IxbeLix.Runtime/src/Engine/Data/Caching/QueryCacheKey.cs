@@ -15,7 +15,7 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
 
         public QueryCacheKey(IDataInfo queryInfo, string connectionString, string queryText)
         {
-            _queryId = ((Info)queryInfo).InfoId;
+            _queryId = queryInfo.InfoId;
             _queryText = queryText;
             _connectionString = connectionString;
         }

@@ -14,8 +14,8 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
 
         public TableCacheKey(ITableInfo tableInfo, IDataVersionInfo versionInfo, string connectionString)
         {
-            _tableId = ((Info)tableInfo).InfoId;
-            _versionId = ((Info)versionInfo).InfoId;
+            _tableId = tableInfo.InfoId;
+            _versionId = versionInfo.InfoId;
             _connectionString = connectionString;
         }
 

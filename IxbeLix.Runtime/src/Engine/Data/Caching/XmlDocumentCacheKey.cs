@@ -14,8 +14,8 @@ namespace IxbeLix.Runtime.Engine.Data.Caching
 
         public XmlDocumentCacheKey(IXmlDocumentInfo xmlDocumentInfo, IDataVersionInfo versionInfo, string xmlDocumentPath)
         {
-            _xmlDocumentId = ((Info)xmlDocumentInfo).InfoId;
-            _versionId = ((Info)versionInfo).InfoId;
+            _xmlDocumentId = xmlDocumentInfo.InfoId;
+            _versionId = versionInfo.InfoId;
             _xmlDocumentPath = xmlDocumentPath;
         }
 

@@ -15,7 +15,7 @@ namespace IxbeLix.Runtime.Engine.Data.Rest
 			this.BodyFormat = operationInfo.BodyFormat;
 			this.Verb = operationInfo.Verb;
 			// The info gives the timeout in seconds.
-			this.Timeout = System.TimeSpan.FromSeconds((double)operationInfo.Timeout);
+			this.Timeout = System.TimeSpan.FromSeconds(operationInfo.Timeout);
 			this.NumberOfRetries = operationInfo.NumberOfRetries;
 			this.HaltRuleExecutionBasedOnResponseCode = operationInfo.HaltRuleExecutionBasedOnResponseCode;
 			this.HttpStatusCodesIndicatingSuccess = operationInfo.HttpStatusCodesIndicatingSuccess;
@@ -29,8 +29,8 @@ namespace IxbeLix.Runtime.Engine.Data.Rest
 		/// </summary>
 		private static HttpHeader[] CreateEscapedNameHeaders(IxbeLix.Repository.Infos.IRestOperationInfo operationInfo)
 		{
-			return ((System.Collections.Generic.IEnumerable<IxbeLix.Repository.Infos.IRestOperationHeaderInfo>)operationInfo.Headers)
-				.OrderBy((IxbeLix.Repository.Infos.IRestOperationHeaderInfo header) => header.Name)
+			return operationInfo.Headers
+                .OrderBy((IxbeLix.Repository.Infos.IRestOperationHeaderInfo header) => header.Name)
 				.Select(delegate(IxbeLix.Repository.Infos.IRestOperationHeaderInfo header)
 				{
 					string text;
@@ -118,7 +118,7 @@ namespace IxbeLix.Runtime.Engine.Data.Rest
 		/// </summary>
 		public void RevertHeader(string headerName, IxbeLix.Repository.Infos.IRestOperationInfo restOperationInfo)
 		{
-			IxbeLix.Repository.Infos.IRestOperationHeaderInfo restOperationHeaderInfo = ((System.Collections.Generic.IEnumerable<IxbeLix.Repository.Infos.IRestOperationHeaderInfo>)restOperationInfo.Headers).FirstOrDefault((IxbeLix.Repository.Infos.IRestOperationHeaderInfo h) => h.Name.Equals(headerName, System.StringComparison.Ordinal));
+			IxbeLix.Repository.Infos.IRestOperationHeaderInfo restOperationHeaderInfo = restOperationInfo.Headers.FirstOrDefault((IxbeLix.Repository.Infos.IRestOperationHeaderInfo h) => h.Name.Equals(headerName, System.StringComparison.Ordinal));
 			if (restOperationHeaderInfo != null)
 			{
 				this.OverrideHeader(headerName, restOperationHeaderInfo.Value);

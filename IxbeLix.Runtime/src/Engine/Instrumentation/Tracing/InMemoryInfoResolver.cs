@@ -340,7 +340,7 @@ namespace IxbeLix.Runtime.Engine.Instrumentation.Tracing
 					{
 						var info = ((IInfoResolver)this).ResolveInfo(valueFrame.StateValueId) as IValueInfo;
 						if (info != null)
-							traceEvent.DisplayName = string.Format(CommonMessages.SDKLogMessageSetXToY, (object)info.Name, valueFrame.Value);
+							traceEvent.DisplayName = string.Format(CommonMessages.SDKLogMessageSetXToY, info.Name, valueFrame.Value);
 					}
 				}
 

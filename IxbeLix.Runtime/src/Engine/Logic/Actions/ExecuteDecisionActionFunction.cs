@@ -35,7 +35,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
           compileContext,
           ea,
           ExecuteDecisionAction_DecisionContainer,
-          Expression.Constant(((IDataTypeInfo) ea.DecisionContainerInfo).Name)
+          Expression.Constant(ea.DecisionContainerInfo.Name)
         )
       );
 
@@ -48,7 +48,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
       // Run decision
       UnaryExpression container = Expression.Convert(
-          StateContainer.Expressions.GetElement(var, ((IValueInfo) ea.DecisionStartRuleSetInfo).ElementOrdinal),
+          StateContainer.Expressions.GetElement(var, ea.DecisionStartRuleSetInfo.ElementOrdinal),
           typeof(IExecutableElement)
         );
       // The start rule set is fetched from the container by its element ordinal, so it runs

@@ -147,7 +147,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 				{
 					paramType = typeof(StateCollection);
 				}
-				else if(((DataTypeInfo)((IParameterInfo)functionParm).ParameterType).IsValueList)
+				else if(((DataTypeInfo)functionParm.ParameterType).IsValueList)
 				{
 					paramType = typeof(ValueListDataContainer);
 				}
@@ -253,7 +253,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 					parameterExpressions.Select(argExpr => argExpr.EnsureObjectResult()));
 				// A UDF runs against the element at the action's ordinal in the current context.
 				// All arguments are boxed into an object[] in parameter order.
-				var udfContextExpr = StateContainer.Expressions.GetElement(compileContext.ContextExpr, ((IValueInfo)actionInfo).ElementOrdinal);
+				var udfContextExpr = StateContainer.Expressions.GetElement(compileContext.ContextExpr, actionInfo.ElementOrdinal);
 
 				callExpr = UdfInvokeFunction.Expressions.InvokeUdf(compileContext, udfMethod, udfContextExpr, udfArgsExpr);
 				callExpr = Expression.Block(

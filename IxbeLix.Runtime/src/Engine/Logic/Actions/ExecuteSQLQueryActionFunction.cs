@@ -38,7 +38,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
 			// Arguments are evaluated in their configured order and passed positionally as objects
 			// in an array.
-			var parameters = from argInfo in ((IExecuteQueryActionInfo)actionInfo).Arguments.AsEnumerable() select ParameterFromArgument(compileContext, argInfo);
+			var parameters = from argInfo in actionInfo.Arguments.AsEnumerable() select ParameterFromArgument(compileContext, argInfo);
 			var sqlParametersExpr = Expression.NewArrayInit(typeof(object), parameters);
 
 			// With no default configured, the default is null. Both the scalar call and the result

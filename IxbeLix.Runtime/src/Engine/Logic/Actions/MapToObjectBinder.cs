@@ -64,7 +64,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 						StateContainer.Expressions.ContainerInfoInfoId(
 							StateContainer.Expressions.ContainerInfo(
 								BindingUtils.GetLimitExpression( invokedObject ))),
-						Expression.Constant( (( Info )stateContainer.ContainerInfo ).InfoId ) )));
+						Expression.Constant(stateContainer.ContainerInfo.InfoId ) )));
 
 			return ( new DynamicMetaObject( mappingExpression, restrictions ));
 		}

@@ -120,8 +120,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 			// An object-typed target has no member known at compile time, so the value is set
 			// through a reflection accessor at run time.
 			return externalObjectExpr.Type == typeof( object )
-				? ( Func<Expression,Expression> )( (valueExpr)=>Expressions.SetValue( externalObjectExpr, _index, valueExpr ))
-				: (( valueExpr )=>Expression.Assign( GetExternalMemberValueExpression( externalObjectExpr ), valueExpr ))
+				? ((valueExpr) => Expressions.SetValue(externalObjectExpr, _index, valueExpr))
+                : (( valueExpr )=>Expression.Assign( GetExternalMemberValueExpression( externalObjectExpr ), valueExpr ))
 				;
 		}
 
@@ -154,7 +154,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Actions
 
 		protected override string GetInternalValueDescription()
 		{
-            return (( IExecutableInfo )_fieldInfo ).Name;
+            return _fieldInfo.Name;
 		}
 
 		protected override Expression GetInternalValueExpression( FunctionCompileContext compileContext )

@@ -184,7 +184,7 @@ namespace IxbeLix.Runtime.Engine.Logic.Rules
 
                 if (ruleInfo != null && ruleInfo.IsAutoRetractable)
                 {
-                    autoRetractValueInfo((IValueInfo) logicInfo);
+                    autoRetractValueInfo(logicInfo);
 
                     scope.Engine.SessionState.RemoveFromAgenda((IExecutableElement) logicInfoStateElement.Value);
                     // Returns early so an auto-retracted element keeps its value and dependencies,

@@ -73,8 +73,8 @@ namespace IxbeLix.Runtime.Engine.Logic.Rules
                 Expression testExpr;
                 // The naming is inverted: ifTrueExpr stores false, the not-chosen value, and
                 // ifFalseExpr stores true, the chosen value.
-                Expression ifTrueExpr = setLogicResult((IValueInfo) logicInfo, false);
-                Expression ifFalseExpr = setLogicResult((IValueInfo) logicInfo, true);
+                Expression ifTrueExpr = setLogicResult(logicInfo, false);
+                Expression ifFalseExpr = setLogicResult(logicInfo, true);
                 var assignKeepGoing = Expression.Assign(keepGoingVar, FalseExpression);
                 if (logicInfo is IExclusiveRuleConditionInfo)
                 {

@@ -194,7 +194,7 @@ namespace IxbeLix.Runtime.Engine.State.Elements
                         var ruleSetInfo =
                             (IRuleSetInfo)
                             containerInfo.Values.SingleOrDefault(
-                                vi => ((IExecutableInfo)vi).Name == "Rules");
+                                vi => vi.Name == "Rules");
                         return new RuleSet(elementId, ruleSetInfo, context);
                     }
                 // Any other value class gives no SDK element.

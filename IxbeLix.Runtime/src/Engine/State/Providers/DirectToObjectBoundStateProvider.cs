@@ -122,7 +122,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 			object result = GetGetter(info).Getter(_boundValue.Value);
 			// Caches the value only when the rule application refreshes fields. Otherwise the
 			// element cache is left untouched.
-			if (((IDataTypeInfo)info.ParentContainer).RuleApplicationInfo.RefreshesFields)
+			if (info.ParentContainer.RuleApplicationInfo.RefreshesFields)
 			{
 				element.SetCachedValue(result);
 			}

@@ -33,7 +33,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 			// element's children with the bound name, and anything else defaults to a new,
 			// unattached element with that name.
 			string memberName = _dataTypeSettings.StateSettings.GetBoundMemberNameForValueInfo(fieldInfo);
-			return fieldInfo.IsCollection ? new Tuple<XElement, string>((XElement)Value, memberName) : (object)new XElement(memberName);
+			return fieldInfo.IsCollection ? new Tuple<XElement, string>((XElement)Value, memberName) : new XElement(memberName);
 		}
 
 		public override bool TryGetDefaultValueForField(IFieldInfo fieldInfo, out object defaultValue, out Type boundType,
@@ -87,7 +87,7 @@ namespace IxbeLix.Runtime.Engine.State.Providers
 			}
 
 			var elem = root.Element(member);
-			return elem != null ? (object)elem.Value : getDefault();
+			return elem != null ? elem.Value : getDefault();
 		}
 
 		protected override BoundGetterInfo _MakeGetter(IValueInfo info, BoundStateSettings settings)

@@ -116,7 +116,7 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Aggregate
 
 			// Only a third argument adds the default lambda, which selects the ExecuteWithDefault
 			// overloads.
-			if (((IInfoCollection<IEvalInfo>)funcInfo.Arguments).Count == 3)
+			if (funcInfo.Arguments.Count == 3)
 			{
 				// Must account for default value in this overload.
 				yield return EvalResult.Expressions.NewEvalResult(

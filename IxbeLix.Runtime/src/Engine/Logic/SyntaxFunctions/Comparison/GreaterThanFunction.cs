@@ -62,8 +62,8 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Comparison
 				// falls to the decimal cast.
 				return string.Compare(lhsText, rhsText, System.StringComparison.CurrentCulture) > 0;
 			}
-			lhs = lhs ?? (object)decimal.Zero;
-			rhs = rhs ?? (object)decimal.Zero;
+			lhs = lhs ?? decimal.Zero;
+			rhs = rhs ?? decimal.Zero;
 			if (ImplicitCaster.TryGetCastDelegate(lhs.GetType(), typeof(decimal), out var lhsCastDelegate) && ImplicitCaster.TryGetCastDelegate(rhs.GetType(), typeof(decimal), out var rhsCastDelegate))
 			{
 				return (decimal)lhsCastDelegate(lhs) > (decimal)rhsCastDelegate(rhs);

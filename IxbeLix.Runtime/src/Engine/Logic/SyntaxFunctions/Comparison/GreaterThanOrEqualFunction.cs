@@ -59,8 +59,8 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.Comparison
 				// Culture-aware text order applies only when both sides are text or enum names.
 				return string.Compare(lhsText, rhsText, System.StringComparison.CurrentCulture) >= 0;
 			}
-			lhs = lhs ?? (object)decimal.Zero;
-			rhs = rhs ?? (object)decimal.Zero;
+			lhs = lhs ?? decimal.Zero;
+			rhs = rhs ?? decimal.Zero;
 			if (ImplicitCaster.TryGetCastDelegate(lhs.GetType(), typeof(decimal), out var lhsCastDelegate) && ImplicitCaster.TryGetCastDelegate(rhs.GetType(), typeof(decimal), out var rhsCastDelegate))
 			{
 				return (decimal)lhsCastDelegate(lhs) >= (decimal)rhsCastDelegate(rhs);

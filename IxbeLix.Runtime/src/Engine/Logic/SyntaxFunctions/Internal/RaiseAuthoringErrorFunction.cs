@@ -19,6 +19,6 @@ internal class RaiseAuthoringErrorFunction : Function
 	protected override Expression BuildExpression(IInfo targetInfo, FunctionCompileContext compileContext)
 	{
 		IAuthoringErrorEvalInfo eval = (IAuthoringErrorEvalInfo)targetInfo;
-		throw new ExpressionCompilerException((Info)eval, eval.ErrorInfo.UserMessage);
+		throw new ExpressionCompilerException(eval, eval.ErrorInfo.UserMessage);
 	}
 }

@@ -26,13 +26,13 @@ internal class RuleSetParameterFunction : Function
 		IRuleSetParameterInfo ruleSetParameterInfo = (IRuleSetParameterInfo)targetInfo;
 		// The CLR type is requested as nullable, so the null check further down can hold a missing
 		// value.
-		Type clrType = TypeUtils.ToCLRType(((IValueInfo)ruleSetParameterInfo).DataType, true);
+		Type clrType = TypeUtils.ToCLRType(ruleSetParameterInfo.DataType, true);
 		ParameterExpression elementVar = Expression.Variable(typeof(IStateElement));
 		ParameterExpression valueVar = Expression.Variable(clrType);
 		List<Expression> expressions = new List<Expression>();
 		if (ruleSetParameterInfo.AutoCreateWhenNullEvalInfo != null)
 		{
-			expressions.Add(Expression.Assign(elementVar, StateContainer.Expressions.GetElement(compileContext.ContextExpr, ((IValueInfo)ruleSetParameterInfo).ElementOrdinal)));
+			expressions.Add(Expression.Assign(elementVar, StateContainer.Expressions.GetElement(compileContext.ContextExpr, ruleSetParameterInfo.ElementOrdinal)));
 			expressions.Add(Expression.Assign(valueVar, StateElementExpressions.GetValue(compileContext, elementVar).EnsureCastTo(clrType)));
 			if (compileContext.ShouldInstrument_TraceEvaluateFunctionArgument)
 			{
@@ -44,7 +44,7 @@ internal class RuleSetParameterFunction : Function
 		}
 		else if (compileContext.ShouldInstrument_TraceEvaluateFunctionArgument)
 		{
-			expressions.Add(Expression.Assign(elementVar, StateContainer.Expressions.GetElement(compileContext.ContextExpr, ((IValueInfo)ruleSetParameterInfo).ElementOrdinal)));
+			expressions.Add(Expression.Assign(elementVar, StateContainer.Expressions.GetElement(compileContext.ContextExpr, ruleSetParameterInfo.ElementOrdinal)));
 			expressions.Add(Expression.Assign(valueVar, StateElementExpressions.GetValue(compileContext, elementVar).EnsureCastTo(clrType)));
 			expressions.Add(ExpressionBuilder.InstrumentFunctionArgument(compileContext, ruleSetParameterInfo, LogicInfoArgument.EvaluateRuleSetParameterInstrumented_RuleSetParameterReferenceValue, valueVar));
 		}

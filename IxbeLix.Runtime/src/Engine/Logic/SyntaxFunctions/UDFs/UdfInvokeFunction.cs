@@ -95,14 +95,14 @@ namespace IxbeLix.Runtime.Engine.Logic.SyntaxFunctions.UDFs
 				// data type so that the caller receives a conforming model.
 				var resultObjectContainer = Expression.Condition(
 					Expression.TypeIs(resultObjectVariable, typeof(StateContainer)),
-					resultObjectVariable.EnsureCastTo(((IEvalInfo)info).ResultDataType.ToCLRType(true)),
-					CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)((IEvalInfo)info).ResultDataType, invokeUdfExpression, flagAsNewContainerOnDependencyScope: false));
+					resultObjectVariable.EnsureCastTo(info.ResultDataType.ToCLRType(true)),
+					CreateContainerFunction.MakeTree(compileContext, (IContainerInfo)info.ResultDataType, invokeUdfExpression, flagAsNewContainerOnDependencyScope: false));
 
 				return Expression.Block(new[] { resultObjectVariable }, Expression.Assign(resultObjectVariable, invokeUdfExpression), resultObjectContainer);
 			}
 			else
 			{
-				expression = invokeUdfExpression.EnsureCastTo(((IEvalInfo)info).ResultDataType.ToCLRType(true));
+				expression = invokeUdfExpression.EnsureCastTo(info.ResultDataType.ToCLRType(true));
 			}
 
 			// We need to instrument the external call...

@@ -269,7 +269,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 			// children, so it is dropped. A zero is treated as missing.
 			return (loadSequence > 0 && typeLoadSequence > 0)
 				? new StateContainerData(this, loadSequence, typeLoadSequence, valuesArray)
-				: (StateContainerData)null;
+				: null;
 		}
 
 		public StateContainer CreateStateContainer(DependencyScope scope, long frameId, IValueStack stack, bool isRoot, object[] values, object boundObject)

@@ -226,7 +226,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 					case 4:
 						// Features decide the tag layout, so they must be known before the
 						// container schemas are read.
-						if ((UInt32) features == 0)
+						if (features == 0)
 							throw new RuleException("Invalid TestScenario: Expecting TestScenario features before RuleApplicationSchema.");
 						// eos is the absolute stream position where the rule app schema ends.
 						long eos = LengthDelimitedEncoder.ReadFieldLength(stream) + stream.Position;

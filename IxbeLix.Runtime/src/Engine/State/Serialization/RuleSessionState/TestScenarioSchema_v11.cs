@@ -135,7 +135,7 @@ namespace IxbeLix.Runtime.Engine.State.Serialization.RuleSessionState
 			// Field order matters to the reader: features (3) must come before the rule app schema
 			// (4), and the empty field 5 marks the end of the schema.
 			LengthDelimitedEncoder.WriteField(stream, 1, "IxbeLixTestScenario");
-			VarintEncoder.WriteField(stream, 2, (byte)11);
+			VarintEncoder.WriteField(stream, 2, 11);
 			VarintEncoder.WriteField(stream, 3, (uint)_features);
 			var ruleAppSchema = new MemoryStream();
 			WriteRuleAppSchema(ruleAppSchema);
