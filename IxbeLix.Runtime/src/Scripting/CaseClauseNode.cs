@@ -18,6 +18,7 @@ namespace IxbeLix.Runtime.Scripting
 		public CaseClauseNode( ExpressionNode matchValue, System.Collections.Generic.List<StatementNode> statements )
 		{
 			MatchValue = matchValue;
+			Statements = statements;
 		}
 
 		#endregion
