@@ -46,17 +46,15 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Reflection
                     Type propType = null;
                     object collectionMemberType = null;
                     RSPropertyInfo prop;
-                    // A field counts as a collection only when it also has a name, because the
-                    // name is what is used to look up the member entity.
+                    // A field counts as a collection only when it also has a name.
                     if (!string.IsNullOrEmpty(field.Name) && 
                         field.IsCollection)
                     {
                         propType = typeof(System.Collections.IList);
                         if (_typeResolver != null)
                         {
-                            // The member entity is looked up by the field's own name, not by its
-                            // data type.
-                            collectionMemberType = _typeResolver.GetEntityInfo(field.Name);
+                            // The member entity is looked up by the field's data type entity name.
+                            collectionMemberType = _typeResolver.GetEntityInfo(field.DataTypeEntityName);
                             if (collectionMemberType != null && false == checkList.Contains(collectionMemberType))
                             {
                                 checkList.Add(collectionMemberType);
