@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using IxbeLix.Repository;
 using IxbeLix.Repository.DecisionTables;
+using IxbeLix.Repository.EndPoints;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.UDFs;
 using IxbeLix.Runtime;
@@ -315,6 +320,108 @@ namespace IxbeLix.Tests
 				session.RefreshBoundState();
 				session.ApplyRules();
 				Assert.Equal("sofa 1 \"mat\"", entity.Fields["Label"].Value.ToString());
+			}
+		}
+
+		[Fact]
+		public void SqlQueryActionReadsOutputParametersThatTheDriverFillsWhenTheRowsAreClosed()
+		{
+			var ruleApp = new RuleApplicationDef("Shop");
+			ruleApp.EndPoints.Add(new DatabaseConnection("Shop", "Data Source=shop") { DbConnectionTypeName = typeof(OutputsOnCloseConnection).FullName + ", IxbeLix.Tests" });
+			var query = new SqlQueryDef("Items") { SqlQuerySettings = { DatabaseEndPointName = "Shop", CommandType = IxbeLix.Repository.CommandType.Select, QueryText = "select Item from Line; select @count = count(*) from Line" } };
+			query.SqlQuerySettings.Parameters.Add(new SqlQueryParmDef("@count", DataType.Integer) { SQLQueryParameterDirection = SqlQueryParmDef.ParameterDirection.Output });
+			ruleApp.DataElements.Add(query);
+			var line = new EntityDef("Line");
+			line.Fields.Add(new FieldDef("Item", DataType.String));
+			ruleApp.Entities.Add(line);
+			var order = new EntityDef("Order");
+			order.Fields.Add(new FieldDef("Lines", DataType.Entity, "Line") { IsCollection = true });
+			order.Fields.Add(new FieldDef("Count", DataType.Integer));
+			var execute = new ExecuteSqlQueryActionDef("Read") { SqlQuery = "Items", QueryReturnAssignTo = "Lines" };
+			execute.ParameterValues.Add(new ExecuteSqlQueryActionParameterValueDef("@count", "Count", DataType.Integer, SqlQueryParmDef.ParameterDirection.Output));
+			order.RuleElements.Add(new RuleSetDef("Load") { Rules = { execute } });
+			ruleApp.Entities.Add(order);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				session.ApplyRules();
+
+				Assert.Equal(2, entity.Collections["Lines"].Count);
+				Assert.Equal(2, Convert.ToInt32(entity.Fields["Count"].Value.ToObject()));
+			}
+		}
+
+		/// <summary>
+		/// A driver that, as SQL Server's does, fills its output parameters only when the reader closes: every
+		/// query reads the rows "bolt" and "nut" in a column Item and sets each output parameter to the row count.
+		/// </summary>
+		public class OutputsOnCloseConnection : IDbConnection
+		{
+			public OutputsOnCloseConnection(string connectionString) { ConnectionString = connectionString; }
+			public string ConnectionString { get; set; }
+			public int ConnectionTimeout => 0;
+			public string Database => "";
+			public ConnectionState State { get; private set; }
+			public IDbTransaction BeginTransaction() => throw new NotSupportedException();
+			public IDbTransaction BeginTransaction(IsolationLevel il) => throw new NotSupportedException();
+			public void ChangeDatabase(string databaseName) => throw new NotSupportedException();
+			public void Open() => State = ConnectionState.Open;
+			public void Close() => State = ConnectionState.Closed;
+			public IDbCommand CreateCommand() => new Command { Connection = this };
+			public void Dispose() => Close();
+
+			private class Command : IDbCommand
+			{
+				private readonly SqlCommand _parameters = new SqlCommand();
+				public IDbConnection Connection { get; set; }
+				public IDbTransaction Transaction { get; set; }
+				public string CommandText { get; set; }
+				public int CommandTimeout { get; set; }
+				public System.Data.CommandType CommandType { get; set; }
+				public UpdateRowSource UpdatedRowSource { get; set; }
+				public IDataParameterCollection Parameters => _parameters.Parameters;
+				public IDbDataParameter CreateParameter() => _parameters.CreateParameter();
+				public void Cancel() { }
+				public void Prepare() { }
+				public int ExecuteNonQuery() => throw new NotSupportedException();
+				public object ExecuteScalar() => throw new NotSupportedException();
+				public IDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
+				public void Dispose() => _parameters.Dispose();
+
+				public IDataReader ExecuteReader(CommandBehavior behavior)
+				{
+					var table = new DataTable();
+					table.Columns.Add("Item");
+					table.Rows.Add("bolt");
+					table.Rows.Add("nut");
+					return (IDataReader)new Reader(table.CreateDataReader(), this).GetTransparentProxy();
+				}
+			}
+
+			/// <summary>
+			/// Serves the rows of a DataTableReader; on Close or Dispose it first fills the output parameters.
+			/// </summary>
+			private class Reader : RealProxy
+			{
+				private readonly IDataReader _rows;
+				private readonly Command _command;
+
+				public Reader(IDataReader rows, Command command) : base(typeof(IDataReader))
+				{
+					_rows = rows;
+					_command = command;
+				}
+
+				public override IMessage Invoke(IMessage message)
+				{
+					var call = (IMethodCallMessage)message;
+					if (call.MethodName == "Close" || call.MethodName == "Dispose")
+						foreach (IDataParameter parameter in _command.Parameters)
+							if (parameter.Direction != ParameterDirection.Input)
+								parameter.Value = 2;
+					return new ReturnMessage(call.MethodBase.Invoke(_rows, call.Args), null, 0, call.LogicalCallContext, call);
+				}
 			}
 		}
 

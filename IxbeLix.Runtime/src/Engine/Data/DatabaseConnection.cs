@@ -479,8 +479,8 @@ namespace IxbeLix.Runtime.Engine.Data
 			var outArgs = new System.Collections.Generic.List<Tuple<string, object>>();
 			Action<IDbCommand> processCommand = cmd =>
 			{
-				// Output parameter values are read only after all rows, while the reader is still
-				// open; some drivers fill them in only once the results have been consumed.
+				// Output parameter values are read only after all rows, once the reader is closed;
+				// some drivers fill them in only when the reader closes.
 				using (var reader = cmd.ExecuteReader())
 				{
 					while (reader.Read())
@@ -498,13 +498,13 @@ namespace IxbeLix.Runtime.Engine.Data
 						}
 						rows.Add(row);
 					}
-					foreach (var param in cmd.Parameters.Cast<IDataParameter>().Where(parm => parm.Direction != ParameterDirection.Input))
-					{
-						var key = param.ParameterName;
-						if (ParameterPreprocessingRequired)
-							key = CommonDbPrefix + param.ParameterName.Substring(1);
-						outArgs.Add(Tuple.Create(key, param.Value));
-					}
+				}
+				foreach (var param in cmd.Parameters.Cast<IDataParameter>().Where(parm => parm.Direction != ParameterDirection.Input))
+				{
+					var key = param.ParameterName;
+					if (ParameterPreprocessingRequired)
+						key = CommonDbPrefix + param.ParameterName.Substring(1);
+					outArgs.Add(Tuple.Create(key, param.Value));
 				}
 			};
 			Execute(queryInfo, query, arguments, processCommand);
