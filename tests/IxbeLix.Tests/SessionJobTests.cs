@@ -324,6 +324,37 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void XPathQueryActionFindsNamesWithAndWithoutAQuote()
+		{
+			var ruleApp = new RuleApplicationDef("People");
+			ruleApp.DataElements.Add(new XmlDocumentDef("PeopleXml", new XmlDocumentSettings(XmlDocumentSourceType.Inline,
+				"<people><person name=\"Smith\" id=\"4\"/><person name=\"O'Brien\" id=\"7\"/></people>")));
+			var query = new XPathQueryDef("IdOf") { XPathQuerySettings = { DataElementName = "PeopleXml", QueryText = "/people/person[@name='$name']/@id" } };
+			query.XPathQuerySettings.Parameters.Add("$name");
+			ruleApp.DataElements.Add(query);
+			var person = new EntityDef("Person");
+			person.Fields.Add(new FieldDef("Name", DataType.String));
+			person.Fields.Add(new FieldDef("Id", DataType.Integer));
+			var read = new ExecuteXPathQueryActionDef("Read") { XPathQuery = "IdOf", QueryReturnAssignTo = "Id" };
+			read.ParameterValues.Add(new NameExpressionPairDef("$name", "Name"));
+			person.RuleElements.Add(new RuleSetDef("Load") { Rules = { read } });
+			ruleApp.Entities.Add(person);
+
+			using (var session = new RuleSession(ruleApp))
+			{
+				var people = new[] { "Smith", "O'Brien" }.Select(name =>
+				{
+					Entity entity = session.CreateEntity("Person");
+					entity.Fields["Name"].SetValue(name);
+					return entity;
+				}).ToArray();
+				session.ApplyRules();
+
+				Assert.Equal(new[] { 4, 7 }, people.Select(entity => Convert.ToInt32(entity.Fields["Id"].Value.ToObject())));
+			}
+		}
+
+		[Fact]
 		public void SqlQueryActionReadsOutputParametersThatTheDriverFillsWhenTheRowsAreClosed()
 		{
 			var ruleApp = new RuleApplicationDef("Shop");

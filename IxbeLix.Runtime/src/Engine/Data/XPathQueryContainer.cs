@@ -213,7 +213,9 @@ namespace IxbeLix.Runtime.Engine.Data
 
 		/// <summary>
 		/// Throws unless there is exactly one argument per declared parameter. Each parameter name
-		/// in the query text is then replaced by its argument's ToString, in declaration order.
+		/// in the query text is then replaced by its argument's ToString, in declaration order:
+		/// inside a quoted literal the literal is quoted again to hold the value, and elsewhere a
+		/// value that is not a plain number becomes a quoted literal.
 		/// </summary>
 		private string PrepareQuery(object[] args)
 		{
@@ -227,9 +229,31 @@ namespace IxbeLix.Runtime.Engine.Data
 			{
 				// This is plain text replacement, so a parameter name that is a prefix of another,
 				// like @id and @id2, rewrites part of the longer one.
-				text = text.Replace(parameters.ElementAt(i).ParameterName, args[i].ToString());
+				string name = parameters.ElementAt(i).ParameterName;
+				string value = args[i].ToString();
+				text = System.Text.RegularExpressions.Regex.Replace(text, "'[^']*'|\"[^\"]*\"|" + System.Text.RegularExpressions.Regex.Escape(name), match =>
+					match.Value == name
+						? (double.TryParse(value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out _) ? value : QuoteLiteral(value))
+						: (match.Value.Contains(name) ? QuoteLiteral(match.Value.Substring(1, match.Value.Length - 2).Replace(name, value)) : match.Value));
 			}
 			return text;
+		}
+
+		/// <summary>
+		/// XPath literals have no escapes, so text holding both quote characters is joined from
+		/// pieces with concat.
+		/// </summary>
+		private static string QuoteLiteral(string text)
+		{
+			if (!text.Contains("'"))
+			{
+				return "'" + text + "'";
+			}
+			if (!text.Contains("\""))
+			{
+				return "\"" + text + "\"";
+			}
+			return "concat('" + text.Replace("'", "', \"'\", '") + "')";
 		}
 
 		private readonly IxbeLix.Repository.Infos.IXPathQueryInfo _queryInfo;
