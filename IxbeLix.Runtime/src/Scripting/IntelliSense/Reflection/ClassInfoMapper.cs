@@ -172,16 +172,16 @@ namespace IxbeLix.Runtime.Scripting.IntelliSense.Reflection
                         };
                         methods.Add(methodInfo);
 
+                        var arguments = new List<RSArgumentInfo>();
                         foreach (var parameter in method.Parameters)
                         {
-                            // Each argument info is built and then dropped, so no parameters reach
-                            // the method listing.
-                            new RSArgumentInfo
+                            arguments.Add(new RSArgumentInfo
                             {
                                 Name = parameter.Name,
                                 ReflectedType = Type.GetType(parameter.FullTypeName)
-                            };
+                            });
                         }
+                        methodInfo.SetArguments(arguments.ToArray());
                     }
                     _objectInfo.SetMethods(methods.ToArray());
                 }
