@@ -269,16 +269,17 @@ namespace IxbeLix.Repository
 								var newVal = new DateTime(val.Year, val.Month, val.Day, 0, 0, 0, DateTimeKind.Unspecified);
 								if (val != newVal)
 								{
+                                    // Accepting an unchanged row right away keeps this normalization
+                                    // from looking like a user edit; a row the user edited keeps its
+                                    // pending change for the setter's value-list refactoring.
+                                    bool wasUnchanged = row.RowState == DataRowState.Unchanged;
 									row[col] = newVal;
-                                    // Accepting the row right away keeps this normalization from
-                                    // looking like a user edit.
-                                    row.AcceptChanges();
+                                    if (wasUnchanged)
+                                        row.AcceptChanges();
 								}
 							}
 						}
 					}
-
-                    ds.AcceptChanges();
 				}
 			}
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using IxbeLix.Repository;
@@ -7,6 +8,7 @@ using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.RuleFlow;
 using IxbeLix.Repository.UDFs;
+using IxbeLix.Repository.ValueLists;
 using IxbeLix.Repository.Vocabulary;
 using IxbeLix.Repository.Vocabulary.DefTemplates;
 using IxbeLix.Runtime;
@@ -393,6 +395,31 @@ namespace IxbeLix.Tests
 				session.ExecuteIndependentRuleSet("SetAmount", entity);
 				Assert.Equal(1m, Convert.ToDecimal(entity.Fields["OrderAmount"].Value.ToObject()));
 			}
+		}
+
+		[Fact]
+		public void EditedValueOfATableWithADateColumnIsRenamedInTheValueListsOfItsFormulas()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var table = new TableDef("Colours", TableSourceType.Inline);
+			ruleApp.DataElements.Add(table);
+			DataTable rows = table.TableSettings.InlineDataTable;
+			rows.Columns.Add("Name", typeof(string));
+			rows.Columns.Add("Since", typeof(DateTime));
+			rows.Rows.Add("Red", new DateTime(2020, 5, 1, 13, 45, 0));
+			rows.Rows.Add("Blue", new DateTime(2020, 5, 1));
+			ruleApp.DataElements.Add(new SqlValueListDef("ColourList") { SourceDataElementName = "Colours", ValueColumnName = "Name" });
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Colour", DataType.String) { ValueList = new ValueListReferenceDef("ColourList") });
+			FieldDef isRed = order.Fields.Add(new FieldDef("IsRed", "IsInValueList(ToValueList(\"Red\", \"Blue\"), Colour)", DataType.Boolean));
+
+			DataSet edited = table.TableSettings.InlineDataSet.Copy();
+			edited.AcceptChanges();
+			edited.Tables[0].Rows[0]["Name"] = "Crimson";
+			table.TableSettings.InlineDataSet = edited;
+
+			Assert.Equal("IsInValueList(ToValueList(\"Crimson\", \"Blue\"), Colour)", isRed.Calc.FormulaText);
+			Assert.False(edited.HasChanges());
 		}
 
 		[Fact]
