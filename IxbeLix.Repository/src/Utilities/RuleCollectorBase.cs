@@ -232,15 +232,10 @@ namespace IxbeLix.Repository.Utilities
 								checkedStack.Push(checkEntityDef);
 								foreach (RuleRepositoryDefBase childEntityDef in checkEntityDef.GetChildCollection(typeof(FieldDef)))
 								{
-									// Each child field is pushed before its own visit, so the
-									// visit at the top of GetDelimitedPathsFromDefsRecurse sees it
-									// on the stack and returns at once.
-									checkedStack.Push(childEntityDef);
-
+									// The linked entity is on the stack, so a child field leading
+									// back to it is not walked again.
 									if (!GetDelimitedPathsFromDefsRecurse(childEntityDef, options, onVisitRuleSet, ancestorPathElements, checkedStack))
 										return false;
-
-									checkedStack.Pop();
 								}
 								checkedStack.Pop();
 							}
@@ -269,12 +264,8 @@ namespace IxbeLix.Repository.Utilities
 									checkedStack.Push(checkEntityDef);
 									foreach (RuleRepositoryDefBase childEntityDef in checkEntityDef.GetChildCollection(typeof(FieldDef)))
 									{
-										checkedStack.Push(childEntityDef);
-
 										if (!GetDelimitedPathsFromDefsRecurse(childEntityDef, options, onVisitRuleSet, ancestorPathElements, checkedStack))
 											return false;
-
-										checkedStack.Pop();
 									}
 									checkedStack.Pop();
 								}
