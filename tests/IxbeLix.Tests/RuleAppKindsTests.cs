@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using IxbeLix.Repository;
+using IxbeLix.Repository.DecisionTables;
 using IxbeLix.Repository.RuleElements;
 using IxbeLix.Repository.ValueLists;
 using IxbeLix.Runtime;
@@ -160,6 +161,48 @@ namespace IxbeLix.Tests
 			xml.Root.Element(XName.Get("Entities", Ns)).AddBeforeSelf(new XElement(XName.Get("FutureSetting", Ns), "on"));
 
 			Assert.Throws<InvalidIxbeLixVersionException>(() => RuleApplicationDef.LoadXml(xml.ToString()));
+		}
+
+		[Fact]
+		public void VersionedCompatibilityDecisionTableWithTwoActionColumnsRuns()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Rate", DataType.Number));
+			order.Fields.Add(new FieldDef("Discount", DataType.Number));
+			DecisionTableDef table = RatesTable();
+			table.Versions.Add(new RuleElementVersion { Name = "Rates2020", EffectiveDate = new DateTime(2020, 1, 1), RuleElement = RatesTable() });
+			var ruleSet = new RuleSetDef("SetRates");
+			ruleSet.Rules.Add(table);
+			order.RuleElements.Add(ruleSet);
+
+			ServerLicence.MarkValidated();
+			using (var session = new RuleSession(ruleApp))
+			{
+				Entity entity = session.CreateEntity("Order");
+				session.ApplyRules();
+				Assert.Equal(new[] { 1m, 1m }, new[] { "Rate", "Discount" }.Select(f => Convert.ToDecimal(entity.Fields[f].Value.ToObject())));
+			}
+		}
+
+		/// <summary>
+		/// A compatibility-mode table of one row with no condition that sets Rate and Discount to 1.
+		/// </summary>
+		private static DecisionTableDef RatesTable()
+		{
+			var table = new DecisionTableDef { Name = "Rates", UseCompatibilityMode = true };
+			var row = new DecisionDef();
+			foreach (string field in new[] { "Rate", "Discount" })
+			{
+				var column = new ActionDimensionDef { FieldName = field, ActionValues = new ActionValueDefCollection() };
+				var value = new ActionValueDef();
+				value.Tokens[Literals.Value] = "1";
+				column.ActionValues.Add(value);
+				table.Actions.Add(column);
+				row.ActionNodes.Add(new ActionNodeDef(column.DimensionID, value.ValueID));
+			}
+			table.Decisions.Add(row);
+			return table;
 		}
 
 		private static RuleApplicationDef SavedAndLoaded(RuleApplicationDef ruleApp)

@@ -59,9 +59,7 @@ namespace IxbeLix.Repository.Infos
 				{
 					ruleElementDef = def.GenerateCompilerDefinition();
 				}
-				// The updated context is discarded, so auto-repair is applied only through
-				// whatever the setter changes in place.
-				context.SetAutoRepairElementNameProblems(value: true, out var _);
+				context.SetAutoRepairElementNameProblems(value: true, out context);
 				LogicDefLoader.LoadLogicElement(taskFrame, context, ruleElementDef);
 			}
 		}
