@@ -98,14 +98,14 @@ namespace IxbeLix.Repository.Lexicon
 				StringBuilder sb = new StringBuilder();
 
 				IFunctionSignaturePart parameter = _parameters[0];
-				sb.Append(parameter.ToShortSignature(escapeTagger));
+				sb.Append(parameter.ToShortSignature(null));
 
 				for (Int32 i = 1; i < _parameters.Length; i++)
 				{
 					sb.Append(ListSeparator);
 
 					parameter = _parameters[i];
-					sb.Append(parameter.ToShortSignature(escapeTagger));
+					sb.Append(parameter.ToShortSignature(null));
 				}
 
 				signature = StartDelimiter + sb + EndDelimiter;
