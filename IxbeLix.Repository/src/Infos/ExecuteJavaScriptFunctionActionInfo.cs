@@ -195,7 +195,7 @@ namespace IxbeLix.Repository.Infos
             foreach (var argumentDef in executeJavaScriptFunctionDef.ParameterValues)
             {
                 var arg = info.Arguments.AddNew();
-                SourceDefInfo.SourceDefLoader.CreateSourceDefInfo(loadContext.InfoLoadEngine, argumentDef);
+                arg.SourceDefInfo = SourceDefInfo.SourceDefLoader.CreateSourceDefInfo(loadContext.InfoLoadEngine, argumentDef);
                 arg.ArgumentName = argumentDef.Name;
                 arg.SourceExpression = argumentDef.ArgValue.BuildFormattedRuleFormula();
             }
