@@ -61,6 +61,8 @@ namespace IxbeLix.Runtime
         {
             return new BoundStateSettings(_ruleAppInfo)
                        {
+                           UseAuthoredTypeInformationForTempFields = UseAuthoredTypeInformationForTempFields,
+                           BindOnlyToConfiguredStateDelegates = BindOnlyToConfiguredStateDelegates,
                            _dataTypeSettings = new Dictionary<int, BoundStateDataTypeSettings>(_dataTypeSettings),
                            _collectionAddMemberFuncs = new Dictionary<int, Action<object, object>>(_collectionAddMemberFuncs),
                            _collectionCountFuncs = new Dictionary<int, Func<object, int>>(_collectionCountFuncs),

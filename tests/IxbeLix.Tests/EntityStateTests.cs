@@ -149,6 +149,16 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void CopiedSessionSettingsKeepTheTempFieldSetting()
+		{
+			using (var session = new RuleSession(new FileSystemRuleApplicationReference(_path)))
+			{
+				session.Settings.UseAuthoredTypeInformationForTempFields = false;
+				Assert.False(session.Settings.Copy().UseAuthoredTypeInformationForTempFields);
+			}
+		}
+
+		[Fact]
 		public void JsonRefusesAnEntityHeldTwiceAsXmlDoes()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();
