@@ -209,7 +209,8 @@ namespace IxbeLix.Runtime
         private void OnChildComplexTypes(IContainerInfo info, Action<IDataTypeInfo> action)
         {
             // apply the action to all child complex data types (recursive)
-            foreach (var childComplexType in info.Values.SelectMany(value => GetChildComplexes(value.DataType)))
+            var walked = new HashSet<int> { info.InfoId };
+            foreach (var childComplexType in info.Values.SelectMany(value => GetChildComplexes(value.DataType, walked)))
             {
                 action(childComplexType);
             }
@@ -217,23 +218,23 @@ namespace IxbeLix.Runtime
 
         /// <summary>
         /// Walks into members of mapped collections and values of entities and complex types;
-        /// primitives and other value classes add nothing. A type that reaches itself again through
-        /// its values recurses without end.
+        /// primitives and other value classes add nothing. A type already in walked is not walked
+        /// again, so a type that reaches itself again through its values ends there.
         /// </summary>
-        private IEnumerable<IDataTypeInfo> GetChildComplexes(IDataTypeInfo info)
+        private IEnumerable<IDataTypeInfo> GetChildComplexes(IDataTypeInfo info, HashSet<int> walked)
         {
             var childComplexTypes = new List<IDataTypeInfo>();
-            if (info.ValueClass == ValueClass.Collection)
+            if (info.ValueClass == ValueClass.Collection && walked.Add(info.InfoId))
             {
                 childComplexTypes.Add(info);
-                childComplexTypes.AddRange(GetChildComplexes(((ICollectionInfo) info).MemberDataType));
+                childComplexTypes.AddRange(GetChildComplexes(((ICollectionInfo) info).MemberDataType, walked));
             }
-            else if (info.ValueClass == ValueClass.EntityContainer || info.ValueClass == ValueClass.ComplexFieldContainer)
+            else if ((info.ValueClass == ValueClass.EntityContainer || info.ValueClass == ValueClass.ComplexFieldContainer) && walked.Add(info.InfoId))
             {
                 childComplexTypes.Add(info);
                 foreach (var value in ((IContainerInfo) info).Values)
                 {
-                    childComplexTypes.AddRange(GetChildComplexes(value.DataType));
+                    childComplexTypes.AddRange(GetChildComplexes(value.DataType, walked));
                 }
             }
             
