@@ -78,16 +78,16 @@ namespace IxbeLix.Runtime
 		/// <exception cref="IRSDKException">If a path can not be identified, resolved, or applied</exception>
 		public Element ToRelativeElement(Element parent, IElementContext context)
 		{
-			// Removing the step changes this instance, so later calls and ToString no longer see
-			// the leading empty step.
+			// The leading empty step is skipped for this call only; this instance keeps it.
+			var steps = _steps;
 			if (parent != null && _steps[0].IsEmptyValue)
 			{
 				//if this is an entity object, then we need to skip over the empty stub at the begining of our path
-				_steps.RemoveAt(0);
+				steps = _steps.GetRange(1, _steps.Count - 1);
 			}
 
 			Element currentParent = parent;
-			foreach (var step in _steps)
+			foreach (var step in steps)
 			{
 				currentParent = step.ToElement(currentParent, context);
 			}
