@@ -645,6 +645,27 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void RenamedSourceFieldIsRenamedInTheVersionOfAMapDataAction()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			EntityDef order = ruleApp.Entities["Order"];
+			order.Fields.Add(new FieldDef("Raw", DataType.String));
+			order.Fields.Add(new FieldDef("Item", DataType.String));
+			var map = new MapDataActionDef("MapItem") { SourceFieldName = "Raw", TargetFieldName = "Item" };
+			map.Versions.Add(new RuleElementVersion
+			{
+				Name = "Map2020",
+				EffectiveDate = new DateTime(2020, 1, 1),
+				RuleElement = new MapDataActionDef("MapItem") { SourceFieldName = "Raw", TargetFieldName = "Item" }
+			});
+			order.RuleElements.Add(new RuleSetDef("Map") { Rules = { map } });
+
+			order.Fields["Raw"].Name = "Doc";
+
+			Assert.Equal(new[] { "Doc", "Doc" }, new[] { map, (MapDataActionDef)map.Versions[0].RuleElement }.Select(m => m.SourceFieldName));
+		}
+
+		[Fact]
 		public void CopyCollectionInItsDefaultByReferenceModeCopiesTheFilteredSortedMembers()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();

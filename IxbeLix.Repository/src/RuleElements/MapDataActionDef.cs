@@ -114,13 +114,27 @@ namespace IxbeLix.Repository.RuleElements
 		}
 
 		/// <summary>
-		/// Rename support rewrites both the target and the source expressions. Unlike the other
-		/// actions here, it does not walk Versions.
+		/// Rename support rewrites both the target and the source expressions, and those of each
+		/// stored version. A version's element is parented to this action's parent only while it
+		/// is refactored, so its names resolve in the right scope.
 		/// </summary>
 		internal override void HandleRuleRefactor(RuleRefactorEventArgs e)
 		{
 			ChangeCalcExpressionAsNeeded(TargetField, e);
 			ChangeCalcExpressionAsNeeded(SourceField, e);
+			foreach (RuleElementVersion version in Versions)
+			{
+				try
+				{
+					version.RuleElement.SetParent(null);
+					version.RuleElement.SetParent(Parent);
+					version.HandleRuleRefactor(e);
+				}
+				finally
+				{
+					version.RuleElement.SetParent(null);
+				}
+			}
 		}
 
 		/// <summary>
