@@ -409,7 +409,12 @@ namespace IxbeLix.Repository
 				else
 				{
 					InlineDataSet.Tables.RemoveAt(0);
+					// DataTableCollection has no Insert, so the other tables are added back after
+					// the new one to keep it at index 0.
+					var others = InlineDataSet.Tables.Cast<DataTable>().ToArray();
+					InlineDataSet.Tables.Clear();
 					InlineDataSet.Tables.Add(value);
+					InlineDataSet.Tables.AddRange(others);
 				}
 			}
 		}

@@ -423,6 +423,22 @@ namespace IxbeLix.Tests
 		}
 
 		[Fact]
+		public void InlineDataTableAssignedOverSeveralTablesIsTheOneReadBack()
+		{
+			var table = new TableDef("Colours", TableSourceType.Inline);
+			var tables = new DataSet();
+			tables.Tables.Add("Old");
+			tables.Tables.Add("Other");
+			table.TableSettings.InlineDataSet = tables;
+			var colours = new DataTable("Colours");
+
+			table.TableSettings.InlineDataTable = colours;
+
+			Assert.Same(colours, table.TableSettings.InlineDataTable);
+			Assert.Equal(new[] { "Colours", "Other" }, table.TableSettings.InlineDataSet.Tables.Cast<DataTable>().Select(t => t.TableName));
+		}
+
+		[Fact]
 		public void RemovedExpressionTemplateCalledWithPositionalArgumentsIsExpandedInPlace()
 		{
 			RuleApplicationDef ruleApp = OrderApp.Create();
