@@ -320,36 +320,42 @@ namespace IxbeLix.Repository.Infos.Loaders
 		{
 			var containers = engine.RuleAppInfo.Containers;
 			// Seeded with containers that hold metric values directly. Containers are then visited
-			// once, in the order of Containers. A container that is marked here joins the set, so
-			// containers visited after it see the mark. A container visited earlier is not visited
-			// again.
+			// in the order of Containers. A container that is marked here joins the set, and the
+			// pass is repeated until no container is newly marked, so a container that references
+			// one marked later in the list is marked as well.
 			var containersWithMetricChildren = new HashSet<ContainerInfo>(containers.Where((container) => container.ContainsMetricValues));
 
-			foreach(var container in containers)
+			bool markedContainer;
+			do
 			{
-				var referencesMetricContainer = false;
-				foreach(var member in container.Values.NonSystemFields)
+				markedContainer = false;
+				foreach(var container in containers)
 				{
-					// Metric members are skipped. Only non-metric members whose type is a marked
-					// container, or a collection of one, make the owning container count as
-					// holding child metrics.
-					if(member.IsMetric)
-						continue;
-
-					if((member.DataType.IsContainer && containersWithMetricChildren.Contains<DataTypeInfo>(member.DataType)) ||
-						(member.DataType.IsCollection && containersWithMetricChildren.Contains<DataTypeInfo>(((CollectionInfo)member.DataType).MemberDataType)))
+					var referencesMetricContainer = false;
+					foreach(var member in container.Values.NonSystemFields)
 					{
-						referencesMetricContainer = true;
+						// Metric members are skipped. Only non-metric members whose type is a marked
+						// container, or a collection of one, make the owning container count as
+						// holding child metrics.
+						if(member.IsMetric)
+							continue;
+
+						if((member.DataType.IsContainer && containersWithMetricChildren.Contains<DataTypeInfo>(member.DataType)) ||
+							(member.DataType.IsCollection && containersWithMetricChildren.Contains<DataTypeInfo>(((CollectionInfo)member.DataType).MemberDataType)))
+						{
+							referencesMetricContainer = true;
+						}
+					}
+					// The container is marked and added only once, even if several of its members
+					// reference metric containers.
+					if(referencesMetricContainer && container.ContainsChildMetrics == false)
+					{
+						container.ContainsChildMetrics = true;
+						containersWithMetricChildren.Add(container);
+						markedContainer = true;
 					}
 				}
-				// The container is marked and added only once, even if several of its members
-				// reference metric containers.
-				if(referencesMetricContainer && container.ContainsChildMetrics == false)
-				{
-					container.ContainsChildMetrics = true;
-					containersWithMetricChildren.Add(container);
-				}
-			}
+			} while(markedContainer);
 		}
 
 		private static void ValidateRuleAppAndRecordErrors(InfoLoadEngine engine)
