@@ -354,10 +354,9 @@ namespace IxbeLix.Repository.ViewsAndControllers.WebService {
 
 						using (Stream endpointData = endpointsReader.GetStream(port.Name)) {
 							WsdlEndpoint endpoint = WsdlEndpoint.Deserialize(endpointData);
-							// The shared Operations list is cleared and refilled for each port,
-							// then assigned to that port. Every PortDef therefore refers to the
-							// same collection object.
-							webServiceDef.Operations.Clear();
+							// Each port gets a new Operations list, filled and then assigned to
+							// that port; the web service keeps the last port's list.
+							webServiceDef.Operations = new WebServiceDef.OperationDefCollection(webServiceDef);
 							GetProxyOperationsByContract(proxyAssembly, port, endpoint.ContractName, webServiceDef);
 							portDef.Operations = webServiceDef.Operations;
 						}
