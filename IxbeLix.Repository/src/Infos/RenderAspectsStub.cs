@@ -1122,7 +1122,7 @@ namespace IxbeLix.Repository.Infos
 
 				if (aspect.Name == "SourceDefInfo")
 				{
-					string sourceDefInfoSymbolAspect = "Property(Name = \"SourceDefInfo\", DataType = \"SourceDefInfo\", OnInterface = true)";
+					string sourceDefInfoSymbolAspect = "Property(Name = \"SourceDefInfo\", DataType = \"SourceDefInfo\", InfoStorageId = \"SourceDefGuid\", OnInterface = true)";
 					this.AddAspect(AspectParser.ParseSingleAspect(sourceDefInfoSymbolAspect));
 				}
 
