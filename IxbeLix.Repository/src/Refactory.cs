@@ -336,7 +336,7 @@ namespace IxbeLix.Repository
                       }
                       // After ReplaceWith the old child nodes are detached. So the list is rebuilt
                       // and the scan restarts at index 0 (i = -1 plus i++).
-                      changed = funcNode.Arguments.ReplaceWith(newArguments);
+                      changed |= funcNode.Arguments.ReplaceWith(newArguments);
                       dirtyLookup.Add(funcNode, refactorIdent);
                       if (changed)
                       {
@@ -525,7 +525,7 @@ namespace IxbeLix.Repository
                         wasChanged = true;
                       }
                     }
-                    changed = wasChanged;
+                    changed |= wasChanged;
                     dirtyLookup.Add(funcNode, refactorIdent);
                     if (changed)
                     {

@@ -4,6 +4,7 @@ using IxbeLix.Repository.Expressions;
 using IxbeLix.Repository.Infos;
 using IxbeLix.Repository.Infos.Builders;
 using IxbeLix.Repository.Platforms;
+using IxbeLix.Repository.Vocabulary;
 using Xunit;
 
 namespace IxbeLix.Tests
@@ -113,6 +114,25 @@ namespace IxbeLix.Tests
 
 			Assert.NotEmpty(info.Errors);
 			Assert.Equal("ShopApp", info.Name);
+		}
+
+		[Fact]
+		public void DroppedTemplatePlaceholderIsRemovedFromAFormulaWhoseLaterCallLacksIt()
+		{
+			RuleApplicationDef ruleApp = OrderApp.Create();
+			var scale = new ExpressionTemplateDef { Name = "Scale", ExpressionPrototype = "$a$ * $b$" };
+			scale.Placeholders.Add(new TemplatePlaceholderDef("a"));
+			scale.Placeholders.Add(new TemplatePlaceholderDef("b"));
+			ruleApp.Vocabulary = new VocabularyDef();
+			ruleApp.Vocabulary.Templates.Add(scale);
+			FieldDef total = ruleApp.Entities["Order"].Fields["Total"];
+			total.Calc.FormulaText = "Scale(a:Price, b:2) + Scale(a:Quantity)";
+
+			var placeholders = new TemplatePlaceholderDefCollection();
+			placeholders.Add(new TemplatePlaceholderDef("a"));
+			scale.Placeholders = placeholders;
+
+			Assert.Equal("Scale(a:Price) + Scale(a:Quantity)", total.Calc.FormulaText);
 		}
 
 		private static BuildErrorInfo[] CompileErrors(RuleApplicationDef ruleApp)
