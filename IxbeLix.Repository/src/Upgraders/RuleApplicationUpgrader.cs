@@ -666,8 +666,8 @@ namespace IxbeLix.Repository.Upgraders
                     XElement outputs = newOperationDef.Element(XmlElementNames.Outputs);
 
                     // A null from a missing element is ignored by Add. The same variables are then
-                    // passed as the new side to UpgradeTypeMappings, so an action mapping whose
-                    // new counterpart is missing dereferences null there.
+                    // passed as the new side to UpgradeTypeMappings, where a missing element holds
+                    // no mappings, so an old mapping there is reported as missing.
                     oldOperation.Add(responseHeaders);
                     oldOperation.Add(requestHeaders);
                     oldOperation.Add(inputs);
@@ -742,7 +742,7 @@ namespace IxbeLix.Repository.Upgraders
         /// </summary>
         static void UpgradeTypeMappings(string executeActionName, XElement oldTypeMappings, XElement newTypeMappings, List<DefUpgradeError> errors)
         {
-            List<XElement> newTypeMappingList = newTypeMappings.Elements(XmlElementNames.TypeMapping).ToList(); 
+            List<XElement> newTypeMappingList = newTypeMappings == null ? new List<XElement>() : newTypeMappings.Elements(XmlElementNames.TypeMapping).ToList(); 
             // ToDictionary throws on two old mappings with the same Name. Every TypeMapping must
             // carry a Name attribute.
             Dictionary<string, XElement> oldTypeMappingList = oldTypeMappings.Elements(XmlElementNames.TypeMapping).ToDictionary(element => element.Attribute(XmlAttributeNames.Name).Value);
